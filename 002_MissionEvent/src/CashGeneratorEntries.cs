@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Cash generator rows held as an asset, with the name of the sheet and worksheet it came from.
+/// </summary>
+[Serializable]
+public class CashGeneratorEntries : ScriptableObject
+{
+    public CashGeneratorEntriesData[] dataArray;
+
+    #region Metadata text
+    [HideInInspector]
+    [SerializeField]
+    public string SheetName = string.Empty;
+    [HideInInspector]
+    [SerializeField]
+    public string WorksheetName = string.Empty;
+    #endregion
+
+    /// <summary>
+    /// Makes sure the array isn't null, so code reading it sees an empty table rather than null.
+    /// </summary>
+    void OnEnable()
+    {
+        if (dataArray == null)
+        {
+            dataArray = new CashGeneratorEntriesData[0];
+        }
+    }
+}

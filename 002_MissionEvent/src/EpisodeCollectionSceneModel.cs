@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class EpisodeCollectionSceneModel : SceneModel {
+    public bool DebugShowAllEpisodes = false;
+    public HospitalMainViewController HospitalController;
+
+    /// <summary>
+    /// Ties this model to the episode collection scene when it is loaded.
+    /// </summary>
+    public EpisodeCollectionSceneModel(){
+        sceneIndex = SceneIndexEnum.EpisodeCollectionScene;
+    }
+}

@@ -1,0 +1,70 @@
+using UnityEngine;
+
+/// <summary>
+/// Each value is written out, so reordering lines keeps every key's number. Only editing a number
+/// changes which integer identifies a setting.
+/// </summary>
+public enum GeneralDataEntriesId
+{
+	MissionCapForSurgeryFeedback = 0,
+	MainMissionForInstantRoomContruction = 1,
+	OpRoomFreeConstructionMissionIdx = 2,
+	WardFreeConstructionMissionIdx = 3,
+	ExamRoomFreeConstructionMissionIdx = 4,
+	PlayerConstructionLimit = 5,
+	PlayerUpgradeLimit = 6,
+	DepartmentAnimatedStaffMaxAmount = 7,
+	DepartmentMaxUpgradeLevel = 8,
+	DepartmentCancelBuildReturnPercentage = 9,
+	DepartmentCancelUpgradeReturnPercentage = 10,
+	TrainingCardApplicationCost = 11,
+	FTUEFirstConstructionSlotIdx = 12,
+	FTUESecondConstructionSlotIdx = 13,
+	FTUEThirdConstructionSlotIdx = 14,
+	OperationMinHdrToReachWarningState = 15,
+	MainMissionHidingAttentionIcon = 16,
+	MainMissionForVideoAdInShop = 17,
+	FTUEFirstFreeConsumable = 18,
+	FTUESecondFreeConsumable = 19,
+	FTUECharacterNameNarrativeIDx = 20,
+	FTUEHospitalNameNarrativeIDx = 21,
+	DelayBetweenFacebookLikePopup = 22,
+	CashRewardForSharing = 23,
+	ShareLimitPerDay = 24,
+	MistakePointsMultiplier = 25,
+	LifePointsMultiplier = 26,
+	TimePointsMultiplier = 27,
+	DefaultGrindingOpDifficulty = 28,
+	FreeRushPassiveMissionId = 29,
+	MissionToEnableDepartmentDiagnosticButton = 30,
+	ShareEnablingMission = 31,
+	NarrativeCapForToolGlow = 32,
+	MissionToGlowTaskButton = 33,
+	PointsToReputationMultiplier = 34,
+	MinToNextOperationSecondaryMission = 35,
+	MissionNeededToShowSecondaryMissions = 36,
+	SplashScreenMissionId = 37,
+	DelayBetweenWhatsComingUpPopup = 38,
+	LocalizationVersion = 39,
+	OperationMaxDifficultyToShowToolNames = 40,
+	MissionToDisableStaffTrayFilter = 41,
+	MissionToActiveAllAlerts = 42,
+	MissionToShowDailyBonus = 43,
+	MissionNeededToShowStarterPack = 44,
+	PlayerLevelToDisplayBillboard = 45,
+	ChangeDayTime = 46,
+	PopupOfferStartDate = 47,
+	PopupOfferLengthInDays = 48,
+	PlayerLevelToDisplayPopupOffer = 49,
+	ShowSpecialOffer = 50,
+	EnableTreeLevelUp = 51,
+	EnableTreeLockByPath = 52,
+	EnableResearchReplayability = 53,
+	MaxExpansionFloors = 54,
+	NewOpsTimesToForceHighlights = 55,
+	/// <summary>
+	/// Max is not a key. It is one past the last entry, so it equals the entry count (56 here). A
+	/// new key takes 56 and Max moves to 57.
+	/// </summary>
+	Max = 56,	
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Up is 0, so it is the default direction.
+/// </summary>
+public enum GodVoiceDirection
+{
+    Up = 0, 
+    Down,
+    Right,
+    Left
+}

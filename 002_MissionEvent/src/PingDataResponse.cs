@@ -1,0 +1,7 @@
+public class PingDataResponse : BasicDataResponse
+{
+	/// <summary>
+	/// The server's answer to the ping.
+	/// </summary>
+	public bool pong;
+}
