@@ -29,6 +29,8 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		didDisplay = 1,
 		didDismiss,
 		didClose,
+		didNotLoad,
+		didError,
         max
 	}
 	

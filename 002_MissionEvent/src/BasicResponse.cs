@@ -1,4 +1,3 @@
-using Quatevan;
 
 /// <summary>
 /// Shared envelope for server replies. Subclasses add their own data field.

@@ -11,7 +11,6 @@ using I2.Loc;
 using SelriNex.Unity.Analytics;
 using SelriNex.Unity.Helpers.PlayerData;
 using SelriNex.Unity.Metrics.Events;
-using Advertisements;
 
 
 public class BriefSceneController : SceneController

@@ -166,7 +166,7 @@ public class BriefScreenLogic : MonoBehaviour
         bool used = false;
 
         switch (type) {
-            case ConsumableType.Consumable_Hypothermy:
+            case ConsumableType.Hypothermy:
                 if (_consumableHypothermyToggle.isOn)
                 {
                     _consumableHypothermyFeedbackObj.SetActive(true);

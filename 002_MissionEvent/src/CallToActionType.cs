@@ -24,5 +24,6 @@ public enum CallToActionType
     CollectFail,
     Donation,
     GoToEventWorld,
+    EventStart,
     Max
 }

@@ -192,6 +192,7 @@ public class ConsumableManager : Singleton<ConsumableManager>
                                     trainingItemEntry.TRAININGITEMTYPES.ToString(),
                                     trainingItemEntry.Amount,
                                     reason: reason,
+                                    location: rewardLocationId,
                                     reasonDetails: reasonDetails);
                         }
                     }
@@ -200,7 +201,7 @@ public class ConsumableManager : Singleton<ConsumableManager>
                 {
                     TrainingCardEntriesData data;
                     if (Singleton<DataManager>.Instance.TrainingConfigData.TryGetValue(itemData.Offerid, out data))
-                        Singleton<SlotManager>.Instance.changeInventory(data.TRAININGITEMTYPES.ToString(), data.Amount, reason: PlayerDataUpdateReasons.Collection, reasonDetails: rewardLocationId, reasonLogSingleton: Constants.REASON_REWARD_MISSION);
+                        Singleton<SlotManager>.Instance.changeInventory(data.TRAININGITEMTYPES.ToString(), data.Amount, reason: PlayerDataUpdateReasons.Collection, location: rewardLocationId, reasonDetails: Constants.REASON_REWARD_MISSION);
                 }
                 break;
         }

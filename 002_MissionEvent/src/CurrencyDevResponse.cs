@@ -1,4 +1,3 @@
-using Utility;
 
 /// <summary>
 /// Reply carrying a single currency entry.

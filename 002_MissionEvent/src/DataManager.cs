@@ -95,6 +95,7 @@ public class DataManager : Singleton<DataManager> {
 
 	public	Dictionary<string,MovieEpisodesDataEntriesData>			MovieEpisodesDataMap		{ get{ return _movieEpisodesDataMap; } }
 	public	Dictionary<string,MovieEpisodeSnippetsDataEntriesData>	MovieEpisodesSnippetsDataMap{ get{ return _movieEpisodesSnippetsDataMap; } }
+	public	Dictionary<string,MovieEpisodesConfigEntriesData>		MovieEpisodesConfigurationData{ get{ return _movieEpisodesConfigurationData; } }
 	public	Dictionary<string,MovieEpisodesRewardsEntriesData>		MovieEpisodesRewardsDataMap	{ get{ return _movieEpisodesRewardsDataMap; } }
 
 	public	Dictionary<string,ResearchTopicDataEntriesData>			ResearchTopicDataMap		{ get{ return _researchTopicDataMap; } }
@@ -213,6 +214,7 @@ public class DataManager : Singleton<DataManager> {
 
 	private	Dictionary<string,MovieEpisodesDataEntriesData>			_movieEpisodesDataMap						= new Dictionary<string, MovieEpisodesDataEntriesData>();
 	private	Dictionary<string,MovieEpisodeSnippetsDataEntriesData>	_movieEpisodesSnippetsDataMap				= new Dictionary<string, MovieEpisodeSnippetsDataEntriesData>();
+	private	Dictionary<string,MovieEpisodesConfigEntriesData>		_movieEpisodesConfigurationData				= new Dictionary<string, MovieEpisodesConfigEntriesData>();
 	private	Dictionary<string,MovieEpisodesRewardsEntriesData>		_movieEpisodesRewardsDataMap				= new Dictionary<string, MovieEpisodesRewardsEntriesData>();
 
 	private	Dictionary<string,ResearchTopicDataEntriesData>			_researchTopicDataMap						= new Dictionary<string, ResearchTopicDataEntriesData>();
@@ -299,6 +301,7 @@ public class DataManager : Singleton<DataManager> {
 
 	private const string MOVIE_EPISODES_DATA							= "MovieEpisodesDataEntries"; 
 	private const string MOVIE_EPISODES_SNIPPETS_DATA					= "MovieEpisodeSnippetsDataEntries"; 
+	private const string MOVIE_EPISODES_CONFIG_DATA						= "MovieEpisodesConfigEntries";
 	private const string MOVIE_EPISODES_REWARD_DATA						= "MovieEpisodesRewardsEntries";
 
 	private	const string GACHA_BOXES_DATA								= "GachaBoxes";
@@ -464,6 +467,7 @@ public class DataManager : Singleton<DataManager> {
 		AddLoadingProcess( HOSPITAL_LOGO_DATA, BASIC_CONFIG_BUNDLE );
 		AddLoadingProcess( MOVIE_EPISODES_DATA, BASIC_CONFIG_BUNDLE );
 		AddLoadingProcess( MOVIE_EPISODES_SNIPPETS_DATA, BASIC_CONFIG_BUNDLE );
+		AddLoadingProcess( MOVIE_EPISODES_CONFIG_DATA, BASIC_CONFIG_BUNDLE );
 		AddLoadingProcess( MOVIE_EPISODES_REWARD_DATA, BASIC_CONFIG_BUNDLE );
 		AddLoadingProcess( RESEARCH_TOPIC_DATA, BASIC_CONFIG_BUNDLE );
 		AddLoadingProcess( RESEARCH_NODES_DATA, BASIC_CONFIG_BUNDLE );
@@ -1093,6 +1097,15 @@ public class DataManager : Singleton<DataManager> {
 			}
 		} else
 			GameLog.LogError( "Data Postprocess error for bundle: " + MOVIE_EPISODES_SNIPPETS_DATA );
+
+		_loader	= _inProgressOperations.Find( x => x.LoadedObjectName == MOVIE_EPISODES_CONFIG_DATA );
+		if ( _loader != null ) {
+			MovieEpisodesConfigEntries	_config	= _loader.LoadedObject as MovieEpisodesConfigEntries;
+			foreach( MovieEpisodesConfigEntriesData _data in _config.dataArray ) {
+				_movieEpisodesConfigurationData.Add( _data.Episodeid, _data );
+			}
+		} else
+			GameLog.LogError( "Data Postprocess error for bundle: " + MOVIE_EPISODES_CONFIG_DATA );
 
 
 		_loader	= _inProgressOperations.Find( x => x.LoadedObjectName == MOVIE_EPISODES_REWARD_DATA );

@@ -129,7 +129,7 @@ public class DepartmentInfoPopUpController : PopUpController
 				// "0%" scales the multiplier by 100, so 0.25 shows as "25%".
 				_boostPercentageText.text = string.Format("{0:0%}", boostStatusActive.localEffectMultiplier);
 
-				_boostTimeRemainingText.Init(boostStatusActive.startTimeDt, boostStatusActive.endTime);
+				_boostTimeRemainingText.Init(boostStatusActive.startTimeDt, boostStatusActive.endTime, null, null);
 			}
 			else
 			{
@@ -151,7 +151,7 @@ public class DepartmentInfoPopUpController : PopUpController
 		// info block.
 		bool showOnPendingStatus = false;
 
-		if (_popUpModel.CurrentDepartmentObjectLogic.State == DepartmentState.Construction)
+		if (_popUpModel.CurrentDepartmentObjectLogic.State == DepartmentState.OnConstruction)
 		{
 			showOnPendingStatus = true;
 			description = setOnConstructionDescription();

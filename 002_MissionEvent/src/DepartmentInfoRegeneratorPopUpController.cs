@@ -74,7 +74,7 @@ public class DepartmentInfoRegeneratorPopUpController : DepartmentInfoPopUpContr
 				KeyValuePair<ProfileStaffData, StaffDataEntriesData> keyValuePair2 = _staffAssignedToDept[j];
 				staffDataEntriesData = keyValuePair2.Value;
 				_staffName[j].text = I2.Loc.ScriptLocalization.Get(staffDataEntriesData.Namelocalizedkey);
-				_staffSlotController[j].initForSelection(j, staffDataEntriesData.STAFFCATEGORY, TrainingItemTypes.Max, isSelected: false, profileStaffData, _popUpModel.HospitalController, null, hasAIColldown: true, null, StaffSlotController.OccupiedSlotClickType.ContextualMenu, isLocked: false, hasNameDescriptorColldown: true, enableTutorialDrag: false);
+				_staffSlotController[j].initForSelection(j, staffDataEntriesData.STAFFCATEGORY, TrainingItemTypes.Max, hasCollision: false, profileStaffData, _popUpModel.HospitalController, null, filterStaffOnTask: true, null, StaffSlotController.OccupiedSlotClickType.ContextualMenu, useEditModeEnergyHUD: false, descendingStaffSortOnTray: true, forTray: false);
 				// Values are rounded up, so 7.2 of 10 energy shows as "8/10". The card's own
 				// energy text is hidden so the energy shows only in this row.
 				_staffEnergy[j].text = Mathf.Ceil(profileStaffData.EnergyCurrentFloat) + "/" + Mathf.Ceil(profileStaffData.EnergyMaximumFloat);
@@ -117,7 +117,7 @@ public class DepartmentInfoRegeneratorPopUpController : DepartmentInfoPopUpContr
 			if (k < staffSlots)
 			{
 				_staffName[k].gameObject.SetActive(false);
-				_staffSlotController[k].initForSelection(k, StaffCategory.NONE, TrainingItemTypes.Max, isSelected: false, null, _popUpModel.HospitalController, null, hasAIColldown: true, null, StaffSlotController.OccupiedSlotClickType.ContextualMenu, isLocked: false, hasNameDescriptorColldown: true, enableTutorialDrag: false);
+				_staffSlotController[k].initForSelection(k, StaffCategory.NONE, TrainingItemTypes.Max, hasCollision: false, null, _popUpModel.HospitalController, null, filterStaffOnTask: true, null, StaffSlotController.OccupiedSlotClickType.ContextualMenu, useEditModeEnergyHUD: false, descendingStaffSortOnTray: true, forTray: false);
 			}
 			else
 			{
@@ -167,7 +167,7 @@ public class DepartmentInfoRegeneratorPopUpController : DepartmentInfoPopUpContr
 		for (int i = 0; i < _totalStaffAssigned; i++)
 		{
 			profileStaffData = _staffAssignedToDept[i].Key;
-			if (_staffSlotController[i].GetStaffInfoCard().SetEnergyInfo(forceEndEnergyUpdate: false))
+			if (_staffSlotController[i].GetStaffInfoCard().SetEnergyInfo(fromRecruitmentScreen: false))
 			{
 				_staffEnergy[i].text = Mathf.Ceil(profileStaffData.EnergyCurrentFloat) + "/" + Mathf.Ceil(profileStaffData.EnergyMaximumFloat);
 				// Once the staff member reaches full energy, the time column switches to the ready

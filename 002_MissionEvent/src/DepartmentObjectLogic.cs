@@ -1794,7 +1794,7 @@ public class DepartmentObjectLogic : MonoBehaviour
 	/// As we want the time under absolute best conditions, this would calculate with 100% efficiency...
 	/// </summary>
 	/// <returns>The ideal working cycle time.</returns>
-	public float GetIdealWorkingCycleTime( int levelToCalculate, bool useStaffBonus )
+	public float GetIdealWorkingCycleTime( int levelToCalculate, bool useStaffBonus = false )
 	{
 		float idealCycleTime = getCycleTime( _departmentData, levelToCalculate );
 

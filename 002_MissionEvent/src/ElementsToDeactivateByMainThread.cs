@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Elronia.ScriptableTypes;
 
 /// <summary>
 /// Hides listed objects and disables listed buttons once the gate passes. Nothing here turns them

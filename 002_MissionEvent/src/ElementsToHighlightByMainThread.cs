@@ -1,5 +1,4 @@
 using UnityEngine;
-using Elronia.ScriptableTypes;
 
 /// <summary>
 /// Unlike the deactivate variant, this can switch highlights off as well as on.

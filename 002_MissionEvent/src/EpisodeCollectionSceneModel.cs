@@ -3,6 +3,7 @@ using UnityEngine;
 public class EpisodeCollectionSceneModel : SceneModel {
     public bool DebugShowAllEpisodes = false;
     public HospitalMainViewController HospitalController;
+    public string EpisodeIDUnlockedByAD = string.Empty;
 
     /// <summary>
     /// Ties this model to the episode collection scene when it is loaded.

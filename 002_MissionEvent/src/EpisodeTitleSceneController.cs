@@ -357,7 +357,7 @@ public class EpisodeTitleSceneController : SceneController
             // Track Ad not closed/available
             AnalyticsManager.VideoAdIdentifier identifier = AnalyticsManager.VideoAdIdentifier.videoCollection;
             AnalyticsManager.VideoAdState state = AnalyticsManager.VideoAdState.didClose;
-            Singleton<AnalyticsManager>.Instance.GeneralVideoAd(identifier, state);
+            Singleton<AnalyticsManager>.Instance.GeneralVideoAd(identifier, state, -1, "EpisodeTitle");
         }
     }
 
@@ -398,7 +398,7 @@ public class EpisodeTitleSceneController : SceneController
                 state = AnalyticsManager.VideoAdState.didDismiss;
             }
         }
-        Singleton<AnalyticsManager>.Instance.GeneralVideoAd(identifier, state);
+        Singleton<AnalyticsManager>.Instance.GeneralVideoAd(identifier, state, -1, "EpisodeTitle");
     }
     #endregion
 }

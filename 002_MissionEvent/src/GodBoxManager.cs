@@ -307,7 +307,7 @@ public class GodBoxManager : Singleton<GodBoxManager>
 					DepartmentContainerLogic reception = hospitalController.GridLogic.GetFirstDepartmentOfType(DepartmentType.RECEPTION);
 					// Reads slot 0 of the first reception. This assumes a reception exists and has
 					// at least one staff slot.
-					if(reception.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].State != StaffSlotController.States.EMPTY  || reception.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].CurrentStaffData.StaffTypeID != "Nurse_Barry"){
+					if(reception.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].State != StaffSlotController.SlotState.Available  || reception.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].CurrentStaffData.StaffTypeID != "Nurse_Barry"){
 						return true;
 					}
 				}else 
@@ -324,7 +324,7 @@ public class GodBoxManager : Singleton<GodBoxManager>
 					DepartmentContainerLogic breakRoom = hospitalController.GridLogic.GetFirstDepartmentOfType(DepartmentType.BREAK_ROOM);
 					// An empty first break-room slot counts as already handled, so this pop-up is
 					// then suppressed.
-					if(breakRoom != null && breakRoom.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].State == StaffSlotController.States.EMPTY){
+					if(breakRoom != null && breakRoom.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].State == StaffSlotController.SlotState.Available){
 						return true;
 					}
 				}else 

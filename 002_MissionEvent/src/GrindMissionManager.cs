@@ -377,7 +377,7 @@ public class GrindMissionManager : Singleton<GrindMissionManager>
 			MissionRewardType rewardType = Constants.ParseEnum<MissionRewardType>(missionConfig.Missionrewardtype[i]);
 			int amount = MissionManager.ParseRewardAmount(rewardType, missionConfig.Missionrewardamount[i].ToString());
 			string rewardId = MissionManager.ParseRewardId(rewardType, missionConfig.Missionrewardamount[i].ToString());
-			if(rewardType == MissionRewardType.Cash) {
+			if(rewardType == MissionRewardType.SoftCurrency) {
 				amount += Constants.RoundToClosestInt(amount * rewardAmountBonusFactor);
 			}
 			Singleton<MissionManager>.Instance.giveReward(ref amount, rewardType, rewardId, missionConfig.Entryid, null, Constants.REASON_REWARD_MISSION);
@@ -506,7 +506,7 @@ public class GrindMissionManager : Singleton<GrindMissionManager>
 			viewModel.unlockedRewardsDescLocKey = noneValues;
 			viewModel.unlockedContentType = noneValues;
 
-			Singleton<SceneTransitionManager>.Instance.menuBeforeOperation = fromNarrative ? MenuBeforeOperationEnum.MissionNarrativeScene : MenuBeforeOperationEnum.HospitalScene;
+			Singleton<SceneTransitionManager>.Instance.menuBeforeOperation = fromNarrative ? MenuBeforeOperationEnum.Narrative : MenuBeforeOperationEnum.None;
 
 			StartCoroutine(Singleton<SceneTransitionManager>.Instance.LoadSceneAsync(SceneIndexEnum.OperationScene, viewModel));
 		} else {

@@ -115,7 +115,7 @@ public class HospitalFloorPrerequisitesController : DepartmentPrerequisitesContr
 		};
 		
 		StartCoroutine(Singleton<SceneTransitionManager>.Instance.AddSceneAsync(
-			SceneIndexEnum.StoreScene, storeModel, useLoadingScreen: false));
+			SceneIndexEnum.StoreScene, storeModel));
 
 		Singleton<AnalyticsManager>.Instance.UiElement("UPPU_003");
 	}

@@ -1004,7 +1004,7 @@ public class HospitalMainViewController : SceneController
 
     public void MoveToSlotInEditMode(Vector3 targetPosition)
     {
-        _inputCameraLogic.MoveToWorldPoint(targetPosition);
+        _inputCameraLogic.MoveToWorldPoint(targetPosition, true);
     }
     #endregion
 
@@ -1223,13 +1223,13 @@ public class HospitalMainViewController : SceneController
     {
         GodVoiceMenus godVoiceMenu = Constants.ParseEnum<GodVoiceMenus>(stringId);
 
-        // Both ranges exclusive: noneMenu and maxMenus, playerNone and playerMaxMenus are not
+        // Both ranges exclusive: MinTopBar and MaxTopBar, MinPlayerTopBar and MaxPlayerTopBar are not
         // valid menus. Anything else yields a zero vector.
-        if ((int) godVoiceMenu > (int) GodVoiceMenus.noneMenu &&  (int) godVoiceMenu < (int) GodVoiceMenus.maxMenus)
+        if ((int) godVoiceMenu > (int) GodVoiceMenus.MinTopBar &&  (int) godVoiceMenu < (int) GodVoiceMenus.MaxTopBar)
         {
             return _hudLogic.getMenuPos(godVoiceMenu);
         }
-        else if ((int) godVoiceMenu > (int) GodVoiceMenus.playerNone && (int) godVoiceMenu < (int) GodVoiceMenus.playerMaxMenus)
+        else if ((int) godVoiceMenu > (int) GodVoiceMenus.MinPlayerTopBar && (int) godVoiceMenu < (int) GodVoiceMenus.MaxPlayerTopBar)
         {
             return _playerHudLogic.getMenuPos(godVoiceMenu);
         }

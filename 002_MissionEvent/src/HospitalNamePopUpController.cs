@@ -87,7 +87,7 @@ public class HospitalNamePopUpController : PopUpController
 		// Run once here so the starting text is filtered and the buttons' enabled state matches
 		// it.
 		OnPlayerNameChange(HospitalNameInput.text);
-		if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepDaltavik())
+		if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepSpil())
 		{
 			_tutorialStepStartTime = Singleton<TimeManager>.Instance.CurrentTime;
 		}
@@ -234,8 +234,8 @@ public class HospitalNamePopUpController : PopUpController
 		if (string.IsNullOrEmpty(Singleton<ProfileManager>.Instance.LocalProfileData.HospitalName))
 		{
 			TimeSpan timeSpan = Singleton<TimeManager>.Instance.CurrentTime - _tutorialStepStartTime;
-			Singleton<AnalyticsManager>.Instance.GeneralTutorialStepDaltavik("008", "LogoSelect", "007", "SecondNarrative", timeSpan);
-			if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepDaltavik() && Singleton<MissionManager>.Instance.isMissionActive("MI002") && _hospitalPopUpModel.sceneController != null)
+			Singleton<AnalyticsManager>.Instance.GeneralTutorialStepSpil("008", "LogoSelect", "007", "SecondNarrative", timeSpan);
+			if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepSpil() && Singleton<MissionManager>.Instance.isMissionActive("MI002") && _hospitalPopUpModel.sceneController != null)
 			{
 				_hospitalPopUpModel.sceneController.TutorialStepStartTime = Singleton<TimeManager>.Instance.CurrentTime;
 			}

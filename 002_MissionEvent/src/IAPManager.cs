@@ -352,7 +352,7 @@ public class IAPManager : Singleton<IAPManager>, IStoreListener
             StoreOfferCurrencyIAPEntriesData offierData;
             if (DataManager.Instance.StoreOfferCurrencyIAPEntriesDataMap.TryGetValue(offerCode, out offierData))
             {
-                SlotManager.Instance.giveCurrency(offierData.Amountreturn, CurrencyTypes.HardCurrency, PlayerData.PlayerDataUpdateReasons.IAP, Constants.SLOT_STORE, true, string.Empty, purchaseData.validatedTransactionId);
+                SlotManager.Instance.giveCurrency(offierData.Amountreturn, CurrencyTypes.HardCurrency, SelriNex.Unity.Helpers.PlayerData.PlayerDataUpdateReasons.IAP, Constants.SLOT_STORE, true, string.Empty, purchaseData.validatedTransactionId);
                 ProfileManager.Instance.LocalProfileData.increaseIapPurchasedAmount(offierData.Iapid);
                 GameLog.IAPLog("[IAPManager] Offer " + offierData.Offerid + " done");
                 

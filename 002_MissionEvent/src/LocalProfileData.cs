@@ -1762,7 +1762,7 @@ public class LocalProfileData
     /// Expansion floors count owned floors, including unfinished ones. A wing with no floor entry
     /// falls back to counting department entries of that type.
     /// </summary>
-    public int GetOwnedRoomAmount(DepartmentType type, int wing)
+    public int GetOwnedRoomAmount(DepartmentType type, int wing = 0)
     {
         if (type == DepartmentType.EXPANSION_FLOOR)
         {
@@ -1782,7 +1782,7 @@ public class LocalProfileData
         return 0;
     }
 
-    public int GetOwnedRoomAmountNotInConstruction(DepartmentType type, int wing)
+    public int GetOwnedRoomAmountNotInConstruction(DepartmentType type, int wing = 0)
     {
         // A construction start of -1 or below marks a finished room.
         var listData = _departmentsOwned.FindAll(x => x.WingId == wing && x.Type == type && x.ConstructionStartTime <= -1);
@@ -2179,6 +2179,32 @@ public class LocalProfileData
         return result;
     }
 
+    /// <summary>
+    /// True once the progression has passed the box's last entry. A repeatable box is stepped back
+    /// to its last entry instead, so it stays on sale. Unknown boxes count as finished.
+    /// </summary>
+    public bool IsGachaBoxMaxProgressionReached(string gachaBoxId)
+    {
+        GachaBoxesData boxData;
+        if (!Singleton<DataManager>.Instance.GachaBoxesData.TryGetValue(gachaBoxId, out boxData))
+        {
+            return true;
+        }
+
+        if (GetGachaBoxCurrentProgression(gachaBoxId) < boxData.Gachaentrydataarray.Length)
+        {
+            return false;
+        }
+
+        if (boxData.REPEATEABLEGACHABOX == RepeateableGachaBox.YES && boxData.Gachaentrydataarray.Length > 0)
+        {
+            SetGachaBoxLastProgressionAsCurrent(gachaBoxId);
+            return false;
+        }
+
+        return true;
+    }
+
     public void SetGachaBoxLastProgressionAsCurrent(string gachaBoxId)
     {
         if (_gachaBoxesProgression.ContainsKey(gachaBoxId))
@@ -2365,6 +2391,47 @@ public class LocalProfileData
         return totalNumberOfPieces;
     }
 
+
+    public bool GetMovieEpisodeUnlockInProgress(string movieEpisodeID)
+    {
+        ProfileEpisodeMoviesData data = null;
+        return _movieEpisodesInGame.TryGetValue(movieEpisodeID, out data) && data.IsUnlockInProgress;
+    }
+
+    /// <summary>
+    /// UTC file time the timed unlock started, or -1 when none started.
+    /// </summary>
+    public long GetMovieEpisodeUnlockStartTime(string movieEpisodeID)
+    {
+        ProfileEpisodeMoviesData data = null;
+        return _movieEpisodesInGame.TryGetValue(movieEpisodeID, out data) ? data.UnlockingStartTime : -1;
+    }
+
+    /// <summary>
+    /// Ends the timed unlock of every part of the episode at once (an id with no episode entry is
+    /// taken as one part): each unlock is dated back past its duration, so IsMovieEpisodeUnlocked
+    /// reports the part unlocked from now on.
+    /// </summary>
+    public void ForceMovieEpisodeUnlock(string episodeID)
+    {
+        MovieEpisodesConfigEntriesData episode;
+        string[] parts = Singleton<DataManager>.Instance.MovieEpisodesConfigurationData.TryGetValue(episodeID, out episode) ? episode.Episodeparts : new string[] { episodeID };
+        foreach (string partID in parts)
+        {
+            ProfileEpisodeMoviesData data = null;
+            MovieEpisodesDataEntriesData partData = null;
+            if (_movieEpisodesInGame.TryGetValue(partID, out data) && Singleton<DataManager>.Instance.MovieEpisodesDataMap.TryGetValue(partID, out partData))
+            {
+                data.IsUnlockInProgress = true;
+                data.UnlockingStartTime = Singleton<TimeManager>.Instance.CurrentTime.AddSeconds(-partData.Timeuntilunlockedsecs - 1).ToFileTimeUtc();
+            }
+            else
+            {
+                GameLog.LogError("[LocalProfileData] Couldn't find movie with ID: " + partID);
+            }
+        }
+        Singleton<ProfileManager>.Instance.SaveProfile(true);
+    }
 
     /// <summary>
     /// Check if a MovieEpisode is unlocked

@@ -261,7 +261,7 @@ public class MissionEntryButtonBase : MonoBehaviour
                 bool isBoosted = false;
                 bool isBoostedSmall = false;
 
-                if (rewardType == MissionRewardType.Money)
+                if (rewardType == MissionRewardType.SoftCurrency)
                 {
                     // Money adds the staff skill bonus on top of the base amount: 100 with a
                     // factor of 0.25 gives 100 + 25 = 125. Only boost marker 0 displays this

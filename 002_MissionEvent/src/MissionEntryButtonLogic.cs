@@ -1,5 +1,4 @@
 using UnityEngine;
-using ConditionVariables.Numeric;
 using System.Linq;
 using UnityEngine.UI;
 

@@ -49,7 +49,7 @@ public class MissionRewardPopUpController : PopUpController {
 
 			if(Constants.ParseEnum<MissionRewardType>(_currentData.Missionrewardtype[0]) == MissionRewardType.TrainingCardEntry){
 				// For training cards the reward amount is the card id: amount 7 gives "TC0007".
-				string trainingCardKey = "TC" + _currentData.Missionrewardamount[0].ToString("0000");
+				string trainingCardKey = "TC" + int.Parse(_currentData.Missionrewardamount[0]).ToString("0000");
 				TrainingCardEntriesData cardTrainingEntry;
 
 				if(DataManager.Instance.TrainingConfigData.TryGetValue(trainingCardKey, out cardTrainingEntry)){
@@ -70,7 +70,8 @@ public class MissionRewardPopUpController : PopUpController {
 				_currentData.Successdescription,
 				rewardImage,
 				OnClaimAction,
-				_currentData.Missionrewardamount[0]
+				MissionManager.ParseRewardAmount(Constants.ParseEnum<MissionRewardType>(_currentData.Missionrewardtype[0]), _currentData.Missionrewardamount[0]),
+				true
 			);
 
 			// Advancing after showing lets OnClaimAction's count check mean "more remain".
@@ -87,7 +88,7 @@ public class MissionRewardPopUpController : PopUpController {
 		} else {
 			MissionMainSceneController missionMain = Singleton<SceneTransitionManager>.Instance.GetLastSceneControllerOnScreen() as MissionMainSceneController;
 			if(missionMain != null){
-				missionMain.ForcedRefreshMissions();
+				missionMain.UILogic.updateListMissions();
 			}
 			_displayingRewards = false;
 

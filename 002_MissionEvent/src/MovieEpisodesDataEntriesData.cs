@@ -36,6 +36,8 @@ public class MovieEpisodesDataEntriesData {
 	private int episodepiecesrequiredtounlock;
  	[SerializeField]
 	private float totaldurationseconds;
+ 	[SerializeField]
+	private string episodetitlescenebuttonbgassetname;
 
   public string Movieepisodeid {
     get { return movieepisodeid; }
@@ -80,5 +82,9 @@ public class MovieEpisodesDataEntriesData {
   public float Totaldurationseconds {
     get { return totaldurationseconds; }
     set { totaldurationseconds = value; }
+  }
+  public string Episodetitlescenebuttonbgassetname {
+    get { return episodetitlescenebuttonbgassetname; }
+    set { episodetitlescenebuttonbgassetname = value; }
   }
 }

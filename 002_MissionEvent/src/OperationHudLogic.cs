@@ -389,7 +389,7 @@ public class OperationHudLogic : MonoBehaviour
 	{
 		switch(type)
 		{
-			case ConsumableType.WARMING_CLOTH:
+			case ConsumableType.Hypothermy:
 				_consumableHypothermyObj.SetActive(activation);
 			break;
 		}

@@ -280,7 +280,7 @@ public class PassiveMissionEntryButtonLogic : MissionEntryButtonBase
             }
 
             _missionDescriptionLogic.button.interactable = interactable;
-            _requirementsGroup.Initialize(hasStaffEnergyToStart, hasEmptyDeparmentToStart, muteSFX: true);
+            _requirementsGroup.Initialize(hasStaffEnergyToStart, hasEmptyDeparmentToStart);
 
             // A running or finished mission always reports its requirements as met to the
             // description.

@@ -282,9 +282,9 @@ public class PatientGeneratorRoom : RoomBehaviourBase
 	protected override void OnGameBoostStartHandler(GameBoostStatus gameBoostStatus)
 	{
 		base.OnGameBoostStartHandler(gameBoostStatus);
-		if (gameBoostStatus.boostData.GAMEBOOSTTYPE == GameBoostType.ProductionSpeed)
+		if (gameBoostStatus.boostData.GAMEBOOSTTYPE == GameBoostType.PatientsGenerator)
 		{
-			// Each ProductionSpeed boost scales the multiplier by (1 - effect), and its end
+			// Each PatientsGenerator boost scales the multiplier by (1 - effect), and its end
 			// handler divides by the same factor, so overlapping boosts stack and undo
 			// independently. For example, an effect of 0.25 takes 1.0 to 0.75, and the end handler
 			// brings it back to 1.0.
@@ -295,7 +295,7 @@ public class PatientGeneratorRoom : RoomBehaviourBase
 	protected override void OnGameBoostEndHandler(GameBoostStatus gameBoostStatus)
 	{
 		base.OnGameBoostEndHandler(gameBoostStatus);
-		if (gameBoostStatus.boostData.GAMEBOOSTTYPE == GameBoostType.ProductionSpeed)
+		if (gameBoostStatus.boostData.GAMEBOOSTTYPE == GameBoostType.PatientsGenerator)
 		{
 			_generationCycleInSecsMultiplier /= 1 - gameBoostStatus.localEffectMultiplier;
 		}

@@ -30,7 +30,7 @@ public class PlayerNamePopUpController : PopUpController
 		_buttonTextLabels[0].text = ScriptLocalization.Get(model.buttonAcceptTextKey);
 		_onAcceptAction = model.onAcceptAction;
 		OnPlayerNameChange(PlayerNameInput.text);
-		if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepDaltavik())
+		if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepSpil())
 		{
 			_tutorialStepStartTime = Singleton<TimeManager>.Instance.CurrentTime;
 		}
@@ -56,7 +56,7 @@ public class PlayerNamePopUpController : PopUpController
 		// The start time stays DateTime.MinValue if tutorial tracking was off when the pop-up
 		// opened.
 		TimeSpan timeSpan = Singleton<TimeManager>.Instance.CurrentTime - _tutorialStepStartTime;
-		Singleton<AnalyticsManager>.Instance.GeneralTutorialStepDaltavik("003", "NameSelect", "002", "FirstNarrative", timeSpan);
+		Singleton<AnalyticsManager>.Instance.GeneralTutorialStepSpil("003", "NameSelect", "002", "FirstNarrative", timeSpan);
 		if (_onAcceptAction != null)
 		{
 			_onAcceptAction();

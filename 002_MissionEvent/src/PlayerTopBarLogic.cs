@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
 using System;
-using Applanga;
+using BranoVex.Unity;
 
 public class PlayerTopBarLogic:MonoBehaviour
 {
@@ -556,7 +556,7 @@ public class PlayerTopBarLogic:MonoBehaviour
         for (int i = 0; i < Enum.GetValues(typeof(ResearchResourceType)).Length; ++i)
         {
             ResearchResourceType type = (ResearchResourceType)i;
-            if (type != ResearchResourceType.MAX)
+            if (type < ResearchResourceType.MAX)
             {
                 int itemAmount = Singleton<SlotManager>.Instance.getItemAmount(SlotManager.researchItemId(type));
                 _resourceItemsValuesText[i].text = Constants.GetCultureLocalizedAmount(itemAmount);

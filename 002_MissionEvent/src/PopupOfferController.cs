@@ -1,5 +1,4 @@
 using Boomlagoon.JSON;
-using Helpers;
 using System.Collections;
 using System.Collections.Generic;
 using I2.Loc;

@@ -1,4 +1,3 @@
-using Helpers;
 using I2.Loc;
 using SelriNex.Unity.Core;
 using SelriNex.Unity.Helpers;

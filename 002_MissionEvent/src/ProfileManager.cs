@@ -13,6 +13,11 @@ using SelriNex.Unity;
 using Newtonsoft.Json;
 
 public class ProfileManager : Singleton<ProfileManager> {
+    /// <summary>
+    /// Saved state (ProfileDepartmentData.SpecialState) of a patient generator: Working while it makes patients, Locked when full.
+    /// </summary>
+    public enum GenerationState { Locked, Working }
+
 
     /// <summary>
     /// amount is the new reputation total, and diff is the change from the previous total.

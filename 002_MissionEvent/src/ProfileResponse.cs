@@ -1,7 +1,4 @@
-using Quatevan.Data;
-using Quatevan.Managers;
 
-using Utility;
 
 public class ProfileResponse : BasicResponse
 {

@@ -1,7 +1,3 @@
-using MH.Data;
-using MH.GoogleAnalyticsV4;
-using MH.Staff;
-using MH.StaffFrames.States;
 using SelriNex.Unity.Annotations;
 using SelriNex.Unity.Metrics;
 using System.Collections.Generic;

@@ -55,7 +55,7 @@ public class RankPopUpController : PopUpController
 
         InitializeRewardObjects();
 
-        if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepDaltavik())
+        if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepSpil())
         {
             _tutorialStepStartTime = Singleton<TimeManager>.Instance.CurrentTime;
         }
@@ -101,10 +101,10 @@ public class RankPopUpController : PopUpController
     {
         // The tutorial step is logged only when the profile is at level 2. The duration is
         // measured from Init.
-        if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepDaltavik() && Singleton<ProfileManager>.Instance.LocalProfileData.PlayerRankAndLevel.Level == 2)
+        if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepSpil() && Singleton<ProfileManager>.Instance.LocalProfileData.PlayerRankAndLevel.Level == 2)
         {
             TimeSpan timeToLevelUp = Singleton<TimeManager>.Instance.CurrentTime - _tutorialStepStartTime;
-            Singleton<AnalyticsManager>.Instance.GeneralTutorialStepDaltavik("016", "LevelUp", "015", "PolypSurgery", timeToLevelUp);
+            Singleton<AnalyticsManager>.Instance.GeneralTutorialStepSpil("016", "LevelUp", "015", "PolypSurgery", timeToLevelUp);
         }
     }
 

@@ -1,9 +1,5 @@
 using System;
-using DataModel;
-using Game.DepartmentsLogic;
-using Shared.BlackBoard;
 using UnityEngine;
-using GameModel;
 
 /// <summary>
 /// Research department room behaviour

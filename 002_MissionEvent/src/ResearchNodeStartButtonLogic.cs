@@ -157,7 +157,7 @@ public class ResearchNodeStartButtonLogic : MonoBehaviour {
             _progressBar.value = _progressBar.maxValue;
 
             // Asks for the claim guide box; its callback performs the same claim as a tap.
-            Singleton<GodBoxManager>.Instance.RequestGodBoxDisplay(GodBoxID.ResearchClaim, ResearchDetailsMainCanvasLogic._researchClaimPrizeGodBoxKey, ()=> {
+            Singleton<GodBoxManager>.Instance.RequestGodBoxDisplay(GodBoxID.ResearchClaim, string.Empty, ()=> {
                 OnButtonClick();
             });
         }

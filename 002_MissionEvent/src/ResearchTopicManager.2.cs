@@ -92,7 +92,7 @@ public class ResearchTopicManager : Singleton<ResearchTopicManager>
         _treeReplayable = Convert.ToBoolean(enableResearchReplay.Stringvalue);
         // Only this flag has a fallback entry, so a data set without it turns lock-by-path off
         // instead of throwing.
-        GeneralDataData lockByPathEnabled = Singleton<DataManager>.Instance.GeneralDataMap.TryGetValueWithDefaultReturn(GeneralDataEntriesId.LockPathsEnabled, new GeneralDataData() { Stringvalue = "False" });
+        GeneralDataData lockByPathEnabled = Singleton<DataManager>.Instance.GeneralDataMap.TryGetValueWithDefaultReturn(GeneralDataEntriesId.EnableTreeLockByPath, new GeneralDataData() { Stringvalue = "False" });
         LockByPathEnabled = Convert.ToBoolean(lockByPathEnabled.Stringvalue);
 
         // Store in ResearchTopicStatus the status of all the Research Topics available

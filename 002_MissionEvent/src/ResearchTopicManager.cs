@@ -46,10 +46,9 @@ public class ResearchTopicStatus
 		if(currentCompletedPath.Count == 0 || currentCompletedPath.IndexOf(nodeId) == -1)
 		{
 			currentCompletedPath.Add(nodeId);
-			// The profile topic is looked up by the node id, not the topic id, so the profile path
-			// is updated only when those two ids match.
-			ProfileResearchTopicData researchTopic = Singleton<ProfileManager>.Instance.LocalProfileData.ListResearchTopics.TryGetValueWithDefaultReturn(nodeId, null);
-			if( researchTopic != null )
+			// A profile topic loaded at start shares this very list; one created later has its own.
+			ProfileResearchTopicData researchTopic = Singleton<ProfileManager>.Instance.LocalProfileData.ListResearchTopics.TryGetValueWithDefaultReturn(id, null);
+			if( researchTopic != null && researchTopic.currentCompletedPath != currentCompletedPath )
 			{
 				researchTopic.currentCompletedPath.Add(nodeId);
 			}

@@ -1,11 +1,8 @@
-using MH.Data;
-using MH.UI.DataAccess;
 using SelriNex.Unity.Metrics;
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
 using SelriNex.Unity.Annotations;
-using MH.Environment.ScriptableObjects;
 using SelriNex.Unity.Helpers;
 using SelriNex.Unity.Helpers.PlayerData;
 

@@ -1,5 +1,3 @@
-using MH.Data;
-using MH.UI.DataAccess;
 using SelriNex.Unity.Metrics;
 using UnityEngine;
 using UnityEngine.UI;

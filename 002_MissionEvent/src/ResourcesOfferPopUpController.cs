@@ -1,4 +1,3 @@
-using MH.Data;
 using SelriNex.Unity.Metrics;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using MH.Data;
-using MH.Environment.ScriptableObjects;
 using SelriNex.Unity.Metrics;
 using System;
 using System.Collections;

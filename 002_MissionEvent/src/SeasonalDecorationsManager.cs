@@ -140,7 +140,7 @@ public class SeasonalDecorationsManager : Singleton<SeasonalDecorationsManager> 
         _seasonalDecorationsSchedule = new IndexedList<RuntimeEventStatus>();
 
         // One time-of-day value from general data is shared by every event's start and end.
-        string timeString = Singleton<DataManager>.Instance.GeneralDataMap.TryGetValueWithDefaultReturn<GeneralDataEntriesId, GeneralDataData>((GeneralDataEntriesId)EntryIds.CHANGEOFDAYTIME, new GeneralDataData { Stringvalue = string.Empty }).Stringvalue;
+        string timeString = Singleton<DataManager>.Instance.GeneralDataMap.TryGetValueWithDefaultReturn<GeneralDataEntriesId, GeneralDataData>(GeneralDataEntriesId.ChangeDayTime, new GeneralDataData { Stringvalue = string.Empty }).Stringvalue;
 
         // gather all seasonal decoration events
         foreach (var item in Singleton<DataManager>.Instance.SeasonalDecorationsDataMap.Values)

@@ -99,7 +99,7 @@ public class SecondaryMissionEntryButtonLogic : MissionEntryButtonBase
 		_activeButtonSymbol.SetActive(!flag);
 		_claimButtonSymbol.SetActive(flag);
 		_inProgress.SetActive(false);
-		updateLockedState();
+		updateLockedState(false, 0);
 		UpdateMissionRequirementStatus();
 	}
 
@@ -120,7 +120,7 @@ public class SecondaryMissionEntryButtonLogic : MissionEntryButtonBase
 		if (!_isShowingDescription)
 		{
 			base.OnSelect();
-			updateLockedState();
+			updateLockedState(false, 0);
 			setStaticDescriptionState(false);
 			setRewardsAndTimesWithBonuses();
 			DifficultyDataData value = null;
@@ -323,7 +323,7 @@ public class SecondaryMissionEntryButtonLogic : MissionEntryButtonBase
 				_slider.gameObject.SetActive(currentMissionFinished);
 			}
 			_missionDescriptionLogic.button.interactable = flag;
-			_requirementsGroup.Initialize(flag2);
+			_requirementsGroup.Initialize(flag2, true, false);
 			_missionDescriptionLogic.SetMissionRequirementStatus(flag2 || currentMissionFinished, true, false, currentMissionFinished, missionConfig.Staffenergyrequired, missionConfig.Staffskillrequired, missionConfig.Staffskilllevelrequired);
 		}
 		// The staff-requirements row and the progress slider are never shown together. The slider

@@ -266,7 +266,7 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 		SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = list[UnityEngine.Random.Range(0, list.Count)];
 		ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = new ProfileActiveSecondaryMissionData();
 		profileActiveSecondaryMissionData.id = secondaryMissionDataEntriesData.Entryid;
-		if (secondaryMissionDataEntriesData.OBJECTIVEAMOUNTTYPE == ObjectiveAmountType.AbsoluteChange)
+		if (secondaryMissionDataEntriesData.OBJECTIVEAMOUNTTYPE == ObjectiveAmountType.Local)
 		{
 			// For absolute-change objectives, the current value is recorded so progress counts
 			// from now.
@@ -337,7 +337,7 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 		SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = list[UnityEngine.Random.Range(0, list.Count)];
 		ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = new ProfileActiveSecondaryMissionData();
 		profileActiveSecondaryMissionData.id = secondaryMissionDataEntriesData.Entryid;
-		if (secondaryMissionDataEntriesData.OBJECTIVEAMOUNTTYPE == ObjectiveAmountType.AbsoluteChange)
+		if (secondaryMissionDataEntriesData.OBJECTIVEAMOUNTTYPE == ObjectiveAmountType.Local)
 		{
 			profileActiveSecondaryMissionData.initialAmount = MissionManager.getDataValue(secondaryMissionDataEntriesData.OBJECTIVEFAMILY, secondaryMissionDataEntriesData.Objectiveid);
 		}
@@ -576,7 +576,7 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 			operationMainViewModel.unlockedRewardsImgBundles = array2;
 			operationMainViewModel.unlockedRewardsDescLocKey = array2;
 			operationMainViewModel.unlockedContentType = array2;
-			Singleton<SceneTransitionManager>.Instance.menuBeforeOperation = (fromNarrative ? MenuBeforeOperationEnum.Narrative : MenuBeforeOperationEnum.SecondaryMissions);
+			Singleton<SceneTransitionManager>.Instance.menuBeforeOperation = (fromNarrative ? MenuBeforeOperationEnum.Narrative : MenuBeforeOperationEnum.Missions);
 			StartCoroutine(Singleton<SceneTransitionManager>.Instance.LoadSceneAsync(SceneIndexEnum.OperationScene, operationMainViewModel));
 		}
 		else

@@ -18,7 +18,7 @@ public class StaffCollectionController : SceneController
 	[Tooltip("List of toggle for each staff category. It MUST be in the same order as the Staff Categories enum. Also, the tab All is equivalent to Category.None")]
 	[SerializeField] private List<Toggle> 								_staffTabs 							= new List<Toggle>();
 	[SerializeField] private GameObject 								_contentLoading										= null;
-	[SerializeField] private Object 									_staffCardsPrefab									= null;
+	[SerializeField] private UnityEngine.Object 						_staffCardsPrefab									= null;
 	[SerializeField] private RectTransform 								_contentAnchor										= null;
 	[SerializeField] private GameObject									_noStaffContainer									= null;
 	[SerializeField] private RectTransform 								_viewPort											= null;
@@ -245,7 +245,7 @@ public class StaffCollectionController : SceneController
 			staffCard											= staffCardObj.GetComponentInChildren<StaffInfoCard>();
 			
 			// Set up staff data in this card and don't show its missions. Also passing the main canvas to this card so the divider of missions can be spaced as needed.
-			staffCard.SetStaffInfo(staffId, staffData, isStaffOwned, false, _mainCanvas, isParentForMoreInfoScene: true);
+			staffCard.SetStaffInfo(staffId, staffData, isStaffOwned, false, _mainCanvas, setHighlightID: true);
 			
 			// Setting up this card button to open more info of the staff member.
 			staffCard.setMoreStaffInfoButton(this, isStaffOwned);

@@ -664,7 +664,7 @@ public class StaffInfoCard : MonoBehaviour
 		if (Animator != null)
 		{
 			var audioType = _isNextRecruitmentDuplicated ? 
-			   AudioEventsType.Gacha_cardFlipDuplicate : AudioEventsType.Gacha_cardFlip;
+			   AudioEventsType.GachaCardDuplicate : AudioEventsType.GachaCardReveal;
 			
 			Singleton<AudioManager>.Instance.PlaySFX(audioType, false, AudioEventsType.None, false, false);
 			

@@ -204,7 +204,7 @@ public class StaffSlotController : MonoBehaviour
             // sorters read that value.
             if (DataManager.Instance.StaffConfigurationDataMap.TryGetValue(_currentStaffData.StaffTypeID, out StaffDataEntriesData staffConfig))
             {
-                _occupiedInfo.SetStaffInfo(_currentStaffData.StaffID, staffConfig, true, useEditModeEnergyHUD, hideContainerOnNoProfile: false);
+                _occupiedInfo.SetStaffInfo(_currentStaffData.StaffID, staffConfig, true, useEditModeEnergyHUD);
                 _currentStaffConfigData = staffConfig;
 
                 if (_editLogic == null && clickType != OccupiedSlotClickType.SelectOnTray)

@@ -12,7 +12,10 @@ public enum StoreOfferState
 	Buyable,
 	NotCashEnough,
 	NotReputationEnough,
-	StockCapReached
+	StockCapReached,
+	NotAvailable,
+	NotBuyable,
+	Max
 }
 
 /// <summary>

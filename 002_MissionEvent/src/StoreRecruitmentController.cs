@@ -111,7 +111,7 @@ public class StoreRecruitmentController : SceneController {
 				this._storeRecruitmentModel.hospitalController.PlayerHudLogic.ToggleButtons(false);
 			}
 
-			Singleton<ProfileManager>.Instance.SaveProfile(immediate: true);
+			Singleton<ProfileManager>.Instance.SaveProfile(true);
 
 			if(Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepSpil()) {
 				// The start time is kept only when tutorial analytics apply.

@@ -102,7 +102,7 @@ public class StoreRewardPopUpController : PopUpController
         {
             StoreRewardEntry entry = _storeRewards[_rewardIdx];
             _missionCompleteScreenLogic.LoadImage(entry.imagePath, entry.imageBundle);
-            _missionCompleteScreenLogic.ShowPrize(entry.itemName, null, entry.itemDesc, null, () =>
+            _missionCompleteScreenLogic.ShowPrize(entry.itemName, null, entry.itemDesc, (Sprite)null, () =>
             {
                 onContinueAction();
             }, entry.itemAmount, true);

@@ -87,11 +87,8 @@ public class StoreScrollViewLogic : MonoBehaviour
         switch (tabsType)
         {
             case StoreTabsType.Departments:
-                // The order comes from data priorities for the player's current main narrative
-                // thread. It is then replaced by the prerequisite sort below.
-                List<string> Departmentslist = Singleton<DataManager>.Instance.GetOrderByPriorities(
-                    StoreTabsType.Departments,
-                    Singleton<ProfileManager>.Instance.LocalProfileData.MainNarrativeThread);
+                // The data order is replaced by the prerequisite sort below.
+                List<string> Departmentslist = new List<string>(Singleton<DataManager>.Instance.StoreOfferDepartmentsEntriesDataMap.Keys);
 
                 int inc = 0;
                 // All offers must be initialized before the sort runs, because the sort reads each
@@ -114,7 +111,7 @@ public class StoreScrollViewLogic : MonoBehaviour
                     {
                         storeOfferLogic = _offerElementsList[inc];
                     }
-                    storeOfferLogic.Init(offerKey, this);
+                    StartCoroutine(storeOfferLogic.Init(tabsType, offerKey, this));
 
                     inc++;
                 }
@@ -129,7 +126,7 @@ public class StoreScrollViewLogic : MonoBehaviour
                     GameObject storeOfferGameObject = Instantiate(_offerElementObject, _offersParentObject);
                     StoreOfferLogic storeOfferLogic = storeOfferGameObject.GetComponent<StoreOfferLogic>();
                     _offerElementsList.Add(storeOfferLogic);
-                    storeOfferLogic.Init(idOffer, this);
+                    StartCoroutine(storeOfferLogic.Init(tabsType, idOffer, this));
                 }
                 break;
             case StoreTabsType.Recruitment:
@@ -170,39 +167,40 @@ public class StoreScrollViewLogic : MonoBehaviour
                         GameObject storeOfferGameObject = Instantiate(_offerElementObject, _offersParentObject);
                         StoreOfferLogic storeOfferLogic = storeOfferGameObject.GetComponent<StoreOfferLogic>();
                         _offerElementsList.Add(storeOfferLogic);
-                        storeOfferLogic.Init(sortedGacha.GACHABOXID, this);
+                        StartCoroutine(storeOfferLogic.Init(tabsType, sortedGacha.Gachaboxid, this));
                     }
                 }
                 break;
             case StoreTabsType.Upgrades:
 
-                foreach (string offerKey in Singleton<DataManager>.Instance.StoreOfferUpgradesEntriesDataMap.Keys)
+                // The game data holds no upgrade offers, so this tab stays empty.
+                foreach (string offerKey in Enumerable.Empty<string>())
                 {
                     GameObject storeOfferGameObject = Instantiate(_offerElementObject, _offersParentObject);
                     StoreOfferLogic storeOfferLogic = storeOfferGameObject.GetComponent<StoreOfferLogic>();
                     _offerElementsList.Add(storeOfferLogic);
-                    storeOfferLogic.Init(offerKey, this);
+                    StartCoroutine(storeOfferLogic.Init(tabsType, offerKey, this));
                 }
                 break;
                 case StoreTabsType.Currencies:
 
-                    // One element per list entry. A key listed twice gets two elements.
-                    foreach(string offerKey in Singleton<DataManager>.Instance.StoreCurrencyOfferWeightedList) {
+                    // One element per offer: the soft currency offers, then the IAP offers.
+                    foreach(string offerKey in Singleton<DataManager>.Instance.StoreOfferCurrencyEntriesDataMap.Keys.Concat(Singleton<DataManager>.Instance.StoreOfferCurrencyIAPEntriesDataMap.Keys)) {
                         GameObject storeOfferGameObject = Instantiate(_offerElementObject, _offersParentObject);
                         StoreOfferLogic storeOfferLogic = storeOfferGameObject.GetComponent<StoreOfferLogic>();
                         _offerElementsList.Add(storeOfferLogic);
-                        storeOfferLogic.Init(offerKey, this);
+                        StartCoroutine(storeOfferLogic.Init(tabsType, offerKey, this));
                     }
                     break;
             default:
 
-                // Any other tab type falls back to the upgrade offers, the same as Upgrades.
-                foreach (string offerKey in Singleton<DataManager>.Instance.StoreOfferUpgradesEntriesDataMap.Keys)
+                // Any other tab type is handled as Upgrades, which has no offers.
+                foreach (string offerKey in Enumerable.Empty<string>())
                 {
                     GameObject storeOfferGameObject = Instantiate(_offerElementObject, _offersParentObject);
                     StoreOfferLogic storeOfferLogic = storeOfferGameObject.GetComponent<StoreOfferLogic>();
                     _offerElementsList.Add(storeOfferLogic);
-                    storeOfferLogic.Init(offerKey, this);
+                    StartCoroutine(storeOfferLogic.Init(tabsType, offerKey, this));
                 }
 
                 break;

@@ -1,4 +1,3 @@
-using Quatevan;
 
 /// <summary>
 /// Reply holding the user's hard currency transaction history.

@@ -1,7 +1,3 @@
-using Quatevan.Data;
-using Quatevan.Managers;
-
-using MovieEpisodesDataBaseNS;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -10,6 +10,7 @@ public class VideoSceneModel : SceneModel {
     public HospitalMainViewController HospitalController;
     public bool IsFullEpisodeVideo = true;
     public string VideoToPlay = string.Empty;
+    public string episodeID = string.Empty;
     public string episodePartID = string.Empty;
     public string episodeSnippetID = string.Empty;
 

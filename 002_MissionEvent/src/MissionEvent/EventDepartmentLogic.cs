@@ -174,7 +174,7 @@ namespace MissionEvent
                     // When the countdown expires, the timer calls Init, which moves the department
                     // to its next state.
                     _timerController.Init(upgradeStartTime, upgradeEndTime, null, Init, false);
-                    _timerLabel.text = Applanga.GetString(DEPARTMENT_UPGRADING_LOC_KEY, DEPARTMENT_UPGRADING_LOC_KEY);
+                    _timerLabel.text = Zallezo.GetString(DEPARTMENT_UPGRADING_LOC_KEY, DEPARTMENT_UPGRADING_LOC_KEY);
                     UpdateVisualState();
                     SafeSetDepartmentEvo(departmentStatus.profileStatus.currentEvo);
                     return;
@@ -214,7 +214,7 @@ namespace MissionEvent
                         // The countdown runs from now until the mission's delivery date, and Init
                         // reruns when it ends.
                         _timerController.Init(currentTime, departmentStatus.GetMissionDeliveryDate(nextMissionStatus, eventStartTime), null, Init, false);
-                        _timerLabel.text = Applanga.GetString(DEPARTMENT_LOCKED_LOC_KEY, DEPARTMENT_LOCKED_LOC_KEY);
+                        _timerLabel.text = Zallezo.GetString(DEPARTMENT_LOCKED_LOC_KEY, DEPARTMENT_LOCKED_LOC_KEY);
                     }
                     else if (departmentStatus.hasNextEvo && departmentStatus.missionsToNextEvo <= missionsProgress.x)
                     {
@@ -319,7 +319,7 @@ namespace MissionEvent
             {
                 MissionStates missionState = missionsStatus[i].missionState;
 
-                if (missionState != MissionStates.InList && missionState != MissionStates.None)
+                if (missionState != MissionStates.InList && missionState != MissionStates.Dormant)
                     continue;
 
                 return missionsStatus[i];

@@ -1,5 +1,4 @@
 using System.Collections;
-using Spil.HighlightUS;
 using UnityEngine;
 
 namespace MissionEvent

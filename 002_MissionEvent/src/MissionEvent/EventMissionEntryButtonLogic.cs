@@ -261,7 +261,7 @@ namespace MissionEvent
 					_slider.gameObject.SetActive(currentMissionFinished);
 				}
 				_missionDescriptionLogic.button.interactable = flag;
-				_missionDescriptionLogic.SetMissionRequirementStatus((!flag2) ? false : true, updateStatus: true, updateCategoryAndEnergyTextColor: false, currentMissionFinished, missionData.Staffenergyrequired, missionData.Staffskillrequired, missionData.Staffskilllevelrequired);
+				_missionDescriptionLogic.SetMissionRequirementStatus((!flag2) ? false : true, departmentFulfilled: true, missionInProgress: false, currentMissionFinished, missionData.Staffenergyrequired, missionData.Staffskillrequired, missionData.Staffskilllevelrequired);
 				_missionDescriptionLogic.HandleResearchStartedStatus(missionData);
 			}
 			bool flag3 = !currentMissionFinished && _staffCategoryNeeded.Count > 0;
@@ -385,7 +385,7 @@ namespace MissionEvent
 			}
 			if (Singleton<MissionEventMissionManager>.Instance.MissionStatus.TryGetValue(entryId, out MissionStatus value))
 			{
-				Singleton<MissionEventMissionManager>.Instance.TriggerCallToActionMethod(type, missionData, isExtraMission: false, value.missionData.Objectiveid);
+				Singleton<MissionEventMissionManager>.Instance.TriggerCallToActionMethod(type, missionData, fromNarrative: false, value.missionData.Objectiveid);
 			}
 			_ignoreButtonClick = false;
 		}

@@ -59,7 +59,7 @@ namespace MissionEvent
 			{
 				Singleton<MissionEventMissionManager>.Instance.AddOneMissionToAvailable(missionStatus);
 			}
-			else if (missionStatus.missionState == MissionStates.InProgress)
+			else if (missionStatus.missionState == MissionStates.ActiveHidden)
 			{
 				missionStatus.missionState = MissionStates.InList;
 				Singleton<ProfileManager>.Instance.LocalProfileData.changeMissionState(Singleton<MissionEventManager>.Instance.CurrentEvent.status.Id, missionStatus.id, missionStatus);
@@ -71,7 +71,7 @@ namespace MissionEvent
 
 		public override void OnFocus()
 		{
-			Singleton<InputManager>.Instance.DeactivateInput(inputAfterTransitions: true);
+			Singleton<InputManager>.Instance.DeactivateInput(true);
 			Singleton<SceneTransitionManager>.Instance.ToggleLastSceneCamera(this, state: true);
 			_missionEntryButtonLogic.checkForLockedState();
 			_missionEntryButtonLogic.UpdateMissionRequirementStatus();
@@ -80,7 +80,7 @@ namespace MissionEvent
 
 		public override IEnumerator OnPostLoading()
 		{
-			Singleton<InputManager>.Instance.DeactivateInput(inputAfterTransitions: true);
+			Singleton<InputManager>.Instance.DeactivateInput(true);
 			yield return StartCoroutine(base.OnPostLoading());
 		}
 

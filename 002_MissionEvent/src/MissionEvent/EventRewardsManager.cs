@@ -65,7 +65,7 @@ namespace MissionEvent
                 // qualifies, so it is never granted twice.
                 var triggerCompleted = pointsCondition && !alreadyClaimed;
 
-                reward.state = triggerCompleted ? EventRewardState.NotClaimed : (alreadyClaimed ? EventRewardState.Claimed : EventRewardState.NoProgress);
+                reward.state = triggerCompleted ? EventRewardState.NotClaimed : (alreadyClaimed ? EventRewardState.Claimed : EventRewardState.NotEarned);
                 EventRewards.Add(reward.Id, reward);
 
                 switch (reward.state)

@@ -38,7 +38,7 @@ namespace MissionEvent
             {
                 if (_timer != null)
                 {
-                    _timer.Init(currentEventData.status.StartTime, currentEventData.status.EndTime);
+                    _timer.Init(currentEventData.status.StartTime, currentEventData.status.EndTime, null, null);
                 }
 
                 if (_playerProgress != null)

@@ -39,7 +39,7 @@ namespace MissionEvent
             HoursInMinutes = 60;
 
             _eventsSchedule = new IndexedList<RuntimeEventData>();
-            var timeString = Singleton<DataManager>.Instance.GeneralDataMap.TryGetValueWithDefaultReturn(GeneralDataEntriesId.EVENTDAYCHANGETIME, new GeneralDataData() { Stringvalue = string.Empty }).Stringvalue;
+            var timeString = Singleton<DataManager>.Instance.GeneralDataMap.TryGetValueWithDefaultReturn(GeneralDataEntriesId.ChangeDayTime, new GeneralDataData() { Stringvalue = string.Empty }).Stringvalue;
 
             foreach (var schedule in Singleton<DataManager>.Instance.EventScheduleDataMap.Values)
             {
@@ -143,7 +143,7 @@ namespace MissionEvent
             MissionNarrativeSceneModel model = new MissionNarrativeSceneModel();
             model.sceneIndex = SceneIndexEnum.MissionNarrativeScene;
             model.narrativeDataArray = CurrentEvent.status.eventNarrativesArray;
-            model.callToActionType = goToEventWorld ? CallToActionType.EventStartGoToEvent : CallToActionType.EventStart;
+            model.callToActionType = goToEventWorld ? CallToActionType.GoToEventWorld : CallToActionType.EventStart;
             model.missionEntryData = new MissionDataEntriesData();
             model.passiveMissionEntryData = null;
             model.missionId = null;

@@ -319,7 +319,7 @@ namespace MissionEvent
                 string assetBundleId = MissionManager.ParseRewardId(rewardTypeParsed, missionConfig.Missionrewardamount[i]);
 
 
-                if (rewardTypeParsed == MissionRewardType.Money)
+                if (rewardTypeParsed == MissionRewardType.SoftCurrency)
                 {
                     // Only money gets the staff bonus, added on top: 100 with factor 0.25 gives
                     // 125.

@@ -1,0 +1,7 @@
+/// <summary>
+/// Saved state of one passive mission by id.
+/// </summary>
+public class ProfilePassiveMissionData
+{
+    public PassiveMissionStates passiveMissionState;
+}

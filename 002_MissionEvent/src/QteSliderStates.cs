@@ -1,0 +1,6 @@
+public enum QteSliderStates
+{
+    Idle = 0,
+    SlideTime,
+    End
+}

@@ -1,0 +1,346 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Loads the game's scenes and keeps the stack on screen: one main scene and the additive scenes
+/// opened over it. A loaded scene's controller gets the caller's model through InitSequence and then
+/// runs OnPostLoading (unless the caller starts it manually); the scene below loses its cameras and
+/// gets OnFocus back when the scene over it closes.
+/// </summary>
+public class SceneTransitionManager : Singleton<SceneTransitionManager>
+{
+    private SceneController _currentSceneController;
+    private readonly List<SceneController> _additiveScenes = new List<SceneController>();
+    // Main scenes left behind, for BackToLastScene.
+    private readonly Stack<SceneModel> _mainSceneHistory = new Stack<SceneModel>();
+    private bool _isInTransition = false;
+
+    public MenuBeforeOperationEnum menuBeforeOperation { get; set; }
+
+    public SceneController CurrentSceneController { get { return _currentSceneController; } }
+
+    public bool IsAvailableForTransition()
+    {
+        return !_isInTransition;
+    }
+
+    public bool IsAnyAdditiveSceneActive()
+    {
+        _additiveScenes.RemoveAll(s => s == null);
+        return _additiveScenes.Count > 0;
+    }
+
+    public bool IsAdditiveScene(SceneController controller)
+    {
+        return _additiveScenes.Contains(controller);
+    }
+
+    public SceneController GetLastSceneControllerOnScreen()
+    {
+        _additiveScenes.RemoveAll(s => s == null);
+        return _additiveScenes.Count > 0 ? _additiveScenes[_additiveScenes.Count - 1] : _currentSceneController;
+    }
+
+    public SceneIndexEnum GetLastSceneIndexOnScreen()
+    {
+        SceneController last = GetLastSceneControllerOnScreen();
+        return last != null && last.SceneModel != null ? last.SceneModel.sceneIndex : SceneIndexEnum.HospitalMainView;
+    }
+
+    public SceneController GetLastSceneControllerOnScreenOfType(SceneIndexEnum sceneIndex)
+    {
+        _additiveScenes.RemoveAll(s => s == null);
+        for (int i = _additiveScenes.Count - 1; i >= 0; i--)
+        {
+            if (_additiveScenes[i].SceneModel != null && _additiveScenes[i].SceneModel.sceneIndex == sceneIndex)
+            {
+                return _additiveScenes[i];
+            }
+        }
+        if (_currentSceneController != null && _currentSceneController.SceneModel != null && _currentSceneController.SceneModel.sceneIndex == sceneIndex)
+        {
+            return _currentSceneController;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The scene below the given one on the stack (the last on screen when none is given) turns its
+    /// cameras on or off.
+    /// </summary>
+    public void ToggleLastSceneCamera(SceneController current, bool state)
+    {
+        SceneController below = SceneBelow(current);
+        if (below != null)
+        {
+            below.ToggleCamerasOnOff(state);
+        }
+    }
+
+    private SceneController SceneBelow(SceneController current)
+    {
+        _additiveScenes.RemoveAll(s => s == null);
+        if (current == null)
+        {
+            return GetLastSceneControllerOnScreen();
+        }
+        int index = _additiveScenes.IndexOf(current);
+        if (index < 0)
+        {
+            return _additiveScenes.Count > 0 ? _additiveScenes[_additiveScenes.Count - 1] : _currentSceneController;
+        }
+        return index > 0 ? _additiveScenes[index - 1] : _currentSceneController;
+    }
+
+    public static string GetSceneName(SceneIndexEnum sceneIndex)
+    {
+        // The first declared name of the value: aliases share the scene of the first name.
+        foreach (System.Reflection.FieldInfo field in typeof(SceneIndexEnum).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+        {
+            if ((SceneIndexEnum)field.GetValue(null) == sceneIndex)
+            {
+                return field.Name;
+            }
+        }
+        return sceneIndex.ToString();
+    }
+
+    /// <summary>
+    /// Makes the scene already on screen at start (the intro) the current main scene and starts it.
+    /// </summary>
+    public IEnumerator StartFirstScene(SceneController controller)
+    {
+        _currentSceneController = controller;
+        yield return StartCoroutine(controller.InitSequence(null));
+        yield return StartCoroutine(controller.OnPostLoading());
+    }
+
+    /// <summary>
+    /// Replaces every scene on screen with the given one. The work runs as this manager's own
+    /// coroutine, so it goes on when the caller's scene is unloaded.
+    /// </summary>
+    public IEnumerator LoadSceneAsync(SceneIndexEnum sceneIndex, SceneModel model)
+    {
+        yield return StartCoroutine(LoadSceneRoutine(sceneIndex, model));
+    }
+
+    private IEnumerator LoadSceneRoutine(SceneIndexEnum sceneIndex, SceneModel model)
+    {
+        if (model == null)
+        {
+            model = new SceneModel();
+        }
+        model.sceneIndex = sceneIndex;
+        _isInTransition = true;
+
+        yield return StartCoroutine(DisposeAdditiveScenes());
+        if (_currentSceneController != null)
+        {
+            if (_currentSceneController.SceneModel != null && _currentSceneController.SceneModel.sceneIndex != sceneIndex)
+            {
+                _mainSceneHistory.Push(_currentSceneController.SceneModel);
+            }
+            yield return StartCoroutine(_currentSceneController.OnDispose());
+        }
+
+        List<SceneController> before = new List<SceneController>(FindObjectsOfType<SceneController>());
+        GameLog.Log("[SceneTransitionManager] Loading scene " + GetSceneName(sceneIndex));
+        AsyncOperation operation = SceneManager.LoadSceneAsync(GetSceneName(sceneIndex), LoadSceneMode.Single);
+        while (operation != null && !operation.isDone)
+        {
+            yield return null;
+        }
+
+        SceneController controller = FindNewController(before);
+        _currentSceneController = controller;
+        if (controller == null)
+        {
+            GameLog.LogError("[SceneTransitionManager] Scene " + GetSceneName(sceneIndex) + " has no scene controller");
+            _isInTransition = false;
+            yield break;
+        }
+
+        yield return StartCoroutine(controller.InitSequence(model));
+        HideLoadingScreen();
+        _isInTransition = false;
+        yield return StartCoroutine(controller.OnPostLoading());
+    }
+
+    public IEnumerator AddSceneAsync(SceneIndexEnum sceneIndex, SceneModel model, bool startManually = false, bool addToStack = true, bool animateTransition = false)
+    {
+        if (model == null)
+        {
+            model = new SceneModel();
+        }
+        model.sceneIndex = sceneIndex;
+        yield return StartCoroutine(AddSceneAsync(model, addToStack, animateTransition, startManually));
+    }
+
+    /// <summary>
+    /// Opens model.sceneIndex over the scenes on screen. With addToStack the scene joins the stack
+    /// that the back button walks; without it, it replaces the top additive scene.
+    /// </summary>
+    public IEnumerator AddSceneAsync(SceneModel model, bool addToStack, bool animateTransition, bool startManually = false)
+    {
+        yield return StartCoroutine(AddSceneRoutine(model, addToStack, startManually));
+    }
+
+    private IEnumerator AddSceneRoutine(SceneModel model, bool addToStack, bool startManually)
+    {
+        _isInTransition = true;
+        if (!addToStack && IsAnyAdditiveSceneActive())
+        {
+            SceneController top = _additiveScenes[_additiveScenes.Count - 1];
+            _additiveScenes.Remove(top);
+            yield return StartCoroutine(DisposeScene(top));
+        }
+
+        List<SceneController> before = new List<SceneController>(FindObjectsOfType<SceneController>());
+        GameLog.Log("[SceneTransitionManager] Adding scene " + GetSceneName(model.sceneIndex));
+        AsyncOperation operation = SceneManager.LoadSceneAsync(GetSceneName(model.sceneIndex), LoadSceneMode.Additive);
+        while (operation != null && !operation.isDone)
+        {
+            yield return null;
+        }
+
+        SceneController controller = FindNewController(before);
+        if (controller == null)
+        {
+            GameLog.LogError("[SceneTransitionManager] Scene " + GetSceneName(model.sceneIndex) + " has no scene controller");
+            _isInTransition = false;
+            yield break;
+        }
+
+        _additiveScenes.Add(controller);
+        yield return StartCoroutine(controller.InitSequence(model));
+        _isInTransition = false;
+        if (!startManually)
+        {
+            yield return StartCoroutine(controller.OnPostLoading());
+        }
+    }
+
+    public void CloseCurrentAdditiveScene()
+    {
+        if (IsAnyAdditiveSceneActive())
+        {
+            CloseAdditiveScene(_additiveScenes[_additiveScenes.Count - 1]);
+        }
+    }
+
+    public void CloseAdditiveScene(SceneController controller)
+    {
+        if (controller == null || !_additiveScenes.Remove(controller))
+        {
+            return;
+        }
+        StartCoroutine(CloseAndFocus(controller, true));
+    }
+
+    public void CloseAllAditiveScenes()
+    {
+        StartCoroutine(CloseAll(true));
+    }
+
+    public void CloseAllAditiveScenesNoFocus()
+    {
+        StartCoroutine(CloseAll(false));
+    }
+
+    private IEnumerator CloseAll(bool focus)
+    {
+        _additiveScenes.RemoveAll(s => s == null);
+        while (_additiveScenes.Count > 0)
+        {
+            SceneController top = _additiveScenes[_additiveScenes.Count - 1];
+            _additiveScenes.RemoveAt(_additiveScenes.Count - 1);
+            yield return StartCoroutine(CloseAndFocus(top, focus && _additiveScenes.Count == 0));
+        }
+    }
+
+    private IEnumerator CloseAndFocus(SceneController controller, bool focus)
+    {
+        yield return StartCoroutine(DisposeScene(controller));
+        SceneController nowOnTop = GetLastSceneControllerOnScreen();
+        if (focus && nowOnTop != null)
+        {
+            nowOnTop.OnFocus();
+        }
+    }
+
+    /// <summary>
+    /// Goes back to the main scene shown before the current one, or reloads the current one when
+    /// there is none.
+    /// </summary>
+    public IEnumerator BackToLastScene()
+    {
+        SceneModel model = _mainSceneHistory.Count > 0 ? _mainSceneHistory.Pop() : (_currentSceneController != null ? _currentSceneController.SceneModel : null);
+        if (model == null)
+        {
+            yield break;
+        }
+        yield return StartCoroutine(LoadSceneAsync(model.sceneIndex, model));
+        // Going back must not record the scene just left as one to go back to.
+        if (_mainSceneHistory.Count > 0)
+        {
+            _mainSceneHistory.Pop();
+        }
+    }
+
+    public IEnumerator ResetScene()
+    {
+        if (_currentSceneController == null || _currentSceneController.SceneModel == null)
+        {
+            yield break;
+        }
+        SceneModel model = _currentSceneController.SceneModel;
+        yield return StartCoroutine(LoadSceneAsync(model.sceneIndex, model));
+    }
+
+    private IEnumerator DisposeAdditiveScenes()
+    {
+        _additiveScenes.RemoveAll(s => s == null);
+        while (_additiveScenes.Count > 0)
+        {
+            SceneController top = _additiveScenes[_additiveScenes.Count - 1];
+            _additiveScenes.RemoveAt(_additiveScenes.Count - 1);
+            yield return StartCoroutine(DisposeScene(top));
+        }
+    }
+
+    private IEnumerator DisposeScene(SceneController controller)
+    {
+        if (controller == null)
+        {
+            yield break;
+        }
+        yield return StartCoroutine(controller.OnDispose());
+        if (controller != null)
+        {
+            Destroy(controller.transform.root.gameObject);
+        }
+    }
+
+    private static SceneController FindNewController(List<SceneController> before)
+    {
+        foreach (SceneController controller in FindObjectsOfType<SceneController>())
+        {
+            if (!before.Contains(controller))
+            {
+                return controller;
+            }
+        }
+        return null;
+    }
+
+    private static void HideLoadingScreen()
+    {
+        InitializationManager initialization = Singleton<InitializationManager>.Instance;
+        if (initialization != null && initialization.LoadingScreenLogic != null)
+        {
+            initialization.LoadingScreenLogic.Hide();
+        }
+    }
+}

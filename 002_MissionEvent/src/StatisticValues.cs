@@ -1,0 +1,42 @@
+/// <summary>
+/// The statistics the hospital info screen and the achievements read through StatisticManager.
+/// </summary>
+public enum StatisticValues
+{
+    HardCurrencyAcquired,
+    HardCurrencySpent,
+    SoftCurrencyAcquired,
+    SoftCurrencySpent,
+    Reputation,
+    ReputationCollected,
+    TotalBeds,
+    UsedBeds,
+    RushConstructions,
+    RushUpgrades,
+    AverageEfficiency,
+    TotalOperations,
+    FailedOperations,
+    TotalStaff,
+    TotalDepartments,
+    TotalConstructionDepartments,
+    EmptyDepartments,
+    TotalWings,
+    RecruitPurchased,
+    PatientsDischarged,
+    TotalItems,
+    ItemHypothermyCollected,
+    ItemHypothermySpent,
+    ItemInsuranceCollected,
+    ItemInsuranceSpent,
+    ItemCampaignCollected,
+    ItemCampaignSpent,
+    TotalUpgrades,
+    TrainingUsed,
+    TotalOperationsGrind,
+    TotalOperationsNotGrind,
+    TotalDepartmentsBought,
+    TotalOperationsSucceed,
+    TotalDepartmentsFilled,
+    CashFromDepartments,
+    StaffAtFullEnergy
+}

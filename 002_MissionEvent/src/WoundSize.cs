@@ -1,0 +1,5 @@
+public enum WoundSize
+{
+    Small = 0,
+    Big
+}

@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using SelriNex.Unity;
+using Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// The boot of the game through the start's objects, and the rules it rests on.
+[Collection("Engine")]
+public class BootTests : IDisposable
+{
+    readonly string _temp = Path.Combine(Path.GetTempPath(), "boot-tests-" + Guid.NewGuid().ToString("N"));
+
+    static string RepoRoot([CallerFilePath] string file = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
+
+    public BootTests()
+    {
+        EngineLoop.Reset();
+        Directory.CreateDirectory(_temp);
+        EngineLoop.SetFolders(null, _temp, null);
+    }
+
+    public void Dispose()
+    {
+        SceneManager.sceneLoaded -= BuildPopUpScenes;
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        EngineLoop.Reset();
+        try { Directory.Delete(_temp, true); } catch (IOException) { }
+    }
+
+    static void BuildPopUpScenes(Scene scene, LoadSceneMode mode)
+    {
+        if (scene.name == "BaseSmallPopUp") Boot.BuildSmallPopUp<SmallPopUpController>(scene.name);
+        if (scene.name == "BaseSmallPopUpNotClose") Boot.BuildSmallPopUp<SmallPopUpNotCloseController>(scene.name);
+    }
+
+    [Fact]
+    public void Boot_FirstRun_LoadsData_CreatesProfile_AndAsksForHospitalViewAfterIntroVideo()
+    {
+        using (var boot = new Boot(RepoRoot(), _temp))
+        {
+            Boot.Result result = boot.Run(Boot.DefaultMaxFrames);
+
+            Assert.True(result.HospitalViewAsked, result.Message);
+            Assert.True(InitializationManager.Instance.IsInitializationReady);
+            Assert.True(DataManager.Instance.IsDataReady);
+            Assert.True(DataManager.Instance.RoomsTypeDataMap.ContainsKey(DepartmentType.AMBULANCE_DEPT));
+            Assert.True(ProfileManager.Instance.IsInitialized);
+            Assert.Single(ProfileManager.Instance.LocalProfileData.HospitalWingsOwned);
+            Assert.Equal(new object[] { SceneController.c_singletonSceneName, "IntroVideo", Boot.HospitalSceneName },
+                SceneManager.LoadRequests.Where(r => !(r is string name) || !name.Contains("PopUp")).ToArray());
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    [Fact]
+    public void Boot_RetriesTheVersionFileWhileTheAssetServerIsDown_AndGoesOnWhenItAnswers()
+    {
+        using (var boot = new Boot(RepoRoot(), _temp))
+        {
+            boot.AssetServer.Answering = false;
+            boot.BuildIntroScene();
+            Func<int> failures = () => boot.Log.Count(line => line.Contains("AB versioning file cannot be retrieved!"));
+
+            Assert.True(boot.RunUntil(() => failures() >= 3, 30 * 30), "no retries: " + boot.Log.LastOrDefault());
+            Assert.False(boot.HospitalViewAsked);
+            Assert.IsType<SmallPopUpNotCloseController>(PopUpManager.Instance.CurrentPopUpController);
+
+            boot.AssetServer.Answering = true;
+            Assert.True(boot.RunUntil(() => boot.HospitalViewAsked, Boot.DefaultMaxFrames), boot.Log.LastOrDefault());
+            Assert.True(DataManager.Instance.IsDataReady);
+        }
+    }
+
+    [Fact]
+    public void PopUpManager_OpensOneAtATime_QueuesTheRest_AndTheBackButtonKeepsANotClosablePopUp()
+    {
+        SceneManager.sceneLoaded += BuildPopUpScenes;
+        var popUps = new GameObject("PopUps").AddComponent<PopUpManager>();
+        int accepted = 0;
+        popUps.ShowPopUp(new SmallPopUpNotCloseModel());
+        popUps.ShowPopUp(new SmallPopUpModel { onAcceptAction = () => accepted++ });
+        EngineLoop.Step();
+
+        Assert.IsType<SmallPopUpNotCloseController>(popUps.CurrentPopUpController);
+        popUps.CloseCurrentPopUp(true);
+        Assert.IsType<SmallPopUpNotCloseController>(popUps.CurrentPopUpController);
+
+        popUps.CloseCurrentPopUp();
+        Assert.True(popUps.IsAnyActivePopUp());
+        EngineLoop.Step();
+        Assert.IsType<SmallPopUpController>(popUps.CurrentPopUpController);
+
+        popUps.CurrentPopUpController.OnAcceptButton();
+        Assert.Equal(1, accepted);
+        Assert.False(popUps.IsAnyActivePopUp());
+        Assert.Null(popUps.CurrentPopUpController);
+    }
+
+    [Fact]
+    public void TimeManager_MovesOnFromServerTime_AndAsksToRetryWhileOffline()
+    {
+        SceneManager.sceneLoaded += BuildPopUpScenes;
+        new GameObject("SDK").AddComponent<Spil>();
+        var managers = new GameObject("Managers");
+        var time = managers.AddComponent<TimeManager>();
+        var web = managers.AddComponent<WebRequestManager>();
+        var popUps = managers.AddComponent<PopUpManager>();
+
+        var serverTime = new DateTime(2026, 3, 1, 12, 0, 0, DateTimeKind.Utc);
+        time.setTimeFromServer(serverTime);
+        EngineLoop.Run(30);
+        Assert.Equal(serverTime.AddSeconds(1), time.CurrentTime, TimeSpan.FromMilliseconds(50));
+
+        int shown = 0;
+        time.onConnectionErrorMessageShown += () => shown++;
+        Application.internetReachability = NetworkReachability.NotReachable;
+        time.startUpdate();
+        Assert.True(EngineLoop.RunUntil(() => shown > 0, 30 * 130));
+        EngineLoop.Step();
+        Assert.IsType<SmallPopUpNotCloseController>(popUps.CurrentPopUpController);
+
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        popUps.CurrentPopUpController.OnAcceptButton();
+        Assert.True(EngineLoop.RunUntil(() => !web.ServerIsOffline, 30));
+        Assert.False(popUps.IsAnyActivePopUp());
+        Assert.Equal(1, shown);
+        Assert.Equal(DateTime.UtcNow, time.CurrentTime, TimeSpan.FromMinutes(1));
+    }
+
+    [Fact]
+    public void Singleton_InstanceIsNullWhileNoneExists_AndASecondOneIsDestroyed()
+    {
+        Assert.True(PopUpManager.Instance == null);
+
+        var first = new GameObject("First").AddComponent<PopUpManager>();
+        var second = new GameObject("Second").AddComponent<PopUpManager>();
+        EngineLoop.Step();
+        Assert.Same(first, PopUpManager.Instance);
+        Assert.True(second == null);
+
+        UnityEngine.Object.DestroyImmediate(first.gameObject);
+        Assert.True(PopUpManager.Instance == null);
+    }
+}
