@@ -93,8 +93,9 @@ public static class Constants
 
     private static string LocalizedOr(string term, string fallback)
     {
+        // A term the language lacks comes back empty or as the term itself.
         string value = I2.Loc.ScriptLocalization.Get(term);
-        return string.IsNullOrEmpty(value) ? fallback : value;
+        return string.IsNullOrEmpty(value) || value == term ? fallback : value;
     }
 
     /// <summary>

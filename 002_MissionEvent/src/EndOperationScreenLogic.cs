@@ -58,6 +58,7 @@ public class EndOperationScreenLogic : MonoBehaviour
     public void OnContinueButton()
     {
 		Singleton<AudioManager>.Instance.PlaySFX(AudioEventsType.ButtonSelectSurgery, false);
+        StopAllCoroutines();
         ToggleScreen(false);
         _sceneController.finishOperationPart();
 

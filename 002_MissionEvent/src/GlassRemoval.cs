@@ -182,7 +182,7 @@ public class GlassRemoval : EnterWound {
                 _lastDragPos = _mainCamera.ScreenToWorldPoint(new Vector3(fingerPos.x, fingerPos.y, _dragCheckDistance));
                 isWorkingInWound();
                 _trayHighlight.SetActive(true);
-                PlayReleaseOnTraySFX();
+                PlayGrabPieceSFX();
             }
         }
         else {

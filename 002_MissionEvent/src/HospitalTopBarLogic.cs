@@ -294,7 +294,7 @@ public class HospitalTopBarLogic : MonoBehaviour {
 			ProfileActiveMissionData narrativeMission;
 			bool isEndNarrative;
 			if (hasBestNarrative(out missionToDisplay, out narrativeMission, out isEndNarrative)) {
-				StartCoroutine(DisplayNarrativeScreen(missionToDisplay, narrativeMission, false));
+				StartCoroutine(DisplayNarrativeScreen(missionToDisplay, narrativeMission, isEndNarrative));
 			}
 			Singleton<AnalyticsManager>.Instance.UiElement( "MENU_003" );
 			break;

@@ -151,7 +151,7 @@ public class InitializationManager : Singleton<InitializationManager>
         retryingConnectObj.transform.localPosition = Vector3.zero;
         retryingConnectObj.transform.localScale = Vector3.one;
         this._retryingConnectionCanvasContainer.SetActive(false);
-        this._retryingConnectionCanvasAnimator = this._retryingConnectionCanvasContainer.GetComponentInChildren<Animator>();
+        this._retryingConnectionCanvasAnimator = this._retryingConnectionCanvasContainer.GetComponentInChildren<Animator>(true);
 
         //wait until spil SDK is loaded
         while (!Singleton<IntroCheckSlotInitialization>.Instance.SpilPlayerDataReady || !Singleton<IntroCheckSlotInitialization>.Instance.SpilPrivateSaveReady)

@@ -22,6 +22,7 @@ public class MissionManager : Singleton<MissionManager>
     private StoreRecruitmentSceneModel _queuedRecruitmentScene;
     private readonly List<int> _currentToolsUsage = new List<int>();
     private readonly List<int> _currentDragToolsUsage = new List<int>();
+    private readonly HashSet<string> _godVoiceMissions = new HashSet<string>();
 
     public Dictionary<string, MissionStatus> MissionStatus { get { return _missionStatus; } }
 
@@ -33,7 +34,15 @@ public class MissionManager : Singleton<MissionManager>
     public HospitalMainViewController HospitalController
     {
         get { return _hospitalController; }
-        set { _hospitalController = value; }
+        set
+        {
+            // A new hospital view holds none of the god voices queued on the old one.
+            if (_hospitalController != value)
+            {
+                _godVoiceMissions.Clear();
+            }
+            _hospitalController = value;
+        }
     }
 
     public MissionSeasonsEntriesData CurrentSeasonData { get; private set; }
@@ -241,7 +250,9 @@ public class MissionManager : Singleton<MissionManager>
         }
         for (int i = 0; i < condition.Missionidsinprogress.Length; i++)
         {
-            if (!isNone(condition.Missionidsinprogress[i]) && !isMissionActive(condition.Missionidsinprogress[i]))
+            string inProgress = condition.Missionidsinprogress[i];
+            if (!isNone(inProgress) && !isMissionActive(inProgress)
+                && !(Singleton<PassiveMissionManager>.Instance != null && Singleton<PassiveMissionManager>.Instance.isMissionActive(inProgress)))
             {
                 return false;
             }
@@ -295,12 +306,19 @@ public class MissionManager : Singleton<MissionManager>
         return string.IsNullOrEmpty(value) || value.ToUpperInvariant() == c_none;
     }
 
+    /// <summary>
+    /// A main mission done (waiting for its prize, completed, claimed or claimed once before), or a
+    /// passive mission of that id done.
+    /// </summary>
     private bool hasMissionSucceeded(string missionId)
     {
         MissionStatus status;
         if (!_missionStatus.TryGetValue(missionId, out status))
         {
-            return false;
+            PassiveMissionStatus passiveStatus;
+            return Singleton<PassiveMissionManager>.Instance != null
+                && Singleton<PassiveMissionManager>.Instance.PassiveMissionStatus.TryGetValue(missionId, out passiveStatus)
+                && (passiveStatus.passiveMissionState == PassiveMissionStates.CompletedWaitPrize || passiveStatus.passiveMissionState == PassiveMissionStates.Killed);
         }
         return status.missionState == MissionStates.CompletedWaitPrize || status.missionState == MissionStates.Completed
             || status.missionState == MissionStates.Killed || status.repeatTimes > 0;
@@ -357,6 +375,7 @@ public class MissionManager : Singleton<MissionManager>
                 _inListMissions.Remove(activeData);
             }
             _hiddenMissions.RemoveAll(m => m.id == status.id);
+            removeGodVoices(status.missionData);
             status.missionState = MissionStates.Killed;
             Singleton<ProfileManager>.Instance.LocalProfileData.changeMissionState(status.id, status);
         }
@@ -413,12 +432,24 @@ public class MissionManager : Singleton<MissionManager>
         {
             updateSeasonEpisodeProgress();
             checkNewMissionsActivation(true);
+            checkPassiveActivation();
         }
         else if (forceSave)
         {
             Singleton<ProfileManager>.Instance.SaveProfile(true);
         }
         return completed;
+    }
+
+    /// <summary>
+    /// Passive missions may wait on main missions, so they are checked when one is done.
+    /// </summary>
+    private static void checkPassiveActivation()
+    {
+        if (Singleton<PassiveMissionManager>.Instance != null)
+        {
+            Singleton<PassiveMissionManager>.Instance.checkForActivation();
+        }
     }
 
     private bool checkCompletion(MissionDataEntriesData data, ProfileActiveMissionData activeData, ref bool forceSave)
@@ -550,6 +581,7 @@ public class MissionManager : Singleton<MissionManager>
         updateSeasonEpisodeProgress();
         Singleton<ProfileManager>.Instance.SaveProfile(true);
         checkNewMissionsActivation(false);
+        checkPassiveActivation();
 
         if (onDone != null)
         {
@@ -1412,7 +1444,7 @@ public class MissionManager : Singleton<MissionManager>
     }
 
     /// <summary>
-    /// Queues on the hospital the god voices of every listed mission.
+    /// Queues on the hospital the god voices of every listed mission not queued yet.
     /// </summary>
     public void updateGodVoices()
     {
@@ -1423,18 +1455,16 @@ public class MissionManager : Singleton<MissionManager>
         for (int i = 0; i < _inListMissions.Count; i++)
         {
             MissionStatus status = _missionStatus[_inListMissions[i].id];
-            if (status.missionState == MissionStates.InList)
+            if (status.missionState == MissionStates.InList && _godVoiceMissions.Add(status.id))
             {
-                GodVoiceDataEntriesData[] voices = getGodVoices(status.missionData);
-                _hospitalController.GodVoiceControlerLogic.removeGodVoices(voices);
-                _hospitalController.GodVoiceControlerLogic.addGodVoices(voices);
+                _hospitalController.GodVoiceControlerLogic.addGodVoices(getGodVoices(status.missionData));
             }
         }
     }
 
     private void removeGodVoices(MissionDataEntriesData data)
     {
-        if (_hospitalController != null)
+        if (_godVoiceMissions.Remove(data.Entryid) && _hospitalController != null)
         {
             _hospitalController.GodVoiceControlerLogic.removeGodVoices(getGodVoices(data));
         }

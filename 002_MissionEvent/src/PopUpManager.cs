@@ -145,7 +145,7 @@ public class PopUpManager : Singleton<PopUpManager>
 
         if (isBackTransition && _currentPopUpController != null)
         {
-            if (false)
+            if (!_currentPopUpController.CanCloseFromBackTransition)
             {
                 return;
             }

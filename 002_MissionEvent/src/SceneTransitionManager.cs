@@ -94,7 +94,7 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
         return index > 0 ? _additiveScenes[index - 1] : _currentSceneController;
     }
 
-    public static string GetSceneName(SceneIndexEnum sceneIndex)
+    private static string GetSceneName(SceneIndexEnum sceneIndex)
     {
         // The first declared name of the value: aliases share the scene of the first name.
         foreach (System.Reflection.FieldInfo field in typeof(SceneIndexEnum).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
@@ -179,24 +179,18 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
     }
 
     /// <summary>
-    /// Opens model.sceneIndex over the scenes on screen. With addToStack the scene joins the stack
-    /// that the back button walks; without it, it replaces the top additive scene.
+    /// Opens model.sceneIndex over the scenes on screen; it stays on the stack that the back button
+    /// closes. There is no transition animation, whatever addToStack and animateTransition say. With
+    /// startManually the caller goes on once the scene is initialized, while its OnPostLoading runs.
     /// </summary>
     public IEnumerator AddSceneAsync(SceneModel model, bool addToStack, bool animateTransition, bool startManually = false)
     {
-        yield return StartCoroutine(AddSceneRoutine(model, addToStack, startManually));
+        yield return StartCoroutine(AddSceneRoutine(model, startManually));
     }
 
-    private IEnumerator AddSceneRoutine(SceneModel model, bool addToStack, bool startManually)
+    private IEnumerator AddSceneRoutine(SceneModel model, bool startManually)
     {
         _isInTransition = true;
-        if (!addToStack && IsAnyAdditiveSceneActive())
-        {
-            SceneController top = _additiveScenes[_additiveScenes.Count - 1];
-            _additiveScenes.Remove(top);
-            yield return StartCoroutine(DisposeScene(top));
-        }
-
         List<SceneController> before = new List<SceneController>(FindObjectsOfType<SceneController>());
         GameLog.Log("[SceneTransitionManager] Adding scene " + GetSceneName(model.sceneIndex));
         AsyncOperation operation = SceneManager.LoadSceneAsync(GetSceneName(model.sceneIndex), LoadSceneMode.Additive);
@@ -216,7 +210,11 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
         _additiveScenes.Add(controller);
         yield return StartCoroutine(controller.InitSequence(model));
         _isInTransition = false;
-        if (!startManually)
+        if (startManually)
+        {
+            StartCoroutine(controller.OnPostLoading());
+        }
+        else
         {
             yield return StartCoroutine(controller.OnPostLoading());
         }

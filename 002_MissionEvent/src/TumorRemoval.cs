@@ -866,10 +866,10 @@ public class TumorRemoval : WoundBase
 							Singleton<ProfileManager>.Instance.LocalProfileData.SetToolUsage(4);
 
 
+							_operationstage.succeedProgressStep();
 							woundReady();
 							calculateAntisepticWoundEfficiency(woundSize, _efficiencyTimer);
 							cancelWorkingInWound();
-							_operationstage.succeedProgressStep();
 							_operationstage.operationChangeState();
 						}
 						else

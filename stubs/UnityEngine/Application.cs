@@ -1,4 +1,4 @@
-// Stand-in for the engine's Application, Screen, SystemInfo, QualitySettings, Caching, Handheld, Cursor and Gizmos: settings a caller can set, fixed device answers.
+// Stand-in for the engine's Application, Screen, SystemInfo, QualitySettings, Caching and Gizmos: settings a caller can set, fixed device answers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,9 +17,7 @@ namespace UnityEngine
         Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian,
         SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
     }
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
     public struct Resolution
     {
@@ -37,14 +35,14 @@ namespace UnityEngine
         // The game's version string; start/ and tests may set it.
         public static string version { get; set; } = "1.0.0";
         public static string dataPath => dataPathValue ??= Path.Combine(EngineLoop.RepoRoot, "002_MissionEvent");
-        public static string persistentDataPath => persistentDataPathValue ??= Path.Combine(Path.GetTempPath(), "MissionEvent", "persistent");
+        // Default when no folder is set: one of this process's own, emptied by EngineLoop.Reset.
+        internal static readonly string DefaultPersistentDataPath = Path.Combine(Path.GetTempPath(), "MissionEvent", "persistent-" + Environment.ProcessId);
+        public static string persistentDataPath => Existing(persistentDataPathValue ??= DefaultPersistentDataPath);
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string temporaryCachePath => Path.Combine(Path.GetTempPath(), "MissionEvent", "cache");
+        public static string temporaryCachePath => Existing(Path.Combine(Path.GetTempPath(), "MissionEvent", "cache"));
+        static string Existing(string dir) { Directory.CreateDirectory(dir); return dir; }
         public static string identifier { get; set; } = "com.example.app";
         [Obsolete] public static string bundleIdentifier => identifier;
-        public static string productName { get; set; } = "MissionEvent";
-        public static string companyName { get; set; } = "";
-        public static string unityVersion => "2017.4.0f1";
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isEditor => false;
         public static bool genuine => true;
@@ -54,8 +52,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
         // URLs passed to OpenURL, in order.
         public static readonly List<string> OpenedUrls = new List<string>();
@@ -72,7 +68,6 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
-        [Obsolete] public static void RegisterLogCallback(LogCallback handler) => logMessageReceived += handler;
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             logMessageReceived?.Invoke(condition, stackTrace, type);
@@ -87,6 +82,9 @@ namespace UnityEngine
             isFocused = true;
             targetFrameRate = -1;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            platform = RuntimePlatform.Android;
+            systemLanguage = SystemLanguage.English;
+            version = "1.0.0";
         }
     }
 
@@ -103,13 +101,8 @@ namespace UnityEngine
         public static float dpi { get; set; } = 320f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
         public static bool fullScreen { get; set; } = true;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Rect safeArea => new Rect(0f, 0f, width, height);
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
 
         internal static void ResetState()
@@ -125,50 +118,22 @@ namespace UnityEngine
         public static string deviceModel { get; set; } = "Generic Device";
         public static string deviceName { get; set; } = "device";
         public static string deviceUniqueIdentifier { get; set; } = "00000000000000000000000000000000";
-        public static DeviceType deviceType { get; set; } = DeviceType.Handheld;
         public static string operatingSystem { get; set; } = "Android OS 8.0.0 / API-26";
-        public static int systemMemorySize { get; set; } = 4096;
-        public static int graphicsMemorySize { get; set; } = 1024;
-        public static int processorCount => Environment.ProcessorCount;
-        public static string graphicsDeviceName => "Null Device";
-        public static bool supportsVibration => true;
-        public const string unsupportedIdentifier = "n/a";
     }
 
     public static class QualitySettings
     {
         public static int vSyncCount { get; set; } = 1;
-        public static int antiAliasing { get; set; }
-        static int level = 2;
-        public static string[] names { get; } = { "Low", "Medium", "High" };
-        public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index) => level = index;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
     }
 
     public static class Caching
     {
         public static bool ready => true;
-        public static bool ClearCache() => true;
-    }
-
-    public static class Handheld
-    {
-        public static void Vibrate() { }
-    }
-
-    public static class Cursor
-    {
-        public static bool visible { get; set; } = true;
     }
 
     public static class Gizmos
     {
         public static Color color { get; set; }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

@@ -85,7 +85,11 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); assets.Clear(); destroyQueue.Clear();
             Coroutines.Clear(); Invokes.Clear();
             Time.ResetClock();
+            FrameTime = 1f / 30f;
             SceneManager.ResetScenes();
+            Application.dataPathValue = Application.persistentDataPathValue = null;
+            if (Directory.Exists(Application.DefaultPersistentDataPath)) Directory.Delete(Application.DefaultPersistentDataPath, true);
+            Resources.Folder = null;
             PlayerPrefs.Unload();
             Input.ResetAll();
             Application.ResetState();
@@ -257,14 +261,15 @@ namespace UnityEngine
             }
         }
 
-        internal static string RepoRoot
+        static string repoRoot;
+        // The checkout holding 002_MissionEvent: found above the program, above the working folder, or from where this file was compiled.
+        internal static string RepoRoot => repoRoot ??= FindRepoRoot();
+        static string FindRepoRoot([System.Runtime.CompilerServices.CallerFilePath] string sourceFile = "")
         {
-            get
-            {
-                for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), Path.GetDirectoryName(sourceFile) })
+                for (var d = string.IsNullOrEmpty(start) ? null : new DirectoryInfo(start); d != null; d = d.Parent)
                     if (Directory.Exists(Path.Combine(d.FullName, "002_MissionEvent"))) return d.FullName;
-                return Directory.GetCurrentDirectory();
-            }
+            return Directory.GetCurrentDirectory();
         }
     }
 }

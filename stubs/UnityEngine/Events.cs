@@ -10,8 +10,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
-    public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
 
     [Serializable]
     public abstract class UnityEventBase
@@ -21,7 +19,6 @@ namespace UnityEngine.Events
         protected void AddCall(Delegate d) { if (d != null) listeners.Add(d); }
         protected void RemoveCall(Delegate d) => listeners.RemoveAll(l => l.Equals(d));
         public void RemoveAllListeners() => listeners.Clear();
-        public int GetPersistentEventCount() => 0;
         protected Delegate[] Calls() => listeners.ToArray();
     }
 

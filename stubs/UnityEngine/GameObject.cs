@@ -47,7 +47,6 @@ namespace UnityEngine
             set => tagValue = string.IsNullOrEmpty(value) ? "Untagged" : value;
         }
         public bool CompareTag(string tag) => tagValue == tag;
-        public bool isStatic { get; set; }
         public Scene scene => transform.root.gameObject.sceneValue;
         internal void MarkDontDestroyOnLoad() => sceneValue = SceneManager.DontDestroyScene;
 

@@ -5,19 +5,15 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-    public enum TouchType { Direct = 0, Indirect = 1, Stylus = 2 }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
-        public TouchType type { get; set; }
     }
 
     public enum KeyCode
@@ -37,10 +33,7 @@ namespace UnityEngine
         static Touch[] touchList = new Touch[0];
 
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool touchSupported => true;
 
         public static Touch[] touches => touchList.ToArray();
         public static int touchCount => touchList.Length;
@@ -62,7 +55,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
 
         internal static void EndFrame()
         {

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         internal bool awoken, started;
 
-        public bool useGUILayout { get; set; } = true;
         public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -33,7 +32,6 @@ namespace UnityEngine
             if (c != null) c.methodName = methodName;
             return c;
         }
-        [Obsolete] public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.Stop(); }
         public void StopCoroutine(IEnumerator routine) => Coroutines.StopWhere(c => ReferenceEquals(c.owner, this) && c.root == routine);
         public void StopCoroutine(string methodName) => Coroutines.StopWhere(c => ReferenceEquals(c.owner, this) && c.methodName == methodName);
@@ -77,6 +75,5 @@ namespace UnityEngine
             return so;
         }
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public void SetDirty() { }
     }
 }

@@ -76,8 +76,14 @@ namespace UnityEngine
         {
             this.url = url;
             if (timeoutSeconds > 0) cancel.CancelAfter(TimeSpan.FromSeconds(timeoutSeconds));
-            string target = Rewrite(url);
-            var msg = new HttpRequestMessage(new HttpMethod(method), target);
+            try { task = Send(Build(url, method, body, requestHeaders), cancel.Token); }
+            catch (Exception e) { task = Task.FromResult((0L, (string)null, (string)null, (Dictionary<string, string>)null, new byte[0], e.Message)); }
+            running.Add(this);
+        }
+
+        static HttpRequestMessage Build(string url, string method, byte[] body, IDictionary<string, string> requestHeaders)
+        {
+            var msg = new HttpRequestMessage(new HttpMethod(method), Rewrite(url));
             if (body != null && method != "GET" && method != "HEAD") msg.Content = new ByteArrayContent(body);
             if (requestHeaders != null)
                 foreach (var h in requestHeaders)
@@ -92,8 +98,7 @@ namespace UnityEngine
                 }
             if (msg.Content != null && msg.Content.Headers.ContentType == null && method == "POST")
                 msg.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-            task = Send(msg, cancel.Token);
-            running.Add(this);
+            return msg;
         }
 
         static async Task<(long, string, string, Dictionary<string, string>, byte[], string)> Send(HttpRequestMessage msg, CancellationToken token)
@@ -118,8 +123,6 @@ namespace UnityEngine
             }
             catch (Exception e) { return (0, null, null, null, new byte[0], e.Message); }
         }
-
-        internal bool Running => !done;
 
         static void Pump()
         {
@@ -177,7 +180,6 @@ namespace UnityEngine
         public bool isDone => job.done;
         public float progress => job.done ? 1f : 0f;
         public float uploadProgress => job.done ? 1f : 0f;
-        public int bytesDownloaded => job.body?.Length ?? 0;
         public string error
         {
             get
@@ -194,7 +196,6 @@ namespace UnityEngine
         public void Dispose() => job.Abort();
 
         public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
     }
 }
 
@@ -265,25 +266,19 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
-        public bool chunkedTransfer { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public long responseCode => job != null && job.done ? job.code : -1;
         public bool isDone => job != null && job.done;
-        public bool isModifiable => job == null;
         public bool isNetworkError => job != null && job.done && job.error != null;
         public bool isHttpError => job != null && job.done && job.error == null && job.code >= 400;
         [Obsolete] public bool isError => isNetworkError || isHttpError;
         public string error => isNetworkError ? job.error : isHttpError ? job.statusLine : null;
         public float downloadProgress => isDone ? 1f : job == null ? -1f : 0f;
         public float uploadProgress => isDone ? 1f : job == null ? -1f : 0f;
-        public ulong downloadedBytes => (ulong)(isDone ? job.body.Length : 0);
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
-        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out var v) ? v : null;
         public string GetResponseHeader(string name) => isDone && job.headers.TryGetValue(name.ToUpperInvariant(), out var v) ? v : null;
-        public Dictionary<string, string> GetResponseHeaders() => isDone ? new Dictionary<string, string>(job.headers) : null;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

@@ -99,7 +99,6 @@ namespace UnityEngine
         public static Object[] FindObjectsOfTypeAll(Type type) =>
             EngineLoop.FindObjects(type, true).Concat(loaded.Values.Where(a => a != null && type.IsInstanceOfType(a))).ToArray();
 
-        public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();

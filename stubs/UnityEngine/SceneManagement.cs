@@ -28,7 +28,6 @@ namespace UnityEngine
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -42,7 +41,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => Data?.buildIndex ?? -1;
         public bool isLoaded => Data != null && Data.loaded;
         public bool IsValid() => Data != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             var self = this;
@@ -96,17 +94,7 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => loadedOrder.Count;
-        public static int sceneCountInBuildSettings => BuildScenes.Count;
         public static Scene GetActiveScene() => new Scene(activeHandle);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded || scene.handle < 0) return false;
-            var old = GetActiveScene();
-            activeHandle = scene.handle;
-            if (old != scene) activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-        public static Scene GetSceneAt(int index) => new Scene(loadedOrder[index]);
         public static Scene GetSceneByName(string name) => new Scene(loadedOrder.FirstOrDefault(h => scenes[h].name == name));
         public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(loadedOrder.FirstOrDefault(h => scenes[h].buildIndex == buildIndex));
 

@@ -13,8 +13,6 @@ namespace UnityEngine
         public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float fixedTime => time;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime => deltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
         public static float timeScale
         {

@@ -18,8 +18,9 @@ public class BootTests : IDisposable
     public BootTests()
     {
         EngineLoop.Reset();
+        Game.Tests.SdkTests.ResetSdk();
         Directory.CreateDirectory(_temp);
-        EngineLoop.SetFolders(null, _temp, null);
+        EngineLoop.SetFolders(Path.Combine(RepoRoot(), "002_MissionEvent"), _temp, Path.Combine(RepoRoot(), "002_MissionEvent", "Resources"));
     }
 
     public void Dispose()
@@ -27,6 +28,7 @@ public class BootTests : IDisposable
         SceneManager.sceneLoaded -= BuildPopUpScenes;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         EngineLoop.Reset();
+        Game.Tests.SdkTests.ResetSdk();
         try { Directory.Delete(_temp, true); } catch (IOException) { }
     }
 
@@ -71,6 +73,25 @@ public class BootTests : IDisposable
             boot.AssetServer.Answering = true;
             Assert.True(boot.RunUntil(() => boot.HospitalViewAsked, Boot.DefaultMaxFrames), boot.Log.LastOrDefault());
             Assert.True(DataManager.Instance.IsDataReady);
+        }
+    }
+
+    [Fact]
+    public void Boot_ShowsTheRetryingOverlayWhileTheSdkIsSilent_AndHidesItWhenTheSdkAnswers()
+    {
+        using (var boot = new Boot(RepoRoot(), _temp))
+        {
+            boot.BuildIntroScene();
+            Spil.Instance.enabled = false;
+
+            Assert.True(boot.RunUntil(() => InitializationManager.Instance != null && InitializationManager.Instance.SmallRetryConnectionCounter >= 2, 30 * 20));
+            GameObject overlay = GameObject.Find("RetryingConnectionContainer");
+            Assert.True(overlay.activeSelf);
+
+            Spil.Instance.enabled = true;
+            Assert.True(boot.RunUntil(() => boot.HospitalViewAsked, Boot.DefaultMaxFrames), boot.Log.LastOrDefault());
+            Assert.Empty(EngineLoop.Errors);
+            Assert.False(overlay.activeSelf);
         }
     }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,15 +10,20 @@ using UnityEngine.UI;
 public class HospitalTests : IDisposable
 {
     const string StaffType = "Doctor_Test";
+    readonly string _temp = Path.Combine(Path.GetTempPath(), "HospitalTests-" + Guid.NewGuid().ToString("N"));
     readonly DateTime _start = new DateTime(2026, 3, 2, 9, 0, 0, DateTimeKind.Utc);
     readonly DataManager _data;
     readonly TimeManager _time;
     readonly ProfileManager _profiles;
-    DateTime _now;
+
+    static string RepoRoot([CallerFilePath] string file = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
 
     public HospitalTests()
     {
         EngineLoop.Reset();
+        Directory.CreateDirectory(_temp);
+        EngineLoop.SetFolders(null, _temp, Path.Combine(RepoRoot(), "002_MissionEvent", "Resources"));
+        EngineLoop.FrameTime = 1f;
         var managers = new GameObject("Managers");
         _data = managers.AddComponent<DataManager>();
         _time = managers.AddComponent<TimeManager>();
@@ -29,17 +36,19 @@ public class HospitalTests : IDisposable
             STAFFCATEGORY = StaffCategory.DOCTOR,
             Energybase = 10,
         };
+        _profiles.LocalProfileData.Load();
         _profiles.LocalProfileData.StaffOwned = new List<ProfileStaffData>();
     }
 
     public void Dispose()
     {
+        EngineLoop.FrameTime = 1f / 30f;
         EngineLoop.Reset();
+        Directory.Delete(_temp, true);
     }
 
     void SetNow(DateTime now)
     {
-        _now = now;
         _time.setTimeFromServer(now);
     }
 
@@ -53,17 +62,6 @@ public class HospitalTests : IDisposable
                 info.SetValue(target, value);
                 return;
             }
-        }
-        throw new ArgumentException(target.GetType().Name + " has no field " + field);
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (info != null)
-                return (T)info.GetValue(target);
         }
         throw new ArgumentException(target.GetType().Name + " has no field " + field);
     }
@@ -119,11 +117,18 @@ public class HospitalTests : IDisposable
         ui.roomUiWarningGroup = new GameObject("Warning");
         ui.roomUiCycleGroup = new GameObject("Cycle");
         ui.roomUiActiveCollectedGroup = new GameObject("Collected");
+        ui.roomUiActiveCollectedValue = new GameObject("CollectedValue").AddComponent<Text>();
         ui.cycleTimeText = new GameObject("CycleTime").AddComponent<Text>();
         ui.cycleTimeText.transform.SetParent(ui.roomUiCycleGroup.transform);
         ui.cycleTimeSlider = new GameObject("CycleSlider").AddComponent<Slider>();
         ui.efficiencyLogic = ui.gameObject.AddComponent<DepartmentEfficiencyLogic>();
         Set(ui.efficiencyLogic, "_staffEnergyNotification", new List<Image> { null });
+        var slotIcon = new GameObject("SlotIcon").AddComponent<Image>();
+        slotIcon.transform.SetParent(new GameObject("Slot").transform);
+        Set(ui.efficiencyLogic, "_efficiencySlotIcons", new List<Image> { slotIcon });
+        ui.roomUiBuildingGroup = new GameObject("Building");
+        ui.buildingLabelTimeLogic = ui.roomUiBuildingGroup.AddComponent<TimeLabelLogic>();
+        ui.buildingLabelTimeLogic.TextLabel = new GameObject("BuildingTime").AddComponent<Text>();
 
         var data = new DepartmentDataEntriesData
         {
@@ -161,14 +166,10 @@ public class HospitalTests : IDisposable
         return department;
     }
 
-    // Steps the hospital's time one second at a time, running the engine's frame loop in between.
+    // One engine frame per second of game time: the game clock and the coroutines' waits move together.
     void RunSeconds(int seconds)
     {
-        for (int i = 0; i < seconds; i++)
-        {
-            SetNow(_now.AddSeconds(1));
-            EngineLoop.Step();
-        }
+        EngineLoop.Run(seconds);
     }
 
     void AddLogicData()
@@ -205,7 +206,6 @@ public class HospitalTests : IDisposable
         Assert.Equal(1, hospital.Flow.TotalBedsAmount);
         Assert.Equal(0, hospital.Flow.CurrentPatientsAmount);
 
-        for (int s = 0; s < 70; s++) { RunSeconds(1); System.IO.File.AppendAllText("/tmp/hosp-debug.txt", s + " now=" + _now.ToString("HH:mm:ss") + " sim=" + Singleton<HospitalSimulationManager>.Instance.CurrentSimulationTime.ToString("HH:mm:ss") + " pat=" + hospital.Flow.CurrentPatientsAmount + " beds=" + hospital.Flow.OccupiedBedsAmount + " exam=" + exam.ProfileDepartmentData.SpecialState + "/" + exam.ProfileDepartmentData.InternalNumber + "/" + exam.State + " wait=" + waiting.ProfileDepartmentData.SpecialState + "/" + waiting.State + " ward=" + ward.ProfileDepartmentData.SpecialState + "/" + ward.State + "\n"); }
         RunSeconds(12);
         // The first patient is made after 10 s and taken into treatment at once.
         Assert.Equal(0, hospital.Flow.CurrentPatientsAmount);
@@ -218,8 +218,300 @@ public class HospitalTests : IDisposable
         Assert.Equal(1, exam.ProfileDepartmentData.InternalNumber);
         Assert.Equal(100, exam.RoomBehaviour.GetCurrentResourceGenerated());
 
-        RunSeconds(60);
+        RunSeconds(18);
+        // The second treatment ended at 50 s but the ward is full: the cash waits for a bed.
+        Assert.Equal(1, exam.ProfileDepartmentData.InternalNumber);
+        Assert.Equal(RoomDiagnosticWarning.Capacity, exam.GetLastDiagnosticWarning());
+
+        RunSeconds(10);
+        // The ward discharged its patient at 60 s; the waiting treatment took the bed and banked.
+        Assert.Equal(1, _profiles.LocalProfileData.PatientsDischarged);
         Assert.Equal(2, exam.ProfileDepartmentData.InternalNumber);
-        Assert.True(_profiles.LocalProfileData.PatientsDischarged >= 1);
+        Assert.Equal(1, hospital.Flow.OccupiedBedsAmount);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    SlotManager AddWallet()
+    {
+        new GameObject("SDK").AddComponent<SelriNex.Unity.Spil>();
+        var slot = _data.gameObject.AddComponent<SlotManager>();
+        slot.init();
+        _data.gameObject.AddComponent<AnalyticsManager>();
+        _data.gameObject.AddComponent<InputManager>().ActivateInput();
+        return slot;
+    }
+
+    // The sound effects the rooms play: the audio manager plays once the boot has hidden its loading screen.
+    void AddAudio()
+    {
+        var boot = new GameObject("Boot");
+        boot.SetActive(false);
+        var init = boot.AddComponent<InitializationManager>();
+        var loading = new GameObject("Loading");
+        loading.SetActive(false);
+        Set(init, "_loadingScreenLogic", loading.AddComponent<LoadingScreenLogic>());
+        Set(init, "_isInitializationReady", true);
+        // The boot object stays inactive, so its own start-up does not run; the game finds it as the one instance.
+        typeof(Singleton<InitializationManager>).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, init);
+        _data.gameObject.AddComponent<AudioManager>();
+    }
+
+    // The scene's effect pool with one coin effect, and the top bar's soft currency counter it flies to.
+    VFX AddCoinEffect(Hospital hospital)
+    {
+        _data.gameObject.AddComponent<VFXPoolManager>();
+        var effects = _data.gameObject.AddComponent<VFXManager>();
+        var pool = new GameObject("VFXPool");
+        var coins = new GameObject("Coins").AddComponent<VFX>();
+        coins.vfxId = VFXId.SoftCurrency;
+        coins.transform.SetParent(pool.transform);
+        coins.gameObject.SetActive(false);
+        effects.InitForScene(pool);
+
+        var topBar = hospital.Controller.gameObject.AddComponent<HospitalTopBarLogic>();
+        var attractor = new VFXManager.UIVfXAttractor
+        {
+            Type = VFXManager.UIVfXAttractor.AttractorType.SoftCurrency,
+            Attractor = new GameObject("SoftCurrencyCounter").transform,
+        };
+        Set(topBar, "_currencyVfxAttractors", new List<VFXManager.UIVfXAttractor> { attractor });
+        Set(hospital.Controller, "_hudLogic", topBar);
+        Set(hospital.Controller, "_inputCameraLogic", hospital.Controller.gameObject.AddComponent<InputCamera>());
+        return coins;
+    }
+
+    // Job: collect cash. A treatment room banks up to its accumulation limit, then waits; the
+    // collect pays everything banked into the soft currency wallet and starts the room again.
+    [Fact]
+    public void TreatmentRoomBanksUpToItsLimitAndCollectingPaysAndRestartsIt()
+    {
+        AddLogicData();
+        _data.CashLimiterDataMap["WARD"].Bedsamount = new[] { 5 };
+        SlotManager slot = AddWallet();
+        AddAudio();
+        Hospital hospital = BuildHospital();
+        AddRoom<PatientGeneratorRoom>(hospital, 0, DepartmentType.RECEPTION, DepartmentLogicType.PatientGenerator, 1);
+        DepartmentObjectLogic exam = AddRoom<CashGeneratorRoom>(hospital, 1, DepartmentType.EXAMINATION_ROOM, DepartmentLogicType.CashGenerator, 2);
+        AddRoom<CashLimiterRoom>(hospital, 2, DepartmentType.WARD, DepartmentLogicType.CashLimiter, 3);
+        Singleton<HospitalSimulationManager>.Instance.startSimulation();
+        int wallet = slot.getCurrencyAmount(CurrencyTypes.SoftCurrency);
+
+        // Cycles end at 30, 50 and 70 s; the third fills the room (3 cycles).
+        RunSeconds(95);
+        Assert.Equal(3, exam.ProfileDepartmentData.InternalNumber);
+        Assert.Equal(300, exam.RoomBehaviour.GetCurrentResourceGenerated());
+        Assert.Equal(TimeSpan.Zero, exam.RoomBehaviour.GetWorkingCycleTimeLeft());
+
+        // The coins fly from the room to the soft currency counter: one pooled effect, put back
+        // into the pool once it has played.
+        VFX coins = AddCoinEffect(hospital);
+        exam.OnCollectCashButtonClick();
+        Assert.Equal(wallet + 300, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+        Assert.True(coins.gameObject.activeSelf);
+        Assert.Contains(coins.gameObject, Singleton<VFXPoolManager>.Instance.activePool);
+        Assert.Equal(0, exam.ProfileDepartmentData.InternalNumber);
+        Assert.Equal(300, _profiles.LocalProfileData.CashFromDepartments);
+
+        RunSeconds(25);
+        Assert.Equal(1, exam.ProfileDepartmentData.InternalNumber);
+        Assert.True(exam.RoomBehaviour.canDoCollectClick());
+        Assert.False(coins.gameObject.activeSelf);
+        Assert.DoesNotContain(coins.gameObject, Singleton<VFXPoolManager>.Instance.activePool);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    // Job: a boost runs for its time. While a patient-generator boost runs, the waiting area makes
+    // patients twice as fast; when it expires the manager ends it and the room goes back to its pace.
+    [Fact]
+    public void PatientGeneratorBoostSpeedsTheWaitingAreaUntilItExpires()
+    {
+        AddLogicData();
+        _data.PatientGeneratorDataMap["RECEPTION"].Patientcapacity = new[] { 50 };
+        _data.BoostsDataMap["BOOST_PATIENTS"] = new GameBoostsDataEntriesData
+        {
+            Entryid = "BOOST_PATIENTS", GAMEBOOSTTYPE = GameBoostType.PatientsGenerator, Effectmultiplier = 0.5f, Timespan = 1f,
+        };
+        _data.TreeLevelScaleDataMap[1] = new TreeLevelScaleDataEntriesData { Treelevel = 1, Gameboostpercent = new[] { 0f, 0f, 0f } };
+        _data.TreeLevelScaleDataMap[ResearchTreeLevelManager.StatCapLevelToken] = new TreeLevelScaleDataEntriesData
+        {
+            Treelevel = ResearchTreeLevelManager.StatCapLevelToken, Gameboostpercent = new[] { 1f, 1f, 1f },
+        };
+        _data.gameObject.AddComponent<ResearchTreeLevelManager>().StartResearchData();
+        AddWallet();
+        Hospital hospital = BuildHospital();
+        DepartmentObjectLogic waiting = AddRoom<PatientGeneratorRoom>(hospital, 0, DepartmentType.RECEPTION, DepartmentLogicType.PatientGenerator, 1);
+        Singleton<HospitalSimulationManager>.Instance.startSimulation();
+        GameBoostsManager boosts = Singleton<GameBoostsManager>.Instance;
+
+        Assert.True(boosts.StartGameBoost("BOOST_PATIENTS", 0));
+        Assert.False(boosts.StartGameBoost("BOOST_PATIENTS", 0));
+        RunSeconds(31);
+        Assert.Equal(6, hospital.Flow.CurrentPatientsAmount);
+
+        RunSeconds(31);
+        Assert.False(boosts.IsBoostActive(GameBoostType.PatientsGenerator));
+        Assert.True(boosts.IsGameBoostCompleted("BOOST_PATIENTS"));
+        int patients = hospital.Flow.CurrentPatientsAmount;
+
+        RunSeconds(30);
+        Assert.Equal(patients + 3, hospital.Flow.CurrentPatientsAmount);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    static EventRewardsByTierDataEntriesData Tier(string id, int score, string amount)
+    {
+        return new EventRewardsByTierDataEntriesData { Eventid = "EV1", Id = id, Score = score, Missionrewardtype = "SoftCurrency", Missionrewardamount = amount };
+    }
+
+    static MissionEvent.MissionStatus EventMission(int eventReputation)
+    {
+        return new MissionEvent.MissionStatus
+        {
+            id = "EM1",
+            missionData = new EventMissionDataEntriesData
+            {
+                Missionrewardtype = new[] { "SoftCurrency", "EventReputation" },
+                Missionrewardamount = new[] { "10", eventReputation.ToString() },
+            },
+        };
+    }
+
+    SlotManager AddEventData()
+    {
+        SlotManager slot = AddWallet();
+        _data.gameObject.AddComponent<MissionManager>();
+        _data.gameObject.AddComponent<PopUpManager>();
+        _data.GeneralDataMap[GeneralDataEntriesId.ChangeDayTime] = new GeneralDataData { Stringvalue = "10:00" };
+        _data.EventScheduleDataMap["EV1"] = new EventScheduleDataEntriesData
+        {
+            Id = "EV1", Startdate = "2026-03-02", Enddate = "2026-03-05", Narrativeids = new string[0], Missionidtostart = "MI010",
+        };
+        _data.EventRewardsByTierDataMap["EV1"] = new Dictionary<string, EventRewardsByTierDataEntriesData>
+        {
+            { "TIER_2", Tier("TIER_2", 250, "500") },
+            { "TIER_1", Tier("TIER_1", 100, "50") },
+        };
+        _profiles.LocalProfileData.MissionStates["MI010"] = new ProfileMissionData { missionState = MissionStates.InList };
+        return slot;
+    }
+
+    // Job: the mission event. It starts once its unlock mission is done and its dates are open,
+    // event missions add their reputation to its score, each tier reached is paid once when claimed,
+    // and it ends on its end date.
+    [Fact]
+    public void MissionEventRunsOnItsScheduleAndPaysEachTierOnce()
+    {
+        SlotManager slot = AddEventData();
+        var events = _data.gameObject.AddComponent<MissionEvent.MissionEventManager>();
+        var milestones = new List<string>();
+        events.OnMilestoneReached += reward => milestones.Add(reward.Id);
+        string ended = null;
+        events.OnEventEnd += status => ended = status.Id;
+
+        events.Initialize();
+        RunSeconds(2);
+        Assert.Null(events.CurrentEvent);
+
+        // Opened at 10:00, but the unlock mission is not done yet.
+        SetNow(_start.AddHours(1).AddSeconds(5));
+        RunSeconds(2);
+        Assert.Null(events.CurrentEvent);
+
+        _profiles.LocalProfileData.MissionStates["MI010"].missionState = MissionStates.Killed;
+        RunSeconds(2);
+        Assert.True(events.IsAnyEventActive);
+        Assert.Equal("EV1", events.CurrentEvent.status.Id);
+        Assert.True(_profiles.LocalProfileData.ProfileMissionEventData.ContainsKey("EV1"));
+
+        int wallet = slot.getCurrencyAmount(CurrencyTypes.SoftCurrency);
+        Assert.Equal(120, events.AddEventScore(EventMission(120)));
+        Assert.Equal(new[] { "TIER_1" }, milestones);
+        Assert.Equal(MissionEvent.EventRewardState.NotEarned, events.CurrentEvent.rewardsManager.EventRewards["TIER_2"].state);
+        Assert.Equal(130, events.CurrentEvent.playerProgress.PointsToNextReward);
+
+        Assert.Equal(1, events.CurrentEvent.ClaimAllPendingRewards());
+        Assert.Equal(wallet + 50, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+        Assert.Equal(MissionEvent.EventRewardState.Claimed, events.CurrentEvent.rewardsManager.EventRewards["TIER_1"].state);
+        Assert.Equal(new List<string> { "TIER_1" }, _profiles.LocalProfileData.ProfileMissionEventData["EV1"].EventEarnedRewards);
+        Assert.Equal(0, events.CurrentEvent.ClaimAllPendingRewards());
+
+        Assert.Equal(320, events.AddEventScore(EventMission(200)));
+        Assert.Equal(new[] { "TIER_1", "TIER_2" }, milestones);
+        Assert.Equal(1, events.CurrentEvent.ClaimAllPendingRewards());
+        Assert.Equal(wallet + 550, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+
+        SetNow(new DateTime(2026, 3, 5, 10, 0, 5, DateTimeKind.Utc));
+        RunSeconds(2);
+        Assert.Equal("EV1", ended);
+        Assert.False(events.IsAnyEventActive);
+        Assert.Equal("EV1", events.PreviousEvent.status.Id);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    // Job: upgrade a department. While a ward is upgraded its beds leave the flow, so treatments
+    // wait; when the upgrade ends it comes back at the next level with that level's beds.
+    [Fact]
+    public void WardBeingUpgradedLeavesTheFlowAndReturnsWithTheNextLevelsBeds()
+    {
+        AddLogicData();
+        var wardData = _data.CashLimiterDataMap["WARD"];
+        wardData.Bedsamount = new[] { 1, 3 };
+        wardData.Patientlapsesecs = new[] { 30f, 30f };
+        wardData.Staffslots = new[] { 1, 1 };
+        wardData.Upgradedelayssecs = new[] { 20f, 20f };
+        new GameObject("SDK").AddComponent<SelriNex.Unity.Spil>();
+        _data.gameObject.AddComponent<AnalyticsManager>();
+        _data.gameObject.AddComponent<PopUpManager>();
+        Hospital hospital = BuildHospital();
+        DepartmentObjectLogic ward = AddRoom<CashLimiterRoom>(hospital, 2, DepartmentType.WARD, DepartmentLogicType.CashLimiter, 3);
+        Singleton<HospitalSimulationManager>.Instance.startSimulation();
+        Assert.Equal(1, hospital.Flow.TotalBedsAmount);
+        Assert.Equal(1, hospital.Flow.BedsUnoccupied);
+
+        _profiles.LocalProfileData.StartUpgradeInDepartment(0, ward.ProfileDepartmentData.RoomNumber);
+        hospital.Controller.SetTargetRoomIndexUpgrading(2);
+        ward.SetUpgradingState(false);
+        Assert.Equal(DepartmentState.Upgrading, ward.State);
+        Assert.Equal(0, hospital.Flow.TotalBedsAmount);
+        Assert.Equal(0, hospital.Flow.BedsUnoccupied);
+        Assert.False(hospital.Flow.AddNewOccupiedBedToFlow());
+
+        RunSeconds(22);
+        Assert.Equal(2, ward.ProfileDepartmentData.Level);
+        Assert.Equal(-1, ward.ProfileDepartmentData.UpgradeStartTime);
+        Assert.Equal(3, hospital.Flow.TotalBedsAmount);
+        Assert.True(hospital.Flow.AddNewOccupiedBedToFlow());
+        Assert.Equal(2, hospital.Flow.BedsUnoccupied);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    // Job: the event's end. An event that ended while the game was closed still pays the milestones
+    // its score reached but that were not claimed; then its progress and event currency are reset.
+    [Fact]
+    public void EventEndedWhileClosedPaysItsPendingMilestonesThenResets()
+    {
+        SlotManager slot = AddEventData();
+        _profiles.LocalProfileData.MissionStates["MI010"].missionState = MissionStates.Killed;
+        var saved = new MissionEvent.MissionEventProfileData { EventScore = 320 };
+        saved.EventEarnedRewards.Add("TIER_1");
+        _profiles.LocalProfileData.ProfileMissionEventData["EV1"] = saved;
+        slot.giveCurrency(40, CurrencyTypes.EventCurrency, PlayerDataUpdateReasons.EventReward, Constants.SLOT_EVENT_SCREEN);
+        SetNow(new DateTime(2026, 3, 6, 12, 0, 0, DateTimeKind.Utc));
+        int wallet = slot.getCurrencyAmount(CurrencyTypes.SoftCurrency);
+
+        var events = _data.gameObject.AddComponent<MissionEvent.MissionEventManager>();
+        events.Initialize();
+        RunSeconds(2);
+        Assert.Null(events.CurrentEvent);
+        Assert.Equal("EV1", events.PreviousEvent.status.Id);
+
+        Assert.Equal(1, events.PreviousEvent.ClaimAllPendingRewards());
+        Assert.Equal(wallet + 500, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+        Assert.Equal(0, events.PreviousEvent.ClaimAllPendingRewards());
+
+        events.ResetEventProgress("EV1");
+        Assert.False(_profiles.LocalProfileData.ProfileMissionEventData.ContainsKey("EV1"));
+        Assert.Equal(0, slot.getCurrencyAmount(CurrencyTypes.EventCurrency));
+        Assert.Empty(EngineLoop.Errors);
     }
 }

@@ -73,6 +73,8 @@ public class MissionTests : IDisposable
     public void MainMissionProgressesCompletesAndPaysItsReward()
     {
         _data.MissionDataMap["MI_A"] = Mission("MI_A", ObjectiveFamily.SurgeriesSucceed, "Stitch", 2, reputation: 30);
+        // Surgeries done before the mission is taken don't count for it.
+        Surgery(OperationTypes.Stitch, false);
         _missions.startMissionData();
         _missions.checkNewMissionsActivation(false);
 
@@ -181,12 +183,47 @@ public class MissionTests : IDisposable
         Assert.Equal(1, Profile.MissionStates["MI_R"].repeatTimes);
     }
 
+    // Job: a donation mission. It doesn't complete by counting; its call to action takes the
+    // money from the wallet (or nothing when the wallet is short) and completes it; the claim pays
+    // its money reward raised by the chosen staff's skill bonus.
+    [Fact]
+    public void DonationMissionCompletesThroughItsCallToActionAndPaysMoneyWithStaffBonus()
+    {
+        var slot = new GameObject("Slot").AddComponent<SlotManager>();
+        slot.init();
+        MissionDataEntriesData donation = Mission("MI_D", ObjectiveFamily.Donation, "SoftCurrency", 50);
+        donation.Hasaward = true;
+        donation.Missionrewardtype = new[] { "SoftCurrency" };
+        donation.Missionrewardamount = new[] { "100" };
+        _data.MissionDataMap["MI_D"] = donation;
+        _missions.startMissionData();
+        _missions.checkNewMissionsActivation(false);
+        ProfileActiveMissionData active = Assert.Single(_missions.InListMissions);
+        Assert.Equal(CallToActionType.Donation, MissionManager.getCallToActionType(donation.OBJECTIVEFAMILY, donation.Objectiveid));
+
+        int wallet = slot.getCurrencyAmount(CurrencyTypes.SoftCurrency);
+        Assert.True(wallet >= 50);
+        Assert.False(_missions.checkMissionsCompletion(false));
+        Assert.False(_missions.donationCallToAction("SoftCurrency", wallet + 1));
+        Assert.Equal(wallet, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+
+        _missions.TriggerCallToActionMethod(CallToActionType.Donation, false, donation.Objectiveid, donation);
+        Assert.Equal(wallet - 50, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+        Assert.Equal(MissionStates.CompletedWaitPrize, _missions.MissionStatus["MI_D"].missionState);
+
+        active.totalStaffSkillBonusFactor = 0.5f;
+        _missions.giveListMissionReward(active, null);
+        Assert.Equal(wallet - 50 + 150, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+        Assert.True(_missions.MissionHasBeenKilled("MI_D"));
+    }
+
     // Rule: Local objectives count the change since the mission was taken, Global the value itself;
     // Down counts a drop. Donation missions never complete by counting.
     [Fact]
     public void ObjectiveAmountTypesAndDirectionsCountAsConfigured()
     {
         bool save = false;
+        Profile.AddRushUpgrade();
         int initial = MissionManager.getDataValue(ObjectiveFamily.RushUpgrades, null);
         int progress = 0;
         Profile.AddRushUpgrade();
@@ -199,8 +236,8 @@ public class MissionTests : IDisposable
 
         int none = 0;
         int globalProgress = 0;
-        Assert.True(_missions.checkCompletition("G", ObjectiveFamily.RushUpgrades, null, ObjectiveAmountType.Global, ObjectiveAmountDirection.Up, 3, ref none, ref globalProgress, ref save));
-        Assert.False(_missions.checkCompletition("G", ObjectiveFamily.RushUpgrades, null, ObjectiveAmountType.Global, ObjectiveAmountDirection.Down, 2, ref none, ref globalProgress, ref save));
+        Assert.True(_missions.checkCompletition("G", ObjectiveFamily.RushUpgrades, null, ObjectiveAmountType.Global, ObjectiveAmountDirection.Up, 4, ref none, ref globalProgress, ref save));
+        Assert.False(_missions.checkCompletition("G", ObjectiveFamily.RushUpgrades, null, ObjectiveAmountType.Global, ObjectiveAmountDirection.Down, 3, ref none, ref globalProgress, ref save));
         Assert.True(_missions.checkCompletition("G", ObjectiveFamily.PlayerLevel, null, ObjectiveAmountType.Global, ObjectiveAmountDirection.Down, 1, ref none, ref globalProgress, ref save));
 
         int donation = 0;
@@ -331,6 +368,27 @@ public class MissionTests : IDisposable
         Assert.True(_passive.hasEmptyDepartment(_data.PassiveMissionDataMap["PM2"]));
     }
 
+    // Rule: a passive mission waiting on a main mission is listed as soon as that mission is done.
+    [Fact]
+    public void PassiveMissionWaitsForTheMainMissionItNeeds()
+    {
+        _data.ConditionsDataMap["C_P"] = new ConditionDataEntriesData { Entryid = "C_P", Missionidssucceed = new[] { "MI_A" } };
+        _data.MissionDataMap["MI_A"] = Mission("MI_A", ObjectiveFamily.RushUpgrades, null, 1);
+        PassiveMissionEntriesData passive = Passive("PM1", 10f, 5);
+        passive.Conditionid = "C_P";
+        _data.PassiveMissionDataMap["PM1"] = passive;
+        _missions.startMissionData();
+        _passive.startPassiveMissionData();
+        _missions.checkNewMissionsActivation(false);
+        _passive.checkForActivation();
+        Assert.Equal(PassiveMissionStates.Dormant, _passive.PassiveMissionStatus["PM1"].passiveMissionState);
+
+        Profile.AddRushUpgrade();
+        _missions.checkMissionsCompletion(false);
+        Assert.Equal(PassiveMissionStates.InList, _passive.PassiveMissionStatus["PM1"].passiveMissionState);
+        Assert.True(_passive.isMissionActive("PM1"));
+    }
+
     // Job: a screen's tutorial opens the first time the screen loads, not again, and not while
     // tutorials are off; the help button shows it again.
     [Fact]
@@ -351,6 +409,23 @@ public class MissionTests : IDisposable
 
         Assert.False(tutorials.DisplayTutorial(TutorialId.Store));
         Assert.True(tutorials.DisplayTutorial(TutorialId.Surgery));
+    }
+
+    // Rule (surgery tool helpers): a helper shown during a surgery counts as used only once the
+    // surgery ends; an abandoned surgery shows it again.
+    [Fact]
+    public void ToolHelpersCountAsUsedOnlyWhenTheSurgeryEnds()
+    {
+        _missions.RegisterToolUsage(2);
+        _missions.RegisterDragToolUsage(1);
+        Assert.False(Profile.IsToolAlreadyUsed(2, OperationTypes.Stitch));
+        Assert.False(Profile.IsDragToolAlreadyUsed(1, OperationTypes.BoneFix));
+
+        _missions.SetCurrentMissionsDragToolsUsage();
+        _missions.SetCurrentMissionsToolsUsage();
+        Assert.True(Profile.IsToolAlreadyUsed(2, OperationTypes.Stitch));
+        Assert.True(Profile.IsDragToolAlreadyUsed(1, OperationTypes.BoneFix));
+        Assert.False(Profile.IsToolAlreadyUsed(3, OperationTypes.Stitch));
     }
 
     // Rule: reward strings: training cards pay their configured points, staff and episode pieces

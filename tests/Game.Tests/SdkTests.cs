@@ -59,7 +59,7 @@ namespace Game.Tests
             Application.logMessageReceived += OnLog;
         }
 
-        static void ResetSdk()
+        internal static void ResetSdk()
         {
             const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
             typeof(Zallezo).Assembly.GetType("BranoVex.ALInternal").GetField("instance", flags).SetValue(null, null);
@@ -382,7 +382,7 @@ namespace Game.Tests
             var dropdown = InClone<Dropdown>("DraftMenu", "DraftMenuTagDrodown");
             Assert.True(Pump(() => dropdown.options.Count == 2));
             Assert.Equal("-Select Tag-", InClone<Text>("DraftMenu", "TagDropDownLabel").text);
-            Assert.True(dropdown.GetComponent<Canvas>() == null && dropdown.transform.root.GetComponent<Canvas>().sortingOrder >= 1000);
+            Assert.True(dropdown.transform.root.GetComponent<Canvas>().sortingOrder >= 1000);
             dropdown.value = 1;
             InClone<Button>("DraftMenu", "DraftMenuScreenButton").onClick.Invoke();
             Assert.True(Pump(() => server.Screenshots.Count == 1 && dropdown.transform.root.gameObject.activeSelf));

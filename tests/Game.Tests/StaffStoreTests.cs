@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -15,11 +16,13 @@ public class StaffStoreTests : IDisposable
 
     readonly string _temp = Path.Combine(Path.GetTempPath(), "StaffStoreTests-" + Guid.NewGuid().ToString("N"));
 
+    static string RepoRoot([CallerFilePath] string file = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
+
     public StaffStoreTests()
     {
         EngineLoop.Reset();
         Directory.CreateDirectory(_temp);
-        EngineLoop.SetFolders(null, _temp, Path.Combine(EngineLoop.RepoRoot, "002_MissionEvent", "Resources"));
+        EngineLoop.SetFolders(null, _temp, Path.Combine(RepoRoot(), "002_MissionEvent", "Resources"));
         UsedStaffManager._usedStaffManager = null;
         var managers = new GameObject("Managers");
         _data = managers.AddComponent<DataManager>();
@@ -113,7 +116,6 @@ public class StaffStoreTests : IDisposable
     public void EnergyClockMovedBackRestartsTheCycleAndSpendingNeverGoesBelowZero()
     {
         var staff = new ProfileStaffData(1, NurseType, 0, 0, 0);
-        SetNow(_start);
         staff.updateEnergy(-4);
 
         Assert.False(staff.checkForEnergyRegenerationUpdate(_start.AddHours(-2), 60, 1));
@@ -327,5 +329,93 @@ public class StaffStoreTests : IDisposable
         EngineLoop.Step();
         Assert.False(consumables.IsInsuranceEffectActive());
         Assert.Equal(0, profiles.LocalProfileData.GetConsumableDescriptor(ConsumableType.Insurance).Amount());
+    }
+
+    // Job: research a node. Starting spends its resources and currency and runs its boost; when the
+    // boost runs out the node waits for its prize; the claim completes it, records the topic path
+    // in the saved profile and opens the next node. Unmet costs start nothing.
+    [Fact]
+    public void ResearchNodeRunsItsBoostThenIsClaimedAndOpensTheNextNode()
+    {
+        new GameObject("SDK").AddComponent<SelriNex.Unity.Spil>();
+        var slot = new GameObject("Slot").AddComponent<SlotManager>();
+        slot.init();
+        var profiles = new GameObject("Profile").AddComponent<ProfileManager>();
+        profiles.LocalProfileData.PlayerRankAndLevel = new PlayerRankView.PlayerRankAndLevel { Level = 1, Rank = 1 };
+        new GameObject("Consumables").AddComponent<ConsumableManager>();
+        new GameObject("Analytics").AddComponent<AnalyticsManager>();
+        var boosts = new GameObject("Boosts").AddComponent<GameBoostsManager>();
+        var topics = new GameObject("Topics").AddComponent<ResearchTopicManager>();
+        var nodes = new GameObject("Nodes").AddComponent<ResearchNodeManager>();
+        var levels = new GameObject("Levels").AddComponent<ResearchTreeLevelManager>();
+
+        _data.GeneralDataMap[GeneralDataEntriesId.EnableTreeLevelUp] = new GeneralDataData { Stringvalue = "False" };
+        _data.GeneralDataMap[GeneralDataEntriesId.EnableResearchReplayability] = new GeneralDataData { Stringvalue = "False" };
+        foreach (int level in new[] { 1, ResearchTreeLevelManager.StatCapLevelToken })
+        {
+            float cap = level == 1 ? 0f : 100000f;
+            _data.TreeLevelScaleDataMap[level] = new TreeLevelScaleDataEntriesData
+            {
+                Treelevel = level, Staffenergy = cap, Currencycost = cap, Reputationreward = cap,
+                Staffskilllevel = new[] { cap, cap, cap }, Resourceamountrequired = new[] { cap, cap, cap },
+                Gameboostpercent = new[] { cap, cap, cap }, Gameboosttime = new[] { cap, cap, cap },
+            };
+        }
+        _data.BoostsDataMap["Boost_R"] = new GameBoostsDataEntriesData { Entryid = "Boost_R", Name = "Boost_R", Desc = "", GAMEBOOSTTYPE = GameBoostType.PatientsGenerator, Timespan = 60, Effectmultiplier = 1.5f };
+        _data.ResearchTopicDataMap["T1"] = new ResearchTopicDataEntriesData
+        {
+            Entryid = "T1", Rootnodeid = "N1", Endnodeids = new[] { "N2" }, Departmenttypeunlock = new string[0],
+            Departmentlevelunlock = new int[0], Rewardtypes = new[] { "HardCurrency" }, Rewardamounts = new[] { "10" },
+        };
+        foreach (string id in new[] { "N1", "N2" })
+        {
+            _data.ResearchNodesDataMap[id] = new ResearchNodesDataEntriesData
+            {
+                Entryid = id, Topicid = "T1", Boostid = "Boost_R", Currencycost = 50, Resourceamountrequired = new[] { 1, 0, 0 },
+                Nodedependencyid = id == "N1" ? new string[0] : new[] { "N1" }, Nodebranchconfiguration = new[] { "Right" },
+                Staff = new string[0], Staffenergyrequired = new int[0], Staffskillrequired = new string[0], Staffskilllevelrequired = new int[0],
+            };
+        }
+
+        boosts.startBoostsData();
+        topics.StartResearchData();
+        nodes.StartResearchData();
+        levels.StartResearchData();
+        nodes.OnPostInitialization();
+        topics.OnPostInitialization();
+        Assert.Equal(ResearchNodeStates.InList, nodes.ResearchNodeStatus["N1"].researchNodeState);
+        Assert.Equal(ResearchNodeStates.Dormant, nodes.ResearchNodeStatus["N2"].researchNodeState);
+
+        // What the detail screen creates for a topic and node first opened in this session.
+        profiles.LocalProfileData.saveResearchTopicProfileData("T1", new ProfileResearchTopicData("T1"));
+        var running = new ProfileResearchNodeData(nodes.ResearchNodeStatus["N1"]);
+        profiles.LocalProfileData.saveResearchNodeProfileData("N1", running);
+
+        string bloodbag = SlotManager.researchItemId(ResearchResourceType.Bloodbag);
+        int softCurrency = slot.getCurrencyAmount(CurrencyTypes.SoftCurrency);
+        Assert.False(nodes.StartResearchNode(running));
+        Assert.Equal(softCurrency, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+        Assert.Equal(ResearchNodeStates.InList, nodes.ResearchNodeStatus["N1"].researchNodeState);
+
+        slot.changeInventory(bloodbag, 1, PlayerDataUpdateReasons.Collection, Constants.SLOT_STORE);
+        Assert.True(nodes.StartResearchNode(running) && boosts.StartGameBoost("Boost_R", 1));
+        Assert.Equal(softCurrency - 50, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+        Assert.Equal(0, slot.getItemAmount(bloodbag));
+        Assert.Equal(ResearchNodeStates.Processing, running.nodeState);
+        Assert.False(nodes.ClaimResearchNode(running));
+
+        SetNow(_start.AddMinutes(30));
+        EngineLoop.Run(30);
+        Assert.Equal(ResearchNodeStates.Processing, running.nodeState);
+        SetNow(_start.AddMinutes(61));
+        EngineLoop.Run(30);
+        Assert.Equal(ResearchNodeStates.CompletedWaitPrize, running.nodeState);
+
+        Assert.True(nodes.ClaimResearchNode(running));
+        Assert.Equal(ResearchNodeStates.Completed, running.nodeState);
+        Assert.Equal(new[] { "N1" }, profiles.LocalProfileData.ListResearchTopics["T1"].currentCompletedPath);
+        nodes.UpdateTreeByTopicId("T1");
+        Assert.Equal(ResearchNodeStates.InList, nodes.ResearchNodeStatus["N2"].researchNodeState);
+        Assert.Empty(EngineLoop.Errors);
     }
 }

@@ -40,12 +40,12 @@ namespace MissionEvent
 
       this._eventProgressController.Initialize();
 
+      this.CheckNotificationIcon();
+
       if (Singleton<MissionEventManager>.Instance.IsAnyEventActive) {
         bool isInEventWorld = Singleton<MissionEventManager>.Instance.IsInEventWorld;
 
         var eventData = Singleton<MissionEventManager>.Instance.CurrentEvent;
-
-        this.CheckNotificationIcon();
 
         if (!isInEventWorld) {
           if (!eventData.SeenTodayEventStartPopUp){

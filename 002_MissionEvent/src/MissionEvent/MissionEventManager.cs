@@ -50,6 +50,11 @@ namespace MissionEvent
                 _eventsSchedule.Add(schedule.Id, eventStatus);
             }
 
+            // An event that ended while the game was closed still pays its pending milestones on
+            // the end screen, so its rewards are read from the profile here.
+            if (PreviousEvent != null)
+                PreviousEvent.rewardsManager.Initialize(PreviousEvent.status, PreviousEvent.playerProgress);
+
             // When Initialize is called again, the old timer is stopped so that two timers never
             // run at once.
             if (eventTimerCoroutine != null)
