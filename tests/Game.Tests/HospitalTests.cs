@@ -104,7 +104,8 @@ public class HospitalTests : IDisposable
         return hospital;
     }
 
-    DepartmentObjectLogic AddRoom<TRoom>(Hospital hospital, int gridIndex, DepartmentType type, DepartmentLogicType logicType, int staffId)
+    DepartmentObjectLogic AddRoom<TRoom>(Hospital hospital, int gridIndex, DepartmentType type, DepartmentLogicType logicType, int staffId,
+        bool underConstruction = false)
         where TRoom : RoomBehaviourBase
     {
         var go = new GameObject(type.ToString());
@@ -136,6 +137,7 @@ public class HospitalTests : IDisposable
             DEPARTMENTLOGICTYPE = logicType,
             Logicentryid = type.ToString(),
             Staffenergyconsumption = new[] { 0f },
+            Buildingdelay = new[] { 20f },
         };
         int roomNumber = DepartmentGridLogic.GetRoomNumberFromGrid(gridIndex);
         var profile = new ProfileDepartmentData(0, roomNumber, type);
@@ -159,10 +161,16 @@ public class HospitalTests : IDisposable
         Set(department, "_profileDepartmentData", profile);
         Set(department, "_currentLevel", 1);
         Set(department, "_state", DepartmentState.EfficiencyIdle);
+        Set(department, "_departmentRoomObj", new GameObject("RoomMesh"));
+        if (underConstruction)
+            profile.ConstructionStartTime = _time.CurrentTime.ToFileTimeUtc();
 
         room.Init(department, data, 100f, 1, ui);
-        // Staff in the room: efficiency is worked out and the room starts working, as a room's Init does.
-        department.UpdateStaffEfficiency();
+        if (underConstruction)
+            department.SetOnConstructionState();
+        else
+            // Staff in the room: efficiency is worked out and the room starts working, as a room's Init does.
+            department.UpdateStaffEfficiency();
         return department;
     }
 
@@ -512,6 +520,36 @@ public class HospitalTests : IDisposable
         events.ResetEventProgress("EV1");
         Assert.False(_profiles.LocalProfileData.ProfileMissionEventData.ContainsKey("EV1"));
         Assert.Equal(0, slot.getCurrencyAmount(CurrencyTypes.EventCurrency));
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    // Job: build a department. A ward under construction is not part of the flow; when its build
+    // time has run out it is finished and its beds join the flow.
+    [Fact]
+    public void WardUnderConstructionJoinsTheFlowWhenItsBuildTimeRunsOut()
+    {
+        AddLogicData();
+        new GameObject("SDK").AddComponent<SelriNex.Unity.Spil>();
+        _data.gameObject.AddComponent<AnalyticsManager>();
+        _data.gameObject.AddComponent<HighlightManager>();
+        _data.gameObject.AddComponent<GodBoxManager>();
+        AddAudio();
+        Hospital hospital = BuildHospital();
+        DepartmentObjectLogic ward = AddRoom<CashLimiterRoom>(hospital, 2, DepartmentType.WARD, DepartmentLogicType.CashLimiter, 3, true);
+        Singleton<HospitalSimulationManager>.Instance.startSimulation();
+        Assert.Equal(DepartmentState.OnConstruction, ward.State);
+        Assert.Equal(0, hospital.Flow.TotalBedsAmount);
+        Assert.False(hospital.Flow.AddNewOccupiedBedToFlow());
+
+        RunSeconds(10);
+        Assert.Equal(DepartmentState.OnConstruction, ward.State);
+
+        RunSeconds(12);
+        Assert.NotEqual(DepartmentState.OnConstruction, ward.State);
+        Assert.Equal(-1, ward.ProfileDepartmentData.ConstructionStartTime);
+        Assert.Equal(1, hospital.Flow.TotalBedsAmount);
+        Assert.True(hospital.Flow.AddNewOccupiedBedToFlow());
+        Assert.Equal(0, hospital.Flow.BedsUnoccupied);
         Assert.Empty(EngineLoop.Errors);
     }
 }

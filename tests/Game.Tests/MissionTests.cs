@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 [Collection("Engine")]
 public class MissionTests : IDisposable
@@ -426,6 +428,90 @@ public class MissionTests : IDisposable
         Assert.True(Profile.IsToolAlreadyUsed(2, OperationTypes.Stitch));
         Assert.True(Profile.IsDragToolAlreadyUsed(1, OperationTypes.BoneFix));
         Assert.False(Profile.IsToolAlreadyUsed(3, OperationTypes.Stitch));
+    }
+
+    static void SetField(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+    }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go.AddComponent<T>();
+    }
+
+    // Job: a QTE button. A tap while its circle still shrinks is a miss and costs a life; a tap in
+    // the window after it is a hit; letting the window run out is a miss.
+    [Fact]
+    public void QteButtonHitsOnlyInsideItsClickWindow()
+    {
+        // The loading screen is up, so the sound effects the QTE asks for are skipped.
+        var boot = new GameObject("Boot");
+        boot.SetActive(false);
+        var init = boot.AddComponent<InitializationManager>();
+        SetField(init, "_loadingScreenLogic", new GameObject("Loading").AddComponent<LoadingScreenLogic>());
+        typeof(Singleton<InitializationManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, init);
+        new GameObject("Audio").AddComponent<AudioManager>();
+        _data.QteConfigMap["QteCircleReductionTimeEasy"] = 1f;
+        _data.QteConfigMap["QteCircleClickTimeEasy"] = 0.5f;
+
+        var hud = new GameObject("QteHud");
+        hud.SetActive(false);
+        var qteHud = hud.AddComponent<OperationQteHudLogic>();
+        var life = Child<LifeLabelLogic>(hud, "Life");
+        SetField(life, "_textLabel", Child<Text>(hud, "LifeText"));
+        var feedback = Child<FeedbackLogic>(hud, "Feedback");
+        SetField(feedback, "goodObj", Child<Animator>(hud, "Good"));
+        SetField(feedback, "badObj", new GameObject("Bad"));
+        SetField(feedback, "badTextureObj", new GameObject("BadTexture"));
+        SetField(qteHud, "_lifeLabelLogic", life);
+        SetField(qteHud, "_lifeAnimator", Child<Animator>(hud, "LifeAnimator"));
+        SetField(qteHud, "_feedbackLogic", feedback);
+        hud.SetActive(true);
+        life.forceCurrentLife(3);
+
+        var surgery = new GameObject("Surgery").AddComponent<SurgeryController>();
+        SetField(surgery, "_qteHudLogic", qteHud);
+        SetField(surgery, "_hudLogic", surgery.gameObject.AddComponent<OperationHudLogic>());
+
+        var buttonObject = new GameObject("Button");
+        var button = buttonObject.AddComponent<QteButton>();
+        button.myAnimator = buttonObject.AddComponent<Animator>();
+        button.ClickColliderObject = new GameObject("Collider");
+        button.perfectCircle = new GameObject("Perfect");
+        button.circle = Child<RectTransform>(buttonObject, "Circle");
+        button.innerCircle = Child<RectTransform>(buttonObject, "Inner");
+        button.glow = Child<RectTransform>(buttonObject, "Glow");
+        button.circleImage = button.circle.gameObject.AddComponent<Image>();
+        button.innerCircleImage = button.innerCircle.gameObject.AddComponent<Image>();
+
+        var block = new GameObject("Block").AddComponent<QteBlock>();
+        SetField(block, "_surgeryController", surgery);
+        block.qteParts = new[] { new QteBlock.QtePart { qte = button, timePerDifficulty = new[] { 2f, 2f, 2f }, endQteAnimator = new Animator[0],
+            endQteAnimationName = new string[0], endCorrectMessage = "NONE", endFailedMessage = "NONE" } };
+        block.endAnimators = new Animator[0];
+        block.endAnimationNames = new string[0];
+        block.endMessage = "NONE";
+        button.init(block, 0);
+
+        button.startQte(0);
+        button.internalUpdate(0.5f);
+        button.onClickButton();
+        Assert.Equal(2, life.getRemainingLife());
+        Assert.Equal(1, life.getErrors());
+
+        button.startQte(0);
+        button.internalUpdate(1f);
+        button.onClickButton();
+        Assert.Equal(2, life.getRemainingLife());
+
+        button.startQte(0);
+        button.internalUpdate(1f);
+        button.internalUpdate(0.6f);
+        Assert.Equal(1, life.getRemainingLife());
+        Assert.Equal(2, life.getErrors());
     }
 
     // Rule: reward strings: training cards pay their configured points, staff and episode pieces
