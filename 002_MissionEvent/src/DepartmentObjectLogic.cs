@@ -759,6 +759,7 @@ public class DepartmentObjectLogic : MonoBehaviour
 		else
 		{
 			ownedRooms = Singleton<ProfileManager>.Instance.LocalProfileData.GetOwnedRoomAmount( _departmentType, 0 );
+			_container.GridLogic.SceneController.SetTargetRoomIndexAsFinished( _container.GridIndex );
 
 			//for analytics calculatations..
 			_container.GridLogic.CompleteHospitalExpansionConstructionFloor( _container.HospitalFloorContainer );

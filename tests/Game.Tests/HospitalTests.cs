@@ -552,4 +552,82 @@ public class HospitalTests : IDisposable
         Assert.Equal(0, hospital.Flow.BedsUnoccupied);
         Assert.Empty(EngineLoop.Errors);
     }
+
+    // Job: expand a floor. Building the new floor takes a construction slot; when its build time
+    // runs out the floor is completed and the slot is free for the next construction.
+    [Fact]
+    public void ExpansionFloorFinishedByItsTimerFreesItsConstructionSlot()
+    {
+        new GameObject("SDK").AddComponent<SelriNex.Unity.Spil>();
+        _data.gameObject.AddComponent<AnalyticsManager>();
+        _data.gameObject.AddComponent<HighlightManager>();
+        _data.gameObject.AddComponent<GodBoxManager>();
+        AddAudio();
+        _profiles.LocalProfileData.HospitalExtraFloors = new Dictionary<int, ProfileExpansionFloorData> { { 0, new ProfileExpansionFloorData { ownedExtraFloors = 1 } } };
+        Hospital hospital = BuildHospital();
+        DepartmentObjectLogic floor = AddRoom<ExpansionFloorRoom>(hospital, 0, DepartmentType.EXPANSION_FLOOR, DepartmentLogicType.ExpansionFloor, 9, true);
+        var floorContainer = new GameObject("Floor").AddComponent<HospitalFloor>();
+        floorContainer.Departments.Add(floor.Container);
+        floor.Container.HospitalFloorContainer = floorContainer;
+        hospital.Controller.SetTargetRoomIndexOnConstruction(floor.Container.GridIndex);
+        Assert.True(hospital.Controller.HasDepartmentInConstruction());
+        Assert.True(hospital.Controller.IsConstructionAvailable());
+
+        RunSeconds(22);
+        Assert.Equal(1, _profiles.LocalProfileData.HospitalExtraFloors[0].completedExtraFloors);
+        Assert.False(hospital.Controller.HasDepartmentInConstruction());
+        Assert.True(hospital.Controller.IsConstructionAvailable());
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    // Job: play an event mission. A mission taken from the event's list completes when its goal is
+    // met, is claimed for its reward, and its event reputation raises the event score.
+    [Fact]
+    public void EventMissionTakenCompletesAndItsClaimRaisesTheEventScore()
+    {
+        SlotManager slot = AddEventData();
+        _profiles.LocalProfileData.MissionStates["MI010"].missionState = MissionStates.Killed;
+        _data.EventMissionDataMap["EV1"] = new Dictionary<string, EventMissionDataEntriesData>
+        {
+            {
+                "EM_1", new EventMissionDataEntriesData
+                {
+                    Eventid = "EV1", Departmentid = "ED_1", Orderid = 1, Entryid = "EM_1",
+                    OBJECTIVEFAMILY = ObjectiveFamily.PatientsDischarged, OBJECTIVEAMOUNTTYPE = ObjectiveAmountType.Local,
+                    OBJECTIVEAMOUNTDIRECTION = ObjectiveAmountDirection.Up, Objectiveamount = 2,
+                    Missionrewardtype = new[] { "SoftCurrency", "EventReputation" }, Missionrewardamount = new[] { "100", "120" },
+                    Staff = new string[0], Staffenergyrequired = new int[0],
+                }
+            },
+        };
+        SetNow(_start.AddHours(1).AddSeconds(5));
+        var events = _data.gameObject.AddComponent<MissionEvent.MissionEventManager>();
+        events.Initialize();
+        RunSeconds(2);
+        var missions = _data.gameObject.AddComponent<MissionEvent.MissionEventMissionManager>();
+        missions.Initialize();
+        MissionEvent.MissionStatus mission = missions.MissionStatus["EM_1"];
+        Assert.Equal(MissionStates.Dormant, mission.missionState);
+
+        _profiles.LocalProfileData.AddDischargedPatient();
+        Assert.True(missions.AddOneMissionToAvailable(mission));
+        Assert.Equal(MissionStates.InList, mission.missionState);
+        // The goal counts from the moment the mission is taken: 2 more discharged patients.
+        _profiles.LocalProfileData.AddDischargedPatient();
+        Assert.False(missions.checkMissionsCompletion());
+        _profiles.LocalProfileData.AddDischargedPatient();
+        Assert.True(missions.checkMissionsCompletion());
+        Assert.Equal(MissionStates.CompletedWaitPrize, mission.missionState);
+
+        int wallet = slot.getCurrencyAmount(CurrencyTypes.SoftCurrency);
+        missions.giveListMissionReward(missions.InListMissions[0]);
+        Assert.Equal(MissionStates.Killed, mission.missionState);
+        Assert.Empty(missions.InListMissions);
+        Assert.Equal(wallet + 100, slot.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+        Assert.Equal(MissionStates.Killed, _profiles.LocalProfileData.ProfileMissionEventData["EV1"].EventMissionStates["EM_1"].missionState);
+
+        Assert.Equal(120, events.AddEventScore(mission));
+        Assert.True(events.CurrentEvent.rewardsManager.HasPendingRewards);
+        Assert.Empty(EngineLoop.Errors);
+    }
 }
