@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -19,46 +20,22 @@ public class HospitalFlowManager : MonoBehaviour
 
     public int CurrentPatientsAmount
     {
-        get
-        {
-            int amount = 0;
-            foreach (RoomBehaviourBase room in RoomsInFlow(DepartmentLogicType.PatientGenerator))
-                amount += room.GetCurrentResourceGenerated();
-            return amount;
-        }
+        get { return RoomsInFlow(DepartmentLogicType.PatientGenerator).Sum(room => room.GetCurrentResourceGenerated()); }
     }
 
     public int TotalPatientsAmount
     {
-        get
-        {
-            int amount = 0;
-            foreach (RoomBehaviourBase room in RoomsInFlow(DepartmentLogicType.PatientGenerator))
-                amount += room.GetTotalResourceCapacity();
-            return amount;
-        }
+        get { return RoomsInFlow(DepartmentLogicType.PatientGenerator).Sum(room => room.GetTotalResourceCapacity()); }
     }
 
     public int OccupiedBedsAmount
     {
-        get
-        {
-            int amount = 0;
-            foreach (RoomBehaviourBase room in RoomsInFlow(DepartmentLogicType.CashLimiter))
-                amount += ((CashLimiterRoom)room).GetPatientsInTreatment();
-            return amount;
-        }
+        get { return RoomsInFlow(DepartmentLogicType.CashLimiter).Sum(room => ((CashLimiterRoom)room).GetPatientsInTreatment()); }
     }
 
     public int TotalBedsAmount
     {
-        get
-        {
-            int amount = 0;
-            foreach (RoomBehaviourBase room in RoomsInFlow(DepartmentLogicType.CashLimiter))
-                amount += ((CashLimiterRoom)room).GetCapacity();
-            return amount;
-        }
+        get { return RoomsInFlow(DepartmentLogicType.CashLimiter).Sum(room => ((CashLimiterRoom)room).GetCapacity()); }
     }
 
     public int BedsUnoccupied
