@@ -34,7 +34,7 @@ namespace Start
             {
                 Boot.Result result = boot.Run(Boot.DefaultMaxFrames);
                 Console.WriteLine(result.Message);
-                return result.HospitalViewAsked ? 0 : 1;
+                return result.HospitalViewOnScreen ? 0 : 1;
             }
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the AssetBundles manager library: each configuration asset is a JSON file on the asset server,
-// <base url><bundle>/<Asset>.json, loaded through the engine's WWW into the ScriptableObject class named after the asset.
+// <base url><bundle>/<Asset>.json, loaded through the engine's WWW into the ScriptableObject class named after the asset;
+// any other asset is an image, <bundle>/<Asset>.png, loaded as a texture; a prefab is the object that start/ or a test registers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,8 +37,12 @@ namespace AssetBundles
         static readonly HashSet<string> bundles = new HashSet<string>();
         static readonly List<AssetBundleLoadAssetOperation> running = new List<AssetBundleLoadAssetOperation>();
         static AbDownloadingState state = AbDownloadingState.None;
+        // Prefabs are not written: start/ and tests build the object a bundle's prefab would hold and register it under its bundle and name.
+        static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 
-        static AssetBundleManager() { EngineLoop.OnReset += () => { baseUrl = null; bundles.Clear(); running.Clear(); state = AbDownloadingState.None; }; }
+        static AssetBundleManager() { EngineLoop.OnReset += () => { baseUrl = null; bundles.Clear(); running.Clear(); registered.Clear(); state = AbDownloadingState.None; }; }
+
+        public static void RegisterObject(string assetBundleName, string assetName, Object obj) => registered[assetBundleName + "/" + assetName] = obj;
 
         public static string BaseDownloadingURL => baseUrl;
 
@@ -72,12 +77,16 @@ namespace AssetBundles
         // Null when the bundle is not in the manifest, as the library answers for an unknown bundle.
         public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, Type type, bool loadImmediately)
         {
+            if (registered.TryGetValue(assetBundleName + "/" + assetName, out var obj))
+                return new AssetBundleLoadAssetOperation(obj);
             if (baseUrl == null || !bundles.Contains(assetBundleName))
             {
                 Debug.LogError("[AssetBundleManager] No bundle named " + assetBundleName);
                 return null;
             }
-            var op = new AssetBundleLoadAssetOperation(baseUrl + assetBundleName + "/" + assetName + ".json", assetName, type,
+            // A configuration asset is the JSON of its class; any other asset of a bundle is an image.
+            string file = AssetBundleLoadAssetOperation.AssetClass(assetName) != null ? assetName + ".json" : assetName + ".png";
+            var op = new AssetBundleLoadAssetOperation(baseUrl + assetBundleName + "/" + file, assetName, type,
                 () => loadImmediately ? state != AbDownloadingState.None : state == AbDownloadingState.StartAllAssets || state == AbDownloadingState.Finish);
             running.Add(op);
             return op;
@@ -140,6 +149,11 @@ namespace AssetBundles
         Object asset;
         bool finished;
 
+        internal AssetBundleLoadAssetOperation(Object registeredAsset)
+        {
+            asset = registeredAsset; finished = true;
+        }
+
         internal AssetBundleLoadAssetOperation(string url, string assetName, Type type, Func<bool> mayStart)
         {
             this.url = url; this.assetName = assetName; this.type = type; this.mayStart = mayStart;
@@ -157,16 +171,20 @@ namespace AssetBundles
             finished = true;
             if (!string.IsNullOrEmpty(request.error))
                 Debug.LogError("[AssetBundleManager] " + assetName + " cannot be downloaded from " + url + ": " + request.error);
+            else if (url.EndsWith(".png"))
+                asset = Resources.LoadTexture(request.bytes, assetName);
             else
                 asset = Build(request.text);
             return true;
         }
 
+        internal static Type AssetClass(string assetName) => AppDomain.CurrentDomain.GetAssemblies()
+            .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+            .FirstOrDefault(t => t.Name == assetName && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract);
+
         Object Build(string json)
         {
-            Type assetType = AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .FirstOrDefault(t => t.Name == assetName && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract);
+            Type assetType = AssetClass(assetName);
             if (assetType == null || !type.IsAssignableFrom(assetType))
             {
                 Debug.LogError("[AssetBundleManager] No asset class named " + assetName);

@@ -40,6 +40,8 @@ namespace StringServerStandIn
         public Dictionary<string, Dictionary<string, string>> Missing { get; } = new Dictionary<string, Dictionary<string, string>>();
         // When not 0, every request is answered with this status and no body.
         public int FailWithStatus { get; set; }
+        // When true, every request is taken and never answered, as by a server that hangs.
+        public bool HoldRequestsOpen { get; set; }
 
         public StringServer(string appId, string apiSecret, string stringsJson)
         {
@@ -83,6 +85,7 @@ namespace StringServerStandIn
         void Handle(HttpListenerContext context)
         {
             var request = context.Request;
+            if (HoldRequestsOpen) return;
             if (FailWithStatus != 0) { Answer(context, FailWithStatus, null, null); return; }
             if (request.Headers["Authorization"] != "Bearer " + apiSecret) { Answer(context, 401, null, null); return; }
             string prefix = "/apps/" + appId + "/";

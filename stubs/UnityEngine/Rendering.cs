@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.IO.Compression;
 
 namespace UnityEngine
@@ -85,6 +86,16 @@ namespace UnityEngine
         }
 
         public byte[] EncodeToPNG() => Png.Encode(w, h, HasAlpha, pixels);
+
+        // Reads a PNG file (8-bit grey, RGB or RGBA, not interlaced) into this texture, resized to it.
+        public bool LoadImage(byte[] data)
+        {
+            var image = Png.Decode(data, out int width, out int height);
+            if (image == null) return false;
+            w = width; h = height; format = TextureFormat.RGBA32;
+            pixels = image;
+            return true;
+        }
     }
 
     static class Png
@@ -116,6 +127,61 @@ namespace UnityEngine
             Array.Copy(data, 0, buf, 4, data.Length);
             s.Write(buf, 0, buf.Length);
             BE(s, Crc(buf, 0, buf.Length));
+        }
+
+        static int BE(byte[] d, int i) => d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3];
+
+        // Null for a file this reader does not take.
+        public static Color[] Decode(byte[] data, out int w, out int h)
+        {
+            w = h = 0;
+            if (data == null || data.Length < 8 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return null;
+            int channels = 0;
+            var idat = new MemoryStream();
+            for (int i = 8; i + 8 <= data.Length;)
+            {
+                int len = BE(data, i);
+                string type = Encoding.ASCII.GetString(data, i + 4, 4);
+                if (type == "IHDR")
+                {
+                    w = BE(data, i + 8); h = BE(data, i + 12);
+                    int colour = data[i + 17];
+                    channels = data[i + 16] != 8 || data[i + 20] != 0 ? 0 : colour == 0 ? 1 : colour == 2 ? 3 : colour == 4 ? 2 : colour == 6 ? 4 : 0;
+                    if (channels == 0) return null;
+                }
+                else if (type == "IDAT") idat.Write(data, i + 8, len);
+                i += 12 + len;
+            }
+            if (channels == 0) return null;
+            idat.Position = 0;
+            var raw = new MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(idat, System.IO.Compression.CompressionMode.Decompress)) z.CopyTo(raw);
+            byte[] bytes = raw.ToArray();
+            int stride = w * channels;
+            var prev = new byte[stride];
+            var pixels = new Color[w * h];
+            for (int y = 0; y < h; y++)
+            {
+                int filter = bytes[y * (stride + 1)];
+                var row = new byte[stride];
+                Array.Copy(bytes, y * (stride + 1) + 1, row, 0, stride);
+                for (int x = 0; x < stride; x++)
+                {
+                    int a = x >= channels ? row[x - channels] : 0, b = prev[x], c = x >= channels ? prev[x - channels] : 0;
+                    int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
+                    int add = filter == 1 ? a : filter == 2 ? b : filter == 3 ? (a + b) / 2 : filter == 4 ? (pa <= pb && pa <= pc ? a : pb <= pc ? b : c) : 0;
+                    row[x] = (byte)(row[x] + add);
+                }
+                for (int x = 0; x < w; x++)
+                {
+                    int o = x * channels;
+                    byte r = row[o], g = channels >= 3 ? row[o + 1] : r, bl = channels >= 3 ? row[o + 2] : r;
+                    byte al = channels == 4 ? row[o + 3] : channels == 2 ? row[o + 1] : (byte)255;
+                    pixels[(h - 1 - y) * w + x] = new Color32(r, g, bl, al);
+                }
+                prev = row;
+            }
+            return pixels;
         }
 
         // Rows go top first; the texture keeps its bottom row first.

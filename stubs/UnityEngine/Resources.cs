@@ -1,4 +1,4 @@
-// Stand-in for the engine's Resources and TextAsset: text assets read from a folder (default 002_MissionEvent/Resources); prefabs are not written and load as null unless start/ or a test registers the object it built.
+// Stand-in for the engine's Resources and TextAsset: text assets and PNG images (as textures) read from a folder (default 002_MissionEvent/Resources); prefabs are not written and load as null unless start/ or a test registers the object it built.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,7 +32,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt" };
+        static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt", ".png" };
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
         static string folder;
         // Prefabs are not written: start/ and tests build the object a prefab would hold and register it under its path.
@@ -59,8 +59,18 @@ namespace UnityEngine
         static Object LoadFile(string file)
         {
             if (!loaded.TryGetValue(file, out var asset) || asset == null)
-                loaded[file] = asset = new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
+                loaded[file] = asset = file.EndsWith(".png", StringComparison.OrdinalIgnoreCase)
+                    ? LoadTexture(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file))
+                    : new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
             return asset;
+        }
+
+        // An image file is a texture with its pixels.
+        internal static Texture2D LoadTexture(byte[] bytes, string name)
+        {
+            var texture = new Texture2D(1, 1) { name = name };
+            texture.LoadImage(bytes);
+            return texture;
         }
 
         public static Object Load(string path) => Load(path, typeof(Object));

@@ -39,13 +39,16 @@ public class BootTests : IDisposable
     }
 
     [Fact]
-    public void Boot_FirstRun_LoadsData_CreatesProfile_AndAsksForHospitalViewAfterIntroVideo()
+    public void Boot_FirstRun_LoadsData_CreatesProfile_AndOpensTheHospitalViewAfterIntroVideo_WithTheFirstAmbulance()
     {
         using (var boot = new Boot(RepoRoot(), _temp))
         {
             Boot.Result result = boot.Run(Boot.DefaultMaxFrames);
 
-            Assert.True(result.HospitalViewAsked, result.Message);
+            Assert.True(result.HospitalViewOnScreen, result.Message);
+            ProfileDepartmentData ambulance = ProfileManager.Instance.GetDepartmentData(0, 101);
+            Assert.Equal(DepartmentType.AMBULANCE_DEPT, ambulance.Type);
+            Assert.Equal("Paramedic_01", ProfileManager.Instance.LocalProfileData.StaffOwned.Single(s => s.StaffID == ambulance.StaffData.Single()).StaffTypeID);
             Assert.True(InitializationManager.Instance.IsInitializationReady);
             Assert.True(DataManager.Instance.IsDataReady);
             Assert.True(DataManager.Instance.RoomsTypeDataMap.ContainsKey(DepartmentType.AMBULANCE_DEPT));
@@ -54,6 +57,26 @@ public class BootTests : IDisposable
             Assert.Equal(new object[] { SceneController.c_singletonSceneName, "IntroVideo", Boot.HospitalSceneName },
                 SceneManager.LoadRequests.Where(r => !(r is string name) || !name.Contains("PopUp")).ToArray());
             Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    [Fact]
+    public void Boot_SecondRun_LoadsTheSavedHospital_WithTheAmbulanceInItsRoom()
+    {
+        using (var boot = new Boot(RepoRoot(), _temp))
+        {
+            Assert.True(boot.Run(Boot.DefaultMaxFrames).HospitalViewOnScreen);
+        }
+        EngineLoop.Reset();
+        using (var boot = new Boot(RepoRoot(), _temp))
+        {
+            Boot.Result result = boot.Run(Boot.DefaultMaxFrames);
+
+            Assert.True(result.HospitalViewOnScreen, result.Message);
+            DepartmentContainerLogic firstRoom = boot.HospitalView.GridLogic.DepartmentContainerList[DepartmentGridLogic.GetGridFromRoomNumber(101)];
+            Assert.Equal(DepartmentType.AMBULANCE_DEPT, firstRoom.GetCurrentRoomType());
+            Assert.Equal(DepartmentType.COVERED, boot.HospitalView.GridLogic.DepartmentContainerList[0].GetCurrentRoomType());
+            Assert.DoesNotContain(SceneManager.LoadRequests, r => "IntroVideo".Equals(r));
         }
     }
 

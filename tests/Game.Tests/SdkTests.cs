@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -103,6 +104,18 @@ namespace Game.Tests
                 Thread.Sleep(2);
             }
             return done();
+        }
+
+        // The SDK's requests go through Zallezo.ExecuteUnityWWWRequest with the given timeout instead of the SDK's own.
+        static void ShortenRequestTimeout(int ms)
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+            Type http = typeof(Zallezo).Assembly.GetType("BranoVex.HttpRequestDelegate");
+            var args = http.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+            var send = Expression.Call(typeof(Zallezo).GetMethod("ExecuteUnityWWWRequest", flags), args[0], args[1], args[2], args[3], Expression.Constant(ms), args[5]);
+            object core = typeof(Zallezo).Assembly.GetType("BranoVex.ALInternal").GetField("instance", flags).GetValue(null);
+            object config = core.GetType().GetField("config", flags).GetValue(core);
+            config.GetType().GetMethod("SetDelegate").MakeGenericMethod(http).Invoke(config, new object[] { Expression.Lambda(http, send, args).Compile() });
         }
 
         static GameObject Label(string id, string text, Transform parent = null, bool mesh = false)
@@ -236,6 +249,16 @@ namespace Game.Tests
             Assert.False(failed.Value);
             Assert.False(Zallezo.LastUpdateHadNewStrings);
             Assert.True(Zallezo.WasUpdatedOnce);
+            Assert.Equal("Fälle kommen in", Zallezo.GetString(CasesKey, "x"));
+
+            // a server that takes the request and never answers: the request times out and is reported as failed
+            server.FailWithStatus = 0;
+            server.HoldRequestsOpen = true;
+            ShortenRequestTimeout(200);
+            bool? timedOut = null;
+            Zallezo.Update(ok => timedOut = ok);
+            Assert.True(Pump(() => timedOut.HasValue, 5000));
+            Assert.False(timedOut.Value);
             Assert.Equal("Fälle kommen in", Zallezo.GetString(CasesKey, "x"));
 
             // the next start keeps the updated store instead of the shipped strings

@@ -1365,12 +1365,11 @@ namespace BranoVex.Unity
 
             while (!updateRequest.isDone)
             {
-                // On timeout the coroutine ends without ever invoking cb. A caller waiting on the
-                // callback gets no failure notice for a timed-out request.
                 if (time.ElapsedMilliseconds > timeoutForRequest)
                 {
                     time.Stop();
                     updateRequest.Dispose();
+                    cb(null, null);
                     yield break;
                 }
                 // float.MinValue is negative, so the wait completes on the next frame. The effect
