@@ -81,6 +81,21 @@ namespace Start
                     && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element) && !element.IsAbstract && !typeof(Renderer).IsAssignableFrom(element));
                 // Missing art: a blank image for each entry that the code indexes.
                 bool art = element == typeof(Sprite);
+                // A row of the scene's buttons, one for each kind that the button's type names (but the closing MAX).
+                FieldInfo kind = owner == null || element.Assembly == EngineAssembly || !typeof(Component).IsAssignableFrom(element) ? null
+                    : element.GetField("buttonType", BindingFlags.Instance | BindingFlags.Public);
+                if (kind != null)
+                {
+                    Array kinds = Enum.GetValues(kind.FieldType);
+                    Array buttons = Array.CreateInstance(element, kinds.Length - 1);
+                    for (int i = 0; i < buttons.Length; i++)
+                    {
+                        Component button = MakeNew(element, kinds.GetValue(i).ToString(), owner, sceneRoot, depth);
+                        kind.SetValue(button, kinds.GetValue(i));
+                        buttons.SetValue(button, i);
+                    }
+                    return type.IsArray ? buttons : Activator.CreateInstance(type, buttons);
+                }
                 Array items = Array.CreateInstance(element, slots || art ? SlotCount : 0);
                 for (int i = 0; art && i < items.Length; i++)
                 {
@@ -131,6 +146,12 @@ namespace Start
                     return existing;
                 }
             }
+            return MakeNew(type, name, owner, sceneRoot, depth);
+        }
+
+        static Component MakeNew(Type type, string name, GameObject owner, GameObject sceneRoot, int depth)
+        {
+            bool own = type.Assembly != EngineAssembly;
             GameObject holder = NewChild(name, owner);
             Component component = type == typeof(Transform) ? holder.transform
                 : holder.GetComponent(type) ?? holder.AddComponent(type);
