@@ -21,6 +21,8 @@ namespace Start
 
         static GameObject prefabHolder;
 
+        static SceneFiller() => EngineLoop.OnReset += () => prefabHolder = null;
+
         /// <summary>
         /// What the prefab that a field names holds, by field name (without its leading underscore), where the
         /// code takes a component from the copy it makes.
@@ -125,6 +127,10 @@ namespace Start
             {
                 return owner == null || type.IsAbstract || depth > MaxDepth ? null : MakeComponent(type, name, owner, sceneRoot, depth);
             }
+            if (type == typeof(AnimationClip))
+            {
+                return new AnimationClip { name = name };
+            }
             if (!typeof(UnityEngine.Object).IsAssignableFrom(type) && type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type)
                 && !typeof(IDictionary).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null && depth <= MaxDepth)
             {
@@ -153,6 +159,11 @@ namespace Start
         {
             bool own = type.Assembly != EngineAssembly;
             GameObject holder = NewChild(name, owner);
+            if (type.Namespace == "UnityEngine.UI")
+            {
+                // A UI element is laid out.
+                holder.AddComponent<RectTransform>();
+            }
             Component component = type == typeof(Transform) ? holder.transform
                 : holder.GetComponent(type) ?? holder.AddComponent(type);
             if (component is Renderer renderer)

@@ -299,7 +299,7 @@ public class DepartmentObjectLogic : MonoBehaviour
 				_floorUiConfig.roomUiStatusGroup.SetActive ( false );
 				_floorUiConfig.roomUiCycleGroup.SetActive( false );	
 				_floorUiConfig.UpdateStaticValues();
-				var btn = _uiConfig.roomUiActiveGroup.GetComponentInChildren<SingleTouchButton>();
+				var btn = _uiConfig.roomUiActiveGroup.GetComponentInChildren<SingleTouchButton>(true);
 				btn.onClick.AddListener(()=>{
 					(_roomBehaviour as ExpansionFloorRoom).ShowFloorPrerequisitesScene();
 				});

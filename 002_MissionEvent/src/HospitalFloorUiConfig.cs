@@ -62,7 +62,7 @@ public class HospitalFloorUiConfig : DepartmentUiConfig
 	public void UpdateStaticValues()
 	{
 		_buildFloorText.text = ScriptLocalization.Get(_c_buildFloorTitleKey);
-		_buildButton = roomUiActiveGroup.GetComponentInChildren<SingleTouchButton>();
+		_buildButton = roomUiActiveGroup.GetComponentInChildren<SingleTouchButton>(true);
 
 		// store build button internal child gameobjects
 		_internalBuildButtonObjects = new GameObject[_buildButton.transform.childCount];

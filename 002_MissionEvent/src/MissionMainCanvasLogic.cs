@@ -660,10 +660,7 @@ public class MissionMainCanvasLogic : MonoBehaviour
             _missionDescriptionLogic.removeDescription();
             _missionModel.sceneController.HudLogic.updateReadyToClaimIcons();
 
-			// When end narratives exist, the list is not rebuilt here. The reward callback passes
-			// the mission to DisplayEndNarrative instead.
-			if (missionStatus.missionEndNarratives == null)
-				updateListAfterReward(listIdx);
+			updateListAfterReward(listIdx);
 			_ignoreDescriptionButton = false;
             yield break;
         }

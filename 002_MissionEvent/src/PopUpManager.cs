@@ -101,9 +101,13 @@ public class PopUpManager : Singleton<PopUpManager>
         }
     }
 
+    /// <summary>
+    /// Closes only the pop-up on screen: while the current one is still loading there is nothing
+    /// to close, so a second close from the pop-up just closed leaves the queued one open.
+    /// </summary>
     public void CloseCurrentPopUp()
     {
-        if (_currentModel == null)
+        if (_currentModel == null || _currentPopUpController == null)
         {
             return;
         }

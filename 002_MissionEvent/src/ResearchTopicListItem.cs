@@ -99,9 +99,8 @@ public class ResearchTopicListItem : MonoBehaviour
             Show(false);
         }
 
-        // This runs even when the data is null, so _researchLiveData must be set from an earlier
-        // call or the check throws.
-        if (!Singleton<ResearchTopicManager>.Instance.AreTreesReplayable && _researchLiveData.HasBeenReset)
+        // An empty slot has no topic to check.
+        if (researchTopicData != null && !Singleton<ResearchTopicManager>.Instance.AreTreesReplayable && _researchLiveData.HasBeenReset)
         {
             button.interactable = false;
         }

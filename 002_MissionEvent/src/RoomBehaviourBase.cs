@@ -58,7 +58,6 @@ public class RoomBehaviourBase : MonoBehaviour
         _cycleStartTime = DateTime.MinValue;
         // MinValue means no remaining time is known yet.
         _cycleLeftTime = TimeSpan.MinValue;
-        _currentTime = DateTime.MinValue;
     }
 
     protected void InitializeCycle(DateTime startTime)

@@ -184,8 +184,12 @@ public class StoreScrollViewLogic : MonoBehaviour
                 break;
                 case StoreTabsType.Currencies:
 
-                    // One element per offer: the soft currency offers, then the IAP offers.
-                    foreach(string offerKey in Singleton<DataManager>.Instance.StoreOfferCurrencyEntriesDataMap.Keys.Concat(Singleton<DataManager>.Instance.StoreOfferCurrencyIAPEntriesDataMap.Keys)) {
+                    // The ads offer the view holds gets the view, for its reward effect.
+                    GetComponentInChildren<StoreAdsOfferLogic>().Init(tabsType, null, this);
+
+                    // One element per offer: the soft currency offers, then the IAP offers the
+                    // profile can still buy.
+                    foreach(string offerKey in Singleton<DataManager>.Instance.StoreOfferCurrencyEntriesDataMap.Keys.Concat(Singleton<DataManager>.Instance.StoreOfferCurrencyIAPEntriesDataMap.Where(iap => Singleton<ProfileManager>.Instance.LocalProfileData.canOfferIapProduct(iap.Value)).Select(iap => iap.Key))) {
                         GameObject storeOfferGameObject = Instantiate(_offerElementObject, _offersParentObject);
                         StoreOfferLogic storeOfferLogic = storeOfferGameObject.GetComponent<StoreOfferLogic>();
                         _offerElementsList.Add(storeOfferLogic);
@@ -524,9 +528,9 @@ public class StoreScrollViewLogic : MonoBehaviour
                     Int32 currentBoxProgress = Singleton<ProfileManager>.Instance.LocalProfileData.GetGachaBoxCurrentProgression(gachaBoxData.Gachaboxid);
                     Crashlytics.SetKeyValue("currentBoxProgress", currentBoxProgress.ToString());
                     Crashlytics.SetKeyValue("gachaBoxData.Gachaentrydataarray.Length", gachaBoxData.Gachaentrydataarray != null ? gachaBoxData.Gachaentrydataarray.Length.ToString() : "null");
-                    // The progression value indexes the entry array directly. The keys above
-                    // record the array length, so an out-of-range value shows up in crash reports.
-                    string gachaEntryName = gachaBoxData.Gachaentrydataarray[currentBoxProgress];
+                    // The progression value indexes the entry array; a repeatable box bought again
+                    // from the open card stays on its last entry.
+                    string gachaEntryName = gachaBoxData.Gachaentrydataarray[gachaBoxData.REPEATEABLEGACHABOX == RepeateableGachaBox.YES ? Math.Min(currentBoxProgress, gachaBoxData.Gachaentrydataarray.Length - 1) : currentBoxProgress];
 
                     GachaInstancesData gachaEntry;
                     if (Singleton<DataManager>.Instance.GachaInstancesData.TryGetValue(gachaEntryName, out gachaEntry))

@@ -74,6 +74,7 @@ public class SurgeryMenuLogic : MonoBehaviour
 		model.reputation = 0;
 		model.isGrindingSurgery = true;
 		SceneTransitionManager.Instance.menuBeforeOperation = MenuBeforeOperationEnum.Surgeries;
+		ToggleMenu(false);
 
 		StartCoroutine(SceneTransitionManager.Instance.LoadSceneAsync(SceneIndexEnum.OperationScene, model));
 

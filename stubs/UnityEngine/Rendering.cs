@@ -253,6 +253,8 @@ namespace UnityEngine
             set { submeshes = new List<int[]> { (int[])(value ?? new int[0]).Clone() }; RecalculateBounds(); }
         }
         public int[] GetTriangles(int submesh) => (int[])submeshes[submesh].Clone();
+        // The triangles of one submesh, below subMeshCount.
+        public void SetTriangles(int[] triangles, int submesh) { submeshes[submesh] = (int[])(triangles ?? new int[0]).Clone(); RecalculateBounds(); }
 
         public void Clear()
         {

@@ -139,7 +139,7 @@ namespace MissionEvent
       else if (eventData == null || !eventData.status.IsActive){
         this._notificationIcon.SetActive(false);
 
-        if (eventData != null && !eventData.status.IsActive && !eventData.SeenEventEndDialog){
+        if (eventData != null && !eventData.status.IsActive && Singleton<ProfileManager>.Instance.LocalProfileData.ProfileMissionEventData.ContainsKey(eventData.status.Id) && !eventData.SeenEventEndDialog){
           // Input stays off while the end pop-up is shown; the flag is set first so it appears
           // only once per event.
           Singleton<InputManager>.Instance.DeactivateInput(true);

@@ -103,6 +103,7 @@ namespace MissionEvent
                 if (EventRewards[i].Score <= playerProgress.Score && IsNewReward(EventRewards[i].Id))
                 {
                     _earnedRewardsButPendingForClaim.Add(EventRewards[i].Id);
+                    EventRewards[i].state = EventRewardState.NotClaimed;
                     // Milestones are reported 1-based: the lowest-score reward is milestone 1.
                     Singleton<AnalyticsManager>.Instance.MilestoneAchieved(_eventStatus.Id, i + 1);
                     OnMilestoneReached(EventRewards[i]);

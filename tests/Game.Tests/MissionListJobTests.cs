@@ -1,0 +1,474 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Start;
+using static Start.Boot;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The mission list's jobs from the booted game: opened from the hospital view's top bar and driven
+// through the list's own buttons, its narrative, episode, video and pop-up scenes.
+public class MissionListJobTests : BootedGame
+{
+    Boot BootToHospital() => BootToHospital(MissionScenes.Register);
+
+    // The start run twice, as a player comes back: the first run ends in the hospital view that adds
+    // the first-time ambulance to the new profile, the second loads that profile with the ambulance
+    // at work in its room.
+    Boot BootAgainToHospital()
+    {
+        using (BootToHospital())
+        {
+        }
+        Game.Tests.SdkTests.ResetSdk();
+        return BootToHospital();
+    }
+
+    static int Soft => SlotManager.Instance.getCurrencyAmount(CurrencyTypes.SoftCurrency);
+    static int Hard => SlotManager.Instance.getCurrencyAmount(CurrencyTypes.HardCurrency);
+    static MissionStates State(string id) => MissionManager.Instance.MissionStatus[id].missionState;
+
+    // Job: the list opens on the season tab; claiming the first mission ends episode 1, and the
+    // donation missions of episodes 2 and 3 are donated and claimed from the list; leaving Season 1
+    // queues the season end pop-up, which shows when the list closes.
+    [Fact]
+    public void SeasonEpisodesMoveOnThroughTheListAndTheSeasonEndPopUpShows()
+    {
+        using (Boot boot = BootToHospital())
+        {
+            MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
+            Assert.True(MissionScenes.Initialized(list.MissionController));
+            Assert.Equal(1, ProfileManager.Instance.LocalProfileData.CurrentMissionContainerEpisode);
+
+            int soft = Soft;
+            MissionScenes.Start(list, "Mission_001");
+            Assert.Equal(soft + 100, Soft);
+            Assert.Equal(MissionStates.Killed, State("Mission_001"));
+            Assert.Equal(2, ProfileManager.Instance.LocalProfileData.CurrentMissionContainerEpisode);
+
+            int hard = Hard;
+            MissionScenes.Start(list, "Mission_003");
+            Assert.Equal(soft + 50, Soft);
+            Assert.Equal(MissionStates.CompletedWaitPrize, State("Mission_003"));
+            MissionScenes.Start(list, "Mission_003");
+            Assert.Equal(hard + 3, Hard);
+            Assert.Equal(3, ProfileManager.Instance.LocalProfileData.CurrentMissionContainerEpisode);
+
+            int reputation = ProfileManager.Instance.GetReputation();
+            MissionScenes.Start(list, "Mission_004");
+            MissionScenes.Start(list, "Mission_004");
+            Assert.Equal(soft, Soft);
+            Assert.Equal(reputation + 10, ProfileManager.Instance.GetReputation());
+            Assert.Equal(4, ProfileManager.Instance.LocalProfileData.CurrentMissionContainerEpisode);
+            Assert.Equal("Season_2", MissionManager.Instance.CurrentSeasonData.Entryid);
+            Assert.Equal(MissionStates.InList, State("Mission_005"));
+
+            list.MissionController.OnBackTransition();
+            Assert.True(EngineLoop.RunUntil(() => PopUpManager.Instance.CurrentPopUpController is MissionSeasonEndController, 30 * 5), "no season end pop-up");
+            EngineLoop.Run(10);
+            Assert.Equal("Season 1 completed!", MissionScenes.Field<Text>(PopUpManager.Instance.CurrentPopUpController, "_titleText").text);
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    // Job: the episode piece mission's start narrative opens from the list and its call to action
+    // closes it; once the ambulance has run a cycle the claim pays the episode piece, the end
+    // narrative shows, and its call to action queues the episode reward pop-up.
+    [Fact]
+    public void NarrativesFrameTheEpisodePieceMissionAndItsClaimUnlocksTheEpisode()
+    {
+        using (Boot boot = BootAgainToHospital())
+        {
+            MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
+            MissionScenes.Start(list, "Mission_006");
+            NarrativeUiLogic narrative = MissionScenes.Current<NarrativeUiLogic>();
+            Assert.Equal("Paramedic", MissionScenes.Field<Text>(narrative, "_characterNameText").text);
+            Assert.Equal("Our ambulance is ready to roll.", MissionScenes.Field<Text>(narrative, "_dialogLabelText").text);
+            Assert.NotNull(MissionScenes.Field<Image>(MissionScenes.Current<NarrativeObjectLogic>(), "_leftCharImage").sprite);
+            MissionScenes.Read(narrative);
+            Assert.Null(MissionScenes.Current<MissionNarrrativeSceneController>());
+            Assert.Same(list.MissionController, SceneTransitionManager.Instance.GetLastSceneControllerOnScreen());
+            Assert.Equal(MissionStates.InList, State("Mission_006"));
+
+            Assert.True(EngineLoop.RunUntil(() => State("Mission_006") == MissionStates.CompletedWaitPrize, 30 * 40), "the ambulance ran no cycle");
+            EngineLoop.Run(30);
+            MissionScenes.Start(list, "Mission_006");
+            Assert.Equal(MissionStates.Killed, State("Mission_006"));
+            Assert.Equal(1, ProfileManager.Instance.LocalProfileData.getMovieEpisodeTotalPiecesCollected("Episode_01"));
+            Assert.True(ProfileManager.Instance.LocalProfileData.isMovieEpisodeUnlockedWithPieces("Episode_01"));
+
+            narrative = MissionScenes.Current<NarrativeUiLogic>();
+            Assert.Equal("Well done! Here is a piece of our story.", MissionScenes.Field<Text>(narrative, "_dialogLabelText").text);
+            MissionScenes.Read(narrative);
+            Assert.Null(MissionScenes.Current<MissionNarrrativeSceneController>());
+            Assert.IsType<EpisodeRewardPopUpController>(PopUpManager.Instance.CurrentPopUpController);
+            Assert.DoesNotContain("Mission_006", UnityEngine.Object.FindObjectsOfType<MissionEntryButtonLogic>().Where(e => e.gameObject.activeInHierarchy).Select(e => e.MissionId));
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    // Job: the episode the piece unlocked is picked in the episode collection (the top bar's
+    // EPISODECOLLECTION) and its video plays to its end from the video host, back to the hospital.
+    [Fact]
+    public void UnlockedEpisodePlaysFromTheEpisodeCollection()
+    {
+        using (Boot boot = BootAgainToHospital())
+        using (var videoHost = new AssetServerStandIn.AssetServer(Path.Combine(RepoRoot(), "002_MissionEvent", "StreamingAssets")))
+        {
+            WWW.HostOverrides[MissionScenes.VideoHost] = videoHost.HostAndPort;
+            try
+            {
+                MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
+                MissionScenes.ClaimEpisodePiece(list);
+                PopUpManager.Instance.CurrentPopUpController.OnDeclineButton();
+                MissionScenes.Close(list);
+
+                boot.HospitalView.HudLogic.OnButtonClick(HospitalTopBarButtons.EPISODECOLLECTION);
+                Assert.True(EngineLoop.RunUntil(() => MissionScenes.Current<EpisodeCollectionSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "no episode collection");
+                EpisodeInfoCard card = MissionScenes.Current<EpisodeCollectionSceneController>().GetComponentsInChildren<EpisodeInfoCard>().First();
+                Assert.True(MissionScenes.Field<GameObject>(card, "_episodeSelectedButton").activeSelf);
+                int loads = UnityEngine.SceneManagement.SceneManager.LoadRequests.Count;
+                card.OnEpisodeSelected();
+
+                Assert.True(EngineLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.LoadRequests.Skip(loads).Contains(Boot.HospitalSceneName), 30 * 20), "the video did not end");
+                Assert.Equal(new object[] { "VideoScene", Boot.HospitalSceneName }, UnityEngine.SceneManagement.SceneManager.LoadRequests.Skip(loads).ToArray());
+                Assert.Contains(boot.Log, line => line.Contains("Video is finished"));
+                Assert.True(ProfileManager.Instance.LocalProfileData.HasWatchedMovieEpisode("Episode_01"));
+                Assert.Empty(EngineLoop.Errors);
+            }
+            finally
+            {
+                WWW.HostOverrides.Remove(MissionScenes.VideoHost);
+            }
+        }
+    }
+
+    // Job: a mission that needs a nurse can't start until the nurse another mission brought is
+    // picked for its slot from the hospital's staff tray; the start spends her energy and the
+    // donation, and the claim pays the reward.
+    [Fact]
+    public void StaffMissionStartsOnlyWithAPickedNurseAndSpendsHerEnergy()
+    {
+        using (Boot boot = BootToHospital())
+        {
+            MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
+            MissionScenes.Start(list, "Mission_001");
+            MissionScenes.Start(list, "Mission_003");
+            MissionScenes.Start(list, "Mission_003");
+            ProfileStaffData nurse = ProfileManager.Instance.LocalProfileData.StaffOwned.Single(s => s.StaffTypeID == "Nurse_01");
+
+            MissionDescriptionLogic panel = list.MissionDescriptionLogic;
+            MissionEntryButtonLogic entry = MissionScenes.Select(list, "Mission_007");
+            Assert.False(panel.button.interactable);
+            MissionRequirementsController requirements = MissionScenes.Field<MissionRequirementsController>(entry, "_requirementsGroup");
+            Assert.True(MissionScenes.Field<GameObject>(requirements, "_staffRequirementFailed").activeSelf);
+
+            panel.missionStaffController.GetStaffSlotIndex(0).onClickSlot();
+            EngineLoop.Run(10);
+            StaffSlotController card = boot.HospitalView.StaffTrayManager.GetComponentsInChildren<StaffSlotController>(true).Single(c => c.CurrentStaffData == nurse);
+            card.onClickSlot();
+            Assert.True(panel.button.interactable);
+            Assert.True(MissionScenes.Field<GameObject>(requirements, "_staffRequirementSuccess").activeSelf);
+            Assert.Equal("50", panel.missionRewards[0].rewardText.text);
+
+            int soft = Soft;
+            float energy = nurse.EnergyCurrentFloat;
+            panel.onButtonClick();
+            EngineLoop.Run(30 * 2);
+            Assert.Equal(energy - 10, nurse.EnergyCurrentFloat);
+            Assert.Equal(soft - 20, Soft);
+            Assert.Equal(MissionStates.CompletedWaitPrize, State("Mission_007"));
+            MissionScenes.Start(list, "Mission_007");
+            Assert.Equal(soft - 20 + 50, Soft);
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    // Job: once the first mission is done the task tab lists an operation and a management task;
+    // the management task completes when a nurse joins (the reward of a season mission) and its
+    // claim pays from the task tab.
+    [Fact]
+    public void TaskTabListsSecondaryMissionsAndOneIsCompletedAndClaimed()
+    {
+        using (Boot boot = BootToHospital())
+        {
+            MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
+            MissionScenes.Start(list, "Mission_001");
+            MissionScenes.Close(list);
+            list = MissionScenes.OpenList(boot);
+            Assert.Equal(new[] { "Secondary_Mgmt_01", "Secondary_Op_01" }, SecondaryMissionManager.Instance.InListMissions.Select(m => m.id).OrderBy(id => id));
+
+            MissionScenes.Start(list, "Mission_003");
+            MissionScenes.Start(list, "Mission_003");
+            ProfileActiveSecondaryMissionData task = SecondaryMissionManager.Instance.InListMissions.Single(m => m.id == "Secondary_Mgmt_01");
+            Assert.True(EngineLoop.RunUntil(() => task.missionState == MissionStates.CompletedWaitPrize, 30 * 10), "the task did not complete");
+
+            MissionScenes.ShowTaskTab(list);
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<SecondaryMissionEntryButtonLogic>().Count(e => e.gameObject.activeInHierarchy));
+            int soft = Soft;
+            SecondaryMissionEntryButtonLogic entry = UnityEngine.Object.FindObjectsOfType<SecondaryMissionEntryButtonLogic>().Single(e => e.gameObject.activeInHierarchy && e.MissionId == "Secondary_Mgmt_01");
+            entry.OnClick();
+            Assert.True(list.MissionDescriptionLogic.button.interactable);
+            list.MissionDescriptionLogic.onButtonClick();
+            EngineLoop.Run(30 * 3);
+            Assert.Equal(soft + 30, Soft);
+            Assert.Equal(new[] { "Secondary_Op_01" }, SecondaryMissionManager.Instance.InListMissions.Select(m => m.id));
+            Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<SecondaryMissionEntryButtonLogic>().Count(e => e.gameObject.activeInHierarchy));
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+}
+
+/// <summary>
+/// The mission list's scenes as the scenes hold them, built when the game loads them: the mission
+/// list with its entry pools and description panel, the narrative scene and its backgrounds, the
+/// episode collection and its cards, the video scene and the episode reward and season end pop-ups.
+/// </summary>
+static class MissionScenes
+{
+    const int MainPool = 10;
+    const int TaskPool = 4;
+
+    public static void Register(Boot boot)
+    {
+        boot.SceneBuilders["MissionMainScene"] = BuildMissionList;
+        boot.SceneBuilders["MissionNarrativeScene"] = BuildNarrativeScene;
+        boot.SceneBuilders["EpisodeCollectionScene"] = BuildEpisodeCollection;
+        boot.SceneBuilders["VideoScene"] = BuildVideoScene;
+        boot.SceneBuilders["EpisodeRewardPopUp"] = () => BuildPopUp<EpisodeRewardPopUpController>("EpisodeRewardPopUp");
+        boot.SceneBuilders["SeasonEndsPopUp"] = () => BuildPopUp<MissionSeasonEndController>("SeasonEndsPopUp");
+        RegisterNarrativeBackground("Narrative/NarrativeHallwayObj");
+        RegisterNarrativeBackground("Narrative/NarrativeWardObj");
+        RegisterEpisodeCard();
+    }
+
+    /// <summary>
+    /// The top bar's MISSIONS button, then frames until the list is initialized and its first
+    /// selection made.
+    /// </summary>
+    public static MissionMainCanvasLogic OpenList(Boot boot)
+    {
+        boot.HospitalView.HudLogic.OnButtonClick(HospitalTopBarButtons.MISSIONS);
+        Assert.True(EngineLoop.RunUntil(() => Current<MissionMainSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "the mission list did not open");
+        EngineLoop.Run(30);
+        return Current<MissionMainSceneController>().UILogic;
+    }
+
+    public static bool Initialized(SceneController controller) => Field<bool>(controller, "_isInitialized");
+
+    /// <summary>
+    /// Selects the mission's entry (closing the panel first, so the entry selects afresh), then
+    /// presses the panel's button: its call to action, or its claim once done; frames run until the
+    /// click's work and the reward animation are over.
+    /// </summary>
+    public static void Start(MissionMainCanvasLogic list, string missionId)
+    {
+        MissionDescriptionLogic panel = list.MissionDescriptionLogic;
+        Select(list, missionId);
+        Assert.True(panel.button.interactable, missionId + " can't be started");
+        panel.onButtonClick();
+        EngineLoop.Run(30 * 3);
+    }
+
+    public static T Field<T>(object target, string name)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (field != null) return (T)field.GetValue(target);
+        }
+        throw new MissingFieldException(target.GetType().Name, name);
+    }
+
+    /// <summary>
+    /// Reads a narrative to its end: Next while lines are left (each once its text has run), then the
+    /// call to action; frames run until the narrative's end flow is over.
+    /// </summary>
+    public static void Read(NarrativeUiLogic narrative)
+    {
+        GameObject next = Field<GameObject>(narrative, "_nextDialogButton");
+        GameObject callToAction = Field<GameObject>(narrative, "_callToActionButton");
+        for (int line = 0; next.activeSelf && line < 10; line++)
+        {
+            EngineLoop.Run(40);
+            narrative.OnNextNarrativeButton();
+        }
+        Assert.True(callToAction.activeSelf, "the narrative shows no call to action");
+        EngineLoop.Run(40);
+        narrative.OnCallToActionButton();
+        EngineLoop.Run(30);
+    }
+
+    // The host the video scene streams episodes from.
+    public const string VideoHost = "static.hospital-game.example";
+
+    /// <summary>
+    /// The episode piece mission from the list: its start narrative read, the ambulance's next
+    /// cycle waited for, the claim and the end narrative read, which queues the reward pop-up.
+    /// </summary>
+    public static void ClaimEpisodePiece(MissionMainCanvasLogic list)
+    {
+        Start(list, "Mission_006");
+        Read(Current<NarrativeUiLogic>());
+        Assert.True(EngineLoop.RunUntil(() => MissionManager.Instance.MissionStatus["Mission_006"].missionState == MissionStates.CompletedWaitPrize, 30 * 40), "the ambulance ran no cycle");
+        EngineLoop.Run(30);
+        Start(list, "Mission_006");
+        Read(Current<NarrativeUiLogic>());
+    }
+
+    public static MissionEntryButtonLogic Select(MissionMainCanvasLogic list, string missionId)
+    {
+        list.MissionDescriptionLogic.onCloseClick();
+        MissionEntryButtonLogic entry = UnityEngine.Object.FindObjectsOfType<MissionEntryButtonLogic>()
+            .First(e => e.gameObject.activeInHierarchy && e.MissionId == missionId);
+        entry.OnClick();
+        return entry;
+    }
+
+    // The list's back button; frames run until the list is gone.
+    public static void Close(MissionMainCanvasLogic list)
+    {
+        list.MissionController.OnBackTransition();
+        Assert.True(EngineLoop.RunUntil(() => Current<MissionMainSceneController>() == null, 30 * 2), "the list did not close");
+    }
+
+    // The tab toggles, as the toggle group switches them.
+    public static void ShowTaskTab(MissionMainCanvasLogic list)
+    {
+        Field<Toggle>(list, "_seasonToggle").isOn = false;
+        Field<Toggle>(list, "_tasksToggle").isOn = true;
+        list.onToggleTabSeason();
+        list.onToggleTabTasks();
+    }
+
+    public static T Current<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
+
+    static T Add<T>(GameObject parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
+
+    static void BuildMissionList()
+    {
+        var root = new GameObject("MissionMainScene");
+        root.SetActive(false);
+        var controller = root.AddComponent<MissionMainSceneController>();
+        var canvas = Add<MissionMainCanvasLogic>(root, "MissionMainCanvas");
+        Boot.Set(controller, "_uiLogic", canvas);
+        canvas.CallToActionImageGroup = ScriptableObject.CreateInstance<MissionCallToActionSpriteConfig>();
+        canvas.MissionBgColorsConfig = ScriptableObject.CreateInstance<MissionCanvasBgColorsConfig>();
+        Boot.Set(canvas, "_rewardsSpriteConfig", ScriptableObject.CreateInstance<MissionRewardSpriteConfig>());
+
+        var description = Add<MissionDescriptionLogic>(canvas.gameObject, "Description");
+        description.missionRewards = Enumerable.Range(0, 3).Select(i => Add<MissionRewardHelper>(description.gameObject, "Reward" + i)).ToArray();
+        description._staffBoostRewardHandler = new[] { Add<StaffBoostHUDHandler>(description.gameObject, "RewardBoost") };
+        var staff = Add<MissionStaffController>(description.gameObject, "Staff");
+        Boot.Set(staff, "_staffCardsPrefab", StaffSlotPrefab());
+        description.missionStaffController = staff;
+
+        var content = Child(canvas.gameObject, "Content");
+        Boot.Set(canvas, "_buttonLogicList", Enumerable.Range(0, MainPool).Select(i => Entry<MissionEntryButtonLogic>(content, "Mission" + i)).ToList());
+        Boot.Set(canvas, "_buttonPassiveLogicList", Enumerable.Range(0, TaskPool).Select(i => Entry<PassiveMissionEntryButtonLogic>(content, "Passive" + i)).ToList());
+        Boot.Set(canvas, "_buttonSecondaryLogicList", Enumerable.Range(0, TaskPool).Select(i => Entry<SecondaryMissionEntryButtonLogic>(content, "Secondary" + i)).ToList());
+        Boot.Set(canvas, "_buttonGrindLogicList", Enumerable.Range(0, TaskPool).Select(i => Entry<GrindMissionEntryButtonLogic>(content, "Grind" + i)).ToList());
+        FillScene(root);
+        root.SetActive(true);
+    }
+
+    static void BuildNarrativeScene()
+    {
+        var root = new GameObject("MissionNarrativeScene");
+        root.SetActive(false);
+        var controller = root.AddComponent<MissionNarrrativeSceneController>();
+        Boot.Set(controller, "_narrativeContainer", Child(root, "NarrativeContainer").transform);
+        Boot.Set(controller, "_narrativeCamera", Add<Camera>(root, "NarrativeCamera"));
+        var ui = Add<NarrativeUiLogic>(root, "NarrativeUi");
+        Boot.Set(ui, "_callToActionImageGroup", ScriptableObject.CreateInstance<MissionCallToActionSpriteConfig>());
+        Boot.Set(Add<ButtonGodBoxController>(ui.gameObject, "CallToActionGodBox"), "_missionGodBoxes", new System.Collections.Generic.List<GodBoxID> { GodBoxID.SnippetMissionButton });
+        Boot.Set(controller, "_uiLogic", ui);
+        FillScene(root);
+        root.SetActive(true);
+    }
+
+    // A narrative background: its camera pivots, animator and the character and face images of both sides.
+    static void RegisterNarrativeBackground(string path)
+    {
+        var prefab = Prefab(path.Substring(path.LastIndexOf('/') + 1));
+        SceneFiller.Fill(prefab.AddComponent<NarrativeObjectLogic>(), prefab);
+        Resources.RegisterPrefab(path, prefab);
+    }
+
+    static void BuildEpisodeCollection()
+    {
+        var root = new GameObject("EpisodeCollectionScene");
+        root.SetActive(false);
+        var controller = root.AddComponent<EpisodeCollectionSceneController>();
+        Boot.Set(controller, "_comingSoonEpisodePrefab", EpisodeCard("ComingSoonCard"));
+        FillScene(root);
+        root.SetActive(true);
+    }
+
+    // The episode card the collection and the reward pop-up show: title, lock, one cover per piece and
+    // the watch button.
+    static void RegisterEpisodeCard()
+    {
+        Resources.RegisterPrefab("Episodes/EpisodeCard", EpisodeCard("EpisodeCard"));
+    }
+
+    static GameObject EpisodeCard(string name)
+    {
+        var prefab = Prefab(name);
+        var card = prefab.AddComponent<EpisodeInfoCard>();
+        Boot.Set(card, "_piecesImgs", new[] { Add<Image>(prefab, "Piece0") });
+        SceneFiller.Fill(card, prefab);
+        return prefab;
+    }
+
+    static void BuildVideoScene()
+    {
+        var root = new GameObject("VideoScene");
+        root.SetActive(false);
+        root.AddComponent<VideoSceneController>();
+        FillScene(root);
+        root.SetActive(true);
+    }
+
+    // A pop-up scene: canvas, title, description and the accept, decline and pass buttons with their labels.
+    static void BuildPopUp<T>(string name) where T : PopUpController
+    {
+        var root = new GameObject(name);
+        root.SetActive(false);
+        var popUp = root.AddComponent<T>();
+        var buttons = new[] { Child(root, "AcceptButton"), Child(root, "DeclineButton"), Child(root, "PassButton") };
+        Boot.Set(popUp, "_buttonObjects", buttons);
+        Boot.Set(popUp, "_buttonTextLabels", buttons.Select(b => Add<Text>(b, "Label")).ToArray());
+        if (popUp is MissionSeasonEndController)
+        {
+            Boot.Set(popUp, "_loaderSeasonFinished", Add<AssetLoaderAsyncOperation>(root, "SeasonFinishedLoader"));
+            Boot.Set(popUp, "_loaderSeasonNew", Add<AssetLoaderAsyncOperation>(root, "SeasonNewLoader"));
+        }
+        FillScene(root);
+        root.SetActive(true);
+    }
+
+    // A list entry with its own requirement markers.
+    static T Entry<T>(GameObject content, string name) where T : MissionEntryButtonBase
+    {
+        T entry = Add<T>(content, name);
+        Boot.Set(entry, "_requirementsGroup", Add<MissionRequirementsController>(entry.gameObject, "Requirements"));
+        return entry;
+    }
+
+    // The staff card the mission panel's slots are made from: images by staff category and stat icons
+    // by training stat, as the card holds them.
+    static GameObject StaffSlotPrefab()
+    {
+        var prefab = Prefab("StaffSlot");
+        var slot = prefab.AddComponent<StaffSlotController>();
+        Boot.Set(slot, "_staffCategoryImageGroup", Enum.GetValues(typeof(StaffCategory)).Cast<StaffCategory>().Select(c => (Sprite)null).ToList());
+        Boot.Set(slot, "_statIcons", new Sprite[Enum.GetValues(typeof(TrainingItemTypes)).Length]);
+        var requirements = Add<StaffSlotRequirementsController>(prefab, "Requirements");
+        Boot.Set(requirements, "_statIcons", new Sprite[Enum.GetValues(typeof(TrainingItemTypes)).Length]);
+        Boot.Set(slot, "_requirements", requirements);
+        FillScene(prefab);
+        return prefab;
+    }
+}
