@@ -1,0 +1,534 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using SelriNex.Unity.Helpers.PlayerData;
+using Start;
+using static Start.Boot;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+// The hospital's jobs from the booted game: building, upgrading, rushing, cancelling, the break room,
+// a floor expansion, tutorials and the seasonal decorations, driven through the hospital view's own buttons.
+public class HospitalViewJobTests : BootedGame
+{
+    Boot _boot;
+
+    public HospitalViewJobTests()
+    {
+        OpenHospital();
+    }
+
+    // Boots as the start does, with the scenes of the hospital's jobs, until the hospital view is on screen.
+    void OpenHospital()
+    {
+        Game.Tests.SdkTests.ResetSdk();
+        _boot = BootToHospital(HospitalScenes.Register);
+    }
+
+    public override void Dispose()
+    {
+        _boot.Dispose();
+        base.Dispose();
+    }
+
+    HospitalMainViewController Hospital => _boot.HospitalView;
+    static int Soft => Singleton<SlotManager>.Instance.getCurrencyAmount(CurrencyTypes.SoftCurrency);
+    static int Hard => Singleton<SlotManager>.Instance.getCurrencyAmount(CurrencyTypes.HardCurrency);
+    static LocalProfileData Profile => Singleton<ProfileManager>.Instance.LocalProfileData;
+
+    void RunUntil(Func<bool> condition, string what, int frames = 30 * 20)
+    {
+        Assert.True(EngineLoop.RunUntil(() => condition() || EngineLoop.Errors.Count > 0, frames) && EngineLoop.Errors.Count == 0,
+            what + (EngineLoop.Errors.Count > 0 ? ": " + EngineLoop.Errors[0] : ": timed out; last log: " + string.Join(" | ", _boot.Log.Skip(Math.Max(0, _boot.Log.Count - 5)))));
+    }
+
+    // Game time passes in whole seconds per frame.
+    void RunSeconds(int seconds)
+    {
+        EngineLoop.FrameTime = 1f;
+        EngineLoop.Run(seconds);
+        EngineLoop.FrameTime = 1f / 30f;
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    static bool BackOnTheHospital() =>
+        !Singleton<SceneTransitionManager>.Instance.IsAnyAdditiveSceneActive() && Singleton<InputManager>.Instance.NativeInputIsActive;
+
+    List<DepartmentType> _offered;
+
+    // The store's Departments tab through the top bar's shop button; the offer of the type, clicked and accepted.
+    void BuyFromStore(DepartmentType type)
+    {
+        OpenStore();
+        _offered = Enum.GetValues(typeof(DepartmentType)).Cast<DepartmentType>().Where(t => HospitalScenes.Offer(t) != null).ToList();
+        StoreOfferLogic offer = HospitalScenes.Offer(type);
+        Assert.Equal(StoreOfferState.Buyable, offer.OfferState);
+        offer.OnOfferClick();
+        offer.OnAcceptOfferClick();
+        RunUntil(() => Hospital.IsInSelectionState() && BackOnTheHospital(), "the hospital asks where to build");
+    }
+
+    // The first covered tile that the selection lights up, clicked and its construction accepted.
+    DepartmentContainerLogic BuildOnFirstFreeTile()
+    {
+        DepartmentContainerLogic tile = Hospital.GridLogic.DepartmentContainerList.First(c => HospitalScenes.Get<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
+        tile.CurrentDepartment.SetRoomAsSelectedForConstruction();
+        tile.CurrentDepartment.GetComponent<DepartmentConstructionSelection>().OnAccept();
+        return tile;
+    }
+
+    // The tile shows a room of the type once the room's object is set up and active.
+    static bool Shows(DepartmentContainerLogic tile, DepartmentType type) =>
+        tile.CurrentDepartment != null && tile.CurrentDepartment.DepartmentType == type && tile.CurrentDepartment.gameObject.activeInHierarchy;
+
+    DepartmentContainerLogic Room(DepartmentType type)
+    {
+        Func<DepartmentContainerLogic> find = () => Hospital.GridLogic.DepartmentContainerList.FirstOrDefault(c => c.AssetReady && c.GetCurrentRoomType() == type);
+        RunUntil(() => find() != null, "a room of type " + type);
+        return find();
+    }
+
+    // The room tapped, then a button of the group menu that opens over it.
+    void ClickGroupMenu(DepartmentContainerLogic room, DepartmentGroupMenuButtons button)
+    {
+        if (room.IsDepartmentSelected())
+        {
+            // A tap on the selected room closes its menu; the next one opens it afresh.
+            room.CurrentDepartment.OnSelectionClick();
+        }
+        room.CurrentDepartment.OnSelectionClick();
+        DepartmentGroupMenuButtonLogic menuButton = Hospital.DepartmentGroupLogic.GetDepartmentButtonOfType(button);
+        Assert.True(menuButton != null && menuButton.gameObject.activeInHierarchy, button + " is shown in the group menu");
+        menuButton.OnButtonClick();
+        EngineLoop.Step();
+    }
+
+    T PopUp<T>() where T : PopUpController
+    {
+        RunUntil(() => Singleton<PopUpManager>.Instance.CurrentPopUpController is T, typeof(T).Name + " opens");
+        return (T)Singleton<PopUpManager>.Instance.CurrentPopUpController;
+    }
+
+    // A room bought in the store, placed on the first free tile and built.
+    DepartmentContainerLogic BuiltRoom(DepartmentType type)
+    {
+        BuyFromStore(type);
+        DepartmentContainerLogic tile = BuildOnFirstFreeTile();
+        RunUntil(() => Shows(tile, type), "the construction site replaces the covered tile");
+        RunSeconds(31);
+        Assert.NotEqual(DepartmentState.OnConstruction, tile.GetCurrentRoomState());
+        return tile;
+    }
+
+    [Fact]
+    public void Upgrade_ThenRush_PaysTheLevelUpBundleAndAHardCurrencyRush_AndRaisesTheLevel()
+    {
+        DepartmentContainerLogic exam = BuiltRoom(DepartmentType.EXAMINATION_ROOM);
+        int soft = Soft, hard = Hard;
+
+        ClickGroupMenu(exam, DepartmentGroupMenuButtons.UPGRADE);
+        PopUp<UpgradeConfirmationPopUpController>().OnAcceptButton();
+        Assert.Equal(soft - 200, Soft);
+        Assert.Equal(DepartmentState.Upgrading, exam.GetCurrentRoomState());
+        RunSeconds(10);
+        Assert.Equal(DepartmentState.Upgrading, exam.GetCurrentRoomState());
+
+        // The minute's upgrade has 50 s left: a rush of 3 hard currency an hour costs 1.
+        ClickGroupMenu(exam, DepartmentGroupMenuButtons.FINISH);
+        PopUp<RushConfirmationPopUpController>().OnAcceptButton();
+        EngineLoop.Step();
+        Assert.Equal(hard - 1, Hard);
+        Assert.Equal(2, exam.GetCurrentRoomLevel());
+        Assert.NotEqual(DepartmentState.Upgrading, exam.GetCurrentRoomState());
+        Assert.Equal(1, Profile.RushUpgrades);
+    }
+
+    [Fact]
+    public void Cancel_AConstructionOrAnUpgrade_RefundsHalfItsPriceInSoftCurrency()
+    {
+        DepartmentContainerLogic exam = BuiltRoom(DepartmentType.EXAMINATION_ROOM);
+        int soft = Soft;
+        ClickGroupMenu(exam, DepartmentGroupMenuButtons.UPGRADE);
+        PopUp<UpgradeConfirmationPopUpController>().OnAcceptButton();
+        ClickGroupMenu(exam, DepartmentGroupMenuButtons.CANCEL);
+        PopUp<SmallPopUpController>().OnAcceptButton();
+        EngineLoop.Step();
+        Assert.Equal(soft - 200 + 100, Soft);
+        Assert.Equal(1, exam.GetCurrentRoomLevel());
+        Assert.NotEqual(DepartmentState.Upgrading, exam.GetCurrentRoomState());
+
+        soft = Soft;
+        BuyFromStore(DepartmentType.WARD);
+        DepartmentContainerLogic ward = BuildOnFirstFreeTile();
+        RunUntil(() => Shows(ward, DepartmentType.WARD), "the ward's construction site");
+        ClickGroupMenu(ward, DepartmentGroupMenuButtons.CANCEL);
+        PopUp<SmallPopUpController>().OnAcceptButton();
+        RunUntil(() => Shows(ward, DepartmentType.COVERED), "the tile is covered again");
+        Assert.Equal(soft - 100 + 50, Soft);
+        Assert.Equal(0, Profile.GetOwnedRoomAmount(DepartmentType.WARD, 0));
+    }
+
+    [Fact]
+    public void ExpandAFloor_FromTheFloorsBuildButtonAndItsPrerequisites_PaysTheFloorBundleAndAddsAFloorOfCoveredTiles()
+    {
+        int floors = DepartmentGridLogic.HospitalFloorCount;
+        // The hospital-expansion mission's reward places the new floor, waiting for the player to build it.
+        Assert.True(Singleton<HospitalFloorManager>.Instance.AddExpansionFloor(true, true));
+        DepartmentContainerLogic floor = Room(DepartmentType.EXPANSION_FLOOR);
+        int soft = Soft;
+
+        floor.CurrentDepartment.UiConfig.roomUiActiveGroup.GetComponentInChildren<SingleTouchButton>().onClick.Invoke();
+        RunUntil(() => HospitalScenes.FloorPrerequisites != null && HospitalScenes.FloorPrerequisites.IsInitialized(), "the floor's prerequisites open");
+        GameObject accept = HospitalScenes.Get<GameObject>(HospitalScenes.FloorPrerequisites, "_acceptButton");
+        Assert.True(accept.activeSelf && accept.GetComponent<SingleTouchButton>().interactable);
+        accept.GetComponent<SingleTouchButton>().onClick.Invoke();
+        RunUntil(BackOnTheHospital, "the prerequisites close");
+        Assert.Equal(soft - 500, Soft);
+        Assert.Equal(DepartmentState.OnConstruction, floor.GetCurrentRoomState());
+
+        // Rushed with hard currency from the floor's group menu.
+        int hard = Hard;
+        ClickGroupMenu(floor, DepartmentGroupMenuButtons.FINISH);
+        PopUp<RushConfirmationPopUpController>().OnAcceptButton();
+        RunUntil(() => Hospital.GridLogic.DepartmentContainerList.Take(DepartmentGridLogic.DepartmentsByRow).All(c => Shows(c, DepartmentType.COVERED)), "the new floor's tiles are covered");
+        Assert.Equal(hard - 1, Hard);
+        Assert.Equal(floors + 1, DepartmentGridLogic.HospitalFloorCount);
+        Assert.Equal(1, Profile.HospitalExtraFloors[0].completedExtraFloors);
+    }
+
+    static GameObject ShownTutorial => HospitalScenes.Get<GameObject>(Singleton<TutorialManager>.Instance, "_currentTutorial");
+
+    [Fact]
+    public void Tutorials_EachScreenShowsItsOwnOnce_AndTheHelpButtonShowsTheLatestAgain()
+    {
+        Assert.StartsWith("MainHospitalScreen", ShownTutorial.name);
+        Assert.True(Profile.HasTutorialBeenSeen(TutorialId.MainHospitalScreen.ToString()));
+
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        EngineLoop.Step();
+        Assert.StartsWith("ManagementMode", ShownTutorial.name);
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        EngineLoop.Step();
+        Assert.False(Singleton<TutorialManager>.Instance.RequestTutorialOnScreenLoad(TutorialId.ManagementMode));
+
+        UnityEngine.Object.Destroy(ShownTutorial);
+        Hospital.PlayerHudLogic.OnTutorialRequest();
+        EngineLoop.Step();
+        Assert.StartsWith("ManagementMode", ShownTutorial.name);
+    }
+
+    [Fact]
+    public void SeasonalDecorations_TheRunningSeasonDecoratesTheHospitalOnOpening()
+    {
+        SeasonalDecorationsManager seasons = Singleton<SeasonalDecorationsManager>.Instance;
+        RunUntil(() => HospitalScenes.Get<List<GameObject>>(seasons, "_decorationsInScene").Count == 2, "the season's decorations are placed");
+
+        Assert.True(seasons.IsAnySeasonDecorationActive);
+        List<GameObject> placed = HospitalScenes.Get<List<GameObject>>(seasons, "_decorationsInScene");
+        Assert.Equal(new[] { "Snow(Clone)", "RoofSnow(Clone)" }, placed.Select(d => d.name));
+        Assert.Same(HospitalScenes.Get<Transform>(seasons, "_anchorForEnvironmentDecorations"), placed[0].transform.parent);
+        Assert.Same(HospitalScenes.Get<Transform>(seasons, "_anchorForRoofDecorations"), placed[1].transform.parent);
+    }
+
+    void OpenStore()
+    {
+        HospitalScenes.Store = null;
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.SHOP);
+        RunUntil(() => HospitalScenes.Store != null && HospitalScenes.Store.IsInitialized() && HospitalScenes.Offer(DepartmentType.AMBULANCE_DEPT) != null
+            && Singleton<SceneTransitionManager>.Instance.IsAvailableForTransition(), "the store opens on its departments");
+    }
+
+    // The player's level goes up as a surgery's reputation reward raises it.
+    void ReachLevel2()
+    {
+        Singleton<ProfileManager>.Instance.UpdateReputation(100, true, PlayerDataUpdateReasons.PlayerLevelUp);
+        Profile.savePlayerRankAndLevel(Hospital);
+        Assert.Equal(2, Profile.PlayerRankAndLevel.Level);
+    }
+
+    [Fact]
+    public void Prerequisites_ALockedRoomShowsWhatItNeeds_AndOpensOnceTheyAreMet()
+    {
+        OpenStore();
+        StoreOfferLogic breakRoom = HospitalScenes.Offer(DepartmentType.BREAK_ROOM);
+        Assert.Equal(StoreOfferState.NotReputationEnough, breakRoom.OfferState);
+        Assert.Equal(StoreOfferState.NotReputationEnough, HospitalScenes.Offer(DepartmentType.RESEARCH_DEPT).OfferState);
+
+        breakRoom.OnPrerequisitesButtonPressed();
+        RunUntil(() => HospitalScenes.Prerequisites != null && HospitalScenes.Prerequisites.IsInitialized(), "the break room's prerequisites open");
+        var rows = new[] { HospitalScenes.Get<DepartmentPrerequisiteDataLogic>(HospitalScenes.Prerequisites, "_prerequisiteReputation") }
+            .Concat(HospitalScenes.Get<Transform>(HospitalScenes.Prerequisites, "_prerequisitesAnchor").GetComponentsInChildren<DepartmentPrerequisiteDataLogic>(true))
+            .Select(r => HospitalScenes.Get<Text>(r, "PrerequisiteRequiredAmount").text + (HospitalScenes.Get<GameObject>(r, "PrerequisiteIsCompletedCheck").activeSelf ? " done" : "")).ToList();
+        // The player's level against the room's, and the ambulance's level.
+        Assert.Equal(new[] { "1/2", "1/1 done" }, rows);
+
+        HospitalScenes.Prerequisites.OnBackTransition();
+        RunUntil(() => HospitalScenes.Prerequisites == null && Singleton<SceneTransitionManager>.Instance.IsAvailableForTransition(), "the prerequisites close");
+        HospitalScenes.Store.OnBackTransition();
+        RunUntil(BackOnTheHospital, "back on the hospital");
+        ReachLevel2();
+        OpenStore();
+        Assert.Equal(StoreOfferState.Buyable, HospitalScenes.Offer(DepartmentType.BREAK_ROOM).OfferState);
+        // The research department also needs an examination room.
+        Assert.Equal(StoreOfferState.NotReputationEnough, HospitalScenes.Offer(DepartmentType.RESEARCH_DEPT).OfferState);
+    }
+
+    [Fact]
+    public void BreakRoom_BuiltOnceUnlocked_RestoresTheEnergyOfTheStaffPutInIt()
+    {
+        // A second start shows the first-time ambulance, and its paramedic, that the first one saved.
+        _boot.Dispose();
+        OpenHospital();
+        DepartmentContainerLogic ambulance = Room(DepartmentType.AMBULANCE_DEPT);
+        ProfileStaffData paramedic = Profile.StaffOwned.Single();
+        ReachLevel2();
+
+        DepartmentContainerLogic breakRoom = BuiltRoom(DepartmentType.BREAK_ROOM);
+        // A mission's work has tired the paramedic: missions spend staff energy this way.
+        paramedic.updateEnergy(-40);
+        float tired = paramedic.EnergyCurrentFloat;
+
+        // In edit mode the paramedic leaves the ambulance's slot for the break room's.
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        EngineLoop.Step();
+        ambulance.CurrentDepartment.UiConfig.editStaffLogic.onStaffSelected(0, null);
+        breakRoom.CurrentDepartment.UiConfig.editStaffLogic.onStaffSelected(0, paramedic);
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        Assert.Equal(new[] { paramedic.StaffID }, breakRoom.CurrentDepartment.ProfileDepartmentData.StaffData);
+
+        RunSeconds(61);
+        // One cycle of the break room's first level.
+        Assert.Equal(Math.Min(paramedic.EnergyMaximumFloat, tired + 10), paramedic.EnergyCurrentFloat);
+    }
+
+    [Fact]
+    public void Refusals_AConstructionOverTheLimit_AnOfferBeyondTheBalance_AndASecondFloorWhileOneWaits()
+    {
+        // Two constructions at once is the player's limit: the third room's tile is refused with a warning.
+        foreach (DepartmentType type in new[] { DepartmentType.EXAMINATION_ROOM, DepartmentType.WARD })
+        {
+            BuyFromStore(type);
+            DepartmentContainerLogic site = BuildOnFirstFreeTile();
+            RunUntil(() => Shows(site, type), "the construction site of " + type);
+        }
+        int soft = Soft;
+        BuyFromStore(DepartmentType.OPERATING_ROOM);
+        DepartmentContainerLogic tile = Hospital.GridLogic.DepartmentContainerList.First(c => HospitalScenes.Get<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
+        tile.CurrentDepartment.SetRoomAsSelectedForConstruction();
+        PopUp<SmallPopUpController>().OnAcceptButton();
+        EngineLoop.Run(5);
+        Assert.False(Hospital.IsInSelectionState());
+        Assert.Equal(DepartmentType.COVERED, tile.GetCurrentRoomType());
+        Assert.Equal(soft, Soft);
+        Assert.Equal(0, Profile.GetOwnedRoomAmount(DepartmentType.OPERATING_ROOM, 0));
+
+        // With less cash than its price, an offer's accept sends the player to the consumables instead.
+        Singleton<SlotManager>.Instance.removeCurrency(Soft - 50, CurrencyTypes.SoftCurrency, PlayerDataUpdateReasons.ItemBought, Constants.REASON_DEPARTMENT);
+        OpenStore();
+        StoreOfferLogic offer = HospitalScenes.Offer(DepartmentType.OPERATING_ROOM);
+        offer.OnOfferClick();
+        Assert.Equal(StoreOfferState.NotCashEnough, offer.OfferState);
+        offer.OnAcceptOfferClick();
+        EngineLoop.Run(5);
+        List<Toggle> tabs = HospitalScenes.Get<List<Toggle>>(HospitalScenes.Get<StoreContentLogic>(HospitalScenes.Store, "_storeContentLogic"), "_storeTabsToggleList");
+        Assert.True(tabs[(int)StoreTabsType.Consumables].isOn);
+        Assert.False(tabs[(int)StoreTabsType.Departments].gameObject.activeSelf);
+        Assert.False(Hospital.IsInSelectionState());
+        Assert.Equal(50, Soft);
+
+        // One floor at a time: a second expansion is refused while the first waits to be built.
+        int floors = DepartmentGridLogic.HospitalFloorCount;
+        Assert.True(Singleton<HospitalFloorManager>.Instance.AddExpansionFloor(true, true));
+        Assert.False(Singleton<HospitalFloorManager>.Instance.AddExpansionFloor(true, true));
+        Assert.Equal(floors + 1, DepartmentGridLogic.HospitalFloorCount);
+    }
+
+    [Fact]
+    public void GodVoice_TheListedMissionsVoicePointsAtTheStore_AndStartingAConstructionClosesIt()
+    {
+        // The voices of the listed missions show when the hospital is back on top.
+        OpenStore();
+        HospitalScenes.Store.OnBackTransition();
+        var active = HospitalScenes.Get<Dictionary<string, GodVoiceLogic>>(Hospital.GodVoiceControlerLogic, "_activeGodVoices");
+        RunUntil(() => BackOnTheHospital() && active.Count > 0, "back on the hospital, with its voices");
+        Assert.Equal(new[] { "GV_Mission_002" }, active.Keys);
+        Assert.Equal("Build an examination room from the store", active["GV_Mission_002"].text.text);
+
+        BuyFromStore(DepartmentType.EXAMINATION_ROOM);
+        BuildOnFirstFreeTile();
+        Assert.Empty(active);
+    }
+
+    [Fact]
+    public void Highlights_TheMissionsHighlightLightsTheStoreButton_UntilThePlayerTapsIt()
+    {
+        // Opening the mission's entry in the missions list asks for its highlights.
+        Singleton<HighlightManager>.Instance.RequestHighlightSequence("Mission_002");
+        GameObject storeButton = HospitalScenes.Get<GameObject>(Hospital.HudLogic, "_storeButton");
+        var highlight = storeButton.GetComponent<ButtonHighlightController>();
+        Assert.True(highlight.HighlightObject.activeSelf);
+        Assert.Equal("Mission_002", Profile.LatestHighlightMissionSelected);
+
+        highlight.RequestHighlightInteraction();
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.SHOP);
+        Assert.False(highlight.HighlightObject.activeSelf);
+        Assert.Equal(string.Empty, Profile.LatestHighlightMissionSelected);
+    }
+
+    [Fact]
+    public void StaffSwap_InARoomThatHasJustGoneIdle_StartsItsCycleAgainAtTheGameTime()
+    {
+        _boot.Dispose();
+        OpenHospital();
+        DepartmentContainerLogic ambulance = Room(DepartmentType.AMBULANCE_DEPT);
+        ProfileStaffData paramedic = Profile.StaffOwned.Single();
+        Assert.Equal(DepartmentState.Working, ambulance.GetCurrentRoomState());
+
+        // In edit mode the paramedic is taken out of his slot, which idles the room, and put back.
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        EngineLoop.Step();
+        DepartmentEditStaffLogic slots = ambulance.CurrentDepartment.UiConfig.editStaffLogic;
+        slots.onStaffSelected(0, null);
+        slots.onStaffSelected(0, paramedic);
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        EngineLoop.Step();
+
+        Assert.Empty(EngineLoop.Errors);
+        Assert.Equal(DepartmentState.Working, ambulance.GetCurrentRoomState());
+        DateTime cycleStart = DateTime.FromFileTimeUtc(ambulance.CurrentDepartment.ProfileDepartmentData.WorkingStartTime);
+        Assert.Equal(Singleton<HospitalSimulationManager>.Instance.CurrentSimulationTime, cycleStart, TimeSpan.FromSeconds(2));
+    }
+
+    [Fact]
+    public void BuildFromStore_EveryDepartmentTypeIsOnOffer_TheBoughtRoomPaysItsBundleAndIsBuiltAfterItsDelay()
+    {
+        BuyFromStore(DepartmentType.EXAMINATION_ROOM);
+        Assert.Equal(new[] { DepartmentType.AMBULANCE_DEPT, DepartmentType.EXAMINATION_ROOM, DepartmentType.OPERATING_ROOM, DepartmentType.WARD,
+            DepartmentType.BREAK_ROOM, DepartmentType.RESEARCH_DEPT }, _offered);
+        int soft = Soft;
+        DepartmentContainerLogic tile = BuildOnFirstFreeTile();
+        RunUntil(() => Shows(tile, DepartmentType.EXAMINATION_ROOM), "the construction site replaces the covered tile");
+
+        Assert.Equal(soft - 100, Soft);
+        Assert.Equal(DepartmentState.OnConstruction, tile.GetCurrentRoomState());
+        RunSeconds(31);
+        // Built, and idle with no staff in it.
+        Assert.Equal(DepartmentState.Blocked, tile.GetCurrentRoomState());
+        Assert.Equal(-1, Singleton<ProfileManager>.Instance.GetDepartmentData(0, DepartmentGridLogic.GetRoomNumberFromGrid(tile.GridIndex)).ConstructionStartTime);
+    }
+}
+
+// The objects of the scenes that the hospital's jobs open, as the scenes hold them.
+static class HospitalScenes
+{
+    public static StoreController Store;
+    public static DepartmentPrerequisitesController Prerequisites;
+    public static HospitalFloorPrerequisitesController FloorPrerequisites;
+
+    public static void Register(Boot boot)
+    {
+        Store = null;
+        FloorPrerequisites = null;
+        Prerequisites = null;
+        boot.SceneBuilders["StoreScene"] = BuildStore;
+        boot.SceneBuilders["PrerequisitesScene"] = () => Prerequisites = BuildPrerequisites<DepartmentPrerequisitesController>("PrerequisitesScene");
+        boot.SceneBuilders["FloorExpansionPrerequisitesScene"] = () => FloorPrerequisites = BuildPrerequisites<HospitalFloorPrerequisitesController>("FloorExpansionPrerequisitesScene");
+        boot.SceneBuilders["UpgradeConfirmationPopUp"] = BuildPopUp<UpgradeConfirmationPopUpController>;
+        boot.SceneBuilders["RushConfirmationPopUp"] = BuildPopUp<RushConfirmationPopUpController>;
+    }
+
+    static List<Sprite> Sprites(int count) =>
+        Enumerable.Range(0, count).Select(i => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).ToList();
+
+    public static T Get<T>(object target, string field)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (info != null) return (T)info.GetValue(target);
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    public static bool IsInitialized(this SceneController controller) => Get<bool>(controller, "_isInitialized");
+
+    public static StoreOfferLogic Offer(DepartmentType type)
+    {
+        if (Store == null) return null;
+        return Store.GetComponentsInChildren<StoreOfferLogic>(true).FirstOrDefault(o =>
+            Singleton<DataManager>.Instance.StoreOfferDepartmentsEntriesDataMap.TryGetValue(Get<string>(o, "_storeOfferId") ?? "", out var data) && data.DEPARTMENTTYPE == type);
+    }
+
+    // A pop-up scene: its controller and the objects it shows.
+    static void BuildPopUp<T>() where T : PopUpController
+    {
+        var root = new GameObject(typeof(T).Name);
+        root.SetActive(false);
+        SceneFiller.Fill(root.AddComponent<T>(), root);
+        root.SetActive(true);
+    }
+
+    // The prerequisites screen: its controller, the reputation row and the prefabs of the staff and department
+    // rows; the floor's screen also has its accept button.
+    static T BuildPrerequisites<T>(string name) where T : DepartmentPrerequisitesController
+    {
+        var root = new GameObject(name);
+        root.SetActive(false);
+        T controller = root.AddComponent<T>();
+        var prefabs = Child(root, "Prefabs");
+        prefabs.SetActive(false);
+        foreach (string row in new[] { "_prerequisiteStaff", "_prerequisiteDepartment", "_prerequisiteDepartmentLevel" })
+        {
+            var rowPrefab = Child(prefabs, row.TrimStart('_'));
+            SceneFiller.Fill(rowPrefab.AddComponent<DepartmentPrerequisiteDataLogic>(), rowPrefab);
+            Boot.Set(controller, row, rowPrefab);
+        }
+        if (controller is HospitalFloorPrerequisitesController)
+        {
+            var accept = Child(root, "AcceptButton");
+            accept.AddComponent<SingleTouchButton>();
+            Boot.Set(controller, "_acceptButton", accept);
+        }
+        SceneFiller.Fill(controller, root);
+        root.SetActive(true);
+        return controller;
+    }
+
+    // The store: its controller, the tab toggles and one offer list per tab with the offer card prefab.
+    static void BuildStore()
+    {
+        var root = new GameObject("StoreScene");
+        root.SetActive(false);
+        Store = root.AddComponent<StoreController>();
+        var content = Child(root, "Content").AddComponent<StoreContentLogic>();
+        Boot.Set(Store, "_storeContentLogic", content);
+        var prefabs = Child(root, "Prefabs");
+        prefabs.SetActive(false);
+        var toggles = new List<Toggle>();
+        var views = new List<StoreScrollViewLogic>();
+        foreach (StoreTabsType tab in Enum.GetValues(typeof(StoreTabsType)))
+        {
+            toggles.Add(Child(root, tab + "Tab").AddComponent<Toggle>());
+            var view = Child(root, tab + "View").AddComponent<StoreScrollViewLogic>();
+            Boot.Set(view, "_viewType", tab);
+            var card = Child(prefabs, tab + "Offer");
+            SceneFiller.Fill(card.AddComponent<StoreOfferLogic>(), card);
+            Boot.Set(view, "_offerElementObject", card);
+            views.Add(view);
+        }
+        Boot.Set(content, "_storeTabsToggleList", toggles);
+        Boot.Set(content, "_storeTabsContentList", views);
+        Boot.Set(content, "_departmentDescriptionIcons", Sprites(8));
+        Boot.Set(content, "_consumableDescriptionIcons", Sprites(8));
+        foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.transform.parent != prefabs.transform))
+        {
+            SceneFiller.Fill(component, root);
+        }
+        root.SetActive(true);
+    }
+}
