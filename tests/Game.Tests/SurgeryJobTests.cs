@@ -1,0 +1,1385 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using AssetBundles;
+using Start;
+using static Start.Boot;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+// Surgery jobs from the booted game on the shipped data: an operation opened from a mission's call
+// to action and from the surgery menu, its steps (the actions' and the wounds'), QTE, pause and
+// exit, and the end screens.
+public class SurgeryJobTests : BootedGame
+{
+    readonly Boot _boot;
+
+    public SurgeryJobTests()
+    {
+        _boot = BootToHospital(MissionScenes.Register, boot => boot.SceneBuilders["OperationScene"] = SurgeryScenes.BuildOperationScene);
+        SurgeryScenes.RegisterOpblocks();
+    }
+
+    public override void Dispose()
+    {
+        _boot.Dispose();
+        base.Dispose();
+    }
+
+    static LocalProfileData Profile => ProfileManager.Instance.LocalProfileData;
+
+    static BriefSceneController Brief => UnityEngine.Object.FindObjectOfType<BriefSceneController>();
+
+    void Run(float seconds) => EngineLoop.Run(Mathf.CeilToInt(seconds / EngineLoop.FrameTime));
+
+    void RunUntil(Func<bool> condition, float seconds, string what)
+    {
+        Assert.True(EngineLoop.RunUntil(() => condition() || EngineLoop.Errors.Count > 0, Mathf.CeilToInt(seconds / EngineLoop.FrameTime)) && EngineLoop.Errors.Count == 0,
+            what + (EngineLoop.Errors.Count > 0 ? ": " + EngineLoop.Errors[0] : ": timed out; last log: " + string.Join(" | ", _boot.Log.Skip(Math.Max(0, _boot.Log.Count - 5)))));
+    }
+
+    int _logEnd = int.MaxValue;
+
+    // The script errors logged while the operation scene was up, but for missing art (the host's
+    // placeholders stand for it) and the failure achievement (the social service's part).
+    string Errors
+    {
+        get
+        {
+            int start = _boot.Log.FindLastIndex(l => l.Contains("Loading scene OperationScene"));
+            return string.Join("\n", _boot.Log.Take(_logEnd).Skip(start).Where(l => (l.StartsWith("Error") || l.StartsWith("Exception")) && !l.Contains("Missing asset") && !l.Contains("chievement")));
+        }
+    }
+
+    static object Field(object target, string name)
+    {
+        for (Type type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (info != null) return info.GetValue(target);
+        }
+        throw new MissingFieldException(target.GetType().Name, name);
+    }
+
+    static void Click(Button button)
+    {
+        button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+    }
+
+    // The player's way to a mission's operation: the top bar's MISSIONS button, then the listed
+    // surgery mission's call to action. The surgery mission comes in once the first mission is claimed.
+    void OpenMissionOperation(string missionId)
+    {
+        MissionMainCanvasLogic list = MissionScenes.OpenList(_boot);
+        if (MissionManager.Instance.MissionStatus["Mission_001"].missionState == MissionStates.CompletedWaitPrize)
+        {
+            MissionScenes.Start(list, "Mission_001");
+        }
+        Assert.Equal(MissionStates.InList, MissionManager.Instance.MissionStatus[missionId].missionState);
+        MissionScenes.Start(list, missionId);
+        RunUntil(() => Brief != null && (bool)Field(Brief, "_isInitialized"), 30, "the brief opens");
+    }
+
+    // The tool buttons of the surgery HUD, by tool.
+    static Button Tool(OperationToolEntries tool) => ((List<OperationHudButtonLogic>)Field(Brief.HudLogic, "_buttons"))[(int)tool].GetComponent<Button>();
+
+    void PickTool(OperationToolEntries tool)
+    {
+        Click(Tool(tool));
+        Run(0.2f);
+    }
+
+    // A finger on the screen: pressed at the first point, dragged through the others, one frame
+    // each, then lifted.
+    void Touch(params Vector2[] points)
+    {
+        Input.mousePosition = points[0];
+        Input.Press(KeyCode.Mouse0);
+        EngineLoop.Step();
+        foreach (Vector2 point in points)
+        {
+            Input.mousePosition = point;
+            EngineLoop.Step();
+        }
+        Input.Release(KeyCode.Mouse0);
+        EngineLoop.Step();
+    }
+
+    void Hold(Vector2 point, float seconds) => Touch(Enumerable.Repeat(point, Mathf.CeilToInt(seconds / EngineLoop.FrameTime)).ToArray());
+
+    static OperationActionController ActiveActions => UnityEngine.Object.FindObjectsOfType<OperationActionController>().FirstOrDefault(c => c.isActiveAndEnabled);
+
+    static OperationActionBase CurrentAction => ActiveActions == null ? null : (OperationActionBase)Field(ActiveActions, "_currentOpActionsConfig");
+
+    static Vector2 OnScreen(Transform transform, float x, float y) => ActiveActions.mainCamera.WorldToScreenPoint(transform.TransformPoint(new Vector3(x, y, 0f)));
+
+    static Vector2[] Line(Vector2 from, Vector2 to, int steps) => Enumerable.Range(0, steps + 1).Select(i => Vector2.Lerp(from, to, (float)i / steps)).ToArray();
+
+    // Does the current action the way the player does: picks its tool, then touches its surface:
+    // a stroke along the cut, a hold on the fluid, strokes across the wound, a stroke of paint, the
+    // piece dragged up onto the tray, the bone dragged along its line.
+    void Perform(OperationActionBase action)
+    {
+        switch (action)
+        {
+            case OperationBlendCut cut:
+                PickTool(OperationToolEntries.SCALPEL);
+                Touch(Line(OnScreen(cut.myMeshFilter.transform, 0f, 0.98f), OnScreen(cut.myMeshFilter.transform, 0f, -0.98f), 20));
+                break;
+            case OperationSuction suction:
+                PickTool(OperationToolEntries.SUCTION);
+                Hold(OnScreen(suction.myMeshFilter.transform, 0f, 0f), 1.5f);
+                break;
+            case OperationBlendStitch stitch:
+                PickTool(OperationToolEntries.NEEDLE_THREAD);
+                foreach (float y in new[] { -0.75f, 0f, 0.75f })
+                {
+                    Touch(Line(OnScreen(stitch.myMeshFilter.transform, -0.4f, y), OnScreen(stitch.myMeshFilter.transform, 0.4f, y), 8));
+                }
+                break;
+            case OperationPaint paint:
+                PickTool(paint.paintTool);
+                Touch(Line(OnScreen(paint.myMeshFilter.transform, -0.8f, 0f), OnScreen(paint.myMeshFilter.transform, 0.8f, 0f), 20));
+                break;
+            case OperationPickObjectsNew pick:
+                PickTool(OperationToolEntries.FORCEPS);
+                var tray = (NewTrayController)Field(pick, "_trayController");
+                Touch(Line(OnScreen(pick.pickObjectsColliders[0].transform, 0f, 0f), ActiveActions.mainCamera.WorldToScreenPoint(tray.trayObject.transform.position), 10));
+                break;
+            case OperationBlendDeform deform:
+                PickTool(OperationToolEntries.FORCEPS);
+                Transform bone = deform.myMeshFilter.transform;
+                Touch(Line(OnScreen(bone, 0f, -0.6f), OnScreen(bone, 0f, 0.8f), 10));
+                break;
+        }
+    }
+
+    // Does every action of the block on screen, in order, and waits for each to end.
+    void PerformBlock(string opblock)
+    {
+        RunUntil(() => CurrentAction != null && ActiveActions.name.StartsWith(opblock), 15, opblock + " opens");
+        var actions = ActiveActions.operationActionsConfig.Select(c => c.opActionConfig).ToArray();
+        foreach (OperationActionBase action in actions)
+        {
+            RunUntil(() => CurrentAction == action, 15, action.GetType().Name + " of " + opblock + " starts");
+            Perform(action);
+            RunUntil(() => CurrentAction != action, 5, action.GetType().Name + " of " + opblock + " ends");
+        }
+    }
+
+    static WoundBase ActiveWound => UnityEngine.Object.FindObjectsOfType<WoundBase>().FirstOrDefault(w => w.isActiveAndEnabled);
+
+    static object StateOf(WoundBase wound) => Field(wound, wound is EnterWound ? "_currentWoundStateDef" : "_currentState");
+
+    static Vector3 At(float x, float y) => new Vector3(x, y, 0f);
+
+    // The screen points along the polyline through the given points of the wound's space, as the
+    // operation camera sees them, one every 12 pixels.
+    static Vector2[] Along(params Vector3[] corners)
+    {
+        Vector2[] screen = corners.Select(corner => (Vector2)Brief.operationCamera.WorldToScreenPoint(corner)).ToArray();
+        var points = new List<Vector2> { screen[0] };
+        for (int i = 1; i < screen.Length; i++)
+        {
+            int steps = Mathf.Max(1, Mathf.CeilToInt(Vector2.Distance(screen[i - 1], screen[i]) / 12f));
+            points.AddRange(Enumerable.Range(1, steps).Select(s => Vector2.Lerp(screen[i - 1], screen[i], (float)s / steps)));
+        }
+        return points.ToArray();
+    }
+
+    // A stroke down one half of a painted patch and up the other, over each of its cells.
+    static Vector2[] Cover(Vector3 centre, float half) => Along(centre + new Vector3(-half / 2, half * 0.9f), centre + new Vector3(-half / 2, -half * 0.9f),
+        centre + new Vector3(half / 2, -half * 0.9f), centre + new Vector3(half / 2, half * 0.9f));
+
+    // A piece taken up from where it lies to the tray at the top of the screen; a glass piece is
+    // first pulled out along its length.
+    void ToTray(Transform piece, float pull = 0f)
+    {
+        Vector3 at = piece.position, pulled = at + Vector3.up * pull;
+        Touch(Along(at, pulled, new Vector3(pulled.x, 0.85f, at.z)));
+    }
+
+    // Does the wound on screen the way the player does, step by step, with each step's tool: the
+    // polyps burnt, then healed; the cut's states in order (the cut drawn from its start past its
+    // end, the glass pulled out to the tray, three strands across the cut, two strokes of antiseptic
+    // along it); the bone pieces taken to the tray, set back from it where they lay and the plate
+    // put on them; the tumor cut round, pulled free to the tray, and its bed burnt and healed.
+    void PerformWound(WoundBase wound)
+    {
+        switch (wound)
+        {
+            case PolypRemoval _:
+                foreach (OperationToolEntries tool in new[] { OperationToolEntries.LASER, OperationToolEntries.APPLICATOR })
+                {
+                    PickTool(tool);
+                    foreach (Vector3 polyp in SurgeryScenes.PolypCentres)
+                    {
+                        Touch(Cover(polyp, SurgeryScenes.PolypHalf));
+                    }
+                }
+                break;
+            case EnterWound cut:
+                foreach (EnterWound.StatePartDef state in cut.woundStatesDef)
+                {
+                    RunUntil(() => StateOf(cut) == state, 5, state.state + " starts");
+                    switch (state.state)
+                    {
+                        case EnterWound.EnterWoundState.Cut:
+                            PickTool(OperationToolEntries.SCALPEL);
+                            Touch(Along(At(0f, 0.5f), At(0f, -0.55f)));
+                            break;
+                        case EnterWound.EnterWoundState.RemoveGlass:
+                            var glass = (GlassRemoval)cut;
+                            PickTool(OperationToolEntries.FORCEPS);
+                            foreach (GameObject piece in glass.bigGlass.activeSelf ? new[] { glass.bigGlass } : glass.glassParts)
+                            {
+                                ToTray(piece.transform, 2.2f * piece.transform.lossyScale.y);
+                            }
+                            break;
+                        case EnterWound.EnterWoundState.Stitch:
+                            PickTool(OperationToolEntries.NEEDLE_THREAD);
+                            foreach (float y in new[] { 0.2f, 0f, -0.2f })
+                            {
+                                Touch(Along(At(-0.25f, y), At(0.25f, y)));
+                            }
+                            break;
+                        case EnterWound.EnterWoundState.Antiseptic:
+                            PickTool(OperationToolEntries.APPLICATOR);
+                            Touch(Along(At(0.08f, 0.55f), At(0.08f, -0.55f)));
+                            Touch(Along(At(-0.08f, 0.55f), At(-0.08f, -0.55f)));
+                            break;
+                    }
+                }
+                break;
+            case BoneFracture bone:
+                PickTool(OperationToolEntries.FORCEPS);
+                // The pieces lie scattered: one lying over another may come up in its stead.
+                for (int i = 0; i < 4 && (BoneFracture.FactureState)StateOf(bone) == BoneFracture.FactureState.RemoveBones; i++)
+                {
+                    ToTray(bone.boneParts.First(piece => piece.GetComponent<Collider>().enabled).transform);
+                }
+                RunUntil(() => (BoneFracture.FactureState)StateOf(bone) == BoneFracture.FactureState.FixingBones, 5, "the pieces come back on the tray");
+                for (int i = 0; i < bone.boneParts.Length; i++)
+                {
+                    Touch(Along(bone.boneParts[i].transform.position, SurgeryScenes.BonePlaces[i]));
+                }
+                RunUntil(() => (BoneFracture.FactureState)StateOf(bone) == BoneFracture.FactureState.AddingMetalPlate, 5, "the plate comes on the tray");
+                Touch(Along(bone.metalPlate.transform.position, SurgeryScenes.PlatePlace));
+                break;
+            case TumorRemoval tumor:
+                float edge = SurgeryScenes.TumorHalf;
+                PickTool(OperationToolEntries.SCALPEL);
+                Touch(Along(At(-edge, edge), At(edge, edge), At(edge, -edge), At(-edge, -edge), At(-edge, edge)));
+                RunUntil(() => (TumorRemoval.TumorState)StateOf(tumor) == TumorRemoval.TumorState.Remove, 5, "the tumor is cut free");
+                PickTool(OperationToolEntries.FORCEPS);
+                Touch(Along(At(-edge / 2, 0f), At(edge / 2, 0f), At(edge / 2, 0.85f)));
+                RunUntil(() => (TumorRemoval.TumorState)StateOf(tumor) == TumorRemoval.TumorState.PaintTexture, 5, "the tumor is on the tray");
+                foreach (OperationToolEntries tool in new[] { OperationToolEntries.LASER, OperationToolEntries.APPLICATOR })
+                {
+                    PickTool(tool);
+                    Touch(Cover(Vector3.zero, SurgeryScenes.TumorBedHalf));
+                }
+                break;
+        }
+    }
+
+    // Waits for the block's wound to be on screen, the camera settled on it.
+    WoundBase OpenWound(string opblock)
+    {
+        RunUntil(() => ActiveWound != null && ActiveWound.name.StartsWith(opblock) && !Brief.operationController.CurrentOperationStage.isCameraMoving, 15, opblock + " opens");
+        return ActiveWound;
+    }
+
+    // Does the block's wound and waits for its last step.
+    void PerformWoundBlock(string opblock)
+    {
+        PerformWound(OpenWound(opblock));
+        RunUntil(() => Brief.operationController.CurrentOperationStage.isEndStep(), 5, opblock + " ends");
+    }
+
+    static float Multiplier(GeneralDataEntriesId id) => DataManager.Instance.GeneralDataMap[id].Floatvalue;
+
+    static QteButtonStates State(QteButton button) => (QteButtonStates)Field(button, "_state");
+
+    static QteButton ActiveQteButton => UnityEngine.Object.FindObjectsOfType<QteButton>().FirstOrDefault(b => b.isActiveAndEnabled);
+
+    // The QTE: its first part is tapped in the window (a hit), the second is left to run out (a miss).
+    void PlayQteHitThenMiss()
+    {
+        RunUntil(() => Brief.operationController.IsPlayingQte && ActiveQteButton != null && State(ActiveQteButton) == QteButtonStates.ClickTime, 15, "the QTE's first tap window opens");
+        int life = Brief.QteHud.GetRemainingLifePoints();
+        ActiveQteButton.onClickButton();
+        Assert.Equal(life, Brief.QteHud.GetRemainingLifePoints());
+        RunUntil(() => State(ActiveQteButton) == QteButtonStates.ReduceCircle, 5, "the QTE's second part starts");
+        RunUntil(() => State(ActiveQteButton) == QteButtonStates.End, 5, "the QTE's second part runs out");
+        Assert.Equal(life - 1, Brief.QteHud.GetRemainingLifePoints());
+        RunUntil(() => !Brief.operationController.IsPlayingQte, 10, "the QTE ends");
+    }
+
+    void FinishOnScoreScreen(bool failed = false)
+    {
+        EndOperationScreenLogic screen = failed ? Brief.FailOperationScreenLogic : Brief.EndOperationScreenLogic;
+        RunUntil(() => screen.EndOperationScreenGO.activeSelf, 10, "the end-of-part screen shows");
+        screen.OnContinueButton();
+        RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf, 5, "the score screen shows");
+    }
+
+    void GoToHospital()
+    {
+        _logEnd = _boot.Log.Count;
+        Brief.ScoreScreenLogic.OnGoToHospital();
+        if (Brief != null && Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf)
+        {
+            Brief.ScoreScreenLogic.OnGoToHospital();
+        }
+        RunUntil(() => _boot.HospitalViewOnScreen && Brief == null, 30, "the hospital view comes back");
+    }
+
+    // Job: a surgery mission's call to action opens the brief; its operation's two blocks are done
+    // through the HUD's tools and the touch of the actions (cut, suction, stitch, paint), with a
+    // wrong tool and the QTE's hit and miss on the way; the end-of-part and score screens follow and
+    // the game goes back to the hospital with the reputation, the surgery statistics and the mission
+    // progress written.
+    [Fact]
+    public void MissionOperation_RunsFromTheBrief()
+    {
+        OpenMissionOperation("Mission_Surgery_01");
+        Assert.Equal(80, Brief.SurgeryLifePoints);
+        int reputation = ProfileManager.Instance.GetReputation();
+        Click(Brief.operationScreens[1].operationButton);
+        RunUntil(() => CurrentAction != null && !Brief.briefScreen.activeSelf, 10, "the first block opens");
+
+        PickTool(OperationToolEntries.FORCEPS);
+        Assert.Equal(79, Brief.HudLogic.GetRemainingLifePoints());
+        Perform(CurrentAction);
+        PlayQteHitThenMiss();
+        Assert.Equal(78, Brief.HudLogic.GetRemainingLifePoints());
+        RunUntil(() => CurrentAction is OperationSuction, 5, "the suction starts after the QTE");
+        Perform(CurrentAction);
+        PerformBlock("OB_Stitch_Close");
+        FinishOnScoreScreen();
+        GoToHospital();
+
+        ProfileSurgeryData surgery = Profile.LastSurgeries.Last();
+        Assert.False(surgery.failed);
+        Assert.Equal(78, surgery.finishLifePoints);
+        Assert.Equal(2, surgery.errors);
+        Assert.Equal((int)(78 * Multiplier(GeneralDataEntriesId.LifePointsMultiplier) + Mathf.FloorToInt(surgery.timeLeft) * Multiplier(GeneralDataEntriesId.TimePointsMultiplier)
+            - 2 * Multiplier(GeneralDataEntriesId.MistakePointsMultiplier)) * 2, surgery.finalScore);
+        Assert.Equal(Mathf.FloorToInt(surgery.finalScore * Multiplier(GeneralDataEntriesId.PointsToReputationMultiplier)), surgery.reputationFinal);
+        Assert.Equal(reputation + surgery.reputationFinal, ProfileManager.Instance.GetReputation());
+        Assert.Equal(1, Profile.SurgeriesStatistics[OperationTypes.Stitch].completed);
+        Assert.Equal(MissionStates.CompletedWaitPrize, MissionManager.Instance.MissionStatus["Mission_Surgery_01"].missionState);
+        Assert.True(Errors == "", Errors);
+    }
+
+
+    static Button MenuButton(OperationTypes type) => UnityEngine.Object.FindObjectsOfType<SurgeryButtonLogic>().First(b => b.buttonType == type).button;
+
+    // The player's way to a free surgery: the hospital's surgery button, then a kind in the menu.
+    void OpenFreeSurgery(OperationTypes type)
+    {
+        Click(SurgeryScenes.BuildSurgeryMenu(_boot.HospitalView));
+        Click(MenuButton(type));
+        RunUntil(() => Brief != null && (bool)Field(Brief, "_isInitialized"), 30, "the brief opens");
+    }
+
+    // Job: free play. The surgery menu's bone button opens a grinding surgery of that kind; its
+    // blocks (the piece taken to the tray, the bone set along its line; then the fracture: the bone
+    // pieces taken to the tray, set back and plated) run to the score screen; the surgery counts as
+    // a grinding one, with the fracture's tray moves timed within the shipped efficiency, and the
+    // grind level goes up for the next free surgery.
+    [Fact]
+    public void FreeSurgery_FromTheMenu_RaisesTheGrindLevel()
+    {
+        Assert.Equal(0, Profile.GrindSurgeryDifficultyLevel);
+        OpenFreeSurgery(OperationTypes.BoneFix);
+        Assert.Equal(100, Brief.SurgeryLifePoints);
+        Assert.Equal(1, Profile.GrindSurgeryDifficultyLevel);
+        Click(Brief.operationScreens[1].operationButton);
+        PerformBlock("OB_Bone_01");
+        PerformWoundBlock("OB_Bone_02");
+        FinishOnScoreScreen();
+        GoToHospital();
+
+        ProfileSurgeryData surgery = Profile.LastSurgeries.Last();
+        Assert.Equal("GR_BoneFix_01", surgery.missionId);
+        Assert.True(surgery.fromGrinding);
+        Assert.False(surgery.failed);
+        Assert.Equal(100, surgery.finishLifePoints);
+        Assert.Equal(1f, surgery.efficiency);
+        Assert.Equal(1, Profile.SurgeriesStatistics[OperationTypes.BoneFix].completedGrinding);
+        Assert.True(Errors == "", Errors);
+    }
+
+    // Job: wound-based blocks of free surgeries from the menu: the polyps burnt and healed; then the
+    // tumor operation: the skin cut open and cleaned, the tumor cut round, taken to the tray and its
+    // bed burnt and healed. Each runs to the score screen with no life lost and every step timed
+    // within the shipped efficiency, and counts as a completed grinding surgery of its kind.
+    [Fact]
+    public void PolypAndTumorWounds_RunFromTheMenu()
+    {
+        foreach (var (type, blocks) in new[] { (OperationTypes.Polyp, new[] { "OB_Polyp_01" }), (OperationTypes.Tumor, new[] { "OB_Wound_Open", "OB_Tumor_01" }) })
+        {
+            OpenFreeSurgery(type);
+            Click(Brief.operationScreens[1].operationButton);
+            foreach (string block in blocks)
+            {
+                PerformWoundBlock(block);
+            }
+            FinishOnScoreScreen();
+            GoToHospital();
+
+            ProfileSurgeryData surgery = Profile.LastSurgeries.Last();
+            Assert.False(surgery.failed);
+            Assert.Equal(100, surgery.finishLifePoints);
+            Assert.Equal(0, surgery.errors);
+            Assert.Equal(1f, surgery.efficiency);
+            Assert.Equal(1, Profile.SurgeriesStatistics[type].completedGrinding);
+            Assert.True(Errors == "", Errors);
+        }
+    }
+
+    // Rule: glass pulled the wrong way breaks (a life and an error, once the mistake cooldown from
+    // the step's start has run out), and each part must then be pulled out to the tray; the wound is
+    // then stitched and cleaned. Accuracy counts the error against the wound's three steps.
+    [Fact]
+    public void GlassPulledTheWrongWay_BreaksIntoParts()
+    {
+        OpenFreeSurgery(OperationTypes.ObjectRemoval);
+        Click(Brief.operationScreens[1].operationButton);
+        PerformBlock("OB_Glass_01");
+        var glass = (GlassRemoval)OpenWound("OB_Glass_02");
+        Run(3f);
+        PickTool(OperationToolEntries.FORCEPS);
+        Vector3 at = glass.bigGlass.transform.position;
+        Touch(Along(at, at + Vector3.down * 0.1f));
+        Assert.False(glass.bigGlass.activeSelf);
+        Assert.True(glass.glassParts.All(part => part.activeSelf));
+        Assert.Equal(99, Brief.HudLogic.GetRemainingLifePoints());
+        PerformWound(glass);
+        FinishOnScoreScreen();
+
+        ProfileSurgeryData surgery = Profile.LastSurgeries.Last();
+        Assert.False(surgery.failed);
+        Assert.Equal(99, surgery.finishLifePoints);
+        Assert.Equal(1, surgery.errors);
+        Assert.Equal(1f - 1f / 3, surgery.accuracy, 4);
+        GoToHospital();
+        Assert.Equal(1, Profile.SurgeriesStatistics[OperationTypes.ObjectRemoval].completedGrinding);
+        Assert.True(Errors == "", Errors);
+    }
+
+    // Job: life running out. Every wrong tool costs a life; at none left the fail screen shows and
+    // the operation ends failed: no points for life or time, no reputation, a failure counted.
+    [Fact]
+    public void LifeRunningOut_FailsTheOperation()
+    {
+        OpenFreeSurgery(OperationTypes.ObjectRemoval);
+        int reputation = ProfileManager.Instance.GetReputation();
+        Click(Brief.operationScreens[1].operationButton);
+        RunUntil(() => CurrentAction != null && !Brief.briefScreen.activeSelf, 10, "the block opens");
+        for (int i = 0; i < 100; i++)
+        {
+            PickTool(i % 2 == 0 ? OperationToolEntries.LASER : OperationToolEntries.SCALPEL);
+        }
+        Assert.Equal(0, Brief.HudLogic.GetRemainingLifePoints());
+        FinishOnScoreScreen(failed: true);
+
+        ProfileSurgeryData surgery = Profile.LastSurgeries.Last();
+        Assert.True(surgery.failed);
+        Assert.Equal(100, surgery.errors);
+        Assert.True(surgery.timeLeft > 0);
+        Assert.Equal(0, surgery.lifePointsFinalScore + surgery.timeFinalScore);
+        Assert.Equal((int)(100 * Multiplier(GeneralDataEntriesId.MistakePointsMultiplier)), surgery.mistakesFinalScore);
+        Assert.Equal(0, surgery.finalScore);
+        Assert.Equal(0, surgery.reputationFinal);
+        Assert.False((bool)Field(Brief, "_ragequit"));
+        GoToHospital();
+        Assert.Equal(reputation, ProfileManager.Instance.GetReputation());
+        Assert.Equal(1, Profile.SurgeriesStatistics[OperationTypes.ObjectRemoval].failed);
+        Assert.True(Errors == "", Errors);
+    }
+
+    // Job: pause, resume and quit. The HUD's pause stops the clock until the pause screen's resume;
+    // the back button pauses and a second back resumes; the pause screen's exit, once confirmed,
+    // ends the operation as a failed rage quit.
+    [Fact]
+    public void PauseResumeAndQuit()
+    {
+        OpenFreeSurgery(OperationTypes.Brain);
+        Click(Brief.operationScreens[1].operationButton);
+        RunUntil(() => CurrentAction != null && !Brief.briefScreen.activeSelf, 10, "the block opens");
+        var pauseMenu = (GameObject)Field(Brief.PauseScreenLogic, "pauseObj");
+
+        Brief.HudLogic.showPauseScreen();
+        float left = Brief.HudLogic.getRemainingTime();
+        Run(1f);
+        Assert.True(pauseMenu.activeSelf);
+        Assert.Equal(left, Brief.HudLogic.getRemainingTime());
+        Brief.PauseScreenLogic.OnResumeButton();
+        Run(1f);
+        Assert.False(pauseMenu.activeSelf);
+        Assert.True(Brief.HudLogic.getRemainingTime() < left - 0.9f);
+
+        Brief.OnBackTransition();
+        Assert.True(Brief.HudLogic.IsPaused);
+        Brief.OnBackTransition();
+        Assert.False(Brief.HudLogic.IsPaused);
+
+        Brief.HudLogic.showPauseScreen();
+        Brief.PauseScreenLogic.OnExitButton();
+        RunUntil(() => PopUpManager.Instance.CurrentPopUpController != null, 5, "the exit confirmation shows");
+        PopUpManager.Instance.CurrentPopUpController.OnAcceptButton();
+        RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf, 5, "the score screen shows");
+
+        ProfileSurgeryData surgery = Profile.LastSurgeries.Last();
+        Assert.True(surgery.failed);
+        Assert.True((bool)Field(Brief, "_ragequit"));
+        Assert.Equal(100, surgery.finishLifePoints);
+        Assert.Equal(0, surgery.reputationFinal);
+        GoToHospital();
+        Assert.Equal(1, Profile.SurgeriesStatistics[OperationTypes.Brain].failed);
+        Assert.True(Errors == "", Errors);
+    }
+
+    // An operation opened the way the task missions' call to action opens one: its operation rows
+    // and its difficulty in the model.
+    void OpenOperation(string operationId, int difficulty)
+    {
+        var model = new OperationMainViewModel
+        {
+            operationEntryId = "Rule_" + operationId,
+            operationType = OperationTypes.Stitch,
+            difficulty = difficulty,
+            requiredOperationsID = new[] { operationId },
+            requiredOperationsDescriptions = new[] { "SurgeryBriefing/Mission_Surgery_01_Desc" },
+            unlockedRewardsImgPath = new[] { "None" },
+            unlockedRewardsImgBundles = new[] { "None" },
+            unlockedRewardsDescLocKey = new[] { "None" },
+            unlockedContentType = new[] { "None" },
+        };
+        SceneTransitionManager.Instance.StartCoroutine(SceneTransitionManager.Instance.LoadSceneAsync(SceneIndexEnum.OperationScene, model));
+        RunUntil(() => Brief != null && (bool)Field(Brief, "_isInitialized") && Brief.getDifficulty() == difficulty, 30, "the brief opens");
+        Click(Brief.operationScreens[1].operationButton);
+        RunUntil(() => CurrentAction != null && !Brief.briefScreen.activeSelf, 10, "the block opens");
+    }
+
+    // Rule: the QTE's timing follows the operation's difficulty: levels 3-4 take the medium and
+    // 5-6 the hard rows of the shipped QTE config (1-2 the easy ones, as in the mission job). A
+    // miss on the last life stops the QTE and fails the operation.
+    [Fact]
+    public void QteTimingFollowsTheDifficulty_AndAMissOnTheLastLifeFails()
+    {
+        foreach (var (difficulty, level) in new[] { (4, "Medium"), (6, "Hard") })
+        {
+            OpenOperation("OP_Stitch_01", difficulty);
+            Assert.Equal(DataManager.Instance.DifficultyDataMap[difficulty].Startlifepoints, Brief.HudLogic.GetRemainingLifePoints());
+            if (difficulty == 6)
+            {
+                for (int i = Brief.HudLogic.GetRemainingLifePoints(); i > 1; i--)
+                {
+                    PickTool(i % 2 == 0 ? OperationToolEntries.LASER : OperationToolEntries.FORCEPS);
+                }
+            }
+            Perform(CurrentAction);
+            RunUntil(() => Brief.operationController.IsPlayingQte && ActiveQteButton != null && State(ActiveQteButton) == QteButtonStates.ReduceCircle, 15, "the QTE starts");
+            Assert.Equal(DataManager.Instance.QteConfigMap["QteCircleReductionTime" + level], (float)Field(ActiveQteButton, "_reduceCircleTime"));
+            Assert.Equal(DataManager.Instance.QteConfigMap["QteCircleClickTime" + level], (float)Field(ActiveQteButton, "_clickTime"));
+        }
+
+        QteBlock block = UnityEngine.Object.FindObjectsOfType<QteBlock>().First(b => b.isActiveAndEnabled);
+        RunUntil(() => State(ActiveQteButton) == QteButtonStates.End, 5, "the QTE part runs out");
+        Assert.Equal(QteStates.Stopped, block.State);
+        Assert.Equal(0, Brief.HudLogic.GetRemainingLifePoints());
+        FinishOnScoreScreen(failed: true);
+        ProfileSurgeryData surgery = Profile.LastSurgeries.Last();
+        Assert.True(surgery.failed);
+        Assert.Equal(30, surgery.errors);
+    }
+}
+
+// The host's part of the surgery: the operation scene's objects as the scene holds them, and the
+// opblock and QTE prefabs that the asset bundles hold, built with the project's own classes.
+static class SurgeryScenes
+{
+    public const string Bundle = "operations";
+
+    static GameObject Child(GameObject parent, string name, bool rect = false)
+    {
+        var child = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        child.transform.SetParent(parent.transform, false);
+        return child;
+    }
+
+    static T Add<T>(GameObject parent, string name) where T : Component
+    {
+        var child = Child(parent, name, typeof(T).IsSubclassOf(typeof(Graphic)) || typeof(T) == typeof(RectTransform));
+        return child.GetComponent<T>() ?? child.AddComponent<T>();
+    }
+
+    static GameObject[] Objects(GameObject parent, string name, int count) => Enumerable.Range(0, count).Select(i => Child(parent, name + i)).ToArray();
+
+    static RectTransform Canvas(GameObject parent, string name)
+    {
+        var rect = Child(parent, name, true).GetComponent<RectTransform>();
+        rect.sizeDelta = new Vector2(Screen.width, Screen.height);
+        return rect;
+    }
+
+    // The operation scene: the brief with its three operation slots, the surgery HUD with the six
+    // tool buttons, the QTE HUD, the message panel, and the end-of-part, fail, pause, score and
+    // unlock screens.
+    public static void BuildOperationScene()
+    {
+        var root = new GameObject("OperationScene");
+        root.SetActive(false);
+        var brief = root.AddComponent<BriefSceneController>();
+        brief.operationCamera = Add<Camera>(root, "OperationCamera");
+        // The wounds' camera moves set its size: it is an orthographic camera.
+        brief.operationCamera.orthographic = true;
+        brief.linesCamera = Add<Camera>(root, "LinesCamera");
+        var line = Child(root, "LineHelper");
+        line.AddComponent<LineRenderer>();
+        line.SetActive(false);
+        brief.lineHelper = line;
+        brief.briefScreen = Child(root, "BriefScreen");
+        brief.operationButtonsAnimator = Add<Animator>(brief.briefScreen, "OperationButtons");
+        var briefLogic = Add<BriefScreenLogic>(brief.briefScreen, "BriefScreenLogic");
+        Boot.Set(briefLogic, "_buttonSelectionInClip", new AnimationClip { length = 0.5f });
+        Boot.Set(briefLogic, "_fadeBackground", Add<Image>(brief.briefScreen, "FadeBackground"));
+        Boot.Set(briefLogic, "_consumableHypothermyToggle", Add<Toggle>(Child(brief.briefScreen, "Consumables"), "HypothermyToggle"));
+        Boot.Set(brief, "_briefScreenLogic", briefLogic);
+        brief.operationScreens = new BriefSceneController.OperationScreens[3];
+        for (int i = 0; i < 3; i++)
+        {
+            var slot = Child(brief.briefScreen, "Operation" + (i + 1));
+            var button = slot.AddComponent<Button>();
+            int number = i;
+            button.onClick.AddListener(() =>
+            {
+                if (number == 0) briefLogic.OnPressOperation1();
+                else if (number == 1) briefLogic.OnPressOperation2();
+                else briefLogic.OnPressOperation3();
+            });
+            brief.operationScreens[i] = new BriefSceneController.OperationScreens
+            {
+                operationButton = button,
+                buttonsSelectionObject = Child(slot, "Selected"),
+                buttonTitle = Add<Text>(slot, "Title"),
+                buttonImage = Add<Image>(slot, "Image"),
+                buttonsFinish = Child(slot, "Finished"),
+                buttonsHighlight = Child(slot, "Highlight"),
+            };
+        }
+        Boot.Set(brief, "_backButton", Child(brief.briefScreen, "BackButton"));
+        Boot.Set(brief, "_hudLogic", BuildHud(root));
+        Boot.Set(brief, "_qteHud", BuildQteHud(root));
+        var messages = Add<SurgeryMessageSystemLogic>(root, "Messages");
+        Boot.Set(messages, "_entryAnimation", new AnimationClip { length = 0.5f });
+        Boot.Set(messages, "_exitAnimation", new AnimationClip { length = 0.5f });
+        Boot.Set(brief, "_surgeryMessageLogic", messages);
+        Boot.Set(brief, "_endOperationScreenLogic", Add<EndOperationScreenLogic>(root, "EndOperationScreen"));
+        Boot.Set(brief, "_failOperationScreenLogic", Add<EndOperationScreenLogic>(root, "FailOperationScreen"));
+        Boot.Set(brief, "_countdownTime", 2f);
+        var score = Add<ScoreScreenLogic>(root, "ScoreScreen");
+        Boot.Set(score, "_playerRankView", Add<PlayerRankView>(score.gameObject, "PlayerRank"));
+        Boot.Set(brief, "_scoreScreenLogic", score);
+        var topBar = Add<PlayerTopBarLogic>(root, "PlayerTopBar");
+        topBar.gameObject.AddComponent<RectTransform>();
+        Boot.Set(topBar, "_playerRank", Add<PlayerRankView>(topBar.gameObject, "PlayerRank"));
+        Boot.Set(brief, "_playerHudLogic", topBar);
+        FillScene(root);
+        root.SetActive(true);
+    }
+
+    // The hospital view's surgery menu: its canvas, a button per surgery kind, and the hospital's
+    // button that opens it. Returns that button.
+    public static Button BuildSurgeryMenu(HospitalMainViewController hospital)
+    {
+        var menuObject = Child(hospital.gameObject, "SurgeryMenu");
+        var menu = menuObject.AddComponent<SurgeryMenuLogic>();
+        var buttons = new List<SurgeryMenuLogic.buttonsActivationConfig>();
+        for (OperationTypes type = OperationTypes.Stitch; type < OperationTypes.Max; type++)
+        {
+            var buttonObject = Child(menuObject, type + "Button");
+            var logic = buttonObject.AddComponent<SurgeryButtonLogic>();
+            logic.buttonType = type;
+            logic.button = buttonObject.AddComponent<Button>();
+            logic.button.onClick.AddListener(logic.OnButtonClick);
+            logic.newSurgeryIcon = Child(buttonObject, "New");
+            logic.lockedIcon = Child(buttonObject, "Locked");
+            buttons.Add(new SurgeryMenuLogic.buttonsActivationConfig { button = logic, minMainThreadToActive = 0 });
+        }
+        Boot.Set(menu, "buttonsConfiguration", buttons);
+        SceneFiller.Fill(menu, hospital.gameObject);
+        menu.Init(hospital);
+        var open = Child(hospital.gameObject, "SurgeryMenuButton").AddComponent<Button>();
+        open.onClick.AddListener(() => menu.showSurgeryMenu());
+        return open;
+    }
+
+    static OperationHudLogic BuildHud(GameObject root)
+    {
+        var hudObject = Child(root, "Hud", true);
+        hudObject.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+        var hud = hudObject.AddComponent<OperationHudLogic>();
+        var tools = Child(hudObject, "Tools");
+        var buttons = new List<OperationHudButtonLogic>();
+        for (OperationToolEntries tool = OperationToolEntries.NEEDLE_THREAD; tool < OperationToolEntries.MAX; tool++)
+        {
+            var button = Child(tools, tool.ToString());
+            button.AddComponent<Animator>();
+            var logic = button.AddComponent<OperationHudButtonLogic>();
+            logic.buttonType = tool;
+            button.AddComponent<Button>().onClick.AddListener(logic.OnButtonClick);
+            buttons.Add(logic);
+        }
+        Boot.Set(hud, "_buttons", buttons);
+        Boot.Set(hud, "_buttonsToolNames", Objects(tools, "ToolName", buttons.Count).ToList());
+        Boot.Set(hud, "_buttonsGlow", Objects(tools, "ToolGlow", buttons.Count).ToList());
+        Boot.Set(hud, "_toolsGroupObj", tools);
+        Boot.Set(hud, "myCanvas", hudObject.GetComponent<RectTransform>());
+        var life = Add<LifeLabelLogic>(hudObject, "Life");
+        Boot.Set(hud, "_lifeLabelLogic", life);
+        Boot.Set(hud, "_feedbackLogic", Feedback(hudObject));
+        var progress = Child(hudObject, "Progress");
+        Boot.Set(hud, "progressSteps", Objects(progress, "Step", 6));
+        Boot.Set(hud, "progressLines", Objects(progress, "Line", 6));
+        Boot.Set(hud, "progressStepsSucceed", Objects(progress, "Succeed", 6));
+        var helpers = Add<WoundHelpersLogic>(hudObject, "WoundHelpers");
+        helpers.stitches = Enumerable.Range(0, 6).Select(i => Add<RectTransform>(helpers.gameObject, "Stitch" + i)).ToArray();
+        helpers.polyps = Enumerable.Range(0, 6).Select(i => Add<RectTransform>(helpers.gameObject, "Polyp" + i)).ToArray();
+        helpers.drag = Enumerable.Range(0, 6).Select(i => Add<RectTransform>(helpers.gameObject, "Drag" + i)).ToArray();
+        helpers.dragDirection = Enumerable.Range(0, 6).Select(i => Add<RectTransform>(helpers.gameObject, "DragDirection" + i)).ToArray();
+        helpers.deformDirection = Enumerable.Range(0, 6).Select(i => Add<RectTransform>(helpers.gameObject, "DeformDirection" + i)).ToArray();
+        helpers.screwEffects = Enumerable.Range(0, 6).Select(i => Add<RectTransform>(helpers.gameObject, "Screw" + i)).ToArray();
+        helpers.dot = Enumerable.Range(0, 6).Select(i => Add<RectTransform>(helpers.gameObject, "Dot" + i)).ToArray();
+        // A tutorial per helper; the drag's has one for taking pieces out and one for putting them back.
+        Boot.Set(helpers, "_tutorialObjects", new[] { WoundHelpersLogic.HelperType.Cut, WoundHelpersLogic.HelperType.Antiseptic, WoundHelpersLogic.HelperType.Stitch,
+            WoundHelpersLogic.HelperType.Polyp, WoundHelpersLogic.HelperType.Tumor, WoundHelpersLogic.HelperType.Drag }.Select(type => new WoundTutorialObject
+            {
+                helperType = type,
+                helperTransforms = Enumerable.Range(0, type == WoundHelpersLogic.HelperType.Drag ? 2 : 1).Select(i => Add<RectTransform>(helpers.gameObject, type + "Tutorial" + i)).ToArray(),
+            }).ToList());
+        hud.woundHelperLogic = helpers;
+        return hud;
+    }
+
+    static FeedbackLogic Feedback(GameObject hud)
+    {
+        var feedback = Add<FeedbackLogic>(hud, "Feedback");
+        Boot.Set(feedback, "goodAnimClip", new AnimationClip { length = 0.5f });
+        Boot.Set(feedback, "badAnimClip", new AnimationClip { length = 0.5f });
+        return feedback;
+    }
+
+    static OperationQteHudLogic BuildQteHud(GameObject root)
+    {
+        var qteHud = Add<OperationQteHudLogic>(root, "QteHud");
+        Boot.Set(qteHud, "_lifeLabelLogic", Add<LifeLabelLogic>(qteHud.gameObject, "Life"));
+        Boot.Set(qteHud, "_feedbackLogic", Feedback(qteHud.gameObject));
+        return qteHud;
+    }
+
+    // The opblock and QTE prefabs the shipped rows name, registered with the asset-bundle stand-in
+    // under their bundle and name, and the surgery tutorial's prefab.
+    public static void RegisterOpblocks()
+    {
+        foreach (OperationsOpblocksDataEntriesData opblock in DataManager.Instance.OperationsOpblocksDataMap.Values)
+        {
+            AssetBundleManager.RegisterObject(opblock.Assetbundlename, opblock.Assetname,
+                Wounds.TryGetValue(opblock.Assetname, out var wound) ? WoundStage(opblock, wound) : ActionStage(opblock, Opblocks[opblock.Assetname]));
+        }
+        foreach (QteElementsDataEntriesData element in DataManager.Instance.QteElementsDataMap.Values)
+        {
+            AssetBundleManager.RegisterObject(element.Assetbundlename, element.Assetname, QteButtonBlock(element.Assetname));
+        }
+        Resources.RegisterPrefab("Tutorials/Surgery", Prefab("SurgeryTutorial"));
+    }
+
+    public enum Kind { Cut, Suction, Stitch, Paint, Pick, Deform }
+
+    // The actions each action opblock holds, in order.
+    public static readonly Dictionary<string, Kind[]> Opblocks = new Dictionary<string, Kind[]>
+    {
+        ["OB_Stitch_Open"] = new[] { Kind.Cut, Kind.Suction },
+        ["OB_Stitch_Close"] = new[] { Kind.Stitch, Kind.Paint },
+        ["OB_Glass_01"] = new[] { Kind.Pick },
+        ["OB_Bone_01"] = new[] { Kind.Pick, Kind.Deform },
+        ["OB_Brain_01"] = new[] { Kind.Suction, Kind.Paint },
+    };
+
+    public static OperationToolEntries ToolOf(Kind kind)
+    {
+        switch (kind)
+        {
+            case Kind.Cut: return OperationToolEntries.SCALPEL;
+            case Kind.Suction: return OperationToolEntries.SUCTION;
+            case Kind.Stitch: return OperationToolEntries.NEEDLE_THREAD;
+            case Kind.Paint: return OperationToolEntries.APPLICATOR;
+            default: return OperationToolEntries.FORCEPS;
+        }
+    }
+
+    // A flat square of n x n cells, 2 units wide, facing the camera, with its UVs over the square.
+    // moved shifts the vertices of the middle column (x = 0) back by 0.3, as an opened cut.
+    static Mesh Square(bool moved = false, int n = 8)
+    {
+        var vertices = new List<Vector3>();
+        var uv = new List<Vector2>();
+        var triangles = new List<int>();
+        for (int y = 0; y <= n; y++)
+        {
+            for (int x = 0; x <= n; x++)
+            {
+                vertices.Add(new Vector3(-1f + 2f * x / n, -1f + 2f * y / n, moved && x == n / 2 ? 0.3f : 0f));
+                uv.Add(new Vector2((float)x / n, (float)y / n));
+            }
+        }
+        for (int y = 0; y < n; y++)
+        {
+            for (int x = 0; x < n; x++)
+            {
+                int i = y * (n + 1) + x;
+                triangles.AddRange(new[] { i, i + n + 1, i + 1, i + 1, i + n + 1, i + n + 2 });
+            }
+        }
+        var mesh = new Mesh { vertices = vertices.ToArray(), uv = uv.ToArray(), triangles = triangles.ToArray() };
+        mesh.RecalculateNormals();
+        return mesh;
+    }
+
+    static Texture2D Texture(int size, Color color)
+    {
+        var texture = new Texture2D(size, size, TextureFormat.RGBA32, false);
+        texture.SetPixels(Enumerable.Repeat(color, size * size).ToArray());
+        texture.Apply();
+        return texture;
+    }
+
+    // A touchable surface: the square mesh with its collider and a skin texture of its own.
+    static MeshFilter Surface(GameObject parent, string name, bool moved = false)
+    {
+        var surface = Child(parent, name);
+        var filter = surface.AddComponent<MeshFilter>();
+        filter.sharedMesh = Square(moved);
+        surface.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { mainTexture = Texture(32, Color.white) };
+        surface.AddComponent<MeshCollider>();
+        return filter;
+    }
+
+    // A shape the blend actions move the surface's vertices from or to: the mesh only.
+    static MeshFilter Shape(GameObject parent, string name, bool moved)
+    {
+        var shape = Child(parent, name);
+        shape.SetActive(false);
+        var filter = shape.AddComponent<MeshFilter>();
+        filter.sharedMesh = Square(moved);
+        return filter;
+    }
+
+    static GameObject Point(GameObject parent, string name, Vector3 local, float areaSize = 0f)
+    {
+        var point = Child(parent, name);
+        point.transform.localPosition = local;
+        if (areaSize > 0f)
+        {
+            point.AddComponent<OperationAreaHelper>().areaSize = areaSize;
+        }
+        return point;
+    }
+
+    // An action stage: the OperationStage and its wound, an OperationActionController with its own
+    // orthographic camera 10 units in front of the field, and one surface per action side by side.
+    // The block's start message opens its first action and its end message closes the last.
+    static GameObject ActionStage(OperationsOpblocksDataEntriesData opblock, Kind[] kinds)
+    {
+        string name = opblock.Assetname;
+        var stage = Prefab(name);
+        var wound = Prefab(name + "_Wound");
+        var controller = wound.AddComponent<OperationActionController>();
+        var camera = Add<Camera>(wound, "Camera");
+        camera.orthographic = true;
+        camera.orthographicSize = 1f;
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+        controller.mainCamera = camera;
+        controller.startAnimation = string.Empty;
+        var actions = new List<OperationActionController.OpActionsConfig>();
+        for (int i = 0; i < kinds.Length; i++)
+        {
+            var place = Child(wound, kinds[i] + "Area" + i);
+            place.transform.localPosition = new Vector3((i - (kinds.Length - 1) / 2f) * 0.9f, -0.2f, 0f);
+            place.transform.localScale = Vector3.one * 0.4f;
+            OperationActionBase action = Action(kinds[i], place, controller);
+            actions.Add(new OperationActionController.OpActionsConfig
+            {
+                opActionConfig = action,
+                endAnimation = string.Empty,
+                startMessage = i == 0 ? opblock.Startmessageid : "NONE",
+                endMessage = i == kinds.Length - 1 ? opblock.Endmessageid : "NONE",
+            });
+        }
+        controller.operationActionsConfig = actions.ToArray();
+        FillScene(wound);
+        var operationStage = stage.AddComponent<OperationStage>();
+        operationStage.woundPrefab = wound;
+        FillScene(stage);
+        return stage;
+    }
+
+    static OperationActionBase Action(Kind kind, GameObject place, OperationActionController controller)
+    {
+        switch (kind)
+        {
+            case Kind.Cut:
+            {
+                var cut = place.AddComponent<OperationBlendCut>();
+                cut.myMeshFilter = Surface(place, "Skin");
+                cut.startMeshFilter = Shape(place, "Closed", false);
+                cut.targetMeshFilter = Shape(place, "Opened", true);
+                cut.cutTexture = Texture(32, Color.red);
+                cut.brush = Texture(6, Color.white);
+                cut.brushSize = 0.3f;
+                cut.cutDefinitions = new[]
+                {
+                    new OperationBlendCut.CutDefinition
+                    {
+                        cutArea = new[] { Point(place, "CutArea", Vector3.zero, 2f).GetComponent<OperationAreaHelper>() },
+                        helperObjects = new[] { Point(place, "CutStart", new Vector3(0f, 0.9f, 0f)), Point(place, "CutEnd", new Vector3(0f, -0.9f, 0f)) },
+                        cutCompletionToFinish = 0.8f,
+                    },
+                };
+                return cut;
+            }
+            case Kind.Suction:
+            {
+                var filter = Surface(place, "Fluid");
+                var suction = filter.gameObject.AddComponent<OperationSuction>();
+                suction.myMeshFilter = filter;
+                suction.suctionRelativeSpeed = 1f;
+                suction.endFluidPos = filter.transform.position + new Vector3(0f, 0f, 0.5f);
+                suction.extraColliders = new MeshCollider[0];
+                return suction;
+            }
+            case Kind.Stitch:
+            {
+                var stitch = place.AddComponent<OperationBlendStitch>();
+                stitch.myMeshFilter = Surface(place, "Skin", true);
+                stitch.startMeshFilter = Shape(place, "Opened", true);
+                stitch.targetMeshFilter = Shape(place, "Closed", false);
+                stitch.stitchWoundTexture = Texture(4, Color.black);
+                stitch.brushSize = 0.6f;
+                stitch.brushSolidSize = 0.3f;
+                stitch.helperObjects = new[]
+                {
+                    Point(stitch.myMeshFilter.gameObject, "StitchTop", new Vector3(0f, 0.75f, 0f), 0.5f).GetComponent<OperationAreaHelper>(),
+                    Point(stitch.myMeshFilter.gameObject, "StitchBottom", new Vector3(0f, -0.75f, 0f), 0.5f).GetComponent<OperationAreaHelper>(),
+                };
+                return stitch;
+            }
+            case Kind.Paint:
+            {
+                var paint = place.AddComponent<OperationPaint>();
+                paint.myMeshFilter = Surface(place, "Skin");
+                paint.paintTool = ToolOf(kind);
+                paint.paintTexture2d = Texture(32, Color.green);
+                paint.brush = Texture(8, Color.white);
+                paint.paintDefinitions = new[]
+                {
+                    new OperationPaint.PaintDefinition { paintArea = Point(place, "PaintArea", Vector3.zero, 1.5f).GetComponent<OperationAreaHelper>(), pixelsCompletedToFinish = 150 },
+                };
+                return paint;
+            }
+            case Kind.Pick:
+            {
+                var pick = place.AddComponent<OperationPickObjectsNew>();
+                pick.myMeshFilter = Surface(place, "Body");
+                var piece = Surface(place, "Piece");
+                piece.transform.localPosition = new Vector3(0f, 0f, -0.5f);
+                piece.transform.localScale = Vector3.one * 0.3f;
+                pick.pickObjectsColliders = new[] { piece.GetComponent<MeshCollider>() };
+                pick.useDeformation = false;
+                if (controller.trayController == null)
+                {
+                    controller.trayController = Tray(controller.gameObject);
+                }
+                return pick;
+            }
+            default:
+            {
+                var deform = place.AddComponent<OperationBlendDeform>();
+                deform.myMeshFilter = Surface(place, "Bone");
+                deform.startMeshFilter = Shape(place, "Broken", false);
+                deform.deformDefinitions = new[]
+                {
+                    new OperationBlendDeform.DeformDefinition
+                    {
+                        targetMeshFilter = Shape(place, "Set", true),
+                        startPoint = Point(place, "DeformStart", new Vector3(0f, -0.6f, 0f)),
+                        targetPoint = Point(place, "DeformEnd", new Vector3(0f, 0.6f, 0f)),
+                    },
+                };
+                return deform;
+            }
+        }
+    }
+
+    // The tray the picked pieces go to: its own camera like the wound's, and the tray's surface at
+    // the top of the screen on its own layer.
+    const int TrayLayer = 8;
+
+    static NewTrayController Tray(GameObject wound)
+    {
+        var trayRoot = Child(wound, "Tray");
+        var tray = trayRoot.AddComponent<NewTrayController>();
+        tray.trayCamera = Add<Camera>(trayRoot, "TrayCamera");
+        tray.trayCamera.orthographic = true;
+        tray.trayCamera.orthographicSize = 1f;
+        tray.trayCamera.transform.position = new Vector3(0f, 0f, -10f);
+        tray.trayAnimator = trayRoot.AddComponent<Animator>();
+        tray.trayObject = Surface(trayRoot, "TrayObject").gameObject;
+        tray.trayObject.layer = TrayLayer;
+        tray.trayObject.transform.position = new Vector3(0f, 0.75f, 0f);
+        tray.trayObject.transform.localScale = new Vector3(0.6f, 0.2f, 1f);
+        tray.trayHideTime = 0.5f;
+        return tray;
+    }
+
+    // The wounds of the wound-based opblocks, by asset name: each builds its wound on the wound
+    // prefab's object, the glass wound and the opening cut on a skin with a cut line.
+    public static readonly Dictionary<string, Func<GameObject, WoundBase>> Wounds = new Dictionary<string, Func<GameObject, WoundBase>>
+    {
+        ["OB_Polyp_01"] = PolypWound,
+        ["OB_Glass_02"] = wound => GlassWound(CutWound<GlassRemoval>(wound, EnterWound.EnterWoundState.RemoveGlass, EnterWound.EnterWoundState.Stitch, EnterWound.EnterWoundState.Antiseptic)),
+        ["OB_Bone_02"] = BoneWound,
+        ["OB_Wound_Open"] = wound => CutWound<EnterWound>(wound, EnterWound.EnterWoundState.Cut, EnterWound.EnterWoundState.Antiseptic),
+        ["OB_Tumor_01"] = TumorWound,
+    };
+
+    // Where the wounds' parts lie, in the wound's space: the polyps, the tumor and its bed, the bone
+    // pieces and the plate. The cut runs from (0, 0.5) down to (0, -0.5).
+    public static readonly Vector3[] PolypCentres = { new Vector3(-0.4f, 0.1f, -0.05f), new Vector3(0.4f, 0.1f, -0.05f) };
+    public const float PolypHalf = 0.2f, TumorHalf = 0.2f, TumorBedHalf = 0.25f;
+    public static readonly Vector3[] BonePlaces = { new Vector3(-0.25f, 0f, -0.4f), new Vector3(0.25f, 0f, -0.4f) };
+    public static readonly Vector3 PlatePlace = new Vector3(0f, 0f, -0.45f);
+
+    // A wound stage: the OperationStage with a camera move of each kind that the operations name
+    // (in: the camera zooms from size 2 to 1; out: back), and the wound prefab: the wound with its
+    // one camera slot, 10 units in front of the body, looking at it. The wound lies in its XY plane
+    // with no rotation of its parts, as the stage and wound copies are set to new Quaternion().
+    static GameObject WoundStage(OperationsOpblocksDataEntriesData opblock, Func<GameObject, WoundBase> build)
+    {
+        var stage = Prefab(opblock.Assetname);
+        var woundObject = Prefab(opblock.Assetname + "_Wound");
+        WoundBase wound = build(woundObject);
+        wound.cameras = new[]
+        {
+            new CameraDefinitions { camPosition = Point(woundObject, "CameraPosition", new Vector3(0f, 0f, -10f)).transform, camTarget = Point(woundObject, "CameraTarget", Vector3.zero).transform },
+        };
+        var operationStage = stage.AddComponent<OperationStage>();
+        operationStage.woundPrefab = woundObject;
+        operationStage.defaultCamSize = 1f;
+        operationStage.cameraMovements = new[] { SurgeryController.MoveType.ZoomInStart, SurgeryController.MoveType.ZoomInEnter, SurgeryController.MoveType.ZoomOutExit, SurgeryController.MoveType.ZoomOutEnd }
+            .Select(type => new CameraMovementDefinitions
+            {
+                type = type,
+                moveTime = 0.5f,
+                startCamSize = type <= SurgeryController.MoveType.ZoomInEnter ? 2f : 1f,
+                endCamSize = type <= SurgeryController.MoveType.ZoomInEnter ? 1f : 2f,
+            }).ToArray();
+        FillScene(stage);
+        return stage;
+    }
+
+    // A mesh of flat patches facing the camera, one submesh each: each a grid of n x n cells over
+    // its square, with its own UVs over the square; hole leaves cells out, colour gives each vertex
+    // its colour.
+    sealed class Patches
+    {
+        readonly List<Vector3> vertices = new List<Vector3>();
+        readonly List<Vector2> uv = new List<Vector2>();
+        readonly List<Color> colors = new List<Color>();
+        readonly List<int[]> submeshes = new List<int[]>();
+
+        public Patches Add(Vector3 centre, float half, int n, Func<int, int, bool> hole = null, Func<int, int, Color> colour = null)
+        {
+            int first = vertices.Count;
+            for (int y = 0; y <= n; y++)
+            {
+                for (int x = 0; x <= n; x++)
+                {
+                    vertices.Add(centre + new Vector3(-half + 2f * half * x / n, -half + 2f * half * y / n, 0f));
+                    uv.Add(new Vector2((float)x / n, (float)y / n));
+                    colors.Add(colour == null ? Color.white : colour(x, y));
+                }
+            }
+            var triangles = new List<int>();
+            for (int y = 0; y < n; y++)
+            {
+                for (int x = 0; x < n; x++)
+                {
+                    if (hole == null || !hole(x, y))
+                    {
+                        int i = first + y * (n + 1) + x;
+                        triangles.AddRange(new[] { i, i + n + 1, i + 1, i + 1, i + n + 1, i + n + 2 });
+                    }
+                }
+            }
+            submeshes.Add(triangles.ToArray());
+            return this;
+        }
+
+        public Mesh Mesh()
+        {
+            var mesh = new Mesh { vertices = vertices.ToArray(), uv = uv.ToArray(), colors = colors.ToArray(), subMeshCount = submeshes.Count };
+            for (int i = 0; i < submeshes.Count; i++)
+            {
+                mesh.SetTriangles(submeshes[i], i);
+            }
+            mesh.RecalculateNormals();
+            return mesh;
+        }
+    }
+
+    // A touchable mesh of the wound: the mesh, a material per submesh showing its texture, and its
+    // collider.
+    static MeshFilter WoundMesh(GameObject parent, string name, Vector3 local, float scale, Mesh mesh, params Texture2D[] textures)
+    {
+        var part = Child(parent, name);
+        part.transform.localPosition = local;
+        part.transform.localScale = Vector3.one * scale;
+        var filter = part.AddComponent<MeshFilter>();
+        filter.sharedMesh = mesh;
+        part.AddComponent<MeshRenderer>().materials = textures.Select(texture => new Material(Shader.Find("Standard")) { mainTexture = texture }).ToArray();
+        part.AddComponent<MeshCollider>();
+        return filter;
+    }
+
+    static WoundBase.PaintTextures PaintTextures() => new WoundBase.PaintTextures
+    {
+        start = Texture(32, Color.red),
+        burn = Texture(32, Color.black),
+        heal = Texture(32, Color.green),
+        clean = Texture(32, Color.white),
+    };
+
+    // The wounds' tray, which they place at the top of the screen: its animator, its dish (the
+    // renderer the pieces are put on), its highlight, and a place on it for each of two pieces.
+    static TrayController WoundTray(string name)
+    {
+        var tray = Prefab(name).AddComponent<TrayController>();
+        tray.gameObject.AddComponent<Animator>();
+        Child(tray.gameObject, "Dish").AddComponent<MeshRenderer>();
+        tray.TrayHighlight = Child(tray.gameObject, "Highlight");
+        tray.TrayHighlight.SetActive(false);
+        var places = Child(tray.gameObject, "Places").AddComponent<TrayConfiguration>();
+        places.TrayPositions = new[] { Point(places.gameObject, "Place0", new Vector3(-0.3f, -0.2f, 0f)).transform, Point(places.gameObject, "Place1", new Vector3(0.3f, -0.2f, 0f)).transform };
+        Boot.Set(tray, "_trayConfigurations", new[] { places });
+        return tray;
+    }
+
+    // Polyps: two on the body, each its own submesh showing the polyp's start texture.
+    static WoundBase PolypWound(GameObject wound)
+    {
+        var polyp = wound.AddComponent<PolypRemoval>();
+        var mesh = new Patches().Add(Vector3.zero, 1f, 8).Add(PolypCentres[0], PolypHalf, 4).Add(PolypCentres[1], PolypHalf, 4).Mesh();
+        polyp.polypTextures = new[] { PaintTextures() };
+        polyp._myMeshFilter = WoundMesh(wound, "Body", Vector3.zero, 1f, mesh, Texture(32, Color.white), polyp.polypTextures[0].start, polyp.polypTextures[0].start);
+        polyp._meshRenderer = polyp._myMeshFilter.GetComponent<MeshRenderer>();
+        polyp.burnBrushTexture = Texture(8, Color.white);
+        polyp.healBrushTexture = Texture(8, Color.white);
+        polyp.wrongToolMessage = SpecialMessages.Message1;
+        polyp.mistakeMessage = SpecialMessages.Message2;
+        polyp.burnInactivityMessage = polyp.healInactivityMessage = SpecialMessages.Message3;
+        return polyp;
+    }
+
+    // A skin of 8 x 8 cells over the square with a cut down its middle column, from the yellow start
+    // (y 0.5) to the red end (y -0.5). Between them the column's vertices are doubled, one for the
+    // cells on each side: the left wall (blue) and the right wall (green); a strip of wound bed joins
+    // the walls, so the cut opens between them.
+    static Mesh CutSkin()
+    {
+        const int n = 8, top = 6, bottom = 2;
+        var vertices = new List<Vector3>();
+        var uv = new List<Vector2>();
+        var colors = new List<Color>();
+        var left = new int[n + 1, n + 1];
+        var right = new int[n + 1, n + 1];
+        for (int y = 0; y <= n; y++)
+        {
+            for (int x = 0; x <= n; x++)
+            {
+                bool wall = x == n / 2 && y > bottom && y < top;
+                left[x, y] = vertices.Count;
+                vertices.Add(new Vector3(-1f + 2f * x / n, -1f + 2f * y / n, 0f));
+                uv.Add(new Vector2((float)x / n, (float)y / n));
+                colors.Add(x != n / 2 ? Color.white : y == top ? new Color(1f, 1f, 0f) : y == bottom ? Color.red : wall ? Color.blue : Color.white);
+                right[x, y] = left[x, y];
+                if (wall)
+                {
+                    right[x, y] = vertices.Count;
+                    vertices.Add(vertices[left[x, y]]);
+                    uv.Add(uv[left[x, y]]);
+                    colors.Add(Color.green);
+                }
+            }
+        }
+        var triangles = new List<int>();
+        for (int y = 0; y < n; y++)
+        {
+            for (int x = 0; x < n; x++)
+            {
+                int[,] side = x < n / 2 ? left : right;
+                triangles.AddRange(new[] { side[x, y], side[x, y + 1], side[x + 1, y], side[x + 1, y], side[x, y + 1], side[x + 1, y + 1] });
+            }
+        }
+        for (int y = bottom; y < top; y++)
+        {
+            triangles.AddRange(new[] { left[n / 2, y], left[n / 2, y + 1], right[n / 2, y], right[n / 2, y], left[n / 2, y + 1], right[n / 2, y + 1] });
+        }
+        var mesh = new Mesh { vertices = vertices.ToArray(), uv = uv.ToArray(), colors = colors.ToArray(), triangles = triangles.ToArray() };
+        mesh.RecalculateNormals();
+        return mesh;
+    }
+
+    // A cut wound (EnterWound or its glass kind) on the cut skin, going through the given states;
+    // each state tells the shipped wrong tool, mistake and inactivity messages. The cut opens a
+    // little (cut factor 20); a strand may start up to 0.3 from it, and it is closed once no open
+    // span of it is over 0.35.
+    static T CutWound<T>(GameObject wound, params EnterWound.EnterWoundState[] states) where T : EnterWound
+    {
+        var cut = wound.AddComponent<T>();
+        cut._myMeshFilter = WoundMesh(wound, "Skin", Vector3.zero, 1f, CutSkin(), Texture(64, Color.white));
+        cut._meshRenderer = cut._myMeshFilter.GetComponent<MeshRenderer>();
+        cut.woundStatesDef = states.Select(state => new EnterWound.StatePartDef
+        {
+            state = state,
+            wrongToolMessage = SpecialMessages.Message1,
+            mistakeMessage = SpecialMessages.Message2,
+            inactivityMessage = SpecialMessages.Message3,
+        }).ToArray();
+        cut.cutFactor = 20f;
+        cut.maxStitchDist = 0.3f;
+        cut.stitchCloseDistance = 0.35f;
+        cut.cutWoundTexture = Texture(64, Color.red);
+        cut.cutBrushTexture = Texture(8, Color.white);
+        cut.bodyAntisepticTexture = Texture(64, Color.yellow);
+        cut.antisepticBrushTexture = Texture(8, Color.white);
+        cut.stitchWoundTexture = Texture(4, Color.black);
+        cut.cutWoundOpenTexture = Texture(64, Color.red);
+        cut.cutHealedTexture = Texture(64, Color.white);
+        return cut;
+    }
+
+    // A glass piece: a square whose red vertex (bottom middle) and green vertex (top middle) give the
+    // way it comes out.
+    static GameObject GlassPiece(GameObject wound, string name, Vector3 local, float scale)
+    {
+        var mesh = new Patches().Add(Vector3.zero, 1f, 2, colour: (x, y) => x == 1 && y == 0 ? Color.red : x == 1 && y == 2 ? Color.green : Color.white).Mesh();
+        return WoundMesh(wound, name, local, scale, mesh, Texture(8, Color.white)).gameObject;
+    }
+
+    // The glass in the cut, and the two parts it breaks into.
+    static WoundBase GlassWound(GlassRemoval glass)
+    {
+        glass.bigGlass = GlassPiece(glass.gameObject, "Glass", new Vector3(0f, 0f, -0.05f), 0.3f);
+        glass.glassParts = new[] { GlassPiece(glass.gameObject, "Part0", new Vector3(-0.15f, 0f, -0.05f), 0.1f), GlassPiece(glass.gameObject, "Part1", new Vector3(0.15f, 0f, -0.05f), 0.1f) };
+        glass.glassBreakMessage = SpecialMessages.Message2;
+        glass.trayPrefab = WoundTray("GlassTray");
+        return glass;
+    }
+
+    // A broken bone: two pieces lying over the leg, the plate and its two screws.
+    static WoundBase BoneWound(GameObject wound)
+    {
+        var bone = wound.AddComponent<BoneFracture>();
+        bone._myMeshFilter = WoundMesh(wound, "Leg", Vector3.zero, 1f, Square(), Texture(32, Color.white));
+        bone.bonesMaterial = new Material(Shader.Find("Standard"));
+        bone.marrowMaterial = new Material(Shader.Find("Standard"));
+        bone.boneParts = BonePlaces.Select((place, i) =>
+        {
+            var piece = WoundMesh(wound, "Bone" + i, place, 0.1f, Square(false, 2));
+            piece.GetComponent<MeshRenderer>().sharedMaterial = bone.bonesMaterial;
+            return piece.gameObject;
+        }).ToArray();
+        bone.metalPlate = WoundMesh(wound, "Plate", PlatePlace, 0.2f, Square(false, 2), Texture(8, Color.black)).gameObject;
+        bone.screws = new[] { Point(bone.metalPlate, "Screw0", new Vector3(-0.5f, 0f, 0f)), Point(bone.metalPlate, "Screw1", new Vector3(0.5f, 0f, 0f)) };
+        bone.bonesBloodTexture = Texture(8, Color.red);
+        bone.marrowBloodTexture = Texture(8, Color.red);
+        bone.bonesCleanTexture = Texture(8, Color.white);
+        bone.marrowCleanTexture = Texture(8, Color.white);
+        bone.wrongToolMessage = SpecialMessages.Message1;
+        bone.mistakeMessage = SpecialMessages.Message2;
+        bone.removeInactivityMessage = bone.fixInactivityMessage = bone.plateInactivityMessage = SpecialMessages.Message3;
+        bone.trayPrefab = WoundTray("BoneTray");
+        return bone;
+    }
+
+    // A tumor over its bed: the body (green round the bed) with a hole where the bed, its own
+    // submesh, shows the bed's start texture; the tumor above it.
+    static WoundBase TumorWound(GameObject wound)
+    {
+        var tumor = wound.AddComponent<TumorRemoval>();
+        var mesh = new Patches()
+            .Add(Vector3.zero, 1f, 8, hole: (x, y) => (x == 3 || x == 4) && (y == 3 || y == 4), colour: (x, y) => x >= 3 && x <= 5 && y >= 3 && y <= 5 ? Color.green : Color.white)
+            .Add(Vector3.zero, TumorBedHalf, 4).Mesh();
+        tumor.underTumorTexture = PaintTextures();
+        tumor._myMeshFilter = WoundMesh(wound, "Body", Vector3.zero, 1f, mesh, Texture(32, Color.white), tumor.underTumorTexture.start);
+        tumor._meshRenderer = tumor._myMeshFilter.GetComponent<MeshRenderer>();
+        tumor.baseCollider = tumor._myMeshFilter.GetComponent<MeshCollider>();
+        tumor.tumorMeshFilter = WoundMesh(wound, "Tumor", new Vector3(0f, 0f, -0.05f), TumorHalf, Square(false, 2), Texture(8, Color.red));
+        tumor.tumorCollider = tumor.tumorMeshFilter.GetComponent<MeshCollider>();
+        tumor.burnBrushTexture = Texture(8, Color.white);
+        tumor.healBrushTexture = Texture(8, Color.white);
+        tumor.cutWrongToolMessage = tumor.pickWrongToolMessage = tumor.burnWrongToolMessage = tumor.healWrongToolMessage = SpecialMessages.Message1;
+        tumor.cutMistakeMessage = tumor.pickMistakeMessage = tumor.burnMistakeMessage = tumor.healMistakeMessage = SpecialMessages.Message2;
+        tumor.cutInactivityMessage = tumor.pickInactivityMessage = tumor.burnInactivityMessage = tumor.healInactivityMessage = SpecialMessages.Message3;
+        tumor.trayPrefab = WoundTray("TumorTray");
+        return tumor;
+    }
+
+    // A QTE block of two parts on one button: each part shrinks the circle, then opens its tap window.
+    static GameObject QteButtonBlock(string name)
+    {
+        var prefab = Prefab(name);
+        var block = prefab.AddComponent<QteBlock>();
+        var buttonObject = Child(prefab, "Button");
+        var button = buttonObject.AddComponent<QteButton>();
+        button.myAnimator = buttonObject.AddComponent<Animator>();
+        button.circle = Add<RectTransform>(buttonObject, "Circle");
+        button.innerCircle = Add<RectTransform>(buttonObject, "InnerCircle");
+        button.glow = Add<RectTransform>(buttonObject, "Glow");
+        button.circleImage = button.circle.gameObject.AddComponent<Image>();
+        button.innerCircleImage = button.innerCircle.gameObject.AddComponent<Image>();
+        block.startWaitTime = 1f;
+        block.endWaitTime = 1f;
+        block.endMessage = "SM_Qte_End";
+
+        block.qteParts = Enumerable.Range(0, 2).Select(i => new QteBlock.QtePart
+        {
+            qte = button,
+            timePerDifficulty = new[] { 4f, 4f, 4f },
+            endAnimationTime = 0.5f,
+
+            endCorrectMessage = "SM_Qte_Hit",
+            endFailedMessage = "SM_Qte_Miss",
+        }).ToArray();
+        FillScene(prefab);
+        // No animations play on the block's start and end, nor on a part's end.
+        block.startAnimators = new Animator[0];
+        block.startAnimationNames = new string[0];
+        block.endAnimators = new Animator[0];
+        block.endAnimationNames = new string[0];
+        foreach (QteBlock.QtePart part in block.qteParts)
+        {
+            part.endQteAnimator = new Animator[0];
+            part.endQteAnimationName = new string[0];
+        }
+        return prefab;
+    }
+}
