@@ -409,7 +409,7 @@ public class HospitalViewJobTests : BootedGame
     {
         BuyFromStore(DepartmentType.EXAMINATION_ROOM);
         Assert.Equal(new[] { DepartmentType.AMBULANCE_DEPT, DepartmentType.EXAMINATION_ROOM, DepartmentType.OPERATING_ROOM, DepartmentType.WARD,
-            DepartmentType.BREAK_ROOM, DepartmentType.RESEARCH_DEPT }, _offered);
+            DepartmentType.BREAK_ROOM, DepartmentType.ICU, DepartmentType.RESEARCH_DEPT }, _offered);
         int soft = Soft;
         DepartmentContainerLogic tile = BuildOnFirstFreeTile();
         RunUntil(() => Shows(tile, DepartmentType.EXAMINATION_ROOM), "the construction site replaces the covered tile");

@@ -218,6 +218,188 @@ public class MissionListJobTests : BootedGame
             Assert.Empty(EngineLoop.Errors);
         }
     }
+
+    // Game time passes in whole seconds per frame.
+    static void RunSeconds(int seconds)
+    {
+        EngineLoop.FrameTime = 1f;
+        EngineLoop.Run(seconds);
+        EngineLoop.FrameTime = 1f / 30f;
+    }
+
+    static BriefSceneController Brief => UnityEngine.Object.FindObjectOfType<BriefSceneController>();
+
+    static OperationActionController Actions => UnityEngine.Object.FindObjectsOfType<OperationActionController>().FirstOrDefault(c => c.isActiveAndEnabled);
+
+    static OperationActionBase CurrentAction => Actions == null ? null : MissionScenes.Field<OperationActionBase>(Actions, "_currentOpActionsConfig");
+
+    static Vector2 OnScreen(Transform surface, float x, float y) => Actions.mainCamera.WorldToScreenPoint(surface.TransformPoint(new Vector3(x, y, 0f)));
+
+    // A finger pressed at the first point, dragged through the others a frame each, then lifted.
+    static void Touch(params Vector2[] points)
+    {
+        Input.mousePosition = points[0];
+        Input.Press(KeyCode.Mouse0);
+        foreach (Vector2 point in points.Prepend(points[0]))
+        {
+            Input.mousePosition = point;
+            EngineLoop.Step();
+        }
+        Input.Release(KeyCode.Mouse0);
+        EngineLoop.Step();
+    }
+
+    // The surgery HUD's tool button, then the action's surface: the fluid held until drained, the
+    // paint stroked across.
+    static void Perform(OperationActionBase action)
+    {
+        var tools = MissionScenes.Field<System.Collections.Generic.List<OperationHudButtonLogic>>(Brief.HudLogic, "_buttons");
+        var click = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left };
+        if (action is OperationSuction suction)
+        {
+            tools[(int)OperationToolEntries.SUCTION].GetComponent<Button>().OnPointerClick(click);
+            EngineLoop.Run(6);
+            Touch(Enumerable.Repeat(OnScreen(suction.myMeshFilter.transform, 0f, 0f), 45).ToArray());
+        }
+        else if (action is OperationPaint paint)
+        {
+            tools[(int)paint.paintTool].GetComponent<Button>().OnPointerClick(click);
+            EngineLoop.Run(6);
+            Touch(Enumerable.Range(0, 21).Select(i => OnScreen(paint.myMeshFilter.transform, -0.8f + 0.08f * i, 0f)).ToArray());
+        }
+    }
+
+    Boot BootWithOperations() =>
+        BootToHospital(MissionScenes.Register, HospitalScenes.Register, b => b.SceneBuilders["OperationScene"] = SurgeryScenes.BuildOperationScene);
+
+    // The intensive care unit bought in the store and built on the first free tile, and the nurse a
+    // season mission brings put in it in edit mode; once the server clock has moved on by the room's
+    // cycle, the room has charged her energy and waits on its daily mission.
+    static DepartmentContainerLogic IcuAfterACycle(Boot boot)
+    {
+        HospitalMainViewController hospital = boot.HospitalView;
+        MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
+        MissionScenes.Start(list, "Mission_001");
+        MissionScenes.Start(list, "Mission_003");
+        MissionScenes.Start(list, "Mission_003");
+        MissionScenes.Close(list);
+        ProfileStaffData nurse = ProfileManager.Instance.LocalProfileData.StaffOwned.Single(s => s.StaffTypeID == "Nurse_01");
+
+        hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.SHOP);
+        Assert.True(EngineLoop.RunUntil(() => HospitalScenes.Offer(DepartmentType.ICU) != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "the store did not open");
+        StoreOfferLogic offer = HospitalScenes.Offer(DepartmentType.ICU);
+        Assert.Equal(StoreOfferState.Buyable, offer.OfferState);
+        int soft = Soft;
+        offer.OnOfferClick();
+        offer.OnAcceptOfferClick();
+        Assert.True(EngineLoop.RunUntil(() => hospital.IsInSelectionState() && !SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), 30 * 5), "no tile to build on");
+        DepartmentContainerLogic icu = hospital.GridLogic.DepartmentContainerList.First(c => MissionScenes.Field<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
+        icu.CurrentDepartment.SetRoomAsSelectedForConstruction();
+        icu.CurrentDepartment.GetComponent<DepartmentConstructionSelection>().OnAccept();
+        Assert.True(EngineLoop.RunUntil(() => icu.GetCurrentRoomType() == DepartmentType.ICU && icu.CurrentDepartment.gameObject.activeInHierarchy, 30 * 5), "no construction site");
+        RunSeconds(31);
+        Assert.Equal(soft - 100, Soft);
+
+        hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        EngineLoop.Step();
+        icu.CurrentDepartment.UiConfig.editStaffLogic.onStaffSelected(0, nurse);
+        hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        DailyGrindRoom room = GrindMissionManager.Instance.GrindRooms.Single();
+        Assert.Equal(DailyGrindRoom.GrindRoomState.Cycling, room.State);
+        float energy = nurse.EnergyCurrentFloat;
+        ClockMovesOn(room.CycleTime + 1);
+        Assert.Equal(DailyGrindRoom.GrindRoomState.WaitMissionToFinsh, room.State);
+        Assert.Equal(energy - 10, nurse.EnergyCurrentFloat);
+        return icu;
+    }
+
+    static void ClockMovesOn(int seconds)
+    {
+        TimeManager.Instance.setTimeFromServer(TimeManager.Instance.CurrentTime.AddSeconds(seconds));
+        EngineLoop.Run(5);
+    }
+
+    // The room's daily grind bubble, then frames until the task tab shows the room's mission.
+    static MissionDescriptionLogic OpenDailyMission(DepartmentContainerLogic room)
+    {
+        room.CurrentDepartment.UiConfig.OnDailyGrindButtonClick();
+        Assert.True(EngineLoop.RunUntil(() => MissionScenes.Current<MissionMainSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "the task tab did not open");
+        EngineLoop.Run(30);
+        return MissionScenes.Current<MissionMainSceneController>().UILogic.MissionDescriptionLogic;
+    }
+
+    // Job: a daily grind. Once the intensive care unit's cycle has run, its daily mission waits in
+    // the task tab; the room's bubble opens it there and its call to action opens the operation, done
+    // through the HUD's tools. Back in the hospital the mission is completed, and its claim pays the
+    // reward and starts the room's next cycle.
+    [Fact]
+    public void DailyGrindMissionComesFromTheIcuAndIsOperatedAndClaimed()
+    {
+        using (Boot boot = BootWithOperations())
+        {
+            SurgeryScenes.RegisterOpblocks();
+            DepartmentContainerLogic icu = IcuAfterACycle(boot);
+            ProfileActiveGrindMissionData mission = GrindMissionManager.Instance.InListAllMissions.Single();
+            Assert.Equal("Grind_ICU_01", mission.id);
+            Assert.Equal(MissionStates.InList, mission.missionState);
+
+            MissionDescriptionLogic panel = OpenDailyMission(icu);
+            Assert.Equal("ICU call", panel.titleText.text);
+            Assert.True(panel.button.interactable);
+            panel.onButtonClick();
+            Assert.True(EngineLoop.RunUntil(() => Brief != null && MissionScenes.Field<bool>(Brief, "_isInitialized"), 30 * 30), "the brief did not open");
+            Brief.operationScreens[1].operationButton.onClick.Invoke();
+            foreach (int step in new[] { 0, 1 })
+            {
+                Assert.True(EngineLoop.RunUntil(() => CurrentAction != null && !Brief.briefScreen.activeSelf && Actions.operationActionsConfig[step].opActionConfig == CurrentAction, 30 * 15), "step " + step + " did not start");
+                Perform(CurrentAction);
+            }
+            Assert.True(EngineLoop.RunUntil(() => Brief.EndOperationScreenLogic.EndOperationScreenGO.activeSelf, 30 * 10), "the operation did not end");
+            Brief.EndOperationScreenLogic.OnContinueButton();
+            Assert.True(EngineLoop.RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf, 30 * 5), "no score screen");
+            Brief.ScoreScreenLogic.OnGoToHospital();
+            if (Brief != null && Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf)
+            {
+                Brief.ScoreScreenLogic.OnGoToHospital();
+            }
+            Assert.True(EngineLoop.RunUntil(() => boot.HospitalViewOnScreen && Brief == null, 30 * 30), "the hospital did not come back");
+            Assert.True(EngineLoop.RunUntil(() => mission.missionState == MissionStates.CompletedWaitPrize, 30 * 5), "the mission did not complete");
+
+            int soft = Soft;
+            panel = OpenDailyMission(boot.HospitalView.GridLogic.DepartmentContainerList.Single(c => c.GetCurrentRoomType() == DepartmentType.ICU));
+            Assert.Equal(DailyGrindRoom.GrindRoomState.LockedCompleted, GrindMissionManager.Instance.GrindRooms.Single().State);
+            panel.onButtonClick();
+            EngineLoop.Run(30 * 3);
+            Assert.Equal(soft + 40, Soft);
+            Assert.Empty(GrindMissionManager.Instance.InListAllMissions);
+            Assert.Equal(DailyGrindRoom.GrindRoomState.Cycling, GrindMissionManager.Instance.GrindRooms.Single().State);
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    // Rule: a daily mission left past the room's wait fails when the task tab shows it and locks the
+    // room; its dismissal pays nothing and starts the room's next cycle.
+    [Fact]
+    public void DailyGrindMissionLeftPastItsWaitFails_AndItsDismissalRestartsTheRoom()
+    {
+        using (Boot boot = BootWithOperations())
+        {
+            DepartmentContainerLogic icu = IcuAfterACycle(boot);
+            ProfileActiveGrindMissionData mission = GrindMissionManager.Instance.InListAllMissions.Single();
+            ClockMovesOn(GrindMissionManager.Instance.GrindRooms.Single().MaxTimeWaitMissionStatus + 1);
+
+            int soft = Soft;
+            MissionDescriptionLogic panel = OpenDailyMission(icu);
+            Assert.Equal(MissionStates.FailedGrind, mission.missionState);
+            Assert.Equal(DailyGrindRoom.GrindRoomState.LockedFail, GrindMissionManager.Instance.GrindRooms.Single().State);
+            panel.onButtonClick();
+            EngineLoop.Run(30);
+            Assert.Equal(soft, Soft);
+            Assert.Empty(GrindMissionManager.Instance.InListAllMissions);
+            Assert.Equal(DailyGrindRoom.GrindRoomState.Cycling, GrindMissionManager.Instance.GrindRooms.Single().State);
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
 }
 
 /// <summary>

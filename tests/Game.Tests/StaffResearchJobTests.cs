@@ -189,12 +189,37 @@ public class StaffResearchJobTests : BootedGame
         }
     }
 
+    // The store's departments tab, the type's offer bought, the first free tile the hospital lights up
+    // built on, and the server clock moved on by the construction's time.
+    static void BuildFromStore(Boot boot, DepartmentType type, int seconds)
+    {
+        StaffResearchScenes.TopBar(boot, HospitalTopBarButtons.SHOP);
+        Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<StoreController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "the store did not open");
+        StoreController store = StaffResearchScenes.Top<StoreController>();
+        store.GetComponentsInChildren<Toggle>(true).First(t => t.name == StoreTabsType.Departments.ToString()).isOn = true;
+        EngineLoop.Run(30);
+        StoreOfferLogic offer = store.GetComponentsInChildren<StoreOfferLogic>(true)
+            .First(o => Singleton<DataManager>.Instance.StoreOfferDepartmentsEntriesDataMap.TryGetValue(Field<string>(o, "_storeOfferId") ?? "", out var data) && data.DEPARTMENTTYPE == type);
+        Assert.Equal(StoreOfferState.Buyable, offer.OfferState);
+        offer.OnOfferClick();
+        offer.OnAcceptOfferClick();
+        HospitalMainViewController hospital = boot.HospitalView;
+        Assert.True(EngineLoop.RunUntil(() => hospital.IsInSelectionState() && !SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), 30 * 5), "no tile to build on");
+        DepartmentContainerLogic tile = hospital.GridLogic.DepartmentContainerList.First(c => Field<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
+        tile.CurrentDepartment.SetRoomAsSelectedForConstruction();
+        tile.CurrentDepartment.GetComponent<DepartmentConstructionSelection>().OnAccept();
+        Assert.True(EngineLoop.RunUntil(() => tile.GetCurrentRoomType() == type, 30 * 5), "no construction site");
+        ClockMovesOn(TimeSpan.FromSeconds(seconds));
+        Assert.NotEqual(DepartmentState.OnConstruction, tile.GetCurrentRoomState());
+    }
+
     static ResearchNodeStatus Node(string id) => ResearchNodeManager.Instance.ResearchNodeStatus[id];
 
     static int Resource(ResearchResourceType type) => SlotManager.Instance.getItemAmount(SlotManager.researchItemId(type));
 
     // Job: research a node. With the research team box's doctor and resources, once the player is
-    // level 2 with a research department, the topic list, the tree and the node's details open
+    // level 2 and has built an examination room and then a research department from the store (the
+    // department asks for both), the topic list, the tree and the node's details open
     // through the research god boxes; the doctor is picked from the tray, and the start spends the
     // node's price, resource and energy and grants its reputation. Once its boost has run, the claim
     // god box claims it: the node completes, the next one opens and the doctor is freed. Each god box
@@ -206,7 +231,12 @@ public class StaffResearchJobTests : BootedGame
         {
             StaffResearchScenes.OpenFolderAndFlip(StaffResearchScenes.BuyBox(StaffResearchScenes.OpenRecruitmentTab(boot), "GBox_Research01"));
             StaffResearchScenes.Home(boot);
-            StaffResearchScenes.ResearchUnlocked(boot.HospitalView);
+            // The player's level goes up as a surgery's reputation reward raises it.
+            Singleton<ProfileManager>.Instance.UpdateReputation(100, true, PlayerDataUpdateReasons.PlayerLevelUp);
+            Profile.savePlayerRankAndLevel(boot.HospitalView);
+            Assert.Equal(2, Profile.PlayerRankAndLevel.Level);
+            BuildFromStore(boot, DepartmentType.EXAMINATION_ROOM, 31);
+            BuildFromStore(boot, DepartmentType.RESEARCH_DEPT, 61);
             ProfileStaffData doctor = Profile.GetStaffProfileDataByType("Doctor_01");
 
             StaffResearchScenes.OpenResearch(boot);
