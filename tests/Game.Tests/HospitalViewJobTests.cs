@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using SelriNex.Unity.Helpers.PlayerData;
 using Start;
@@ -75,7 +74,7 @@ public class HospitalViewJobTests : BootedGame
     // The first covered tile that the selection lights up, clicked and its construction accepted.
     DepartmentContainerLogic BuildOnFirstFreeTile()
     {
-        DepartmentContainerLogic tile = Hospital.GridLogic.DepartmentContainerList.First(c => HospitalScenes.Get<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
+        DepartmentContainerLogic tile = Hospital.GridLogic.DepartmentContainerList.First(c => StoreScenes.Get<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
         tile.CurrentDepartment.SetRoomAsSelectedForConstruction();
         tile.CurrentDepartment.GetComponent<DepartmentConstructionSelection>().OnAccept();
         return tile;
@@ -183,7 +182,7 @@ public class HospitalViewJobTests : BootedGame
 
         floor.CurrentDepartment.UiConfig.roomUiActiveGroup.GetComponentInChildren<SingleTouchButton>().onClick.Invoke();
         RunUntil(() => HospitalScenes.FloorPrerequisites != null && HospitalScenes.FloorPrerequisites.IsInitialized(), "the floor's prerequisites open");
-        GameObject accept = HospitalScenes.Get<GameObject>(HospitalScenes.FloorPrerequisites, "_acceptButton");
+        GameObject accept = StoreScenes.Get<GameObject>(HospitalScenes.FloorPrerequisites, "_acceptButton");
         Assert.True(accept.activeSelf && accept.GetComponent<SingleTouchButton>().interactable);
         accept.GetComponent<SingleTouchButton>().onClick.Invoke();
         RunUntil(BackOnTheHospital, "the prerequisites close");
@@ -200,7 +199,7 @@ public class HospitalViewJobTests : BootedGame
         Assert.Equal(1, Profile.HospitalExtraFloors[0].completedExtraFloors);
     }
 
-    static GameObject ShownTutorial => HospitalScenes.Get<GameObject>(Singleton<TutorialManager>.Instance, "_currentTutorial");
+    static GameObject ShownTutorial => StoreScenes.Get<GameObject>(Singleton<TutorialManager>.Instance, "_currentTutorial");
 
     [Fact]
     public void Tutorials_EachScreenShowsItsOwnOnce_AndTheHelpButtonShowsTheLatestAgain()
@@ -226,18 +225,17 @@ public class HospitalViewJobTests : BootedGame
     public void SeasonalDecorations_TheRunningSeasonDecoratesTheHospitalOnOpening()
     {
         SeasonalDecorationsManager seasons = Singleton<SeasonalDecorationsManager>.Instance;
-        RunUntil(() => HospitalScenes.Get<List<GameObject>>(seasons, "_decorationsInScene").Count == 2, "the season's decorations are placed");
+        RunUntil(() => StoreScenes.Get<List<GameObject>>(seasons, "_decorationsInScene").Count == 2, "the season's decorations are placed");
 
         Assert.True(seasons.IsAnySeasonDecorationActive);
-        List<GameObject> placed = HospitalScenes.Get<List<GameObject>>(seasons, "_decorationsInScene");
+        List<GameObject> placed = StoreScenes.Get<List<GameObject>>(seasons, "_decorationsInScene");
         Assert.Equal(new[] { "Snow(Clone)", "RoofSnow(Clone)" }, placed.Select(d => d.name));
-        Assert.Same(HospitalScenes.Get<Transform>(seasons, "_anchorForEnvironmentDecorations"), placed[0].transform.parent);
-        Assert.Same(HospitalScenes.Get<Transform>(seasons, "_anchorForRoofDecorations"), placed[1].transform.parent);
+        Assert.Same(StoreScenes.Get<Transform>(seasons, "_anchorForEnvironmentDecorations"), placed[0].transform.parent);
+        Assert.Same(StoreScenes.Get<Transform>(seasons, "_anchorForRoofDecorations"), placed[1].transform.parent);
     }
 
     void OpenStore()
     {
-        HospitalScenes.Store = null;
         Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.SHOP);
         RunUntil(() => HospitalScenes.Store != null && HospitalScenes.Store.IsInitialized() && HospitalScenes.Offer(DepartmentType.AMBULANCE_DEPT) != null
             && Singleton<SceneTransitionManager>.Instance.IsAvailableForTransition(), "the store opens on its departments");
@@ -261,9 +259,9 @@ public class HospitalViewJobTests : BootedGame
 
         breakRoom.OnPrerequisitesButtonPressed();
         RunUntil(() => HospitalScenes.Prerequisites != null && HospitalScenes.Prerequisites.IsInitialized(), "the break room's prerequisites open");
-        var rows = new[] { HospitalScenes.Get<DepartmentPrerequisiteDataLogic>(HospitalScenes.Prerequisites, "_prerequisiteReputation") }
-            .Concat(HospitalScenes.Get<Transform>(HospitalScenes.Prerequisites, "_prerequisitesAnchor").GetComponentsInChildren<DepartmentPrerequisiteDataLogic>(true))
-            .Select(r => HospitalScenes.Get<Text>(r, "PrerequisiteRequiredAmount").text + (HospitalScenes.Get<GameObject>(r, "PrerequisiteIsCompletedCheck").activeSelf ? " done" : "")).ToList();
+        var rows = new[] { StoreScenes.Get<DepartmentPrerequisiteDataLogic>(HospitalScenes.Prerequisites, "_prerequisiteReputation") }
+            .Concat(StoreScenes.Get<Transform>(HospitalScenes.Prerequisites, "_prerequisitesAnchor").GetComponentsInChildren<DepartmentPrerequisiteDataLogic>(true))
+            .Select(r => StoreScenes.Get<Text>(r, "PrerequisiteRequiredAmount").text + (StoreScenes.Get<GameObject>(r, "PrerequisiteIsCompletedCheck").activeSelf ? " done" : "")).ToList();
         // The player's level against the room's, and the ambulance's level.
         Assert.Equal(new[] { "1/2", "1/1 done" }, rows);
 
@@ -318,7 +316,7 @@ public class HospitalViewJobTests : BootedGame
         }
         int soft = Soft;
         BuyFromStore(DepartmentType.OPERATING_ROOM);
-        DepartmentContainerLogic tile = Hospital.GridLogic.DepartmentContainerList.First(c => HospitalScenes.Get<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
+        DepartmentContainerLogic tile = Hospital.GridLogic.DepartmentContainerList.First(c => StoreScenes.Get<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
         tile.CurrentDepartment.SetRoomAsSelectedForConstruction();
         PopUp<SmallPopUpController>().OnAcceptButton();
         EngineLoop.Run(5);
@@ -335,7 +333,7 @@ public class HospitalViewJobTests : BootedGame
         Assert.Equal(StoreOfferState.NotCashEnough, offer.OfferState);
         offer.OnAcceptOfferClick();
         EngineLoop.Run(5);
-        List<Toggle> tabs = HospitalScenes.Get<List<Toggle>>(HospitalScenes.Get<StoreContentLogic>(HospitalScenes.Store, "_storeContentLogic"), "_storeTabsToggleList");
+        List<Toggle> tabs = StoreScenes.Get<List<Toggle>>(StoreScenes.Get<StoreContentLogic>(HospitalScenes.Store, "_storeContentLogic"), "_storeTabsToggleList");
         Assert.True(tabs[(int)StoreTabsType.Consumables].isOn);
         Assert.False(tabs[(int)StoreTabsType.Departments].gameObject.activeSelf);
         Assert.False(Hospital.IsInSelectionState());
@@ -354,7 +352,7 @@ public class HospitalViewJobTests : BootedGame
         // The voices of the listed missions show when the hospital is back on top.
         OpenStore();
         HospitalScenes.Store.OnBackTransition();
-        var active = HospitalScenes.Get<Dictionary<string, GodVoiceLogic>>(Hospital.GodVoiceControlerLogic, "_activeGodVoices");
+        var active = StoreScenes.Get<Dictionary<string, GodVoiceLogic>>(Hospital.GodVoiceControlerLogic, "_activeGodVoices");
         RunUntil(() => BackOnTheHospital() && active.Count > 0, "back on the hospital, with its voices");
         Assert.Equal(new[] { "GV_Mission_002" }, active.Keys);
         Assert.Equal("Build an examination room from the store", active["GV_Mission_002"].text.text);
@@ -369,7 +367,7 @@ public class HospitalViewJobTests : BootedGame
     {
         // Opening the mission's entry in the missions list asks for its highlights.
         Singleton<HighlightManager>.Instance.RequestHighlightSequence("Mission_002");
-        GameObject storeButton = HospitalScenes.Get<GameObject>(Hospital.HudLogic, "_storeButton");
+        GameObject storeButton = StoreScenes.Get<GameObject>(Hospital.HudLogic, "_storeButton");
         var highlight = storeButton.GetComponent<ButtonHighlightController>();
         Assert.True(highlight.HighlightObject.activeSelf);
         Assert.Equal("Mission_002", Profile.LatestHighlightMissionSelected);
@@ -426,51 +424,26 @@ public class HospitalViewJobTests : BootedGame
 // The objects of the scenes that the hospital's jobs open, as the scenes hold them.
 static class HospitalScenes
 {
-    public static StoreController Store;
+    public static StoreController Store => UnityEngine.Object.FindObjectOfType<StoreController>();
     public static DepartmentPrerequisitesController Prerequisites;
     public static HospitalFloorPrerequisitesController FloorPrerequisites;
 
     public static void Register(Boot boot)
     {
-        Store = null;
         FloorPrerequisites = null;
         Prerequisites = null;
-        boot.SceneBuilders["StoreScene"] = BuildStore;
+        boot.SceneBuilders["StoreScene"] = StoreScenes.BuildStore;
         boot.SceneBuilders["PrerequisitesScene"] = () => Prerequisites = BuildPrerequisites<DepartmentPrerequisitesController>("PrerequisitesScene");
         boot.SceneBuilders["FloorExpansionPrerequisitesScene"] = () => FloorPrerequisites = BuildPrerequisites<HospitalFloorPrerequisitesController>("FloorExpansionPrerequisitesScene");
-        boot.SceneBuilders["UpgradeConfirmationPopUp"] = BuildPopUp<UpgradeConfirmationPopUpController>;
-        boot.SceneBuilders["RushConfirmationPopUp"] = BuildPopUp<RushConfirmationPopUpController>;
+        boot.SceneBuilders["UpgradeConfirmationPopUp"] = () => StoreScenes.BuildPopUp<UpgradeConfirmationPopUpController>("UpgradeConfirmationPopUp");
+        boot.SceneBuilders["RushConfirmationPopUp"] = () => StoreScenes.BuildPopUp<RushConfirmationPopUpController>("RushConfirmationPopUp");
     }
-
-    static List<Sprite> Sprites(int count) =>
-        Enumerable.Range(0, count).Select(i => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).ToList();
-
-    public static T Get<T>(object target, string field)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) return (T)info.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
-    public static bool IsInitialized(this SceneController controller) => Get<bool>(controller, "_isInitialized");
 
     public static StoreOfferLogic Offer(DepartmentType type)
     {
         if (Store == null) return null;
         return Store.GetComponentsInChildren<StoreOfferLogic>(true).FirstOrDefault(o =>
-            Singleton<DataManager>.Instance.StoreOfferDepartmentsEntriesDataMap.TryGetValue(Get<string>(o, "_storeOfferId") ?? "", out var data) && data.DEPARTMENTTYPE == type);
-    }
-
-    // A pop-up scene: its controller and the objects it shows.
-    static void BuildPopUp<T>() where T : PopUpController
-    {
-        var root = new GameObject(typeof(T).Name);
-        root.SetActive(false);
-        SceneFiller.Fill(root.AddComponent<T>(), root);
-        root.SetActive(true);
+            Singleton<DataManager>.Instance.StoreOfferDepartmentsEntriesDataMap.TryGetValue(StoreScenes.Get<string>(o, "_storeOfferId") ?? "", out var data) && data.DEPARTMENTTYPE == type);
     }
 
     // The prerequisites screen: its controller, the reputation row and the prefabs of the staff and department
@@ -497,38 +470,5 @@ static class HospitalScenes
         SceneFiller.Fill(controller, root);
         root.SetActive(true);
         return controller;
-    }
-
-    // The store: its controller, the tab toggles and one offer list per tab with the offer card prefab.
-    static void BuildStore()
-    {
-        var root = new GameObject("StoreScene");
-        root.SetActive(false);
-        Store = root.AddComponent<StoreController>();
-        var content = Child(root, "Content").AddComponent<StoreContentLogic>();
-        Boot.Set(Store, "_storeContentLogic", content);
-        var prefabs = Child(root, "Prefabs");
-        prefabs.SetActive(false);
-        var toggles = new List<Toggle>();
-        var views = new List<StoreScrollViewLogic>();
-        foreach (StoreTabsType tab in Enum.GetValues(typeof(StoreTabsType)))
-        {
-            toggles.Add(Child(root, tab + "Tab").AddComponent<Toggle>());
-            var view = Child(root, tab + "View").AddComponent<StoreScrollViewLogic>();
-            Boot.Set(view, "_viewType", tab);
-            var card = Child(prefabs, tab + "Offer");
-            SceneFiller.Fill(card.AddComponent<StoreOfferLogic>(), card);
-            Boot.Set(view, "_offerElementObject", card);
-            views.Add(view);
-        }
-        Boot.Set(content, "_storeTabsToggleList", toggles);
-        Boot.Set(content, "_storeTabsContentList", views);
-        Boot.Set(content, "_departmentDescriptionIcons", Sprites(8));
-        Boot.Set(content, "_consumableDescriptionIcons", Sprites(8));
-        foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.transform.parent != prefabs.transform))
-        {
-            SceneFiller.Fill(component, root);
-        }
-        root.SetActive(true);
     }
 }

@@ -38,7 +38,7 @@ public class MissionListJobTests : BootedGame
         using (Boot boot = BootToHospital())
         {
             MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
-            Assert.True(MissionScenes.Initialized(list.MissionController));
+            Assert.True(list.MissionController.IsInitialized());
             Assert.Equal(1, ProfileManager.Instance.LocalProfileData.CurrentMissionContainerEpisode);
 
             int soft = Soft;
@@ -67,7 +67,7 @@ public class MissionListJobTests : BootedGame
             list.MissionController.OnBackTransition();
             Assert.True(EngineLoop.RunUntil(() => PopUpManager.Instance.CurrentPopUpController is MissionSeasonEndController, 30 * 5), "no season end pop-up");
             EngineLoop.Run(10);
-            Assert.Equal("Season 1 completed!", MissionScenes.Field<Text>(PopUpManager.Instance.CurrentPopUpController, "_titleText").text);
+            Assert.Equal("Season 1 completed!", StoreScenes.Get<Text>(PopUpManager.Instance.CurrentPopUpController, "_titleText").text);
             Assert.Empty(EngineLoop.Errors);
         }
     }
@@ -83,9 +83,9 @@ public class MissionListJobTests : BootedGame
             MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
             MissionScenes.Start(list, "Mission_006");
             NarrativeUiLogic narrative = MissionScenes.Current<NarrativeUiLogic>();
-            Assert.Equal("Paramedic", MissionScenes.Field<Text>(narrative, "_characterNameText").text);
-            Assert.Equal("Our ambulance is ready to roll.", MissionScenes.Field<Text>(narrative, "_dialogLabelText").text);
-            Assert.NotNull(MissionScenes.Field<Image>(MissionScenes.Current<NarrativeObjectLogic>(), "_leftCharImage").sprite);
+            Assert.Equal("Paramedic", StoreScenes.Get<Text>(narrative, "_characterNameText").text);
+            Assert.Equal("Our ambulance is ready to roll.", StoreScenes.Get<Text>(narrative, "_dialogLabelText").text);
+            Assert.NotNull(StoreScenes.Get<Image>(MissionScenes.Current<NarrativeObjectLogic>(), "_leftCharImage").sprite);
             MissionScenes.Read(narrative);
             Assert.Null(MissionScenes.Current<MissionNarrrativeSceneController>());
             Assert.Same(list.MissionController, SceneTransitionManager.Instance.GetLastSceneControllerOnScreen());
@@ -99,7 +99,7 @@ public class MissionListJobTests : BootedGame
             Assert.True(ProfileManager.Instance.LocalProfileData.isMovieEpisodeUnlockedWithPieces("Episode_01"));
 
             narrative = MissionScenes.Current<NarrativeUiLogic>();
-            Assert.Equal("Well done! Here is a piece of our story.", MissionScenes.Field<Text>(narrative, "_dialogLabelText").text);
+            Assert.Equal("Well done! Here is a piece of our story.", StoreScenes.Get<Text>(narrative, "_dialogLabelText").text);
             MissionScenes.Read(narrative);
             Assert.Null(MissionScenes.Current<MissionNarrrativeSceneController>());
             Assert.IsType<EpisodeRewardPopUpController>(PopUpManager.Instance.CurrentPopUpController);
@@ -127,7 +127,7 @@ public class MissionListJobTests : BootedGame
                 boot.HospitalView.HudLogic.OnButtonClick(HospitalTopBarButtons.EPISODECOLLECTION);
                 Assert.True(EngineLoop.RunUntil(() => MissionScenes.Current<EpisodeCollectionSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "no episode collection");
                 EpisodeInfoCard card = MissionScenes.Current<EpisodeCollectionSceneController>().GetComponentsInChildren<EpisodeInfoCard>().First();
-                Assert.True(MissionScenes.Field<GameObject>(card, "_episodeSelectedButton").activeSelf);
+                Assert.True(StoreScenes.Get<GameObject>(card, "_episodeSelectedButton").activeSelf);
                 int loads = UnityEngine.SceneManagement.SceneManager.LoadRequests.Count;
                 card.OnEpisodeSelected();
 
@@ -161,15 +161,15 @@ public class MissionListJobTests : BootedGame
             MissionDescriptionLogic panel = list.MissionDescriptionLogic;
             MissionEntryButtonLogic entry = MissionScenes.Select(list, "Mission_007");
             Assert.False(panel.button.interactable);
-            MissionRequirementsController requirements = MissionScenes.Field<MissionRequirementsController>(entry, "_requirementsGroup");
-            Assert.True(MissionScenes.Field<GameObject>(requirements, "_staffRequirementFailed").activeSelf);
+            MissionRequirementsController requirements = StoreScenes.Get<MissionRequirementsController>(entry, "_requirementsGroup");
+            Assert.True(StoreScenes.Get<GameObject>(requirements, "_staffRequirementFailed").activeSelf);
 
             panel.missionStaffController.GetStaffSlotIndex(0).onClickSlot();
             EngineLoop.Run(10);
             StaffSlotController card = boot.HospitalView.StaffTrayManager.GetComponentsInChildren<StaffSlotController>(true).Single(c => c.CurrentStaffData == nurse);
             card.onClickSlot();
             Assert.True(panel.button.interactable);
-            Assert.True(MissionScenes.Field<GameObject>(requirements, "_staffRequirementSuccess").activeSelf);
+            Assert.True(StoreScenes.Get<GameObject>(requirements, "_staffRequirementSuccess").activeSelf);
             Assert.Equal("50", panel.missionRewards[0].rewardText.text);
 
             int soft = Soft;
@@ -231,41 +231,27 @@ public class MissionListJobTests : BootedGame
 
     static OperationActionController Actions => UnityEngine.Object.FindObjectsOfType<OperationActionController>().FirstOrDefault(c => c.isActiveAndEnabled);
 
-    static OperationActionBase CurrentAction => Actions == null ? null : MissionScenes.Field<OperationActionBase>(Actions, "_currentOpActionsConfig");
+    static OperationActionBase CurrentAction => Actions == null ? null : StoreScenes.Get<OperationActionBase>(Actions, "_currentOpActionsConfig");
 
     static Vector2 OnScreen(Transform surface, float x, float y) => Actions.mainCamera.WorldToScreenPoint(surface.TransformPoint(new Vector3(x, y, 0f)));
-
-    // A finger pressed at the first point, dragged through the others a frame each, then lifted.
-    static void Touch(params Vector2[] points)
-    {
-        Input.mousePosition = points[0];
-        Input.Press(KeyCode.Mouse0);
-        foreach (Vector2 point in points.Prepend(points[0]))
-        {
-            Input.mousePosition = point;
-            EngineLoop.Step();
-        }
-        Input.Release(KeyCode.Mouse0);
-        EngineLoop.Step();
-    }
 
     // The surgery HUD's tool button, then the action's surface: the fluid held until drained, the
     // paint stroked across.
     static void Perform(OperationActionBase action)
     {
-        var tools = MissionScenes.Field<System.Collections.Generic.List<OperationHudButtonLogic>>(Brief.HudLogic, "_buttons");
+        var tools = StoreScenes.Get<System.Collections.Generic.List<OperationHudButtonLogic>>(Brief.HudLogic, "_buttons");
         var click = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left };
         if (action is OperationSuction suction)
         {
             tools[(int)OperationToolEntries.SUCTION].GetComponent<Button>().OnPointerClick(click);
             EngineLoop.Run(6);
-            Touch(Enumerable.Repeat(OnScreen(suction.myMeshFilter.transform, 0f, 0f), 45).ToArray());
+            SurgeryJobTests.Touch(Enumerable.Repeat(OnScreen(suction.myMeshFilter.transform, 0f, 0f), 45).ToArray());
         }
         else if (action is OperationPaint paint)
         {
             tools[(int)paint.paintTool].GetComponent<Button>().OnPointerClick(click);
             EngineLoop.Run(6);
-            Touch(Enumerable.Range(0, 21).Select(i => OnScreen(paint.myMeshFilter.transform, -0.8f + 0.08f * i, 0f)).ToArray());
+            SurgeryJobTests.Touch(Enumerable.Range(0, 21).Select(i => OnScreen(paint.myMeshFilter.transform, -0.8f + 0.08f * i, 0f)).ToArray());
         }
     }
 
@@ -293,7 +279,7 @@ public class MissionListJobTests : BootedGame
         offer.OnOfferClick();
         offer.OnAcceptOfferClick();
         Assert.True(EngineLoop.RunUntil(() => hospital.IsInSelectionState() && !SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), 30 * 5), "no tile to build on");
-        DepartmentContainerLogic icu = hospital.GridLogic.DepartmentContainerList.First(c => MissionScenes.Field<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
+        DepartmentContainerLogic icu = hospital.GridLogic.DepartmentContainerList.First(c => StoreScenes.Get<bool>(c.CurrentDepartment, "_selectionModeEnabled"));
         icu.CurrentDepartment.SetRoomAsSelectedForConstruction();
         icu.CurrentDepartment.GetComponent<DepartmentConstructionSelection>().OnAccept();
         Assert.True(EngineLoop.RunUntil(() => icu.GetCurrentRoomType() == DepartmentType.ICU && icu.CurrentDepartment.gameObject.activeInHierarchy, 30 * 5), "no construction site");
@@ -347,7 +333,7 @@ public class MissionListJobTests : BootedGame
             Assert.Equal("ICU call", panel.titleText.text);
             Assert.True(panel.button.interactable);
             panel.onButtonClick();
-            Assert.True(EngineLoop.RunUntil(() => Brief != null && MissionScenes.Field<bool>(Brief, "_isInitialized"), 30 * 30), "the brief did not open");
+            Assert.True(EngineLoop.RunUntil(() => Brief != null && StoreScenes.Get<bool>(Brief, "_isInitialized"), 30 * 30), "the brief did not open");
             Brief.operationScreens[1].operationButton.onClick.Invoke();
             foreach (int step in new[] { 0, 1 })
             {
@@ -418,8 +404,8 @@ static class MissionScenes
         boot.SceneBuilders["MissionNarrativeScene"] = BuildNarrativeScene;
         boot.SceneBuilders["EpisodeCollectionScene"] = BuildEpisodeCollection;
         boot.SceneBuilders["VideoScene"] = BuildVideoScene;
-        boot.SceneBuilders["EpisodeRewardPopUp"] = () => BuildPopUp<EpisodeRewardPopUpController>("EpisodeRewardPopUp");
-        boot.SceneBuilders["SeasonEndsPopUp"] = () => BuildPopUp<MissionSeasonEndController>("SeasonEndsPopUp");
+        boot.SceneBuilders["EpisodeRewardPopUp"] = () => StoreScenes.BuildPopUp<EpisodeRewardPopUpController>("EpisodeRewardPopUp");
+        boot.SceneBuilders["SeasonEndsPopUp"] = () => StoreScenes.BuildPopUp<MissionSeasonEndController>("SeasonEndsPopUp", ConfigureSeasonEnd);
         RegisterNarrativeBackground("Narrative/NarrativeHallwayObj");
         RegisterNarrativeBackground("Narrative/NarrativeWardObj");
         RegisterEpisodeCard();
@@ -437,8 +423,6 @@ static class MissionScenes
         return Current<MissionMainSceneController>().UILogic;
     }
 
-    public static bool Initialized(SceneController controller) => Field<bool>(controller, "_isInitialized");
-
     /// <summary>
     /// Selects the mission's entry (closing the panel first, so the entry selects afresh), then
     /// presses the panel's button: its call to action, or its claim once done; frames run until the
@@ -453,24 +437,14 @@ static class MissionScenes
         EngineLoop.Run(30 * 3);
     }
 
-    public static T Field<T>(object target, string name)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-            if (field != null) return (T)field.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
-
     /// <summary>
     /// Reads a narrative to its end: Next while lines are left (each once its text has run), then the
     /// call to action; frames run until the narrative's end flow is over.
     /// </summary>
     public static void Read(NarrativeUiLogic narrative)
     {
-        GameObject next = Field<GameObject>(narrative, "_nextDialogButton");
-        GameObject callToAction = Field<GameObject>(narrative, "_callToActionButton");
+        GameObject next = StoreScenes.Get<GameObject>(narrative, "_nextDialogButton");
+        GameObject callToAction = StoreScenes.Get<GameObject>(narrative, "_callToActionButton");
         for (int line = 0; next.activeSelf && line < 10; line++)
         {
             EngineLoop.Run(40);
@@ -518,8 +492,8 @@ static class MissionScenes
     // The tab toggles, as the toggle group switches them.
     public static void ShowTaskTab(MissionMainCanvasLogic list)
     {
-        Field<Toggle>(list, "_seasonToggle").isOn = false;
-        Field<Toggle>(list, "_tasksToggle").isOn = true;
+        StoreScenes.Get<Toggle>(list, "_seasonToggle").isOn = false;
+        StoreScenes.Get<Toggle>(list, "_tasksToggle").isOn = true;
         list.onToggleTabSeason();
         list.onToggleTabTasks();
     }
@@ -613,22 +587,11 @@ static class MissionScenes
         root.SetActive(true);
     }
 
-    // A pop-up scene: canvas, title, description and the accept, decline and pass buttons with their labels.
-    static void BuildPopUp<T>(string name) where T : PopUpController
+    // The season end pop-up: the loaders of the finished and the new season's art.
+    static void ConfigureSeasonEnd(MissionSeasonEndController popUp, GameObject root)
     {
-        var root = new GameObject(name);
-        root.SetActive(false);
-        var popUp = root.AddComponent<T>();
-        var buttons = new[] { Child(root, "AcceptButton"), Child(root, "DeclineButton"), Child(root, "PassButton") };
-        Boot.Set(popUp, "_buttonObjects", buttons);
-        Boot.Set(popUp, "_buttonTextLabels", buttons.Select(b => Add<Text>(b, "Label")).ToArray());
-        if (popUp is MissionSeasonEndController)
-        {
-            Boot.Set(popUp, "_loaderSeasonFinished", Add<AssetLoaderAsyncOperation>(root, "SeasonFinishedLoader"));
-            Boot.Set(popUp, "_loaderSeasonNew", Add<AssetLoaderAsyncOperation>(root, "SeasonNewLoader"));
-        }
-        FillScene(root);
-        root.SetActive(true);
+        Boot.Set(popUp, "_loaderSeasonFinished", Add<AssetLoaderAsyncOperation>(root, "SeasonFinishedLoader"));
+        Boot.Set(popUp, "_loaderSeasonNew", Add<AssetLoaderAsyncOperation>(root, "SeasonNewLoader"));
     }
 
     // A list entry with its own requirement markers.

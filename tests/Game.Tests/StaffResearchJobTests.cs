@@ -20,7 +20,7 @@ public class StaffResearchJobTests : BootedGame
     static int Hard => SlotManager.Instance.getCurrencyAmount(CurrencyTypes.HardCurrency);
     static int Soft => SlotManager.Instance.getCurrencyAmount(CurrencyTypes.SoftCurrency);
 
-    static T Field<T>(object target, string name) => StaffResearchScenes.Get<T>(target, name);
+    static T Field<T>(object target, string name) => StoreScenes.Get<T>(target, name);
 
     // Job: recruit through a box. The folder takes the box's price, grants the rolled reward, shows
     // its card, and once flipped leads back to the store's recruitment tab; with no currency left the
@@ -57,7 +57,7 @@ public class StaffResearchJobTests : BootedGame
             offer.OnAcceptOfferClick();
             EngineLoop.Run(30);
             Assert.Equal(0, Hard);
-            Assert.True(store.GetComponentsInChildren<Toggle>(true).First(t => t.name == StoreTabsType.Currencies.ToString()).isOn);
+            Assert.True(store.GetComponentsInChildren<Toggle>(true).First(t => t.name == "Tab" + StoreTabsType.Currencies).isOn);
             Assert.Single(UnityEngine.Object.FindObjectsOfType<StoreRecruitmentController>());
             Assert.Empty(EngineLoop.Errors);
         }
@@ -196,7 +196,7 @@ public class StaffResearchJobTests : BootedGame
         StaffResearchScenes.TopBar(boot, HospitalTopBarButtons.SHOP);
         Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<StoreController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "the store did not open");
         StoreController store = StaffResearchScenes.Top<StoreController>();
-        store.GetComponentsInChildren<Toggle>(true).First(t => t.name == StoreTabsType.Departments.ToString()).isOn = true;
+        store.GetComponentsInChildren<Toggle>(true).First(t => t.name == "Tab" + StoreTabsType.Departments).isOn = true;
         EngineLoop.Run(30);
         StoreOfferLogic offer = store.GetComponentsInChildren<StoreOfferLogic>(true)
             .First(o => Singleton<DataManager>.Instance.StoreOfferDepartmentsEntriesDataMap.TryGetValue(Field<string>(o, "_storeOfferId") ?? "", out var data) && data.DEPARTMENTTYPE == type);
@@ -289,22 +289,12 @@ static class StaffResearchScenes
     {
         boot.SceneBuilders["StaffCollectionScene"] = BuildStaffCollection;
         boot.SceneBuilders["StaffInfoScene"] = BuildStaffInfo;
-        boot.SceneBuilders["StoreScene"] = BuildStore;
+        boot.SceneBuilders["StoreScene"] = StoreScenes.BuildStore;
         boot.SceneBuilders["GachaScene"] = BuildRecruitment;
         boot.SceneBuilders["MedicalResearchScene"] = BuildResearchTopics;
         boot.SceneBuilders["MedicalResearchTreeScene"] = BuildResearchTree;
         boot.SceneBuilders["MedicalResearchTreeDetailScene"] = BuildResearchDetails;
         boot.SceneBuilders["GodBoxesScene"] = BuildGodBox;
-    }
-
-    public static T Get<T>(object target, string field)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-            if (info != null) return (T)info.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     /// <summary>The scene on top of the others, if it is of that type.</summary>
@@ -376,7 +366,7 @@ static class StaffResearchScenes
         TopBar(boot, HospitalTopBarButtons.SHOP);
         Assert.True(EngineLoop.RunUntil(Ready<StoreController>, 30 * 5), "the store did not open");
         StoreController store = Top<StoreController>();
-        store.GetComponentsInChildren<Toggle>(true).First(t => t.name == StoreTabsType.Recruitment.ToString()).isOn = true;
+        store.GetComponentsInChildren<Toggle>(true).First(t => t.name == "Tab" + StoreTabsType.Recruitment).isOn = true;
         EngineLoop.Run(30);
         return store;
     }
@@ -392,7 +382,7 @@ static class StaffResearchScenes
     }
 
     public static StoreOfferLogic Offer(StoreController store, string offerId) =>
-        store.GetComponentsInChildren<StoreOfferLogic>(true).First(o => Get<string>(o, "_storeOfferId") == offerId);
+        store.GetComponentsInChildren<StoreOfferLogic>(true).First(o => StoreScenes.Get<string>(o, "_storeOfferId") == offerId);
 
     /// <summary>The folder's open button, the back button that flips every card, then frames until the flips are counted.</summary>
     public static void OpenFolderAndFlip(StoreRecruitmentController recruitment)
@@ -452,39 +442,6 @@ static class StaffResearchScenes
         root.SetActive(true);
     }
 
-    // The store: a tab toggle and an offer list per store tab (in the tab order), the offer card the
-    // lists are made from, the currencies list's video offer, and the description icons by department
-    // logic and consumable type.
-    static void BuildStore()
-    {
-        var root = new GameObject("StoreScene");
-        root.SetActive(false);
-        var controller = root.AddComponent<StoreController>();
-        var content = Add<StoreContentLogic>(root, "StoreContent");
-        Boot.Set(controller, "_storeContentLogic", content);
-        var tabs = Enum.GetValues(typeof(StoreTabsType)).Cast<StoreTabsType>().ToList();
-        Boot.Set(content, "_storeTabsToggleList", tabs.Select(tab => Toggle(content.gameObject, tab.ToString(), () => content.SetStoreTab((int)tab))).ToList());
-        var offerPrefab = Prefab("StoreOffer");
-        offerPrefab.AddComponent<RectTransform>();
-        offerPrefab.AddComponent<StoreOfferLogic>();
-        FillScene(offerPrefab);
-        Boot.Set(content, "_storeTabsContentList", tabs.Select(tab =>
-        {
-            var view = Add<StoreScrollViewLogic>(content.gameObject, tab + "Offers");
-            Boot.Set(view, "_viewType", tab);
-            Boot.Set(view, "_offerElementObject", offerPrefab);
-            if (tab == StoreTabsType.Currencies)
-            {
-                Add<StoreAdsOfferLogic>(view.gameObject, "VideoOffer");
-            }
-            return view;
-        }).ToList());
-        Boot.Set(content, "_departmentDescriptionIcons", Enumerable.Repeat<Sprite>(null, Enum.GetValues(typeof(DepartmentLogicType)).Length).ToList());
-        Boot.Set(content, "_consumableDescriptionIcons", Enumerable.Repeat<Sprite>(null, Enum.GetValues(typeof(ConsumableType)).Length).ToList());
-        FillScene(root);
-        root.SetActive(true);
-    }
-
     // A card's animator: it flips on "cardSelected", and the flipped state tells the recruitment
     // screen.
     static RuntimeAnimatorController CardFlip()
@@ -513,7 +470,7 @@ static class StaffResearchScenes
 
     // The recruitment folder: three card pivots, the folder and its animator, a staff card per staff
     // rank (in the rank order) and a card per reward item type.
-    static void BuildRecruitment()
+    public static void BuildRecruitment()
     {
         var root = new GameObject("GachaScene");
         root.SetActive(false);
@@ -686,8 +643,8 @@ static class StaffResearchScenes
         card.StaffSlotContainer = card.transform;
         Boot.Set(slot, "_occupiedInfo", card);
         FillScene(prefab);
-        Boot.Set(Get<ButtonHighlightController>(slot, "_availableHighlightController"), "_highlightID", name + "Available");
-        Boot.Set(Get<ButtonHighlightController>(slot, "_occupiedHighlightController"), "_highlightID", name + "Occupied");
+        Boot.Set(StoreScenes.Get<ButtonHighlightController>(slot, "_availableHighlightController"), "_highlightID", name + "Available");
+        Boot.Set(StoreScenes.Get<ButtonHighlightController>(slot, "_occupiedHighlightController"), "_highlightID", name + "Occupied");
         return prefab;
     }
 

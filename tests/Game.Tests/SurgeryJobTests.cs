@@ -54,15 +54,7 @@ public class SurgeryJobTests : BootedGame
         }
     }
 
-    static object Field(object target, string name)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-            if (info != null) return info.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
+    static object Field(object target, string name) => StoreScenes.Get<object>(target, name);
 
     static void Click(Button button)
     {
@@ -94,7 +86,7 @@ public class SurgeryJobTests : BootedGame
 
     // A finger on the screen: pressed at the first point, dragged through the others, one frame
     // each, then lifted.
-    void Touch(params Vector2[] points)
+    internal static void Touch(params Vector2[] points)
     {
         Input.mousePosition = points[0];
         Input.Press(KeyCode.Mouse0);
