@@ -19,10 +19,6 @@ namespace Start
         const int SlotCount = 8;
         static readonly Assembly EngineAssembly = typeof(MonoBehaviour).Assembly;
 
-        static GameObject prefabHolder;
-
-        static SceneFiller() => EngineLoop.OnReset += () => prefabHolder = null;
-
         /// <summary>
         /// What the prefab that a field names holds, by field name (without its leading underscore), where the
         /// code takes a component from the copy it makes.
@@ -188,22 +184,6 @@ namespace Start
 
         static bool IsPrefab(string name) => name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 
-        static GameObject NewChild(string name, GameObject owner)
-        {
-            var child = new GameObject(name);
-            Transform parent = owner.transform;
-            if (IsPrefab(name))
-            {
-                if (prefabHolder == null)
-                {
-                    prefabHolder = new GameObject("ScenePrefabs");
-                    prefabHolder.SetActive(false);
-                    UnityEngine.Object.DontDestroyOnLoad(prefabHolder);
-                }
-                parent = prefabHolder.transform;
-            }
-            child.transform.SetParent(parent, false);
-            return child;
-        }
+        static GameObject NewChild(string name, GameObject owner) => IsPrefab(name) ? Boot.Prefab(name) : Boot.Child(owner, name);
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using static Start.Boot;
 using UnityEngine.UI;
 
 [Collection("Engine")]
@@ -50,20 +51,6 @@ public class HospitalTests : IDisposable
     void SetNow(DateTime now)
     {
         _time.setTimeFromServer(now);
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-        throw new ArgumentException(target.GetType().Name + " has no field " + field);
     }
 
     // ---- the hospital view as the scene would hold it: controller, flow manager, grid ----
