@@ -45,6 +45,7 @@ public class HospitalMainViewController : SceneController
 
     [SerializeField] protected DepartmentGroupMenuLogic _departmentGroupLogic;
     [SerializeField] protected HospitalInfoLogic _hospitalInfoMenuLogic;
+    [SerializeField] protected SurgeryMenuLogic _surgeryMenuLogic;
 
     [SerializeField] protected GodVoiceControlerLogic _godVoiceControlerLogic;
 
@@ -160,6 +161,11 @@ public class HospitalMainViewController : SceneController
         get { return _hospitalInfoMenuLogic; }
     }
 
+    public SurgeryMenuLogic SurgeryMenuLogic
+    {
+        get { return _surgeryMenuLogic; }
+    }
+
     public GodVoiceControlerLogic GodVoiceControlerLogic
     {
         get { return _godVoiceControlerLogic; }
@@ -240,6 +246,7 @@ public class HospitalMainViewController : SceneController
 
             _departmentGroupLogic.Init(this);
             _hospitalInfoMenuLogic.Init(this);
+            _surgeryMenuLogic.Init(this);
 
             _godVoiceControlerLogic.Init(this);
 

@@ -299,6 +299,7 @@ public class HospitalTopBarLogic : MonoBehaviour {
 			Singleton<AnalyticsManager>.Instance.UiElement( "MENU_003" );
 			break;
 		case HospitalTopBarButtons.OPERATIONS:
+			_sceneController.SurgeryMenuLogic.showSurgeryMenu();
 			Singleton<AnalyticsManager>.Instance.UiElement( "MENU_004" );
 			_hamburguerButton.CancelHighlightedState( false );
 			break;

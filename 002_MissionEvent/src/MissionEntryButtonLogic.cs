@@ -283,6 +283,14 @@ public class MissionEntryButtonLogic : MissionEntryButtonBase
             _missionDescriptionLogic.descriptionText.text = Constants.ParsePlayerAndHospitalName(I2.Loc.ScriptLocalization.Get(_missionStatus.missionData.Missiondescription));
         }
 
+        // The donation box is shown only for unfinished donation missions.
+        bool isDonation = _missionStatus.missionData.OBJECTIVEFAMILY == ObjectiveFamily.Donation && _missionStatus.missionState != MissionStates.CompletedWaitPrize;
+        _missionDescriptionLogic.donationContainer.gameObject.SetActive(isDonation);
+        if (isDonation)
+        {
+            _missionDescriptionLogic.donationContainer.init(_missionDescriptionLogic, _uiController.MissionBgColorsConfig, Constants.ParseEnum<DonationTypes>(_missionStatus.missionData.Objectiveid), _missionStatus.missionData.Objectiveamount);
+        }
+
         // This runs last, so a level lock replaces whichever button text was chosen above.
         checkForButtonLockState(isBlocked);
     }

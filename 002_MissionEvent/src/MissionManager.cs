@@ -1272,6 +1272,7 @@ public class MissionManager : Singleton<MissionManager>
                 break;
             }
             case CallToActionType.Research:
+                Singleton<ProfileManager>.Instance.LocalProfileData.StartedResearchTutorialMission = true;
                 StartCoroutine(transitions.AddSceneAsync(new ResearchTopicsWindowSceneModel(_hospitalController), false, false, false));
                 break;
             case CallToActionType.Watch:

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -56,13 +57,21 @@ public class PopUpManager : Singleton<PopUpManager>
         PopUpController loaded;
         if (_loadedPopUps.TryGetValue(model.popUpIndex, out loaded) && loaded != null)
         {
-            loaded.gameObject.SetActive(true);
-            InitCurrentPopUp(loaded);
+            // It opens on the next frame, as a loaded scene does, so a second close from the pop-up
+            // just closed leaves it open.
+            StartCoroutine(OpenLoadedPopUp(loaded));
             return;
         }
 
         GameLog.Log("[PopUpManager] Loading pop-up scene " + model.popUpIndex);
         SceneManager.LoadSceneAsync(model.popUpIndex.ToString(), LoadSceneMode.Additive);
+    }
+
+    private IEnumerator OpenLoadedPopUp(PopUpController loaded)
+    {
+        yield return null;
+        loaded.gameObject.SetActive(true);
+        InitCurrentPopUp(loaded);
     }
 
     /// <summary>

@@ -116,9 +116,9 @@ public class TimeLabelLogic : MonoBehaviour {
     /// withoutAction stops the timer without calling the end action.
     /// </summary>
     public void Finish(bool withoutAction = false) {
+        _isInitialized = false;
         if (_endLapseAction != null && !withoutAction) {
             _endLapseAction();
         }
-        _isInitialized = false;
     }
 }

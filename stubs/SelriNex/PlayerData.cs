@@ -1,7 +1,8 @@
-// Stand-in for the maker's SDK player data: wallet balances and inventory amounts kept in memory (starting values from Resources/SelriNex/defaultPlayerData.json); each change is answered with OnPlayerDataUpdated on the frame loop.
+// Stand-in for the maker's SDK player data: wallet balances and inventory amounts, kept in the save folder (persistentDataPath/playerdata.json) on each change and loaded at start (the first start from Resources/SelriNex/defaultPlayerData.json); each change is answered with OnPlayerDataUpdated on the frame loop.
 using System.Collections.Generic;
 using SelriNex.Unity.Base.SDK;
 using SelriNex.Unity.Helpers.GameData;
+using SelriNex.Unity.Helpers.Serialization;
 using UnityEngine;
 
 namespace SelriNex.Unity.Helpers.PlayerData
@@ -25,8 +26,9 @@ namespace SelriNex.Unity.Helpers.PlayerData
 
         internal PlayerDataHelper(GameDataHelper gameData, System.Action<string, PlayerDataUpdatedData> updated)
         {
-            Wallet = new Wallet(gameData, balances, updated);
-            Inventory = new Inventory(gameData, amounts, updated);
+            System.Action<string, PlayerDataUpdatedData> kept = (reason, data) => { PlayerDataFile.Save(gameData, this); updated(reason, data); };
+            Wallet = new Wallet(gameData, balances, kept);
+            Inventory = new Inventory(gameData, amounts, kept);
         }
 
         internal void SetStart(int currencyOrItemId, int amount, bool isCurrency) => (isCurrency ? balances : amounts)[currencyOrItemId] = amount;

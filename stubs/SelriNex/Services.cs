@@ -1,5 +1,6 @@
-// Stand-in for the maker's SDK internals: the data files it starts from, its config values, recorded events, the ad test hook, and the SDK namespaces the game imports without taking anything from them.
+// Stand-in for the maker's SDK internals: the data files it starts from, the wallet and inventory it keeps in the save folder, its config values, recorded events, the ad test hook, and the SDK namespaces the game imports without taking anything from them.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -23,11 +24,21 @@ namespace SelriNex.Unity.Core
 
 namespace SelriNex.Unity.Helpers.Serialization
 {
-    // defaultPlayerData.json: starting balances and item amounts by name.
+    // defaultPlayerData.json: starting balances and item amounts by name; playerdata.json in the save folder: the ones the player left.
     internal class PlayerDataFile
     {
         public Dictionary<string, int> wallet = new Dictionary<string, int>();
         public Dictionary<string, int> inventory = new Dictionary<string, int>();
+
+        static string SavedPath => Path.Combine(Application.persistentDataPath, "playerdata.json");
+
+        internal static PlayerDataFile Saved() => File.Exists(SavedPath) ? JsonConvert.DeserializeObject<PlayerDataFile>(File.ReadAllText(SavedPath)) : null;
+
+        internal static void Save(GameDataHelper gameData, PlayerDataHelper playerData) => File.WriteAllText(SavedPath, JsonConvert.SerializeObject(new PlayerDataFile
+        {
+            wallet = gameData.Currencies.ToDictionary(c => c.Name, c => playerData.GetCurrencyBalance(c.Id)),
+            inventory = gameData.Items.ToDictionary(i => i.Name, i => playerData.GetItemAmount(i.Id)),
+        }));
 
         internal static void Apply(PlayerDataFile file, GameDataHelper gameData, PlayerDataHelper playerData)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the maker's SDK component (placed in the first scene): game data, wallet, inventory, private game state and config from data files kept in memory; analytics recorded; its callbacks raised on the frame loop; ads answer 'not available' unless a test's own call (TestAds) lets one play.
+// Stand-in for the maker's SDK component (placed in the first scene): game data, private game state and config from data files kept in memory; wallet and inventory kept in the save folder; analytics recorded; its callbacks raised on the frame loop; ads answer 'not available' unless a test's own call (TestAds) lets one play.
 using System;
 using System.Collections.Generic;
 using SelriNex.Unity.ABSystem;
@@ -55,7 +55,7 @@ namespace SelriNex.Unity
             DontDestroyOnLoad(gameObject);
             GameData = SdkData.Load<GameDataHelper>("defaultGameData") ?? new GameDataHelper();
             PlayerData = new PlayerDataHelper(GameData, (reason, data) => Raise(() => OnPlayerDataUpdated?.Invoke(reason, data)));
-            PlayerDataFile.Apply(SdkData.Load<PlayerDataFile>("defaultPlayerData"), GameData, PlayerData);
+            PlayerDataFile.Apply(PlayerDataFile.Saved() ?? SdkData.Load<PlayerDataFile>("defaultPlayerData"), GameData, PlayerData);
             config = new GameConfig(SdkData.Load<Newtonsoft.Json.Linq.JObject>("defaultGameConfig"));
         }
 
@@ -139,7 +139,14 @@ namespace SelriNex.Unity
         }
 
         public void PlayMoreApps() => Requests.Add("PlayMoreApps");
-        public void RequestDailyBonus() => Requests.Add("RequestDailyBonus");
+
+        // The daily bonus draws nothing and closes in the next frame.
+        public void RequestDailyBonus()
+        {
+            Requests.Add("RequestDailyBonus");
+            Raise(() => OnDailyBonusClosed?.Invoke());
+        }
+
         public void RequestSplashScreen() => Requests.Add("RequestSplashScreen");
         public void ShowHelpCenterWebview(string url) => Requests.Add("ShowHelpCenterWebview " + url);
 

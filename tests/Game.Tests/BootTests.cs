@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using SelriNex.Unity;
 using Start;
 using UnityEngine;
@@ -77,6 +78,35 @@ public class BootTests : IDisposable
             Assert.Equal(DepartmentType.AMBULANCE_DEPT, firstRoom.GetCurrentRoomType());
             Assert.Equal(DepartmentType.COVERED, boot.HospitalView.GridLogic.DepartmentContainerList[0].GetCurrentRoomType());
             Assert.DoesNotContain(SceneManager.LoadRequests, r => "IntroVideo".Equals(r));
+        }
+    }
+
+    // The wallet and the inventory are the maker's SDK's: a second start on the same save shows the
+    // currencies, the cards and the research resources that the first one left.
+    [Fact]
+    public void Boot_SecondRun_ShowsTheWalletAndInventoryTheFirstLeft()
+    {
+        string bloodbag = SlotManager.researchItemId(ResearchResourceType.Bloodbag);
+        using (var boot = new Boot(RepoRoot(), _temp))
+        {
+            Assert.True(boot.Run(Boot.DefaultMaxFrames).HospitalViewOnScreen);
+            SlotManager.Instance.giveCurrency(350, CurrencyTypes.SoftCurrency, PlayerDataUpdateReasons.EventReward, Constants.SLOT_EVENT_SCREEN);
+            SlotManager.Instance.removeCurrency(5, CurrencyTypes.HardCurrency, PlayerDataUpdateReasons.ItemBought, Constants.SLOT_STORE);
+            SlotManager.Instance.changeInventory(TrainingItemTypes.Skill.ToString(), 3, PlayerDataUpdateReasons.Gift, Constants.SLOT_REWARD);
+            SlotManager.Instance.changeInventory(bloodbag, 2, PlayerDataUpdateReasons.Gift, Constants.SLOT_REWARD);
+        }
+        EngineLoop.Reset();
+        using (var boot = new Boot(RepoRoot(), _temp))
+        {
+            Boot.Result result = boot.Run(Boot.DefaultMaxFrames);
+
+            Assert.True(result.HospitalViewOnScreen, result.Message);
+            Assert.Equal(1350, SlotManager.Instance.getCurrencyAmount(CurrencyTypes.SoftCurrency));
+            Assert.Equal(15, SlotManager.Instance.getCurrencyAmount(CurrencyTypes.HardCurrency));
+            Assert.Equal(3, SlotManager.Instance.getItemAmount(TrainingItemTypes.Skill.ToString()));
+            Assert.Equal(2, SlotManager.Instance.getItemAmount(bloodbag));
+            // The first start's paramedic is in the inventory too.
+            Assert.DoesNotContain(boot.Log, line => line.Contains("Data mismatch"));
         }
     }
 
@@ -187,5 +217,19 @@ public class BootTests : IDisposable
 
         UnityEngine.Object.DestroyImmediate(first.gameObject);
         Assert.True(PopUpManager.Instance == null);
+    }
+
+    // Rule: each term key the shipped configuration names has a text in the language source; a
+    // season names its episodes' keys by a base and their numbers. Paths to art are no terms.
+    [Fact]
+    public void ShippedData_NamesOnlyTermsTheLanguageSourceHolds()
+    {
+        var keys = Directory.GetFiles(Path.Combine(RepoRoot(), "002_MissionEvent", "AssetBundles", "basicconfiguration"), "*.json")
+            .SelectMany(file => Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)).Descendants().OfType<Newtonsoft.Json.Linq.JProperty>())
+            .Where(field => field.Value.Type == Newtonsoft.Json.Linq.JTokenType.String && Regex.IsMatch((string)field.Value, @"^[A-Z][A-Za-z]+(/\w+)+$")
+                && !Regex.IsMatch(field.Name, "path|icon|image|asset|banner|background"))
+            .SelectMany(field => field.Name != "episodetitlelocbase" ? new[] { (string)field.Value }
+                : Enumerable.Range((int)field.Parent["minimumepisodenumber"], (int)field.Parent["maximumepisodenumber"] - (int)field.Parent["minimumepisodenumber"] + 1).Select(n => (string)field.Value + n.ToString("00")));
+        Assert.Empty(keys.Where(key => I2.Loc.ScriptLocalization.Get(key) == key).Distinct());
     }
 }

@@ -21,7 +21,7 @@ public class EventJobTests : BootedGame
     static MissionEventManager Events => MissionEventManager.Instance;
     static MissionEventProfileData Saved => ProfileManager.Instance.LocalProfileData.ProfileMissionEventData[EventId];
 
-    Boot BootToHospital() => BootToHospital(MissionScenes.Register, EventScenes.Register);
+    Boot BootToHospital() => BootToHospital(MissionScenes.Register, EventScenes.Register, b => b.SceneBuilders["GodBoxesScene"] = StaffResearchScenes.BuildGodBox);
 
     // The event's unlock mission claimed from the mission list, which then closes.
     static void ClaimUnlockMission(Boot boot)
@@ -146,7 +146,8 @@ public class EventJobTests : BootedGame
 
     // Job: an event mission taken from the department, donated for and claimed: it pays its money, its
     // event reputation raises the score, the milestone reached is reported earned and then paid
-    // through the rewards pop-up, and the department and milestones show it done.
+    // through the rewards pop-up, and the department and milestones show it done. The event's first
+    // mission god box leads to the department, and the first claim's god box follows; each shows once.
     [Fact]
     public void EventMissionDonatedAndClaimedRaisesTheScoreAndPaysTheMilestoneReached()
     {
@@ -156,10 +157,8 @@ public class EventJobTests : BootedGame
             ContinueRewardsPopUp();
             var reached = new System.Collections.Generic.List<string>();
             Events.OnMilestoneReached += reward => reached.Add(reward.Id + ":" + reward.state);
-            // The camera's zoom-out holds the input for a moment.
-            EngineLoop.Run(30);
-
-            EventScenes.Click(EventScenes.DepartmentId);
+            // Its tap opens the first department's mission.
+            Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.EventFirstMissionStart), "the first mission's god box");
             RunUntilOnScreen<EventMissionSceneController>();
             EngineLoop.Run(30);
             MissionDescriptionLogic panel = EventScenes.Current<MissionDescriptionLogic>();
@@ -174,6 +173,7 @@ public class EventJobTests : BootedGame
             int hard = Hard;
             panel.button.onClick.Invoke();
             Assert.Equal("First milestone", ContinueRewardsPopUp());
+            Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.EventFirstMissionComplete), "the first claim's god box");
             Assert.Equal(soft - 50, Soft);
             Assert.Equal(hard + 10, Hard);
             Assert.Equal(10, Events.CurrentEvent.playerProgress.Score);
@@ -186,6 +186,36 @@ public class EventJobTests : BootedGame
             Assert.Equal("Ended", EventScenes.DepartmentState());
             Assert.Equal("1/1", GameObject.Find("missionsCompleted").GetComponent<Text>().text);
             Assert.Equal(new[] { "Claimed", "Claimed" }, EventScenes.MilestoneCells());
+            Assert.All(new[] { GodBoxID.EventFirstMissionStart, GodBoxID.EventFirstMissionComplete }, id => Assert.True(ProfileManager.Instance.LocalProfileData.HasGodBoxBeenSeen(id)));
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    // Job: an hour into the event, the department released at two hours shows Locked with the time
+    // to its new cases; at its release it is built for an hour, then it offers its mission.
+    [Fact]
+    public void LaterDepartmentIsLockedUntilItsRelease_ThenBuilt_ThenAvailable()
+    {
+        using (Boot boot = BootAndClaimUnlockMission())
+        {
+            WaitForStartPopUp();
+            DateTime release = Events.CurrentEvent.status.StartTime.AddHours(2);
+            TimeManager.Instance.setTimeFromServer(release.AddHours(-1));
+            EnterEventWorldThroughTheNarrative();
+            ContinueRewardsPopUp();
+            Text timer = GameObject.Find(EventScenes.LaterDepartmentId).transform.Find("timerLabel").GetComponent<Text>();
+            Assert.Equal("Locked", EventScenes.DepartmentState(EventScenes.LaterDepartmentId));
+            Assert.Equal("New cases in", timer.text);
+
+            EngineLoop.FrameTime = 60f;
+            RunUntil(() => EventScenes.DepartmentState(EventScenes.LaterDepartmentId) != "Locked", "still locked");
+            Assert.True(TimeManager.Instance.CurrentTime >= release);
+            Assert.Equal("Upgrading", EventScenes.DepartmentState(EventScenes.LaterDepartmentId));
+            Assert.Equal("Building in progress", timer.text);
+            RunUntil(() => EventScenes.DepartmentState(EventScenes.LaterDepartmentId) != "Upgrading", "still building");
+            Assert.True(TimeManager.Instance.CurrentTime >= release.AddHours(1));
+            Assert.Equal("Available", EventScenes.DepartmentState(EventScenes.LaterDepartmentId));
+            Assert.Equal(2, Saved.EventDepartments[EventScenes.LaterDepartmentId].currentEvo);
             Assert.Empty(EngineLoop.Errors);
         }
     }
@@ -241,6 +271,8 @@ public class EventJobTests : BootedGame
 static class EventScenes
 {
     public const string DepartmentId = "EventDept_01";
+    // The department released two hours into the event, then built.
+    public const string LaterDepartmentId = "EventDept_02";
 
     public static void Register(Boot boot)
     {
@@ -296,18 +328,22 @@ static class EventScenes
         Child(root, "HospitalSimulationManager").AddComponent<HospitalSimulationManager>();
         Child(root, "BoostIndicatorManager").AddComponent<BoostIndicatorManager>();
         var grid = Child(root, "EventDepartmentGrid").AddComponent<EventDepartmentGridLogic>();
-        GameObject department = Child(grid.gameObject, DepartmentId);
-        var logic = department.AddComponent<EventDepartmentLogic>();
-        Boot.Set(logic, "_departmentId", DepartmentId);
-        GameObject asset = Child(department, "Asset");
-        asset.AddComponent<AssetLoaderAsyncOperation>();
-        Boot.Set(logic, "_departmentAssetController", asset.AddComponent<EventDepartmentAssetLogic>());
-        Boot.Set(logic, "_lockedStateConfig", new[] { Group(department, "Locked") });
-        Boot.Set(logic, "_availableStateConfig", new[] { Group(department, "Available") });
-        Boot.Set(logic, "_readyToClaimStateConfig", new[] { Group(department, "ReadyToClaim") });
-        Boot.Set(logic, "_upgrading", new[] { Group(department, "Upgrading") });
-        Boot.Set(logic, "_ended", new[] { Group(department, "Ended") });
-        OnClick(department, logic.OnClick);
+        foreach (string id in new[] { DepartmentId, LaterDepartmentId })
+        {
+            GameObject department = Child(grid.gameObject, id);
+            var logic = department.AddComponent<EventDepartmentLogic>();
+            Boot.Set(logic, "_departmentId", id);
+            GameObject asset = Child(department, "Asset");
+            asset.AddComponent<AssetLoaderAsyncOperation>();
+            Boot.Set(logic, "_departmentAssetController", asset.AddComponent<EventDepartmentAssetLogic>());
+            Boot.Set(logic, "_lockedStateConfig", new[] { Group(department, "Locked") });
+            Boot.Set(logic, "_availableStateConfig", new[] { Group(department, "Available") });
+            Boot.Set(logic, "_readyToClaimStateConfig", new[] { Group(department, "ReadyToClaim") });
+            Boot.Set(logic, "_upgrading", new[] { Group(department, "Upgrading") });
+            Boot.Set(logic, "_ended", new[] { Group(department, "Ended") });
+            OnClick(department, logic.OnClick);
+            Resources.RegisterPrefab(id, Prefab(id));
+        }
         var milestones = Child(root, "Milestones").AddComponent<EventMilestoneRewardsController>();
         MilestoneStrip(milestones, "_lastRewardItem");
         object bar = new EventMilestoneRewardsController.EventMilestoneRewardsProgressBarController();
@@ -319,7 +355,6 @@ static class EventScenes
         Boot.Set(bar, "_eventProgresBarValue", Child(milestones.gameObject, "ProgressValue").AddComponent<Text>());
         Boot.Set(milestones, "_eventProgressController", bar);
         Boot.BuildEventIcon(root, controller);
-        Resources.RegisterPrefab(DepartmentId, Prefab(DepartmentId));
         FillScene(root);
         root.SetActive(true);
     }
@@ -407,7 +442,7 @@ static class EventScenes
         .Where(cell => cell.gameObject.activeInHierarchy && cell.transform.parent.name == "Items")
         .Select(cell => Visible(cell.gameObject, CellStates)).ToArray();
 
-    public static string DepartmentState() => Visible(GameObject.Find(DepartmentId), DepartmentStates);
+    public static string DepartmentState(string id = DepartmentId) => Visible(GameObject.Find(id), DepartmentStates);
 
     static string Visible(GameObject owner, string[] states) =>
         owner.GetComponentsInChildren<CanvasGroup>(true).Single(g => states.Contains(g.name) && g.alpha == 1f).name;

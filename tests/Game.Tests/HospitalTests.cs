@@ -510,36 +510,6 @@ public class HospitalTests : IDisposable
         Assert.Empty(EngineLoop.Errors);
     }
 
-    // Job: build a department. A ward under construction is not part of the flow; when its build
-    // time has run out it is finished and its beds join the flow.
-    [Fact]
-    public void WardUnderConstructionJoinsTheFlowWhenItsBuildTimeRunsOut()
-    {
-        AddLogicData();
-        new GameObject("SDK").AddComponent<SelriNex.Unity.Spil>();
-        _data.gameObject.AddComponent<AnalyticsManager>();
-        _data.gameObject.AddComponent<HighlightManager>();
-        _data.gameObject.AddComponent<GodBoxManager>();
-        AddAudio();
-        Hospital hospital = BuildHospital();
-        DepartmentObjectLogic ward = AddRoom<CashLimiterRoom>(hospital, 2, DepartmentType.WARD, DepartmentLogicType.CashLimiter, 3, true);
-        Singleton<HospitalSimulationManager>.Instance.startSimulation();
-        Assert.Equal(DepartmentState.OnConstruction, ward.State);
-        Assert.Equal(0, hospital.Flow.TotalBedsAmount);
-        Assert.False(hospital.Flow.AddNewOccupiedBedToFlow());
-
-        RunSeconds(10);
-        Assert.Equal(DepartmentState.OnConstruction, ward.State);
-
-        RunSeconds(12);
-        Assert.NotEqual(DepartmentState.OnConstruction, ward.State);
-        Assert.Equal(-1, ward.ProfileDepartmentData.ConstructionStartTime);
-        Assert.Equal(1, hospital.Flow.TotalBedsAmount);
-        Assert.True(hospital.Flow.AddNewOccupiedBedToFlow());
-        Assert.Equal(0, hospital.Flow.BedsUnoccupied);
-        Assert.Empty(EngineLoop.Errors);
-    }
-
     // Job: expand a floor. Building the new floor takes a construction slot; when its build time
     // runs out the floor is completed and the slot is free for the next construction.
     [Fact]

@@ -25,7 +25,9 @@ public class HospitalViewJobTests : BootedGame
     void OpenHospital()
     {
         Game.Tests.SdkTests.ResetSdk();
-        _boot = BootToHospital(HospitalScenes.Register);
+        // Missions lead to some of the hospital's jobs: the mission list, the event its first mission
+        // starts, and the god boxes.
+        _boot = BootToHospital(HospitalScenes.Register, MissionScenes.Register, EventScenes.Register, b => b.SceneBuilders["GodBoxesScene"] = StaffResearchScenes.BuildGodBox);
     }
 
     public override void Dispose()
@@ -157,6 +159,8 @@ public class HospitalViewJobTests : BootedGame
         PopUp<SmallPopUpController>().OnAcceptButton();
         EngineLoop.Step();
         Assert.Equal(soft - 200 + 100, Soft);
+        // The upgrade's minute passes with the room at its level.
+        RunSeconds(61);
         Assert.Equal(1, exam.GetCurrentRoomLevel());
         Assert.NotEqual(DepartmentState.Upgrading, exam.GetCurrentRoomState());
 
@@ -172,31 +176,126 @@ public class HospitalViewJobTests : BootedGame
     }
 
     [Fact]
-    public void ExpandAFloor_FromTheFloorsBuildButtonAndItsPrerequisites_PaysTheFloorBundleAndAddsAFloorOfCoveredTiles()
+    public void WardAndExaminationRoom_TheBuiltWardGivesBeds_AndTheExaminationRoomsCashIsCollected()
     {
-        int floors = DepartmentGridLogic.HospitalFloorCount;
-        // The hospital-expansion mission's reward places the new floor, waiting for the player to build it.
-        Assert.True(Singleton<HospitalFloorManager>.Instance.AddExpansionFloor(true, true));
-        DepartmentContainerLogic floor = Room(DepartmentType.EXPANSION_FLOOR);
-        int soft = Soft;
+        // A second start shows the first-time ambulance, and its paramedic, that the first one saved.
+        _boot.Dispose();
+        OpenHospital();
+        Room(DepartmentType.AMBULANCE_DEPT);
+        BuiltRoom(DepartmentType.WARD);
+        Assert.Equal(4, Hospital.FlowManager.TotalBedsAmount);
 
+        // A recruited doctor goes into the examination room in edit mode.
+        ProfileStaffData doctor = Profile.GetStaffProfileDataByID(Profile.AddNewStaff("Doctor_01", 10, 1, 1, PlayerDataUpdateReasons.ItemBought, Constants.SLOT_REWARD));
+        DepartmentContainerLogic exam = BuiltRoom(DepartmentType.EXAMINATION_ROOM);
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+        EngineLoop.Step();
+        exam.CurrentDepartment.UiConfig.editStaffLogic.onStaffSelected(0, doctor);
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
+
+        RunSeconds(45);
+        int soft = Soft, cash = exam.CurrentDepartment.RoomBehaviour.GetCurrentResourceGenerated();
+        Assert.True(cash > 0);
+        exam.CurrentDepartment.UiConfig.OnCollectCashButtonClick();
+        Assert.Equal(soft + cash, Soft);
+    }
+
+    // A room bought in the store and placed on the first free tile, then its construction rushed from
+    // its group menu.
+    DepartmentContainerLogic RushedConstruction(DepartmentType type)
+    {
+        BuyFromStore(type);
+        DepartmentContainerLogic tile = BuildOnFirstFreeTile();
+        RunUntil(() => Shows(tile, type), "the construction site of " + type);
+        ClickGroupMenu(tile, DepartmentGroupMenuButtons.FINISH);
+        PopUp<RushConfirmationPopUpController>().OnAcceptButton();
+        EngineLoop.Step();
+        Assert.NotEqual(DepartmentState.OnConstruction, tile.GetCurrentRoomState());
+        return tile;
+    }
+
+    // Job: the construction rush. While the main story is at the step of the mission that asks for an
+    // examination room (the first mission claimed), that room's construction rushes for free; a later
+    // construction's rush, a ward's, costs hard currency.
+    [Fact]
+    public void ConstructionRush_TheFirstExaminationRoomsIsFree_ALaterOneIsPaid()
+    {
+        MissionScenes.ClaimFirstMission(_boot);
+        int hard = Hard;
+        RushedConstruction(DepartmentType.EXAMINATION_ROOM);
+        Assert.Equal(hard, Hard);
+
+        RushedConstruction(DepartmentType.WARD);
+        Assert.Equal(hard - 1, Hard);
+        Assert.Equal(2, Profile.RushConstructions);
+    }
+
+    // The expansion mission from the list: its donation, then its claim and its end narrative, whose
+    // close adds a floor up to the maximum.
+    static void ClaimExpansion(MissionMainCanvasLogic list)
+    {
+        MissionScenes.Start(list, "Mission_Expansion_01");
+        MissionScenes.Start(list, "Mission_Expansion_01");
+        MissionScenes.Read(MissionScenes.Current<NarrativeUiLogic>());
+    }
+
+    // The floor placed by the expansion mission: its build button and its prerequisites' accept, which
+    // pays the floor's bundle at its price, then a hard currency rush from its group menu; its tiles are
+    // covered.
+    void BuildFloor(int price)
+    {
+        DepartmentContainerLogic floor = Room(DepartmentType.EXPANSION_FLOOR);
+        int soft = Soft, hard = Hard;
         floor.CurrentDepartment.UiConfig.roomUiActiveGroup.GetComponentInChildren<SingleTouchButton>().onClick.Invoke();
         RunUntil(() => HospitalScenes.FloorPrerequisites != null && HospitalScenes.FloorPrerequisites.IsInitialized(), "the floor's prerequisites open");
         GameObject accept = StoreScenes.Get<GameObject>(HospitalScenes.FloorPrerequisites, "_acceptButton");
         Assert.True(accept.activeSelf && accept.GetComponent<SingleTouchButton>().interactable);
         accept.GetComponent<SingleTouchButton>().onClick.Invoke();
         RunUntil(BackOnTheHospital, "the prerequisites close");
-        Assert.Equal(soft - 500, Soft);
+        Assert.Equal(soft - price, Soft);
         Assert.Equal(DepartmentState.OnConstruction, floor.GetCurrentRoomState());
 
-        // Rushed with hard currency from the floor's group menu.
-        int hard = Hard;
         ClickGroupMenu(floor, DepartmentGroupMenuButtons.FINISH);
         PopUp<RushConfirmationPopUpController>().OnAcceptButton();
         RunUntil(() => Hospital.GridLogic.DepartmentContainerList.Take(DepartmentGridLogic.DepartmentsByRow).All(c => Shows(c, DepartmentType.COVERED)), "the new floor's tiles are covered");
         Assert.Equal(hard - 1, Hard);
+    }
+
+    // Job: a floor. The expansion mission, listed once the donation mission is claimed, places a new
+    // floor with its claim (and the floor's god box, once); the floor's build button and prerequisites
+    // pay its bundle and a rush builds it, a floor of covered tiles. The mission comes back: its next
+    // claim places the second floor, and once that is built too, the maximum, a third claim places none.
+    [Fact]
+    public void ExpandAFloor_FromTheExpansionMissionsClaim_ItsBuildButtonAndPrerequisites_UpToTheMaximum()
+    {
+        MissionScenes.ClaimFirstMission(_boot);
+        MissionMainCanvasLogic list = MissionScenes.OpenList(_boot);
+        MissionScenes.Start(list, "Mission_003");
+        MissionScenes.Start(list, "Mission_003");
+        int floors = DepartmentGridLogic.HospitalFloorCount;
+        ClaimExpansion(list);
+        Assert.Equal(floors + 1, DepartmentGridLogic.HospitalFloorCount);
+        Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.HospitalExpansion), "the floor's god box");
+        MissionScenes.Close(list);
+        BuildFloor(500);
         Assert.Equal(floors + 1, DepartmentGridLogic.HospitalFloorCount);
         Assert.Equal(1, Profile.HospitalExtraFloors[0].completedExtraFloors);
+
+        list = MissionScenes.OpenList(_boot);
+        ClaimExpansion(list);
+        Assert.Equal(floors + 2, DepartmentGridLogic.HospitalFloorCount);
+        Assert.False(StaffResearchScenes.TapGodBox(GodBoxID.HospitalExpansion), "the floor's god box shows once");
+        MissionScenes.Close(list);
+        // The second floor asks for player level 2 and its bundle, out of the cash that the hospital earns.
+        ReachLevel2();
+        Singleton<SlotManager>.Instance.giveCurrency(1000, CurrencyTypes.SoftCurrency, PlayerDataUpdateReasons.Collection, Constants.SLOT_REWARD);
+        BuildFloor(1000);
+        Assert.Equal(2, Profile.HospitalExtraFloors[0].completedExtraFloors);
+
+        ClaimExpansion(MissionScenes.OpenList(_boot));
+        Assert.Equal(floors + 2, DepartmentGridLogic.HospitalFloorCount);
+        Assert.Equal(MissionStates.Killed, Singleton<MissionManager>.Instance.MissionStatus["Mission_Expansion_01"].missionState);
+        Assert.Empty(EngineLoop.Errors);
     }
 
     static GameObject ShownTutorial => StoreScenes.Get<GameObject>(Singleton<TutorialManager>.Instance, "_currentTutorial");
@@ -219,6 +318,28 @@ public class HospitalViewJobTests : BootedGame
         Hospital.PlayerHudLogic.OnTutorialRequest();
         EngineLoop.Step();
         Assert.StartsWith("ManagementMode", ShownTutorial.name);
+    }
+
+    static TutorialListSceneController TutorialList => UnityEngine.Object.FindObjectOfType<TutorialListSceneController>();
+
+    // Job: the tutorial list. The info screen's tutorial button opens it with a row for each tutorial
+    // of the data, titled in the player's language; a row's tap shows its tutorial, and the list's
+    // back button closes it.
+    [Fact]
+    public void TutorialList_FromTheInfoScreen_HasARowForEachTutorial_AndATapShowsIt()
+    {
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.INFO);
+        StoreScenes.Get<Button>(Hospital.HospitalInfoMenuLogic, "_tutorialButton").onClick.Invoke();
+        RunUntil(() => TutorialList != null && Singleton<SceneTransitionManager>.Instance.IsAvailableForTransition(), "the tutorial list opens");
+
+        TutorialListElement[] rows = TutorialList.GetComponentsInChildren<TutorialListElement>();
+        Assert.Equal(new[] { "Your hospital", "Managing staff", "Missions", "Stories", "Surgery", "The store", "Hospital info", "Episodes" },
+            rows.Select(row => StoreScenes.Get<Text>(row, "_tutorialTitleText").text));
+        rows[4].OnTutorialRequest();
+        Assert.StartsWith("Surgery", ShownTutorial.name);
+
+        TutorialList.transform.Find("BackButton").GetComponent<Button>().onClick.Invoke();
+        RunUntil(() => TutorialList == null && !Singleton<SceneTransitionManager>.Instance.IsAnyAdditiveSceneActive(), "the tutorial list closes");
     }
 
     [Fact]
@@ -346,6 +467,29 @@ public class HospitalViewJobTests : BootedGame
         Assert.Equal(floors + 1, DepartmentGridLogic.HospitalFloorCount);
     }
 
+    // Job: the store's god box of the departments that unlock content. Once the donation mission's
+    // nurse is in and the nurse's mission listed, the store shows it on opening, and only once.
+    [Fact]
+    public void GodBox_TheStoresContentUnlockerBox_ShowsOnceTheNursesMissionIsListed()
+    {
+        MissionScenes.ClaimFirstMission(_boot);
+        OpenStore();
+        Assert.False(StaffResearchScenes.TapGodBox(GodBoxID.DepartmentContentUnlocker), "no box before the nurse's mission");
+        HospitalScenes.Store.OnBackTransition();
+        RunUntil(() => BackOnTheHospital() && HospitalScenes.Store == null, "the store closes");
+
+        MissionMainCanvasLogic list = MissionScenes.OpenList(_boot);
+        MissionScenes.Start(list, "Mission_003");
+        MissionScenes.Start(list, "Mission_003");
+        MissionScenes.Close(list);
+        OpenStore();
+        Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.DepartmentContentUnlocker), "the content unlocker box");
+        HospitalScenes.Store.OnBackTransition();
+        RunUntil(() => BackOnTheHospital() && HospitalScenes.Store == null, "the store closes");
+        OpenStore();
+        Assert.False(StaffResearchScenes.TapGodBox(GodBoxID.DepartmentContentUnlocker), "the content unlocker box shows once");
+    }
+
     [Fact]
     public void GodVoice_TheListedMissionsVoicePointsAtTheStore_AndStartingAConstructionClosesIt()
     {
@@ -437,6 +581,19 @@ static class HospitalScenes
         boot.SceneBuilders["FloorExpansionPrerequisitesScene"] = () => FloorPrerequisites = BuildPrerequisites<HospitalFloorPrerequisitesController>("FloorExpansionPrerequisitesScene");
         boot.SceneBuilders["UpgradeConfirmationPopUp"] = () => StoreScenes.BuildPopUp<UpgradeConfirmationPopUpController>("UpgradeConfirmationPopUp");
         boot.SceneBuilders["RushConfirmationPopUp"] = () => StoreScenes.BuildPopUp<RushConfirmationPopUpController>("RushConfirmationPopUp");
+        boot.SceneBuilders["TutorialListScene"] = BuildTutorialList;
+    }
+
+    // The tutorial list: its controller, its back button, and the row prefab and the rows' container
+    // that the scene filler makes.
+    static void BuildTutorialList()
+    {
+        var root = new GameObject("TutorialListScene");
+        root.SetActive(false);
+        var list = root.AddComponent<TutorialListSceneController>();
+        Child(root, "BackButton").AddComponent<Button>().onClick.AddListener(list.OnBackTransition);
+        FillScene(root);
+        root.SetActive(true);
     }
 
     public static StoreOfferLogic Offer(DepartmentType type)

@@ -72,6 +72,32 @@ public class MissionListJobTests : BootedGame
         }
     }
 
+    // Job: a main donation mission shows its amount on the panel; with too little cash the button
+    // reads the store's message and pressing it takes nothing.
+    [Fact]
+    public void MainDonationMissionShowsItsAmount_AndRefusesWithTooLittleCash()
+    {
+        using (Boot boot = BootToHospital())
+        {
+            MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
+            MissionScenes.Start(list, "Mission_001");
+            MissionDescriptionLogic panel = list.MissionDescriptionLogic;
+            MissionScenes.Select(list, "Mission_003");
+            Assert.True(panel.donationContainer.gameObject.activeSelf);
+            Assert.Equal("50", panel.donationContainer.currencyAmount.text);
+            Assert.Equal("Donate", panel.buttonText.text);
+
+            SlotManager.Instance.removeCurrency(Soft - 49, CurrencyTypes.SoftCurrency, PlayerDataUpdateReasons.ItemBought, Constants.SLOT_MISSIONSCREEN);
+            MissionScenes.Select(list, "Mission_003");
+            Assert.Equal("Not enough cash", panel.buttonText.text);
+            panel.onButtonClick();
+            EngineLoop.Run(30 * 3);
+            Assert.Equal(49, Soft);
+            Assert.Equal(MissionStates.InList, State("Mission_003"));
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
     // Job: the episode piece mission's start narrative opens from the list and its call to action
     // closes it; once the ambulance has run a cycle the claim pays the episode piece, the end
     // narrative shows, and its call to action queues the episode reward pop-up.
@@ -219,6 +245,47 @@ public class MissionListJobTests : BootedGame
         }
     }
 
+    // Job: the passive mission. After the first mission the night shift is listed; with the
+    // paramedic picked from the tray it starts in the ambulance and spends his energy, its rush pop-up
+    // ends it for free, and its claim pays the reward.
+    [Fact]
+    public void PassiveMissionStartsIsRushedForFreeAndIsClaimed()
+    {
+        using (Boot boot = BootAgainToHospital())
+        {
+            MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
+            MissionScenes.Start(list, "Mission_001");
+            UnityEngine.Object.FindObjectsOfType<PassiveMissionEntryButtonLogic>().Single(e => e.gameObject.activeInHierarchy && e.MissionId == "Passive_001").OnClick();
+            MissionDescriptionLogic panel = list.MissionDescriptionLogic;
+            panel.missionStaffController.GetStaffSlotIndex(0).onClickSlot();
+            EngineLoop.Run(10);
+            ProfileStaffData paramedic = ProfileManager.Instance.LocalProfileData.StaffOwned.Single();
+            boot.HospitalView.StaffTrayManager.GetComponentsInChildren<StaffSlotController>(true).Single(c => c.CurrentStaffData == paramedic).onClickSlot();
+            Assert.True(panel.button.interactable);
+
+            panel.onButtonClick();
+            EngineLoop.Run(30);
+            PassiveMissionStatus status = PassiveMissionManager.Instance.PassiveMissionStatus["Passive_001"];
+            Assert.Equal(PassiveMissionStates.Processing, status.passiveMissionState);
+            Assert.Equal(90f, paramedic.EnergyCurrentFloat);
+
+            int soft = Soft, hard = Hard;
+            panel.onButtonClick();
+            Assert.True(EngineLoop.RunUntil(() => PopUpManager.Instance.CurrentPopUpController is RushPassiveMissionPopUpController, 30 * 5), "no rush pop-up");
+            EngineLoop.Run(10);
+            PopUpManager.Instance.CurrentPopUpController.OnAcceptButton();
+            EngineLoop.Run(30);
+            Assert.Equal(PassiveMissionStates.CompletedWaitPrize, status.passiveMissionState);
+            Assert.Equal(hard, Hard);
+
+            panel.onButtonClick();
+            EngineLoop.Run(30 * 3);
+            Assert.Equal(soft + 50, Soft);
+            Assert.Equal(PassiveMissionStates.Killed, status.passiveMissionState);
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
     // Game time passes in whole seconds per frame.
     static void RunSeconds(int seconds)
     {
@@ -323,7 +390,6 @@ public class MissionListJobTests : BootedGame
     {
         using (Boot boot = BootWithOperations())
         {
-            SurgeryScenes.RegisterOpblocks();
             DepartmentContainerLogic icu = IcuAfterACycle(boot);
             ProfileActiveGrindMissionData mission = GrindMissionManager.Instance.InListAllMissions.Single();
             Assert.Equal("Grind_ICU_01", mission.id);
@@ -404,6 +470,7 @@ static class MissionScenes
         boot.SceneBuilders["MissionNarrativeScene"] = BuildNarrativeScene;
         boot.SceneBuilders["EpisodeCollectionScene"] = BuildEpisodeCollection;
         boot.SceneBuilders["VideoScene"] = BuildVideoScene;
+        boot.SceneBuilders["RushPassiveMissionPopUp"] = () => StoreScenes.BuildPopUp<RushPassiveMissionPopUpController>("RushPassiveMissionPopUp");
         boot.SceneBuilders["EpisodeRewardPopUp"] = () => StoreScenes.BuildPopUp<EpisodeRewardPopUpController>("EpisodeRewardPopUp");
         boot.SceneBuilders["SeasonEndsPopUp"] = () => StoreScenes.BuildPopUp<MissionSeasonEndController>("SeasonEndsPopUp", ConfigureSeasonEnd);
         RegisterNarrativeBackground("Narrative/NarrativeHallwayObj");
@@ -471,6 +538,20 @@ static class MissionScenes
         EngineLoop.Run(30);
         Start(list, "Mission_006");
         Read(Current<NarrativeUiLogic>());
+    }
+
+    /// <summary>
+    /// The first mission claimed from the list, which then closes; the start pop-up of the event that
+    /// the claim starts is closed once it opens (the boot registers the event's scenes).
+    /// </summary>
+    public static void ClaimFirstMission(Boot boot)
+    {
+        MissionMainCanvasLogic list = OpenList(boot);
+        Start(list, "Mission_001");
+        Close(list);
+        Assert.True(EngineLoop.RunUntil(() => Current<MissionEvent.EventStartSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "the event's start pop-up did not open");
+        EventScenes.Click("CloseButton");
+        EngineLoop.Run(30);
     }
 
     public static MissionEntryButtonLogic Select(MissionMainCanvasLogic list, string missionId)

@@ -213,44 +213,45 @@ public class StaffResearchJobTests : BootedGame
         Assert.NotEqual(DepartmentState.OnConstruction, tile.GetCurrentRoomState());
     }
 
+    // The research team box's doctor and resources bought; once the player is level 2, an examination
+    // room and then a research department built from the store (the department asks for both).
+    static void ResearchTeamAndRoom(Boot boot)
+    {
+        StaffResearchScenes.OpenFolderAndFlip(StaffResearchScenes.BuyBox(StaffResearchScenes.OpenRecruitmentTab(boot), "GBox_Research01"));
+        StaffResearchScenes.Home(boot);
+        // The player's level goes up as a surgery's reputation reward raises it.
+        Singleton<ProfileManager>.Instance.UpdateReputation(100, true, PlayerDataUpdateReasons.PlayerLevelUp);
+        Profile.savePlayerRankAndLevel(boot.HospitalView);
+        BuildFromStore(boot, DepartmentType.EXAMINATION_ROOM, 31);
+        BuildFromStore(boot, DepartmentType.RESEARCH_DEPT, 61);
+    }
+
     static ResearchNodeStatus Node(string id) => ResearchNodeManager.Instance.ResearchNodeStatus[id];
 
     static int Resource(ResearchResourceType type) => SlotManager.Instance.getItemAmount(SlotManager.researchItemId(type));
 
     // Job: research a node. With the research team box's doctor and resources, once the player is
     // level 2 and has built an examination room and then a research department from the store (the
-    // department asks for both), the topic list, the tree and the node's details open
-    // through the research god boxes; the doctor is picked from the tray, and the start spends the
-    // node's price, resource and energy and grants its reputation. Once its boost has run, the claim
-    // god box claims it: the node completes, the next one opens and the doctor is freed. Each god box
-    // is shown once.
+    // department asks for both), the research mission that follows the first mission is started:
+    // its call to action opens the topic list, and the tree and the node's details open through the
+    // research god boxes; the doctor is picked from the tray, and the start spends the node's price,
+    // resource and energy and grants its reputation. Once its boost has run, the claim god box claims
+    // it: the node completes, the next one opens, the doctor is freed and the research mission is done.
+    // Back in the hospital the research button shows: its god box, then the button, open the topics.
+    // Each god box is shown once.
     [Fact]
     public void ResearchNodeStartsWithTheRecruitedDoctorAndIsClaimedAfterItsBoost()
     {
         using (Boot boot = BootToHospital())
         {
-            StaffResearchScenes.OpenFolderAndFlip(StaffResearchScenes.BuyBox(StaffResearchScenes.OpenRecruitmentTab(boot), "GBox_Research01"));
-            StaffResearchScenes.Home(boot);
-            // The player's level goes up as a surgery's reputation reward raises it.
-            Singleton<ProfileManager>.Instance.UpdateReputation(100, true, PlayerDataUpdateReasons.PlayerLevelUp);
-            Profile.savePlayerRankAndLevel(boot.HospitalView);
+            ResearchTeamAndRoom(boot);
             Assert.Equal(2, Profile.PlayerRankAndLevel.Level);
-            BuildFromStore(boot, DepartmentType.EXAMINATION_ROOM, 31);
-            BuildFromStore(boot, DepartmentType.RESEARCH_DEPT, 61);
             ProfileStaffData doctor = Profile.GetStaffProfileDataByType("Doctor_01");
 
-            StaffResearchScenes.OpenResearch(boot);
-            Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.ResearchTree), "the tree god box");
-            Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.ResearchNode), "the node god box");
-            Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<ResearchDetailsSceneController>() != null, 30 * 5), "the node's details did not open");
-            ResearchDetailsSceneController details = StaffResearchScenes.Top<ResearchDetailsSceneController>();
+            ResearchDetailsSceneController details = StaffResearchScenes.FirstNodeWithTheDoctor(boot);
+            Assert.False(StaffResearchScenes.ResearchButton(boot).activeSelf);
             Assert.Equal(ResearchNodeStates.InList, Node("008.001").researchNodeState);
             Assert.Equal(ResearchNodeStates.Dormant, Node("008.002").researchNodeState);
-
-            details.GetComponentsInChildren<StaffSlotController>().First().onClickSlot();
-            EngineLoop.Run(30);
-            boot.HospitalView.StaffTrayManager.GetComponentsInChildren<StaffSlotController>().Single(slot => slot.CurrentStaffData == doctor).onClickSlot();
-            EngineLoop.Run(5);
             Assert.Equal(doctor.StaffID, ResearchNodeManager.Instance.ProcessingResearch["008.001"].staffIds[0]);
 
             int soft = Soft, bloodbags = Resource(ResearchResourceType.Bloodbag), reputation = Singleton<ProfileManager>.Instance.GetReputation();
@@ -264,7 +265,6 @@ public class StaffResearchJobTests : BootedGame
             Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.ResearchRunning), "the running research god box");
 
             ClockMovesOn(TimeSpan.FromMinutes(61));
-            StaffResearchScenes.TopBar(boot, HospitalTopBarButtons.RESEARCH);
             Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.ResearchClaim), "the claim god box");
             Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<ResearchTreeWindowSceneController>() != null, 30 * 5), "the tree did not open after the claim");
             EngineLoop.Run(30);
@@ -274,7 +274,40 @@ public class StaffResearchJobTests : BootedGame
             Assert.Equal(new[] { "008.001" }, Profile.ListResearchTopics["008"].currentCompletedPath);
 
             Assert.False(StaffResearchScenes.TapGodBox(GodBoxID.ResearchNode), "the node god box shows once");
-            Assert.All(new[] { GodBoxID.ResearchTree, GodBoxID.ResearchNode, GodBoxID.ResearchRunning, GodBoxID.ResearchClaim }, id => Assert.True(Profile.HasGodBoxBeenSeen(id)));
+            Assert.Equal(MissionStates.CompletedWaitPrize, MissionManager.Instance.MissionStatus["MI068_Research"].missionState);
+
+            StaffResearchScenes.Home(boot);
+            Assert.True(StaffResearchScenes.ResearchButton(boot).activeSelf);
+            Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.ResearchTopics), "the research button's god box");
+            Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<ResearchTopicsWindowSceneController>() != null, 30 * 5), "the god box did not open the topics");
+            StaffResearchScenes.Home(boot);
+            StaffResearchScenes.TopBar(boot, HospitalTopBarButtons.RESEARCH);
+            Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<ResearchTopicsWindowSceneController>() != null, 30 * 5), "the research button did not open the topics");
+            Assert.All(new[] { GodBoxID.ResearchTopics, GodBoxID.ResearchTree, GodBoxID.ResearchNode, GodBoxID.ResearchRunning, GodBoxID.ResearchClaim }, id => Assert.True(Profile.HasGodBoxBeenSeen(id)));
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    // Job: the game played again while research runs. The doctor who runs the first node sits in the
+    // research room; the next session loads the hospital with that room, the doctor in it and the
+    // node still running.
+    [Fact]
+    public void NextSessionLoadsTheResearchRoomWhileItsResearchRuns()
+    {
+        int doctor;
+        using (Boot boot = BootToHospital())
+        {
+            ResearchTeamAndRoom(boot);
+            StaffResearchScenes.FirstNodeWithTheDoctor(boot).GetComponentInChildren<ResearchNodeStartButtonLogic>().OnButtonClick();
+            Assert.True(EngineLoop.RunUntil(() => !SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), 30 * 5), "the details did not close");
+            doctor = Profile.GetStaffProfileDataByType("Doctor_01").StaffID;
+        }
+        Game.Tests.SdkTests.ResetSdk();
+        using (Boot boot = BootToHospital())
+        {
+            DepartmentObjectLogic room = UnityEngine.Object.FindObjectsOfType<DepartmentObjectLogic>().Single(r => r.DepartmentType == DepartmentType.RESEARCH_DEPT);
+            Assert.Equal(new[] { doctor }, room.ProfileDepartmentData.StaffData);
+            Assert.Equal(ResearchNodeStates.Processing, Node("008.001").researchNodeState);
             Assert.Empty(EngineLoop.Errors);
         }
     }
@@ -287,6 +320,9 @@ static class StaffResearchScenes
 {
     public static void Register(Boot boot)
     {
+        // Research is reached from the mission list, whose first mission starts the event.
+        MissionScenes.Register(boot);
+        EventScenes.Register(boot);
         boot.SceneBuilders["StaffCollectionScene"] = BuildStaffCollection;
         boot.SceneBuilders["StaffInfoScene"] = BuildStaffInfo;
         boot.SceneBuilders["StoreScene"] = StoreScenes.BuildStore;
@@ -315,28 +351,57 @@ static class StaffResearchScenes
         Singleton<ProfileManager>.Instance.LocalProfileData.savePlayerRankAndLevel(hospital);
     }
 
-    /// <summary>The hospital view's top bar button of that kind, clicked.</summary>
+    /// <summary>The hospital view's top bar button of that kind, shown on screen, clicked.</summary>
     public static void TopBar(Boot boot, HospitalTopBarButtons kind) =>
-        boot.HospitalView.GetComponentsInChildren<HospitalTopBarButtonLogic>(true).First(button => button.buttonType == kind).OnButtonClick();
+        boot.HospitalView.GetComponentsInChildren<HospitalTopBarButtonLogic>().First(button => button.buttonType == kind).OnButtonClick();
 
-    /// <summary>The top bar's departments button, which closes the scene on top, until only the hospital is left.</summary>
+    /// <summary>
+    /// The top bar's departments button, which closes the scene on top, until only the hospital is left
+    /// or a god box that the hospital asks for holds the screen.
+    /// </summary>
     public static void Home(Boot boot)
     {
-        for (int i = 0; i < 10 && SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(); i++)
+        for (int i = 0; i < 10 && SceneTransitionManager.Instance.IsAnyAdditiveSceneActive() && !GodBoxManager.Instance.isGodBoxOpen(); i++)
         {
             TopBar(boot, HospitalTopBarButtons.DEPARTMENTS);
             EngineLoop.Run(10);
         }
-        Assert.False(SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), "the hospital view is not back on top");
+        Assert.False(SceneTransitionManager.Instance.IsAnyAdditiveSceneActive() && !GodBoxManager.Instance.isGodBoxOpen(), "the hospital view is not back on top");
     }
 
-    /// <summary>The top bar's research button, then frames until the topic list is on screen.</summary>
-    public static ResearchTopicsWindowSceneController OpenResearch(Boot boot)
+    /// <summary>The top bar's research button, which the boost indicator shows once the research mission is started and there is research to do.</summary>
+    public static GameObject ResearchButton(Boot boot) =>
+        boot.HospitalView.GetComponentsInChildren<HospitalTopBarButtonLogic>(true).Single(button => button.buttonType == HospitalTopBarButtons.RESEARCH).gameObject;
+
+    /// <summary>
+    /// The first mission claimed; then the call to action of the research mission that follows it, from
+    /// the mission list, which opens the research topics.
+    /// </summary>
+    public static void StartResearchMission(Boot boot)
     {
-        TopBar(boot, HospitalTopBarButtons.RESEARCH);
-        Assert.True(EngineLoop.RunUntil(Ready<ResearchTopicsWindowSceneController>, 30 * 5), "the research topics did not open");
+        MissionScenes.ClaimFirstMission(boot);
+        MissionScenes.Start(MissionScenes.OpenList(boot), "MI068_Research");
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResearchTopicsWindowSceneController>());
+    }
+
+    /// <summary>
+    /// With a research department and the research team box's doctor: the research mission started, the
+    /// first node's details opened through the research god boxes, and the doctor picked for its slot
+    /// from the hospital's staff tray.
+    /// </summary>
+    public static ResearchDetailsSceneController FirstNodeWithTheDoctor(Boot boot)
+    {
+        StartResearchMission(boot);
+        Assert.True(TapGodBox(GodBoxID.ResearchTree), "the tree god box");
+        Assert.True(TapGodBox(GodBoxID.ResearchNode), "the node god box");
+        Assert.True(EngineLoop.RunUntil(() => Top<ResearchDetailsSceneController>() != null, 30 * 5), "the node's details did not open");
+        ResearchDetailsSceneController details = Top<ResearchDetailsSceneController>();
+        details.GetComponentsInChildren<StaffSlotController>().First().onClickSlot();
+        EngineLoop.Run(30);
+        ProfileStaffData doctor = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByType("Doctor_01");
+        boot.HospitalView.StaffTrayManager.GetComponentsInChildren<StaffSlotController>().Single(slot => slot.CurrentStaffData == doctor).onClickSlot();
         EngineLoop.Run(5);
-        return Top<ResearchTopicsWindowSceneController>();
+        return details;
     }
 
     /// <summary>Frames until the god box is on screen, then its tap; true when one was shown.</summary>
@@ -523,7 +588,7 @@ static class StaffResearchScenes
 
     // The god box scene: its loader, the dialog bubble and a pivot per bubble location; the boxes its
     // data names are registered where the loader reads them.
-    static void BuildGodBox()
+    public static void BuildGodBox()
     {
         var root = new GameObject("GodBoxesScene");
         root.SetActive(false);
