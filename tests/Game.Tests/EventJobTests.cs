@@ -21,7 +21,7 @@ public class EventJobTests : BootedGame
     static MissionEventManager Events => MissionEventManager.Instance;
     static MissionEventProfileData Saved => ProfileManager.Instance.LocalProfileData.ProfileMissionEventData[EventId];
 
-    Boot BootToHospital() => BootToHospital(MissionScenes.Register, EventScenes.Register, b => b.SceneBuilders["GodBoxesScene"] = StaffResearchScenes.BuildGodBox);
+    Boot BootToHospital() => BootToHospital(MissionScenes.Register, EventScenes.Register, StaffResearchScenes.RegisterGodBox);
 
     // The event's unlock mission claimed from the mission list, which then closes.
     static void ClaimUnlockMission(Boot boot)

@@ -27,7 +27,7 @@ public class HospitalViewJobTests : BootedGame
         Game.Tests.SdkTests.ResetSdk();
         // Missions lead to some of the hospital's jobs: the mission list, the event its first mission
         // starts, and the god boxes.
-        _boot = BootToHospital(HospitalScenes.Register, MissionScenes.Register, EventScenes.Register, b => b.SceneBuilders["GodBoxesScene"] = StaffResearchScenes.BuildGodBox);
+        _boot = BootToHospital(HospitalScenes.Register, MissionScenes.Register, EventScenes.Register, StaffResearchScenes.RegisterGodBox);
     }
 
     public override void Dispose()
@@ -362,6 +362,12 @@ public class HospitalViewJobTests : BootedGame
             && Singleton<SceneTransitionManager>.Instance.IsAvailableForTransition(), "the store opens on its departments");
     }
 
+    void CloseStore()
+    {
+        HospitalScenes.Store.OnBackTransition();
+        RunUntil(() => BackOnTheHospital() && HospitalScenes.Store == null, "the store closes");
+    }
+
     // The player's level goes up as a surgery's reputation reward raises it.
     void ReachLevel2()
     {
@@ -475,8 +481,7 @@ public class HospitalViewJobTests : BootedGame
         MissionScenes.ClaimFirstMission(_boot);
         OpenStore();
         Assert.False(StaffResearchScenes.TapGodBox(GodBoxID.DepartmentContentUnlocker), "no box before the nurse's mission");
-        HospitalScenes.Store.OnBackTransition();
-        RunUntil(() => BackOnTheHospital() && HospitalScenes.Store == null, "the store closes");
+        CloseStore();
 
         MissionMainCanvasLogic list = MissionScenes.OpenList(_boot);
         MissionScenes.Start(list, "Mission_003");
@@ -484,8 +489,7 @@ public class HospitalViewJobTests : BootedGame
         MissionScenes.Close(list);
         OpenStore();
         Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.DepartmentContentUnlocker), "the content unlocker box");
-        HospitalScenes.Store.OnBackTransition();
-        RunUntil(() => BackOnTheHospital() && HospitalScenes.Store == null, "the store closes");
+        CloseStore();
         OpenStore();
         Assert.False(StaffResearchScenes.TapGodBox(GodBoxID.DepartmentContentUnlocker), "the content unlocker box shows once");
     }

@@ -330,8 +330,11 @@ static class StaffResearchScenes
         boot.SceneBuilders["MedicalResearchScene"] = BuildResearchTopics;
         boot.SceneBuilders["MedicalResearchTreeScene"] = BuildResearchTree;
         boot.SceneBuilders["MedicalResearchTreeDetailScene"] = BuildResearchDetails;
-        boot.SceneBuilders["GodBoxesScene"] = BuildGodBox;
+        RegisterGodBox(boot);
     }
+
+    /// <summary>The god box scene's builder, for the boots that reach god boxes.</summary>
+    public static void RegisterGodBox(Boot boot) => boot.SceneBuilders["GodBoxesScene"] = BuildGodBox;
 
     /// <summary>The scene on top of the others, if it is of that type.</summary>
     public static T Top<T>() where T : SceneController => SceneTransitionManager.Instance.GetLastSceneControllerOnScreen() as T;
@@ -588,7 +591,7 @@ static class StaffResearchScenes
 
     // The god box scene: its loader, the dialog bubble and a pivot per bubble location; the boxes its
     // data names are registered where the loader reads them.
-    public static void BuildGodBox()
+    static void BuildGodBox()
     {
         var root = new GameObject("GodBoxesScene");
         root.SetActive(false);
