@@ -291,6 +291,12 @@ public class HospitalMainViewController : SceneController
                 yield return null;
             }
 
+            // The first-time departments go into the profile before the grid is built, so the first session shows them.
+            if (Singleton<ProfileManager>.Instance.LocalProfileData.InitializeFTUE)
+            {
+                Singleton<ProfileManager>.Instance.SetProfileForFTUE();
+            }
+
             Singleton<HospitalSimulationManager>.Instance.init();
             Singleton<SeasonalDecorationsManager>.Instance.Init(this);
             Singleton<GrindMissionManager>.Instance.onHospitalInitialization();
@@ -579,12 +585,6 @@ public class HospitalMainViewController : SceneController
                     _tutorialStepStartTime = Singleton<TimeManager>.Instance.CurrentTime;
                 }
             }
-        }
-
-        // This runs whether or not a narrative was shown.
-        if (Singleton<ProfileManager>.Instance.LocalProfileData.InitializeFTUE)
-        {
-            Singleton<ProfileManager>.Instance.SetProfileForFTUE();
         }
 
         if (Singleton<AnalyticsManager>.Instance.canCheckForTutorialStepSpil() && Singleton<MissionManager>.Instance.isMissionActive("MI003"))
@@ -1068,7 +1068,7 @@ public class HospitalMainViewController : SceneController
     public override void OnBackTransition()
     {
         // The back button handles the first match in this order: popup, additive scene, info menu,
-        // edit mode, and only then the exit prompt.
+        // surgery menu, edit mode, and only then the exit prompt.
         if(!_isInitialized || !Singleton<SceneTransitionManager>.Instance.IsAvailableForTransition())
         {
             return;
@@ -1089,6 +1089,12 @@ public class HospitalMainViewController : SceneController
         if (_hospitalInfoMenuLogic.IsActive)
         {
             _hospitalInfoMenuLogic.OnBackButton();
+            return;
+        }
+
+        if (_surgeryMenuLogic.IsActive)
+        {
+            _surgeryMenuLogic.OnBackButton();
             return;
         }
 

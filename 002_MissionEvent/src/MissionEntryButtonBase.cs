@@ -133,6 +133,8 @@ public class MissionEntryButtonBase : MonoBehaviour
         _selectedGroup.SetActive(true);
         _missionDescriptionLogic.grindTimer.SetActive(false);
         _missionDescriptionLogic.rewardBox.SetActive(true);
+        // Hidden for every entry; a donation mission's own OnSelect shows it again.
+        _missionDescriptionLogic.donationContainer.gameObject.SetActive(false);
 
         _missionDescriptionLogic.gameObject.SetActive(true);
         _missionDescriptionLogic.setDescriptionButton(this);

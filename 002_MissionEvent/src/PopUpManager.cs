@@ -27,9 +27,10 @@ public class PopUpManager : Singleton<PopUpManager>
         GameLog.Log("[PopUpManager] Ready, " + _queuedPopUps.Count + " pop-ups queued");
     }
 
+    // A pop-up still loading is not active yet: it has no controller to answer for it.
     public bool IsAnyActivePopUp()
     {
-        return _currentModel != null;
+        return _currentPopUpController != null;
     }
 
     public void ShowPopUp(PopUpModel model)

@@ -13,6 +13,8 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
 {
     private SceneController _currentSceneController;
     private readonly List<SceneController> _additiveScenes = new List<SceneController>();
+    // Additive scenes still running InitSequence or OnPostLoading: they get no focus yet.
+    private readonly HashSet<SceneController> _loadingScenes = new HashSet<SceneController>();
     // Main scenes left behind, for BackToLastScene.
     private readonly Stack<SceneModel> _mainSceneHistory = new Stack<SceneModel>();
     private bool _isInTransition = false;
@@ -153,7 +155,7 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
             yield return null;
         }
 
-        SceneController controller = FindNewController(before);
+        SceneController controller = FindNewController(before, GetSceneName(sceneIndex));
         _currentSceneController = controller;
         if (controller == null)
         {
@@ -199,7 +201,7 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
             yield return null;
         }
 
-        SceneController controller = FindNewController(before);
+        SceneController controller = FindNewController(before, GetSceneName(model.sceneIndex));
         if (controller == null)
         {
             GameLog.LogError("[SceneTransitionManager] Scene " + GetSceneName(model.sceneIndex) + " has no scene controller");
@@ -208,16 +210,23 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
         }
 
         _additiveScenes.Add(controller);
+        _loadingScenes.Add(controller);
         yield return StartCoroutine(controller.InitSequence(model));
         _isInTransition = false;
         if (startManually)
         {
-            StartCoroutine(controller.OnPostLoading());
+            StartCoroutine(FinishLoading(controller));
         }
         else
         {
-            yield return StartCoroutine(controller.OnPostLoading());
+            yield return StartCoroutine(FinishLoading(controller));
         }
+    }
+
+    private IEnumerator FinishLoading(SceneController controller)
+    {
+        yield return StartCoroutine(controller.OnPostLoading());
+        _loadingScenes.Remove(controller);
     }
 
     public void CloseCurrentAdditiveScene()
@@ -262,7 +271,7 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
     {
         yield return StartCoroutine(DisposeScene(controller));
         SceneController nowOnTop = GetLastSceneControllerOnScreen();
-        if (focus && nowOnTop != null)
+        if (focus && nowOnTop != null && !_loadingScenes.Contains(nowOnTop))
         {
             nowOnTop.OnFocus();
         }
@@ -321,11 +330,12 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
         }
     }
 
-    private static SceneController FindNewController(List<SceneController> before)
+    // The new controller that the loaded scene holds: two scenes loaded in the same frame each get their own.
+    private static SceneController FindNewController(List<SceneController> before, string sceneName)
     {
         foreach (SceneController controller in FindObjectsOfType<SceneController>())
         {
-            if (!before.Contains(controller))
+            if (!before.Contains(controller) && controller.gameObject.scene.name == sceneName)
             {
                 return controller;
             }

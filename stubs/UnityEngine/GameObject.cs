@@ -34,7 +34,7 @@ namespace UnityEngine
             var tr = rect ? new RectTransform() : new Transform();
             tr.gameObjectRef = this;
             components.Add(tr);
-            sceneValue = SceneManager.GetActiveScene();
+            sceneValue = SceneManager.SceneForNewObject();
             EngineLoop.Register(this);
         }
 

@@ -60,7 +60,7 @@ namespace UnityEngine.SceneManagement
         static readonly Dictionary<int, SceneData> scenes = new Dictionary<int, SceneData>();
         static readonly List<int> loadedOrder = new List<int>();
         static readonly List<(AsyncOperation op, string name, int index, LoadSceneMode mode)> pending = new List<(AsyncOperation, string, int, LoadSceneMode)>();
-        static int nextHandle = 1, activeHandle;
+        static int nextHandle = 1, activeHandle, loadingHandle;
 
         // Scene names by build index, as the build settings would list them; start/ and tests may fill it.
         public static readonly List<string> BuildScenes = new List<string>();
@@ -95,6 +95,8 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount => loadedOrder.Count;
         public static Scene GetActiveScene() => new Scene(activeHandle);
+        // The scene that a new object belongs to: the one whose loaded handlers build its objects, else the active one.
+        internal static Scene SceneForNewObject() => new Scene(loadingHandle != 0 ? loadingHandle : activeHandle);
         public static Scene GetSceneByName(string name) => new Scene(loadedOrder.FirstOrDefault(h => scenes[h].name == name));
         public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(loadedOrder.FirstOrDefault(h => scenes[h].buildIndex == buildIndex));
 
@@ -134,7 +136,9 @@ namespace UnityEngine.SceneManagement
                     Time.LevelLoaded();
                     activeSceneChanged?.Invoke(old, scene);
                 }
-                sceneLoaded?.Invoke(scene, p.mode);
+                loadingHandle = scene.handle;
+                try { sceneLoaded?.Invoke(scene, p.mode); }
+                finally { loadingHandle = 0; }
                 p.op.Complete();
             }
         }

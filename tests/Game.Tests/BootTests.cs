@@ -50,6 +50,9 @@ public class BootTests : IDisposable
             ProfileDepartmentData ambulance = ProfileManager.Instance.GetDepartmentData(0, 101);
             Assert.Equal(DepartmentType.AMBULANCE_DEPT, ambulance.Type);
             Assert.Equal("Paramedic_01", ProfileManager.Instance.LocalProfileData.StaffOwned.Single(s => s.StaffID == ambulance.StaffData.Single()).StaffTypeID);
+            Assert.Equal(DepartmentType.AMBULANCE_DEPT, boot.HospitalView.GridLogic.DepartmentContainerList[DepartmentGridLogic.GetGridFromRoomNumber(101)].GetCurrentRoomType());
+            // The rank badge and the room's efficiency slots have their placeholder art.
+            Assert.DoesNotContain(boot.Log, line => line.Contains("Missing asset") || line.Contains("Efficiency icon"));
             Assert.True(InitializationManager.Instance.IsInitializationReady);
             Assert.True(DataManager.Instance.IsDataReady);
             Assert.True(DataManager.Instance.RoomsTypeDataMap.ContainsKey(DepartmentType.AMBULANCE_DEPT));
@@ -162,8 +165,10 @@ public class BootTests : IDisposable
         popUps.CloseCurrentPopUp(true);
         Assert.IsType<SmallPopUpNotCloseController>(popUps.CurrentPopUpController);
 
+        // While the next one loads, neither answer names a pop-up.
         popUps.CloseCurrentPopUp();
-        Assert.True(popUps.IsAnyActivePopUp());
+        Assert.False(popUps.IsAnyActivePopUp());
+        Assert.Null(popUps.CurrentPopUpController);
         EngineLoop.Step();
         Assert.IsType<SmallPopUpController>(popUps.CurrentPopUpController);
 
@@ -230,6 +235,23 @@ public class BootTests : IDisposable
                 && !Regex.IsMatch(field.Name, "path|icon|image|asset|banner|background"))
             .SelectMany(field => field.Name != "episodetitlelocbase" ? new[] { (string)field.Value }
                 : Enumerable.Range((int)field.Parent["minimumepisodenumber"], (int)field.Parent["maximumepisodenumber"] - (int)field.Parent["minimumepisodenumber"] + 1).Select(n => (string)field.Value + n.ToString("00")));
+        Assert.Empty(keys.Where(key => I2.Loc.ScriptLocalization.Get(key) == key).Distinct());
+    }
+
+    // Rule: each "Category/Key" literal the game's code names, of a category the language source
+    // uses, is a term. Not terms: the narrative backgrounds are art paths, the event rooms' labels are
+    // the localization SDK's strings; nothing creates the social and video download managers.
+    [Fact]
+    public void Code_NamesOnlyTermsTheLanguageSourceHolds()
+    {
+        var source = Path.Combine(RepoRoot(), "002_MissionEvent");
+        var categories = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(source, "Resources", "I2Languages.json")))["terms"]
+            .Children<Newtonsoft.Json.Linq.JProperty>().Select(term => term.Name.Split('/')[0]).ToHashSet();
+        var notTerms = new[] { "MissionNarrrativeSceneController.cs", "EventDepartmentLogic.cs", "FacebookManager.cs", "VideoDownloadManager.cs" };
+        var keys = Directory.GetFiles(Path.Combine(source, "src"), "*.cs", SearchOption.AllDirectories)
+            .Where(file => !notTerms.Contains(Path.GetFileName(file)))
+            .SelectMany(file => Regex.Matches(File.ReadAllText(file), @"""(([A-Z][A-Za-z]+)(/\w*[A-Za-z0-9])+)""").Where(m => categories.Contains(m.Groups[2].Value)))
+            .Select(m => m.Groups[1].Value);
         Assert.Empty(keys.Where(key => I2.Loc.ScriptLocalization.Get(key) == key).Distinct());
     }
 }

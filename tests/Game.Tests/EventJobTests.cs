@@ -98,11 +98,38 @@ public class EventJobTests : BootedGame
 
             Assert.True(GameObject.Find("FirstTime").activeSelf);
             Assert.False(GameObject.Find("EventStart").transform.Find("CurrentStatus").gameObject.activeSelf);
-            Assert.Equal(new[] { "EarnedNotClaimed", "NotEarned" }, EventScenes.MilestoneCells());
+            Assert.Equal(new[] { "EarnedNotClaimed", "NotEarned", "NotEarned" }, EventScenes.MilestoneCells());
 
             EventScenes.Click("CloseButton");
             EngineLoop.Run(30 * 2);
             Assert.Null(EventScenes.Current<EventStartSceneController>());
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    // Job: screens opened at once. The mission list asked for in the frame that the start pop-up is
+    // asked for: each loads with its own controller. The store closed as the list opens: the list
+    // still loading gets no focus, and nothing throws.
+    [Fact]
+    public void ScreensOpenedTogether_EachHasItsOwnController_AndOnlyALoadedOneGetsFocus()
+    {
+        using (Boot boot = BootToHospital(MissionScenes.Register, EventScenes.Register, StoreScenes.Register))
+        {
+            int loads = SceneManager.LoadRequests.Count;
+            ClaimUnlockMission(boot);
+            RunUntil(() => SceneManager.LoadRequests.Skip(loads).Contains("EventStart"), "the start pop-up is asked for");
+            boot.HospitalView.HudLogic.OnButtonClick(HospitalTopBarButtons.MISSIONS);
+            RunUntil(() => EventScenes.Current<MissionMainSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), "the list opens");
+            Assert.IsType<MissionMainSceneModel>(EventScenes.Current<MissionMainSceneController>().SceneModel);
+            Assert.Equal(SceneIndexEnum.EventStart, EventScenes.Current<EventStartSceneController>().SceneModel.sceneIndex);
+            SceneTransitionManager.Instance.CloseAllAditiveScenes();
+            RunUntil(() => !SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), "the screens close");
+
+            EngineLoop.Run(30);
+            StoreController store = StoreScenes.OpenStore(boot);
+            store.OnBackTransition();
+            boot.HospitalView.HudLogic.OnButtonClick(HospitalTopBarButtons.MISSIONS);
+            RunUntil(() => EventScenes.Current<StoreController>() == null && EventScenes.Current<MissionMainSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), "the list opens as the store closes");
             Assert.Empty(EngineLoop.Errors);
         }
     }
@@ -124,7 +151,7 @@ public class EventJobTests : BootedGame
             Assert.True(Saved.SeenCurrentEventNarrative);
             Assert.Equal("Available", EventScenes.DepartmentState());
             Assert.Equal("0/1", GameObject.Find("missionsCompleted").GetComponent<Text>().text);
-            Assert.Equal(new[] { "Claimed", "NotEarned" }, EventScenes.MilestoneCells());
+            Assert.Equal(new[] { "Claimed", "NotEarned", "NotEarned" }, EventScenes.MilestoneCells());
 
             EventScenes.Click("EventButton");
             RunUntilOnScreen<HospitalMainViewController>();
@@ -148,6 +175,7 @@ public class EventJobTests : BootedGame
     // event reputation raises the score, the milestone reached is reported earned and then paid
     // through the rewards pop-up, and the department and milestones show it done. The event's first
     // mission god box leads to the department, and the first claim's god box follows; each shows once.
+    // The later department's mission then reaches the top milestone, and the progress stays full.
     [Fact]
     public void EventMissionDonatedAndClaimedRaisesTheScoreAndPaysTheMilestoneReached()
     {
@@ -185,8 +213,26 @@ public class EventJobTests : BootedGame
             EngineLoop.Run(30);
             Assert.Equal("Ended", EventScenes.DepartmentState());
             Assert.Equal("1/1", GameObject.Find("missionsCompleted").GetComponent<Text>().text);
-            Assert.Equal(new[] { "Claimed", "Claimed" }, EventScenes.MilestoneCells());
+            Assert.Equal(new[] { "Claimed", "Claimed", "NotEarned" }, EventScenes.MilestoneCells());
             Assert.All(new[] { GodBoxID.EventFirstMissionStart, GodBoxID.EventFirstMissionComplete }, id => Assert.True(ProfileManager.Instance.LocalProfileData.HasGodBoxBeenSeen(id)));
+
+            // The later department's mission, once it is built, brings the score to the top milestone.
+            // Minutes a frame: the server check finds no answer in time and asks to retry, over the claim.
+            EngineLoop.FrameTime = 60f;
+            RunUntil(() => EventScenes.DepartmentState(EventScenes.LaterDepartmentId) == "Available", "the later department is not built");
+            EngineLoop.FrameTime = 1f / 30f;
+            EventScenes.Click(EventScenes.LaterDepartmentId);
+            RunUntilOnScreen<EventMissionSceneController>();
+            EngineLoop.Run(30);
+            panel = EventScenes.Current<MissionDescriptionLogic>();
+            panel.button.onClick.Invoke();
+            EngineLoop.Run(30);
+            panel.button.onClick.Invoke();
+            PopUpManager.Instance.CurrentPopUpController.OnAcceptButton();
+            Assert.Equal("Second milestone", ContinueRewardsPopUp());
+            Assert.Equal(20, Events.CurrentEvent.playerProgress.Score);
+            Assert.Equal(1f, Events.CurrentEvent.playerProgress.ProgressPercent);
+            Assert.Equal(new[] { "Claimed", "Claimed", "Claimed" }, EventScenes.MilestoneCells());
             Assert.Empty(EngineLoop.Errors);
         }
     }
@@ -249,7 +295,7 @@ public class EventJobTests : BootedGame
             Assert.Equal(EventId, Events.PreviousEvent.status.Id);
             Assert.False(GameObject.Find("EventIcon").transform.Find("EventButton").gameObject.activeSelf);
             EngineLoop.Run(10);
-            Assert.Equal(new[] { "EarnedNotClaimed", "NotEarned" }, EventScenes.MilestoneCells());
+            Assert.Equal(new[] { "EarnedNotClaimed", "NotEarned", "NotEarned" }, EventScenes.MilestoneCells());
 
             int soft = Soft;
             EventScenes.Click("ClaimButton");

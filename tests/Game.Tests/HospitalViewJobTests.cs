@@ -178,9 +178,6 @@ public class HospitalViewJobTests : BootedGame
     [Fact]
     public void WardAndExaminationRoom_TheBuiltWardGivesBeds_AndTheExaminationRoomsCashIsCollected()
     {
-        // A second start shows the first-time ambulance, and its paramedic, that the first one saved.
-        _boot.Dispose();
-        OpenHospital();
         Room(DepartmentType.AMBULANCE_DEPT);
         BuiltRoom(DepartmentType.WARD);
         Assert.Equal(4, Hospital.FlowManager.TotalBedsAmount);
@@ -264,7 +261,7 @@ public class HospitalViewJobTests : BootedGame
     // Job: a floor. The expansion mission, listed once the donation mission is claimed, places a new
     // floor with its claim (and the floor's god box, once); the floor's build button and prerequisites
     // pay its bundle and a rush builds it, a floor of covered tiles. The mission comes back: its next
-    // claim places the second floor, and once that is built too, the maximum, a third claim places none.
+    // claim places the second floor, the maximum, and the mission is offered no more.
     [Fact]
     public void ExpandAFloor_FromTheExpansionMissionsClaim_ItsBuildButtonAndPrerequisites_UpToTheMaximum()
     {
@@ -292,9 +289,7 @@ public class HospitalViewJobTests : BootedGame
         BuildFloor(1000);
         Assert.Equal(2, Profile.HospitalExtraFloors[0].completedExtraFloors);
 
-        ClaimExpansion(MissionScenes.OpenList(_boot));
-        Assert.Equal(floors + 2, DepartmentGridLogic.HospitalFloorCount);
-        Assert.Equal(MissionStates.Killed, Singleton<MissionManager>.Instance.MissionStatus["Mission_Expansion_01"].missionState);
+        Assert.DoesNotContain(Singleton<MissionManager>.Instance.InListMissions, mission => mission.id == "Mission_Expansion_01");
         Assert.Empty(EngineLoop.Errors);
     }
 
@@ -406,9 +401,6 @@ public class HospitalViewJobTests : BootedGame
     [Fact]
     public void BreakRoom_BuiltOnceUnlocked_RestoresTheEnergyOfTheStaffPutInIt()
     {
-        // A second start shows the first-time ambulance, and its paramedic, that the first one saved.
-        _boot.Dispose();
-        OpenHospital();
         DepartmentContainerLogic ambulance = Room(DepartmentType.AMBULANCE_DEPT);
         ProfileStaffData paramedic = Profile.StaffOwned.Single();
         ReachLevel2();
@@ -529,8 +521,6 @@ public class HospitalViewJobTests : BootedGame
     [Fact]
     public void StaffSwap_InARoomThatHasJustGoneIdle_StartsItsCycleAgainAtTheGameTime()
     {
-        _boot.Dispose();
-        OpenHospital();
         DepartmentContainerLogic ambulance = Room(DepartmentType.AMBULANCE_DEPT);
         ProfileStaffData paramedic = Profile.StaffOwned.Single();
         Assert.Equal(DepartmentState.Working, ambulance.GetCurrentRoomState());
@@ -556,6 +546,11 @@ public class HospitalViewJobTests : BootedGame
         BuyFromStore(DepartmentType.EXAMINATION_ROOM);
         Assert.Equal(new[] { DepartmentType.AMBULANCE_DEPT, DepartmentType.EXAMINATION_ROOM, DepartmentType.OPERATING_ROOM, DepartmentType.WARD,
             DepartmentType.BREAK_ROOM, DepartmentType.ICU, DepartmentType.RESEARCH_DEPT }, _offered);
+        // The first session shows the first-time ambulance in room 101, at work and not offered for building.
+        DepartmentContainerLogic ambulance = Room(DepartmentType.AMBULANCE_DEPT);
+        Assert.Equal(101, DepartmentGridLogic.GetRoomNumberFromGrid(ambulance.GridIndex));
+        Assert.Equal(DepartmentState.Working, ambulance.GetCurrentRoomState());
+        Assert.False(StoreScenes.Get<bool>(ambulance.CurrentDepartment, "_selectionModeEnabled"));
         int soft = Soft;
         DepartmentContainerLogic tile = BuildOnFirstFreeTile();
         RunUntil(() => Shows(tile, DepartmentType.EXAMINATION_ROOM), "the construction site replaces the covered tile");

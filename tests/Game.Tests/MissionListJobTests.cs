@@ -13,18 +13,6 @@ public class MissionListJobTests : BootedGame
 {
     Boot BootToHospital() => BootToHospital(MissionScenes.Register);
 
-    // The start run twice, as a player comes back: the first run ends in the hospital view that adds
-    // the first-time ambulance to the new profile, the second loads that profile with the ambulance
-    // at work in its room.
-    Boot BootAgainToHospital()
-    {
-        using (BootToHospital())
-        {
-        }
-        Game.Tests.SdkTests.ResetSdk();
-        return BootToHospital();
-    }
-
     static int Soft => SlotManager.Instance.getCurrencyAmount(CurrencyTypes.SoftCurrency);
     static int Hard => SlotManager.Instance.getCurrencyAmount(CurrencyTypes.HardCurrency);
     static MissionStates State(string id) => MissionManager.Instance.MissionStatus[id].missionState;
@@ -73,7 +61,7 @@ public class MissionListJobTests : BootedGame
     }
 
     // Job: a main donation mission shows its amount on the panel; with too little cash the button
-    // reads the store's message and pressing it takes nothing.
+    // reads the store's message and pressing it takes nothing; the passive entry shows no amount.
     [Fact]
     public void MainDonationMissionShowsItsAmount_AndRefusesWithTooLittleCash()
     {
@@ -94,6 +82,10 @@ public class MissionListJobTests : BootedGame
             EngineLoop.Run(30 * 3);
             Assert.Equal(49, Soft);
             Assert.Equal(MissionStates.InList, State("Mission_003"));
+
+            // Another kind of entry hides the donation row.
+            UnityEngine.Object.FindObjectsOfType<PassiveMissionEntryButtonLogic>().Single(e => e.gameObject.activeInHierarchy && e.MissionId == "Passive_001").OnClick();
+            Assert.False(panel.donationContainer.gameObject.activeSelf);
             Assert.Empty(EngineLoop.Errors);
         }
     }
@@ -104,7 +96,7 @@ public class MissionListJobTests : BootedGame
     [Fact]
     public void NarrativesFrameTheEpisodePieceMissionAndItsClaimUnlocksTheEpisode()
     {
-        using (Boot boot = BootAgainToHospital())
+        using (Boot boot = BootToHospital())
         {
             MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
             MissionScenes.Start(list, "Mission_006");
@@ -139,7 +131,7 @@ public class MissionListJobTests : BootedGame
     [Fact]
     public void UnlockedEpisodePlaysFromTheEpisodeCollection()
     {
-        using (Boot boot = BootAgainToHospital())
+        using (Boot boot = BootToHospital())
         using (var videoHost = new AssetServerStandIn.AssetServer(Path.Combine(RepoRoot(), "002_MissionEvent", "StreamingAssets")))
         {
             WWW.HostOverrides[MissionScenes.VideoHost] = videoHost.HostAndPort;
@@ -251,7 +243,7 @@ public class MissionListJobTests : BootedGame
     [Fact]
     public void PassiveMissionStartsIsRushedForFreeAndIsClaimed()
     {
-        using (Boot boot = BootAgainToHospital())
+        using (Boot boot = BootToHospital())
         {
             MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
             MissionScenes.Start(list, "Mission_001");

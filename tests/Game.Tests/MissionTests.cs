@@ -148,9 +148,8 @@ public class MissionTests : IDisposable
         Assert.Same(second, _missions.CurrentSeasonData);
         Assert.Equal(MissionStates.InList, _missions.MissionStatus["MI_C"].missionState);
 
-        Assert.False(PopUpManager.Instance.IsAnyActivePopUp());
         _missions.checkForQueuedSeasonEndPopUp();
-        Assert.True(PopUpManager.Instance.IsAnyActivePopUp());
+        Assert.Contains("SeasonEndsPopUp", UnityEngine.SceneManagement.SceneManager.LoadRequests);
     }
 
     // Rule: a mission with repeats left goes back to Dormant on claim and returns only after its

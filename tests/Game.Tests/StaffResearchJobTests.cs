@@ -230,20 +230,27 @@ public class StaffResearchJobTests : BootedGame
 
     static int Resource(ResearchResourceType type) => SlotManager.Instance.getItemAmount(SlotManager.researchItemId(type));
 
-    // Job: research a node. With the research team box's doctor and resources, once the player is
-    // level 2 and has built an examination room and then a research department from the store (the
-    // department asks for both), the research mission that follows the first mission is started:
-    // its call to action opens the topic list, and the tree and the node's details open through the
-    // research god boxes; the doctor is picked from the tray, and the start spends the node's price,
-    // resource and energy and grants its reputation. Once its boost has run, the claim god box claims
-    // it: the node completes, the next one opens, the doctor is freed and the research mission is done.
-    // Back in the hospital the research button shows: its god box, then the button, open the topics.
-    // Each god box is shown once.
+    // Job: research a node. The research mission is not in the list, even after the first mission,
+    // until a research department is built. With the research team box's doctor and resources, once
+    // the player is level 2 and has built an examination room and then a research department from the
+    // store (the department asks for both), the research mission is started: its call to action opens
+    // the topic list, and the tree and the node's details open through the research god boxes; the
+    // doctor is picked from the tray, and the start spends the node's price, resource and energy and
+    // grants its reputation. Once its boost has run, the claim god box claims it: the node completes,
+    // the next one opens and the doctor is freed, but the mission is not done yet. The next node,
+    // started from the tree and, once run, claimed through the mission's call to action again, then
+    // the topic's reward claimed in the tree (the tree levels up), complete it. Back in the hospital
+    // the research button shows: its god box, then the button, open the topics. Each god box is
+    // shown once.
     [Fact]
     public void ResearchNodeStartsWithTheRecruitedDoctorAndIsClaimedAfterItsBoost()
     {
         using (Boot boot = BootToHospital())
         {
+            MissionScenes.ClaimFirstMission(boot);
+            MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
+            Assert.DoesNotContain("MI068_Research", UnityEngine.Object.FindObjectsOfType<MissionEntryButtonLogic>().Where(e => e.gameObject.activeInHierarchy).Select(e => e.MissionId));
+            MissionScenes.Close(list);
             ResearchTeamAndRoom(boot);
             Assert.Equal(2, Profile.PlayerRankAndLevel.Level);
             ProfileStaffData doctor = Profile.GetStaffProfileDataByType("Doctor_01");
@@ -274,7 +281,28 @@ public class StaffResearchJobTests : BootedGame
             Assert.Equal(new[] { "008.001" }, Profile.ListResearchTopics["008"].currentCompletedPath);
 
             Assert.False(StaffResearchScenes.TapGodBox(GodBoxID.ResearchNode), "the node god box shows once");
-            Assert.Equal(MissionStates.CompletedWaitPrize, MissionManager.Instance.MissionStatus["MI068_Research"].missionState);
+            Assert.Equal(MissionStates.InList, MissionManager.Instance.MissionStatus["MI068_Research"].missionState);
+
+            StaffResearchScenes.Top<ResearchTreeWindowSceneController>().ResearchTreeItems["008.002"].OnClick();
+            Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<ResearchDetailsSceneController>() != null, 30 * 5), "the next node's details did not open");
+            StaffResearchScenes.PickTheDoctor(boot, StaffResearchScenes.Top<ResearchDetailsSceneController>()).GetComponentInChildren<ResearchNodeStartButtonLogic>().OnButtonClick();
+            Assert.True(EngineLoop.RunUntil(() => !SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), 30 * 5), "the next node's details did not close");
+            ClockMovesOn(TimeSpan.FromMinutes(61));
+            StaffResearchScenes.StartResearchMission(boot);
+            StaffResearchScenes.Top<ResearchTopicsWindowSceneController>().GetComponentsInChildren<ResearchTopicListItem>().First().OnClick();
+            Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<ResearchTreeWindowSceneController>() != null, 30 * 5), "the topic did not open its tree");
+            EngineLoop.Run(5);
+            StaffResearchScenes.Top<ResearchTreeWindowSceneController>().ResearchTreeItems["008.002"].OnClick();
+            Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<ResearchDetailsSceneController>() != null, 30 * 5), "the node to claim did not open");
+            EngineLoop.Run(5);
+            StaffResearchScenes.Top<ResearchDetailsSceneController>().GetComponentInChildren<ResearchNodeStartButtonLogic>().OnButtonClick();
+            Assert.True(EngineLoop.RunUntil(() => StaffResearchScenes.Top<ResearchTreeWindowSceneController>() != null, 30 * 5), "the tree did not open after the next claim");
+            EngineLoop.Run(30);
+            Assert.Equal(MissionStates.InList, MissionManager.Instance.MissionStatus["MI068_Research"].missionState);
+
+            StaffResearchScenes.Top<ResearchTreeWindowSceneController>().ResearchTreeItems["008.002_price"].OnClick();
+            Assert.True(EngineLoop.RunUntil(() => MissionManager.Instance.MissionStatus["MI068_Research"].missionState == MissionStates.CompletedWaitPrize, 30 * 10), "the topic's reward did not complete the mission");
+            Assert.Equal(2, Profile.ListResearchTopics["008"].treeLevel);
 
             StaffResearchScenes.Home(boot);
             Assert.True(StaffResearchScenes.ResearchButton(boot).activeSelf);
@@ -377,12 +405,11 @@ static class StaffResearchScenes
         boot.HospitalView.GetComponentsInChildren<HospitalTopBarButtonLogic>(true).Single(button => button.buttonType == HospitalTopBarButtons.RESEARCH).gameObject;
 
     /// <summary>
-    /// The first mission claimed; then the call to action of the research mission that follows it, from
-    /// the mission list, which opens the research topics.
+    /// With a research department: the call to action of the research mission, from the mission list,
+    /// which opens the research topics.
     /// </summary>
     public static void StartResearchMission(Boot boot)
     {
-        MissionScenes.ClaimFirstMission(boot);
         MissionScenes.Start(MissionScenes.OpenList(boot), "MI068_Research");
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<ResearchTopicsWindowSceneController>());
     }
@@ -398,7 +425,12 @@ static class StaffResearchScenes
         Assert.True(TapGodBox(GodBoxID.ResearchTree), "the tree god box");
         Assert.True(TapGodBox(GodBoxID.ResearchNode), "the node god box");
         Assert.True(EngineLoop.RunUntil(() => Top<ResearchDetailsSceneController>() != null, 30 * 5), "the node's details did not open");
-        ResearchDetailsSceneController details = Top<ResearchDetailsSceneController>();
+        return PickTheDoctor(boot, Top<ResearchDetailsSceneController>());
+    }
+
+    /// <summary>The node's first staff slot, then the research team box's doctor in the hospital's staff tray.</summary>
+    public static ResearchDetailsSceneController PickTheDoctor(Boot boot, ResearchDetailsSceneController details)
+    {
         details.GetComponentsInChildren<StaffSlotController>().First().onClickSlot();
         EngineLoop.Run(30);
         ProfileStaffData doctor = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByType("Doctor_01");

@@ -380,7 +380,7 @@ public class SurgeryJobTests : BootedGame
 
     // Job: the surgery menu. The top bar's OPERATIONS button opens it; each kind unlocked at the
     // start opens its free surgery's brief, and back on the brief goes home. The brain surgery,
-    // locked until the main story's next step, shows its lock and its tap opens nothing.
+    // locked until the main story's next step, shows its lock and its tap opens nothing; back closes the menu.
     [Fact]
     public void SurgeryMenu_OpensEachUnlockedKind_AndRefusesALockedOne()
     {
@@ -397,6 +397,12 @@ public class SurgeryJobTests : BootedGame
         Run(1f);
         Assert.Null(Brief);
         Assert.True(_boot.HospitalView.SurgeryMenuLogic.IsActive);
+
+        // Back closes the menu, with no exit prompt over the hospital.
+        _boot.HospitalView.OnBackTransition();
+        Run(1f);
+        Assert.False(_boot.HospitalView.SurgeryMenuLogic.IsActive);
+        Assert.False(PopUpManager.Instance.IsAnyActivePopUp());
     }
 
     // Job: free play. The surgery menu's bone button opens a grinding surgery of that kind; its
