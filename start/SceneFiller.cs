@@ -39,6 +39,9 @@ namespace Start
 
         public static void Fill(Component component, GameObject sceneRoot) => Fill(component, sceneRoot, 0);
 
+        // Missing art: a blank image.
+        public static Sprite BlankSprite() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+
         static void Fill(object target, GameObject sceneRoot, int depth)
         {
             var owner = (target as Component)?.gameObject;
@@ -97,7 +100,7 @@ namespace Start
                 Array items = Array.CreateInstance(element, slots || art ? SlotCount : 0);
                 for (int i = 0; art && i < items.Length; i++)
                 {
-                    items.SetValue(Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero), i);
+                    items.SetValue(BlankSprite(), i);
                 }
                 for (int i = 0; slots && i < items.Length; i++)
                 {

@@ -17,6 +17,10 @@ public class MissionListJobTests : BootedGame
     static int Hard => SlotManager.Instance.getCurrencyAmount(CurrencyTypes.HardCurrency);
     static MissionStates State(string id) => MissionManager.Instance.MissionStatus[id].missionState;
 
+    // The passive mission's entry in the list, as the player taps it.
+    static void ClickPassiveEntry(string missionId) =>
+        UnityEngine.Object.FindObjectsOfType<PassiveMissionEntryButtonLogic>().Single(e => e.gameObject.activeInHierarchy && e.MissionId == missionId).OnClick();
+
     // Job: the list opens on the season tab; claiming the first mission ends episode 1, and the
     // donation missions of episodes 2 and 3 are donated and claimed from the list; leaving Season 1
     // queues the season end pop-up, which shows when the list closes.
@@ -84,7 +88,7 @@ public class MissionListJobTests : BootedGame
             Assert.Equal(MissionStates.InList, State("Mission_003"));
 
             // Another kind of entry hides the donation row.
-            UnityEngine.Object.FindObjectsOfType<PassiveMissionEntryButtonLogic>().Single(e => e.gameObject.activeInHierarchy && e.MissionId == "Passive_001").OnClick();
+            ClickPassiveEntry("Passive_001");
             Assert.False(panel.donationContainer.gameObject.activeSelf);
             Assert.Empty(EngineLoop.Errors);
         }
@@ -247,7 +251,7 @@ public class MissionListJobTests : BootedGame
         {
             MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
             MissionScenes.Start(list, "Mission_001");
-            UnityEngine.Object.FindObjectsOfType<PassiveMissionEntryButtonLogic>().Single(e => e.gameObject.activeInHierarchy && e.MissionId == "Passive_001").OnClick();
+            ClickPassiveEntry("Passive_001");
             MissionDescriptionLogic panel = list.MissionDescriptionLogic;
             panel.missionStaffController.GetStaffSlotIndex(0).onClickSlot();
             EngineLoop.Run(10);
