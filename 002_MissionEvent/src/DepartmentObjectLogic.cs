@@ -1219,7 +1219,7 @@ public class DepartmentObjectLogic : MonoBehaviour
 	/// </summary>
 	public void OnSelectionClick()
 	{
-		if( _departmentType != DepartmentType.EMPTY || _departmentType != DepartmentType.COVERED )
+		if( _departmentType != DepartmentType.EMPTY && _departmentType != DepartmentType.COVERED )
 		{
 			if( !_container.GridLogic.SceneController.IsInEditMode )
 			{

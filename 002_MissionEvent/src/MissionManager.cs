@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -580,7 +581,12 @@ public class MissionManager : Singleton<MissionManager>
         }
         updateSeasonEpisodeProgress();
         Singleton<ProfileManager>.Instance.SaveProfile(true);
+        // The claimed mission sits this check out: a repeat comes at the next one (the list opening), once
+        // what the claim sets off, such as an expansion's floor, counts for its condition.
+        MissionStates claimedState = status.missionState;
+        status.missionState = MissionStates.Killed;
         checkNewMissionsActivation(false);
+        status.missionState = claimedState;
         checkPassiveActivation();
 
         if (onDone != null)
@@ -1355,7 +1361,18 @@ public class MissionManager : Singleton<MissionManager>
         StoreSceneModel model = new StoreSceneModel();
         model.storeInitTab = tab;
         model.hospitalController = _hospitalController;
-        StartCoroutine(Singleton<SceneTransitionManager>.Instance.AddSceneAsync(SceneIndexEnum.StoreScene, model));
+        StartCoroutine(openStoreOverHospital(model));
+    }
+
+    // The store opens over the hospital alone: once it is up, the list and the narrative that led to it close.
+    private IEnumerator openStoreOverHospital(StoreSceneModel model)
+    {
+        SceneTransitionManager transitions = Singleton<SceneTransitionManager>.Instance;
+        SceneController narrative = transitions.GetLastSceneControllerOnScreenOfType(SceneIndexEnum.MissionNarrativeScene);
+        SceneController list = transitions.GetLastSceneControllerOnScreenOfType(SceneIndexEnum.MissionMainScene);
+        yield return StartCoroutine(transitions.AddSceneAsync(SceneIndexEnum.StoreScene, model));
+        transitions.CloseAdditiveScene(narrative);
+        transitions.CloseAdditiveScene(list);
     }
 
     /// <summary>

@@ -63,8 +63,16 @@ public class SceneController : MonoBehaviour
         yield break;
     }
 
+    /// <summary>
+    /// The device's back key goes to the scene on top, once it is initialized.
+    /// </summary>
     public virtual void Update()
     {
+        SceneTransitionManager transitionManager = Singleton<SceneTransitionManager>.Instance;
+        if (_isInitialized && Input.GetKeyDown(KeyCode.Escape) && transitionManager != null && transitionManager.GetLastSceneControllerOnScreen() == this)
+        {
+            OnBackTransition();
+        }
     }
 
     /// <summary>

@@ -182,8 +182,9 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
 
     /// <summary>
     /// Opens model.sceneIndex over the scenes on screen; it stays on the stack that the back button
-    /// closes. There is no transition animation, whatever addToStack and animateTransition say. With
-    /// startManually the caller goes on once the scene is initialized, while its OnPostLoading runs.
+    /// closes. A scene already on the stack is closed first, with the scenes over it. There is no
+    /// transition animation, whatever addToStack and animateTransition say. With startManually the
+    /// caller goes on once the scene is initialized, while its OnPostLoading runs.
     /// </summary>
     public IEnumerator AddSceneAsync(SceneModel model, bool addToStack, bool animateTransition, bool startManually = false)
     {
@@ -193,6 +194,14 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
     private IEnumerator AddSceneRoutine(SceneModel model, bool startManually)
     {
         _isInTransition = true;
+        // A scene already on the stack opens once: it and the scenes over it close first.
+        int open = _additiveScenes.FindIndex(s => s != null && s.SceneModel != null && s.SceneModel.sceneIndex == model.sceneIndex);
+        while (open >= 0 && _additiveScenes.Count > open)
+        {
+            SceneController top = _additiveScenes[_additiveScenes.Count - 1];
+            _additiveScenes.RemoveAt(_additiveScenes.Count - 1);
+            yield return StartCoroutine(DisposeScene(top));
+        }
         List<SceneController> before = new List<SceneController>(FindObjectsOfType<SceneController>());
         GameLog.Log("[SceneTransitionManager] Adding scene " + GetSceneName(model.sceneIndex));
         AsyncOperation operation = SceneManager.LoadSceneAsync(GetSceneName(model.sceneIndex), LoadSceneMode.Additive);

@@ -25,9 +25,9 @@ public class HospitalViewJobTests : BootedGame
     void OpenHospital()
     {
         Game.Tests.SdkTests.ResetSdk();
-        // Missions lead to some of the hospital's jobs: the mission list, the event its first mission
-        // starts, and the god boxes.
-        _boot = BootToHospital(HospitalScenes.Register, MissionScenes.Register, EventScenes.Register, StaffResearchScenes.RegisterGodBox);
+        // Missions lead to some of the hospital's jobs: the mission list, the naming narrative and the
+        // store's pop-ups, the event its first mission starts, and the god boxes.
+        _boot = BootToHospital(StoreScenes.Register, HospitalScenes.Register, MissionScenes.Register, StoreScenes.RegisterNamingNarrative, EventScenes.Register, StaffResearchScenes.RegisterGodBox);
     }
 
     public override void Dispose()
@@ -211,6 +211,44 @@ public class HospitalViewJobTests : BootedGame
         return tile;
     }
 
+    // Job: a mission's way to the store, and the rate-us question. Mission_002's call to action, once its
+    // narrative is read and the name given, leaves the store alone over the hospital; the room bought
+    // there is placed on the hospital, which shows its group menu. The mission claimed at the level the
+    // question needs, the hospital's next focus asks it; rating opens the store page, and it is not asked again.
+    [Fact]
+    public void MissionCallToAction_TheRoomBoughtInTheStoreIsBuilt_ThenTheRateUsQuestionFollows()
+    {
+        MissionScenes.ClaimFirstMission(_boot);
+        Profile.PlayerRankAndLevel.Level = 3;
+        MissionMainCanvasLogic list = MissionScenes.OpenList(_boot);
+        MissionScenes.Start(list, "Mission_002");
+        MissionScenes.Read(MissionScenes.Current<NarrativeUiLogic>());
+        StoreScenes.Click(StoreScenes.Get<GameObject[]>(PopUp<PlayerNamePopUpController>(), "_buttonObjects")[0].GetComponent<Button>());
+        RunUntil(() => HospitalScenes.Offer(DepartmentType.EXAMINATION_ROOM) != null && Singleton<SceneTransitionManager>.Instance.GetLastSceneControllerOnScreen() == HospitalScenes.Store
+            && MissionScenes.Current<MissionMainSceneController>() == null && MissionScenes.Current<MissionNarrrativeSceneController>() == null, "the store opens alone");
+
+        StoreOfferLogic offer = HospitalScenes.Offer(DepartmentType.EXAMINATION_ROOM);
+        offer.OnOfferClick();
+        offer.OnAcceptOfferClick();
+        RunUntil(() => Hospital.IsInSelectionState() && BackOnTheHospital(), "the hospital asks where to build");
+        DepartmentContainerLogic tile = BuildOnFirstFreeTile();
+        RunUntil(() => Shows(tile, DepartmentType.EXAMINATION_ROOM), "the construction site");
+        ClickGroupMenu(tile, DepartmentGroupMenuButtons.FINISH);
+        PopUp<RushConfirmationPopUpController>().OnAcceptButton();
+        RunUntil(() => Singleton<MissionManager>.Instance.MissionStatus["Mission_002"].missionState == MissionStates.CompletedWaitPrize, "Mission_002 completes");
+
+        list = MissionScenes.OpenList(_boot);
+        MissionScenes.Start(list, "Mission_002");
+        MissionScenes.Close(list);
+        PopUp<RateUsPopUpController>().OnAcceptButton();
+        EngineLoop.Step();
+        Assert.Equal(new[] { "market://details?id=com.example.hospitalapp" }, Application.OpenedUrls);
+        Assert.False(Singleton<PopUpManager>.Instance.IsAnyActivePopUp());
+        OpenStore();
+        CloseStore();
+        Assert.False(Singleton<PopUpManager>.Instance.IsAnyActivePopUp());
+    }
+
     // Job: the construction rush. While the main story is at the step of the mission that asks for an
     // examination room (the first mission claimed), that room's construction rushes for free; a later
     // construction's rush, a ward's, costs hard currency.
@@ -260,8 +298,8 @@ public class HospitalViewJobTests : BootedGame
 
     // Job: a floor. The expansion mission, listed once the donation mission is claimed, places a new
     // floor with its claim (and the floor's god box, once); the floor's build button and prerequisites
-    // pay its bundle and a rush builds it, a floor of covered tiles. The mission comes back: its next
-    // claim places the second floor, the maximum, and the mission is offered no more.
+    // pay its bundle and a rush builds it, a floor of covered tiles. The mission comes back once the floor
+    // is built: its next claim places the second floor, the maximum, and the mission is offered no more.
     [Fact]
     public void ExpandAFloor_FromTheExpansionMissionsClaim_ItsBuildButtonAndPrerequisites_UpToTheMaximum()
     {
@@ -274,6 +312,11 @@ public class HospitalViewJobTests : BootedGame
         Assert.Equal(floors + 1, DepartmentGridLogic.HospitalFloorCount);
         Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.HospitalExpansion), "the floor's god box");
         MissionScenes.Close(list);
+        // While the floor is unbuilt the mission is not offered, and a tap on one of its empty tiles selects nothing.
+        Assert.DoesNotContain(Singleton<MissionManager>.Instance.InListMissions, mission => mission.id == "Mission_Expansion_01");
+        Hospital.GridLogic.DepartmentContainerList.First(c => c.GetCurrentRoomType() == DepartmentType.EMPTY).CurrentDepartment.OnSelectionClick();
+        EngineLoop.Step();
+        Assert.Empty(EngineLoop.Errors);
         BuildFloor(500);
         Assert.Equal(floors + 1, DepartmentGridLogic.HospitalFloorCount);
         Assert.Equal(1, Profile.HospitalExtraFloors[0].completedExtraFloors);
@@ -313,6 +356,16 @@ public class HospitalViewJobTests : BootedGame
         Hospital.PlayerHudLogic.OnTutorialRequest();
         EngineLoop.Step();
         Assert.StartsWith("ManagementMode", ShownTutorial.name);
+    }
+
+    // Job: the info menu. The top bar's INFO button opens it, and one press of the back key closes it.
+    [Fact]
+    public void InfoMenu_OneBackClosesIt()
+    {
+        Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.INFO);
+        Assert.True(Hospital.HospitalInfoMenuLogic.IsActive);
+        StoreScenes.PressBack();
+        Assert.False(Hospital.HospitalInfoMenuLogic.IsActive);
     }
 
     static TutorialListSceneController TutorialList => UnityEngine.Object.FindObjectOfType<TutorialListSceneController>();
@@ -359,7 +412,7 @@ public class HospitalViewJobTests : BootedGame
 
     void CloseStore()
     {
-        HospitalScenes.Store.OnBackTransition();
+        StoreScenes.PressBack();
         RunUntil(() => BackOnTheHospital() && HospitalScenes.Store == null, "the store closes");
     }
 

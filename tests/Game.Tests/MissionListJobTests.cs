@@ -207,36 +207,36 @@ public class MissionListJobTests : BootedGame
         }
     }
 
-    // Job: once the first mission is done the task tab lists an operation and a management task;
-    // the management task completes when a nurse joins (the reward of a season mission) and its
-    // claim pays from the task tab.
+    // Job: once the first mission is done the task tab lists an operation and a management task; the
+    // management task completes (a nurse joins, the reward of a season mission, or the ambulance runs)
+    // and its claim pays from the task tab; a management task of the other family takes its place.
     [Fact]
     public void TaskTabListsSecondaryMissionsAndOneIsCompletedAndClaimed()
     {
         using (Boot boot = BootToHospital())
         {
+            string[] management = { "Secondary_Mgmt_01", "Secondary_Mgmt_02" };
             MissionMainCanvasLogic list = MissionScenes.OpenList(boot);
             MissionScenes.Start(list, "Mission_001");
             MissionScenes.Close(list);
             list = MissionScenes.OpenList(boot);
-            Assert.Equal(new[] { "Secondary_Mgmt_01", "Secondary_Op_01" }, SecondaryMissionManager.Instance.InListMissions.Select(m => m.id).OrderBy(id => id));
+            ProfileActiveSecondaryMissionData task = SecondaryMissionManager.Instance.InListMissions.Single(m => management.Contains(m.id));
+            Assert.Equal(new[] { task.id, "Secondary_Op_01" }, SecondaryMissionManager.Instance.InListMissions.Select(m => m.id).OrderBy(id => id));
 
             MissionScenes.Start(list, "Mission_003");
             MissionScenes.Start(list, "Mission_003");
-            ProfileActiveSecondaryMissionData task = SecondaryMissionManager.Instance.InListMissions.Single(m => m.id == "Secondary_Mgmt_01");
-            Assert.True(EngineLoop.RunUntil(() => task.missionState == MissionStates.CompletedWaitPrize, 30 * 10), "the task did not complete");
+            Assert.True(EngineLoop.RunUntil(() => task.missionState == MissionStates.CompletedWaitPrize, 30 * 40), "the task did not complete");
 
             MissionScenes.ShowTaskTab(list);
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<SecondaryMissionEntryButtonLogic>().Count(e => e.gameObject.activeInHierarchy));
             int soft = Soft;
-            SecondaryMissionEntryButtonLogic entry = UnityEngine.Object.FindObjectsOfType<SecondaryMissionEntryButtonLogic>().Single(e => e.gameObject.activeInHierarchy && e.MissionId == "Secondary_Mgmt_01");
+            SecondaryMissionEntryButtonLogic entry = UnityEngine.Object.FindObjectsOfType<SecondaryMissionEntryButtonLogic>().Single(e => e.gameObject.activeInHierarchy && e.MissionId == task.id);
             entry.OnClick();
             Assert.True(list.MissionDescriptionLogic.button.interactable);
             list.MissionDescriptionLogic.onButtonClick();
             EngineLoop.Run(30 * 3);
             Assert.Equal(soft + 30, Soft);
-            Assert.Equal(new[] { "Secondary_Op_01" }, SecondaryMissionManager.Instance.InListMissions.Select(m => m.id));
-            Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<SecondaryMissionEntryButtonLogic>().Count(e => e.gameObject.activeInHierarchy));
+            Assert.Equal(new[] { "Secondary_Op_01", management.Single(id => id != task.id) }, SecondaryMissionManager.Instance.InListMissions.Select(m => m.id));
             Assert.Empty(EngineLoop.Errors);
         }
     }

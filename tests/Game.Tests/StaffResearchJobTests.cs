@@ -58,7 +58,7 @@ public class StaffResearchJobTests : BootedGame
             EngineLoop.Run(30);
             Assert.Equal(0, Hard);
             Assert.True(store.GetComponentsInChildren<Toggle>(true).First(t => t.name == "Tab" + StoreTabsType.Currencies).isOn);
-            Assert.Single(UnityEngine.Object.FindObjectsOfType<StoreRecruitmentController>());
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<StoreRecruitmentController>());
             Assert.Empty(EngineLoop.Errors);
         }
     }

@@ -380,7 +380,8 @@ public class SurgeryJobTests : BootedGame
 
     // Job: the surgery menu. The top bar's OPERATIONS button opens it; each kind unlocked at the
     // start opens its free surgery's brief, and back on the brief goes home. The brain surgery,
-    // locked until the main story's next step, shows its lock and its tap opens nothing; back closes the menu.
+    // locked until the main story's next step, shows its lock and its tap opens nothing; the back key closes
+    // the menu, and then asks to leave the game.
     [Fact]
     public void SurgeryMenu_OpensEachUnlockedKind_AndRefusesALockedOne()
     {
@@ -398,11 +399,13 @@ public class SurgeryJobTests : BootedGame
         Assert.Null(Brief);
         Assert.True(_boot.HospitalView.SurgeryMenuLogic.IsActive);
 
-        // Back closes the menu, with no exit prompt over the hospital.
-        _boot.HospitalView.OnBackTransition();
+        // The back key closes the menu, with no exit prompt over the hospital; pressed again, it asks to leave the game.
+        StoreScenes.PressBack();
         Run(1f);
         Assert.False(_boot.HospitalView.SurgeryMenuLogic.IsActive);
         Assert.False(PopUpManager.Instance.IsAnyActivePopUp());
+        StoreScenes.PressBack();
+        RunUntil(() => PopUpManager.Instance.CurrentPopUpController is SmallPopUpController, 5, "the exit prompt");
     }
 
     // Job: free play. The surgery menu's bone button opens a grinding surgery of that kind; its
