@@ -161,14 +161,14 @@ public class MissionManager : Singleton<MissionManager>
 
     /// <summary>
     /// Puts in the list (or the hidden list) every dormant mission whose condition, episode and
-    /// repeat time allow it, then saves when anything changed or a save is forced.
+    /// repeat time allow it, but the one sitting out, then saves when anything changed or a save is forced.
     /// </summary>
-    public void checkNewMissionsActivation(bool forceSave)
+    public void checkNewMissionsActivation(bool forceSave, MissionStatus sittingOut = null)
     {
         bool changed = false;
         foreach (MissionStatus status in new List<MissionStatus>(_missionStatus.Values))
         {
-            if (status.missionState == MissionStates.Dormant && canActivate(status))
+            if (status != sittingOut && status.missionState == MissionStates.Dormant && canActivate(status))
             {
                 activateMission(status);
                 changed = true;
@@ -583,10 +583,7 @@ public class MissionManager : Singleton<MissionManager>
         Singleton<ProfileManager>.Instance.SaveProfile(true);
         // The claimed mission sits this check out: a repeat comes at the next one (the list opening), once
         // what the claim sets off, such as an expansion's floor, counts for its condition.
-        MissionStates claimedState = status.missionState;
-        status.missionState = MissionStates.Killed;
-        checkNewMissionsActivation(false);
-        status.missionState = claimedState;
+        checkNewMissionsActivation(false, status);
         checkPassiveActivation();
 
         if (onDone != null)

@@ -195,12 +195,11 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
     {
         _isInTransition = true;
         // A scene already on the stack opens once: it and the scenes over it close first.
-        int open = _additiveScenes.FindIndex(s => s != null && s.SceneModel != null && s.SceneModel.sceneIndex == model.sceneIndex);
-        while (open >= 0 && _additiveScenes.Count > open)
+        _additiveScenes.RemoveAll(s => s == null);
+        int open = _additiveScenes.FindIndex(s => s.SceneModel != null && s.SceneModel.sceneIndex == model.sceneIndex);
+        if (open >= 0)
         {
-            SceneController top = _additiveScenes[_additiveScenes.Count - 1];
-            _additiveScenes.RemoveAt(_additiveScenes.Count - 1);
-            yield return StartCoroutine(DisposeScene(top));
+            yield return StartCoroutine(DisposeAdditiveScenes(open));
         }
         List<SceneController> before = new List<SceneController>(FindObjectsOfType<SceneController>());
         GameLog.Log("[SceneTransitionManager] Adding scene " + GetSceneName(model.sceneIndex));
@@ -315,10 +314,11 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
         yield return StartCoroutine(LoadSceneAsync(model.sceneIndex, model));
     }
 
-    private IEnumerator DisposeAdditiveScenes()
+    // Disposes the additive scenes from the top down, keeping the given number at the bottom.
+    private IEnumerator DisposeAdditiveScenes(int keep = 0)
     {
         _additiveScenes.RemoveAll(s => s == null);
-        while (_additiveScenes.Count > 0)
+        while (_additiveScenes.Count > keep)
         {
             SceneController top = _additiveScenes[_additiveScenes.Count - 1];
             _additiveScenes.RemoveAt(_additiveScenes.Count - 1);

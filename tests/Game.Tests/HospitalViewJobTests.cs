@@ -243,6 +243,7 @@ public class HospitalViewJobTests : BootedGame
         PopUp<RateUsPopUpController>().OnAcceptButton();
         EngineLoop.Step();
         Assert.Equal(new[] { "market://details?id=com.example.hospitalapp" }, Application.OpenedUrls);
+        Assert.True(Profile.hasShownRateUsPopUp());
         Assert.False(Singleton<PopUpManager>.Instance.IsAnyActivePopUp());
         OpenStore();
         CloseStore();
