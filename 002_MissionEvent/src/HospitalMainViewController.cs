@@ -983,6 +983,11 @@ public class HospitalMainViewController : SceneController
             return false;
         }
 
+        // The staff tray is hidden while still in edit mode, so that it turns input back on.
+        if (_isInEditMode)
+        {
+            _staffTrayManager.hideTray();
+        }
         _isInEditMode = !_isInEditMode;
 
         // The grid switches first, then listeners are notified, then the HUD updates.
@@ -1003,8 +1008,6 @@ public class HospitalMainViewController : SceneController
         {
             _hudLogic.onEditModeActivation(false);
             _playerHudLogic.ToggleButtons(true);
-            // The staff tray is hidden when leaving edit mode.
-            _staffTrayManager.hideTray();
         }
         return _isInEditMode;
     }

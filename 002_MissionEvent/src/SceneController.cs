@@ -64,14 +64,22 @@ public class SceneController : MonoBehaviour
     }
 
     /// <summary>
-    /// The device's back key goes to the scene on top, once it is initialized.
+    /// The device's back key goes to the scene on top, once it is initialized. With a pop-up open it
+    /// closes the pop-up only, unless that pop-up can't be closed from the back transition.
     /// </summary>
     public virtual void Update()
     {
         SceneTransitionManager transitionManager = Singleton<SceneTransitionManager>.Instance;
         if (_isInitialized && Input.GetKeyDown(KeyCode.Escape) && transitionManager != null && transitionManager.GetLastSceneControllerOnScreen() == this)
         {
-            OnBackTransition();
+            if (Singleton<PopUpManager>.Instance.IsAnyActivePopUp())
+            {
+                Singleton<PopUpManager>.Instance.CloseCurrentPopUp(true);
+            }
+            else
+            {
+                OnBackTransition();
+            }
         }
     }
 

@@ -167,6 +167,8 @@ public class SceneTransitionManager : Singleton<SceneTransitionManager>
         yield return StartCoroutine(controller.InitSequence(model));
         HideLoadingScreen();
         _isInTransition = false;
+        // Screens disposed above may have turned input off; one opened in OnPostLoading may turn it off again.
+        Singleton<InputManager>.Instance.ActivateInput();
         yield return StartCoroutine(controller.OnPostLoading());
     }
 

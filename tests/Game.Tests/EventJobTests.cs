@@ -136,7 +136,8 @@ public class EventJobTests : BootedGame
 
     // Job: the start pop-up leads through the narrative into the event hospital, where the welcome
     // milestone is paid through the rewards pop-up and the department grid offers its mission. Back in
-    // the hospital the pop-up stays shut that day; the next day it opens on the current-status panel.
+    // the hospital the pop-up stays shut that day; the next day it opens on the current-status panel,
+    // whose "Go to event" leads to the event hospital, where a tap on the department opens its mission.
     [Fact]
     public void StartPopUpLeadsThroughTheNarrativeIntoTheEventHospital_AndShowsTheStatusTheNextDay()
     {
@@ -167,6 +168,11 @@ public class EventJobTests : BootedGame
             Assert.True(GameObject.Find("CurrentStatus").activeSelf);
             Assert.False(GameObject.Find("EventStart").transform.Find("FirstTime").gameObject.activeSelf);
             Assert.True(Events.CurrentEvent.SeenTodayEventStartPopUp);
+
+            EventScenes.Click("GoToEventButton");
+            RunUntilOnScreen<EventHospitalMainViewController>();
+            EventScenes.Click(EventScenes.DepartmentId);
+            RunUntilOnScreen<EventMissionSceneController>();
             Assert.Empty(EngineLoop.Errors);
         }
     }
@@ -304,6 +310,32 @@ public class EventJobTests : BootedGame
             Assert.Equal(soft + 300, Soft);
             Assert.False(ProfileManager.Instance.LocalProfileData.ProfileMissionEventData.ContainsKey(EventId));
             Assert.Equal(0, SlotManager.Instance.getCurrencyAmount(CurrencyTypes.EventCurrency));
+            Assert.Empty(EngineLoop.Errors);
+        }
+    }
+
+    // Job: the event ends while the player is in the event hospital. The end screen opens there, and its
+    // claim leads back to the hospital, where a tap on a room opens it.
+    [Fact]
+    public void EventEndedInTheEventHospital_TheEndScreensClaimLeadsBackToTheHospital_WhereARoomOpensOnTap()
+    {
+        using (Boot boot = BootAndClaimUnlockMission())
+        {
+            EnterEventWorldThroughTheNarrative();
+            ContinueRewardsPopUp();
+            // The first mission's god box leads to the department's mission, which the back key closes.
+            Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.EventFirstMissionStart), "the first mission's god box");
+            RunUntilOnScreen<EventMissionSceneController>();
+            StoreScenes.PressBack();
+            RunUntil(() => !SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), "the mission stays open");
+            TimeManager.Instance.setTimeFromServer(Events.CurrentEvent.status.EndTime.AddDays(1));
+            RunUntilOnScreen<EventEndSceneController>();
+            EventScenes.Click("ClaimButton");
+            RunUntil(() => !Events.IsInEventWorld && boot.HospitalViewOnScreen && SceneTransitionManager.Instance.IsAvailableForTransition(), "the hospital did not come back");
+
+            DepartmentContainerLogic ambulance = boot.HospitalView.GridLogic.DepartmentContainerList.First(c => c.GetCurrentRoomType() == DepartmentType.AMBULANCE_DEPT);
+            ambulance.CurrentDepartment.OnSelectionClick();
+            Assert.True(ambulance.IsDepartmentSelected());
             Assert.Empty(EngineLoop.Errors);
         }
     }

@@ -579,16 +579,23 @@ public class HospitalViewJobTests : BootedGame
         ProfileStaffData paramedic = Profile.StaffOwned.Single();
         Assert.Equal(DepartmentState.Working, ambulance.GetCurrentRoomState());
 
-        // In edit mode the paramedic is taken out of his slot, which idles the room, and put back.
+        // In edit mode the paramedic is taken out of his slot, which idles the room, and put back. The
+        // emptied slot's tap opens the staff tray, and the edit button leaves edit mode with it open.
         Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
         EngineLoop.Step();
         DepartmentEditStaffLogic slots = ambulance.CurrentDepartment.UiConfig.editStaffLogic;
         slots.onStaffSelected(0, null);
+        EngineLoop.Step();
+        slots.StaffSlots[0].onClickSlot();
+        Assert.True(Hospital.StaffTrayManager.gameObject.activeSelf);
         slots.onStaffSelected(0, paramedic);
         Hospital.HudLogic.OnButtonClick(HospitalTopBarButtons.EDITMODE);
         EngineLoop.Step();
 
         Assert.Empty(EngineLoop.Errors);
+        // A tap on the room then opens it.
+        ambulance.CurrentDepartment.OnSelectionClick();
+        Assert.True(ambulance.IsDepartmentSelected());
         Assert.Equal(DepartmentState.Working, ambulance.GetCurrentRoomState());
         DateTime cycleStart = DateTime.FromFileTimeUtc(ambulance.CurrentDepartment.ProfileDepartmentData.WorkingStartTime);
         Assert.Equal(Singleton<HospitalSimulationManager>.Instance.CurrentSimulationTime, cycleStart, TimeSpan.FromSeconds(2));

@@ -266,9 +266,19 @@ public class MissionListJobTests : BootedGame
             Assert.Equal(90f, paramedic.EnergyCurrentFloat);
 
             int soft = Soft, hard = Hard;
-            panel.onButtonClick();
-            Assert.True(EngineLoop.RunUntil(() => PopUpManager.Instance.CurrentPopUpController is RushPassiveMissionPopUpController, 30 * 5), "no rush pop-up");
-            EngineLoop.Run(10);
+            // The back key closes the rush pop-up alone, and the button opens it again.
+            for (int open = 0; open < 2; open++)
+            {
+                panel.onButtonClick();
+                Assert.True(EngineLoop.RunUntil(() => PopUpManager.Instance.CurrentPopUpController is RushPassiveMissionPopUpController, 30 * 5), "no rush pop-up");
+                EngineLoop.Run(10);
+                if (open == 0)
+                {
+                    StoreScenes.PressBack();
+                    Assert.False(PopUpManager.Instance.IsAnyActivePopUp());
+                    Assert.NotNull(StaffResearchScenes.Top<MissionMainSceneController>());
+                }
+            }
             PopUpManager.Instance.CurrentPopUpController.OnAcceptButton();
             EngineLoop.Run(30);
             Assert.Equal(PassiveMissionStates.CompletedWaitPrize, status.passiveMissionState);
@@ -278,6 +288,8 @@ public class MissionListJobTests : BootedGame
             EngineLoop.Run(30 * 3);
             Assert.Equal(soft + 50, Soft);
             Assert.Equal(PassiveMissionStates.Killed, status.passiveMissionState);
+            StoreScenes.PressBack();
+            Assert.True(EngineLoop.RunUntil(() => !SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), 30 * 5), "the list did not close");
             Assert.Empty(EngineLoop.Errors);
         }
     }
@@ -404,9 +416,10 @@ public class MissionListJobTests : BootedGame
             }
             Assert.True(EngineLoop.RunUntil(() => Brief.EndOperationScreenLogic.EndOperationScreenGO.activeSelf, 30 * 10), "the operation did not end");
             Brief.EndOperationScreenLogic.OnContinueButton();
-            Assert.True(EngineLoop.RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf, 30 * 5), "no score screen");
+            Assert.True(EngineLoop.RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeInHierarchy, 30 * 5), "no score screen");
             Brief.ScoreScreenLogic.OnGoToHospital();
-            if (Brief != null && Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf)
+            // The first tap only ends the counters while they run; one that leaves starts the transition.
+            if (SceneTransitionManager.Instance.IsAvailableForTransition())
             {
                 Brief.ScoreScreenLogic.OnGoToHospital();
             }

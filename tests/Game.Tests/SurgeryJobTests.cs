@@ -43,13 +43,13 @@ public class SurgeryJobTests : BootedGame
     int _logEnd = int.MaxValue;
 
     // The script errors logged while the operation scene was up, but for missing art (the host's
-    // placeholders stand for it) and the failure achievement (the social service's part).
+    // placeholders stand for it) and the achievement's report (the social service's part).
     string Errors
     {
         get
         {
             int start = _boot.Log.FindLastIndex(l => l.Contains("Loading scene OperationScene"));
-            return string.Join("\n", _boot.Log.Take(_logEnd).Skip(start).Where(l => (l.StartsWith("Error") || l.StartsWith("Exception")) && !l.Contains("Missing asset") && !l.Contains("chievement")));
+            return string.Join("\n", _boot.Log.Take(_logEnd).Skip(start).Where(l => (l.StartsWith("Error") || l.StartsWith("Exception")) && !l.Contains("Missing asset") && !l.Contains("Report achievement")));
         }
     }
 
@@ -315,18 +315,20 @@ public class SurgeryJobTests : BootedGame
         EndOperationScreenLogic screen = failed ? Brief.FailOperationScreenLogic : Brief.EndOperationScreenLogic;
         RunUntil(() => screen.EndOperationScreenGO.activeSelf, 10, "the end-of-part screen shows");
         screen.OnContinueButton();
-        RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf, 5, "the score screen shows");
+        RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeInHierarchy, 5, "the score screen shows");
     }
 
     void GoToHospital()
     {
         _logEnd = _boot.Log.Count;
         Brief.ScoreScreenLogic.OnGoToHospital();
-        if (Brief != null && Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf)
+        // The first tap only ends the counters while they run; one that leaves starts the transition.
+        if (SceneTransitionManager.Instance.IsAvailableForTransition())
         {
             Brief.ScoreScreenLogic.OnGoToHospital();
         }
         RunUntil(() => _boot.HospitalViewOnScreen && Brief == null, 30, "the hospital view comes back");
+        Assert.Single(_boot.Log.Skip(_logEnd), l => l.Contains("Loading scene HospitalMainView"));
     }
 
     // Job: a surgery mission's call to action opens the brief; its operation's two blocks are done
@@ -555,7 +557,7 @@ public class SurgeryJobTests : BootedGame
         Brief.PauseScreenLogic.OnExitButton();
         RunUntil(() => PopUpManager.Instance.CurrentPopUpController != null, 5, "the exit confirmation shows");
         PopUpManager.Instance.CurrentPopUpController.OnAcceptButton();
-        RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeSelf, 5, "the score screen shows");
+        RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeInHierarchy, 5, "the score screen shows");
 
         ProfileSurgeryData surgery = Profile.LastSurgeries.Last();
         Assert.True(surgery.failed);
@@ -707,6 +709,10 @@ static class SurgeryScenes
         Boot.Set(brief, "_failOperationScreenLogic", Add<EndOperationScreenLogic>(root, "FailOperationScreen"));
         Boot.Set(brief, "_countdownTime", 2f);
         var score = Add<ScoreScreenLogic>(root, "ScoreScreen");
+        // The consumable badges share one group, which the score screen shows or hides.
+        GameObject badges = Child(score.gameObject, "ConsumableBadges");
+        Boot.Set(score, "_consumableInsuranceObj", Child(badges, "Insurance"));
+        Boot.Set(score, "_consumableCampaignObj", Child(badges, "Campaign"));
         Boot.Set(score, "_playerRankView", Add<PlayerRankView>(score.gameObject, "PlayerRank"));
         Boot.Set(brief, "_scoreScreenLogic", score);
         var topBar = Add<PlayerTopBarLogic>(root, "PlayerTopBar");
