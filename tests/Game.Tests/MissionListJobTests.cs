@@ -267,18 +267,15 @@ public class MissionListJobTests : BootedGame
 
             int soft = Soft, hard = Hard;
             // The back key closes the rush pop-up alone, and the button opens it again.
-            for (int open = 0; open < 2; open++)
-            {
-                panel.onButtonClick();
-                Assert.True(EngineLoop.RunUntil(() => PopUpManager.Instance.CurrentPopUpController is RushPassiveMissionPopUpController, 30 * 5), "no rush pop-up");
-                EngineLoop.Run(10);
-                if (open == 0)
-                {
-                    StoreScenes.PressBack();
-                    Assert.False(PopUpManager.Instance.IsAnyActivePopUp());
-                    Assert.NotNull(StaffResearchScenes.Top<MissionMainSceneController>());
-                }
-            }
+            Func<bool> rushPopUp = () => PopUpManager.Instance.CurrentPopUpController is RushPassiveMissionPopUpController;
+            panel.onButtonClick();
+            Assert.True(EngineLoop.RunUntil(rushPopUp, 30 * 5), "no rush pop-up");
+            StoreScenes.PressBack();
+            Assert.False(PopUpManager.Instance.IsAnyActivePopUp());
+            Assert.NotNull(StaffResearchScenes.Top<MissionMainSceneController>());
+            panel.onButtonClick();
+            Assert.True(EngineLoop.RunUntil(rushPopUp, 30 * 5), "no rush pop-up");
+            EngineLoop.Run(10);
             PopUpManager.Instance.CurrentPopUpController.OnAcceptButton();
             EngineLoop.Run(30);
             Assert.Equal(PassiveMissionStates.CompletedWaitPrize, status.passiveMissionState);
@@ -417,12 +414,7 @@ public class MissionListJobTests : BootedGame
             Assert.True(EngineLoop.RunUntil(() => Brief.EndOperationScreenLogic.EndOperationScreenGO.activeSelf, 30 * 10), "the operation did not end");
             Brief.EndOperationScreenLogic.OnContinueButton();
             Assert.True(EngineLoop.RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeInHierarchy, 30 * 5), "no score screen");
-            Brief.ScoreScreenLogic.OnGoToHospital();
-            // The first tap only ends the counters while they run; one that leaves starts the transition.
-            if (SceneTransitionManager.Instance.IsAvailableForTransition())
-            {
-                Brief.ScoreScreenLogic.OnGoToHospital();
-            }
+            SurgeryScenes.LeaveScoreScreen(Brief.ScoreScreenLogic);
             Assert.True(EngineLoop.RunUntil(() => boot.HospitalViewOnScreen && Brief == null, 30 * 30), "the hospital did not come back");
             Assert.True(EngineLoop.RunUntil(() => mission.missionState == MissionStates.CompletedWaitPrize, 30 * 5), "the mission did not complete");
 

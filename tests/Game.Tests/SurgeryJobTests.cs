@@ -321,12 +321,7 @@ public class SurgeryJobTests : BootedGame
     void GoToHospital()
     {
         _logEnd = _boot.Log.Count;
-        Brief.ScoreScreenLogic.OnGoToHospital();
-        // The first tap only ends the counters while they run; one that leaves starts the transition.
-        if (SceneTransitionManager.Instance.IsAvailableForTransition())
-        {
-            Brief.ScoreScreenLogic.OnGoToHospital();
-        }
+        SurgeryScenes.LeaveScoreScreen(Brief.ScoreScreenLogic);
         RunUntil(() => _boot.HospitalViewOnScreen && Brief == null, 30, "the hospital view comes back");
         Assert.Single(_boot.Log.Skip(_logEnd), l => l.Contains("Loading scene HospitalMainView"));
     }
@@ -630,6 +625,17 @@ public class SurgeryJobTests : BootedGame
 static class SurgeryScenes
 {
     public const string Bundle = "operations";
+
+    // The score screen's button: the first tap only ends the counters while they run; one that leaves
+    // starts the transition, so a second tap comes only after a first that stayed.
+    public static void LeaveScoreScreen(ScoreScreenLogic score)
+    {
+        score.OnGoToHospital();
+        if (SceneTransitionManager.Instance.IsAvailableForTransition())
+        {
+            score.OnGoToHospital();
+        }
+    }
 
     static GameObject Child(GameObject parent, string name, bool rect = false)
     {
