@@ -76,6 +76,15 @@ public class RewardVideoPopUpController : PopUpController
 	    UnbindEvents();
 	    Singleton<PopUpManager>.Instance.CloseCurrentPopUp();
 	}
+
+	/// <summary>
+	/// The back key's close unbinds as well, as the outside tap does.
+	/// </summary>
+	public override bool OnForcedClose()
+	{
+	    UnbindEvents();
+	    return base.OnForcedClose();
+	}
 	
 	/// <summary>
 	/// Polls every frame until OnAdAvailable sets the flag, then swaps the no-ad group for the

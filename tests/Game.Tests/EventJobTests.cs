@@ -315,7 +315,8 @@ public class EventJobTests : BootedGame
     }
 
     // Job: the event ends while the player is in the event hospital. The end screen opens there, and its
-    // claim leads back to the hospital, where a tap on a room opens it.
+    // claim leads back to the hospital, where a tap on a room opens it. Before, the back key leaves the
+    // event hospital's mission, then asks to exit the game.
     [Fact]
     public void EventEndedInTheEventHospital_TheEndScreensClaimLeadsBackToTheHospital_WhereARoomOpensOnTap()
     {
@@ -328,6 +329,11 @@ public class EventJobTests : BootedGame
             RunUntilOnScreen<EventMissionSceneController>();
             StoreScenes.PressBack();
             RunUntil(() => !SceneTransitionManager.Instance.IsAnyAdditiveSceneActive(), "the mission stays open");
+            // With nothing open, one back press raises the exit prompt, and the next closes it.
+            StoreScenes.PressBack();
+            RunUntil(() => PopUpManager.Instance.CurrentPopUpController is SmallPopUpController, "no exit prompt");
+            StoreScenes.PressBack();
+            Assert.False(PopUpManager.Instance.IsAnyActivePopUp());
             TimeManager.Instance.setTimeFromServer(Events.CurrentEvent.status.EndTime.AddDays(1));
             RunUntilOnScreen<EventEndSceneController>();
             EventScenes.Click("ClaimButton");

@@ -44,6 +44,7 @@ namespace MissionEvent
                 _inputCameraLogic.Init();
                 _hudLogic.Init( this );
                 _hospitalInfoMenuLogic.Init( this );
+                _surgeryMenuLogic.Init( this );
                 _godVoiceControlerLogic.Init( this );
                 _staffEnergyRegenerator.init();
 
