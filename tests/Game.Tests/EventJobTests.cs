@@ -315,8 +315,8 @@ public class EventJobTests : BootedGame
     }
 
     // Job: the event ends while the player is in the event hospital. The end screen opens there, and its
-    // claim leads back to the hospital, where a tap on a room opens it. Before, the back key leaves the
-    // event hospital's mission, then asks to exit the game.
+    // claim leads back to the hospital, where a tap on a room opens it. Before the event ends, the back key
+    // leaves the event hospital's mission, then asks to exit the game.
     [Fact]
     public void EventEndedInTheEventHospital_TheEndScreensClaimLeadsBackToTheHospital_WhereARoomOpensOnTap()
     {
