@@ -293,6 +293,8 @@ namespace BranoVex.Unity
 
 
 
+        private static System.Int64 lastEpochTime;
+
         static string GetUniqueName(GameObject go) {
             Transform tf = go.transform;
             string name = tf.name;
@@ -305,6 +307,9 @@ namespace BranoVex.Unity
             // Milliseconds since the Unix epoch are appended so two objects with the same path
             // still get different IDs.
             System.Int64 currentEpochTime = Convert.ToInt64( (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds);
+            if (currentEpochTime <= lastEpochTime)
+                currentEpochTime = lastEpochTime + 1;
+            lastEpochTime = currentEpochTime;
 
             // Built from scene name, dotted hierarchy path and timestamp, e.g.
             // "Main.Canvas.Title.1700000000000" before whitespace is removed.
