@@ -197,8 +197,6 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 
 	public void GeneralVideoAd(VideoAdIdentifier id, VideoAdState state, int reward, string location)
 	{
-		SelriNex.Unity.Spil.Instance.RequestRewardVideo(state.ToString(), null);
-		
 		// track event using Spil's service, and also log it
 		string eventName = string.Empty;
 		Dictionary<string, object> map = new Dictionary<string,object>();
