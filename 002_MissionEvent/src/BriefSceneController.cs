@@ -309,7 +309,8 @@ public class BriefSceneController : SceneController
         {
             GameLog.Log("Operation has no difficulty, will load difficulty from operations data");
             OperationsMainDataEntriesData opData = null;
-            if (allOperations.TryGetValue(_operationModel.requiredOperationsID[0], out opData))
+            if (_operationModel.requiredOperationsID != null && _operationModel.requiredOperationsID.Length > 0 &&
+                allOperations.TryGetValue(_operationModel.requiredOperationsID[0], out opData))
             {
                 _operationModel.difficulty = opData.Difficulty;
             }
@@ -1087,7 +1088,7 @@ public class BriefSceneController : SceneController
     {
         // The unlock reward screen is detected by its canvas being enabled, not by its GameObject
         // being active.
-        return _endOperationScreenLogic.EndOperationScreenGO.activeInHierarchy || _scoreScreenLogic.ScoreScreenObj.activeInHierarchy || _unlockRewardScreenLogic.UnlockRewardCanvas.enabled;
+        return _endOperationScreenLogic.EndOperationScreenGO.activeInHierarchy || _failOperationScreenLogic.EndOperationScreenGO.activeInHierarchy || _scoreScreenLogic.ScoreScreenObj.activeInHierarchy || _unlockRewardScreenLogic.UnlockRewardCanvas.enabled;
     }
 
     public void OnGoToHospital()
@@ -1127,6 +1128,10 @@ public class BriefSceneController : SceneController
                     if (_endOperationScreenLogic.EndOperationScreenGO.activeInHierarchy)
                     {
                         _endOperationScreenLogic.OnContinueButton();
+                    }
+                    else if (_failOperationScreenLogic.EndOperationScreenGO.activeInHierarchy)
+                    {
+                        _failOperationScreenLogic.OnContinueButton();
                     }
                     else if (_scoreScreenLogic.ScoreScreenObj.activeInHierarchy)
                     {
