@@ -110,6 +110,7 @@ public class CashGeneratorRoom : CashGeneratorRoomBase
 
         // Cash per remaining second, scaled by -10000 so a higher rate gives a lower value; 200
         // cash with 100 s left gives 2 and -20000.
+        if (CycleLeftTimeSecs <= 0) return int.MinValue;
         float rate = _cashGeneratedPerCycle / CycleLeftTimeSecs;
 
         return (int) (rate * -10000);
