@@ -160,8 +160,9 @@ public class CustomTweenerManager : Singleton<CustomTweenerManager>
         numericAnimationInExecution = true;
 
         // Every non-digit is dropped, so a sign and separators are lost: "1,250" parses as 1250
-        // and "-5" as 5; a label without digits throws.
-        int currentAmount = int.Parse(Regex.Replace(target.text, "[^0-9]", string.Empty));
+        // and "-5" as 5; a label without digits starts from 0.
+        int currentAmount;
+        int.TryParse(Regex.Replace(target.text, "[^0-9]", string.Empty), out currentAmount);
 
         yield return new WaitForSeconds(delay);
 
