@@ -184,6 +184,8 @@ public class DailyGrindRoom : RoomBehaviourBase
         else
         {
             //Check for staff state in case that this is the first time the dailygrind room is initialized
+            RoomNumber = _roomProfileData.RoomNumber.ToString();
+            Singleton<ProfileManager>.Instance.LocalProfileData.GrindState = new Dictionary<string, GrindRoomState>();
             checkForInitialStaffStates();
         }
         // Registered last, so a Cycling state entered above saw a null _activeGrind and did not
