@@ -68,11 +68,11 @@ public class DepartmentBedsPopUpController : PopUpController
     #region Private API
     /// <summary>
     /// Shows the buy button when the player can afford the cost, and the "not enough currency"
-    /// button otherwise. The check always reads the hard-currency balance.
+    /// button otherwise. The check reads the balance of the discharge cost's currency type.
     /// </summary>
     private void UpdateButtons()
     {
-		int hardCurrencyAmount = SlotManager.Instance.getCurrencyAmount(CurrencyTypes.HardCurrency);
+		int hardCurrencyAmount = SlotManager.Instance.getCurrencyAmount(_dischargeCostType);
 		bool buyWithHard =  hardCurrencyAmount >= _dischargeCost;
 
 		_buttonObjects[0].gameObject.SetActive(buyWithHard);
