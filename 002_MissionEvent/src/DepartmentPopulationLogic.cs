@@ -50,6 +50,7 @@ public class DepartmentPopulationLogic : MonoBehaviour
     private List<PatientPopulationConfig> _patientCharactersList = new List<PatientPopulationConfig>();
     
     private List<StaffPopulationConfig> _animatedStaff = new List<StaffPopulationConfig>();
+    private bool _isStaffShown;
     private List<int> _possibleStaffSlots = new List<int>();
     
     [SerializeField]
@@ -102,10 +103,11 @@ public class DepartmentPopulationLogic : MonoBehaviour
     
     public void OnStaffAdded(int currentStaffAmount, DepartmentDataEntriesData departmentEntryData)
     {
-        // Returns while any animated staff are tracked, so a shown set is not loaded again.
-        if (!HasStaffConfigured() || _animatedStaff.Count > 0)
+        // Returns once a set is loading or shown, so it is not loaded again.
+        if (!HasStaffConfigured() || _isStaffShown)
             return;
         
+        _isStaffShown = true;
         StartCoroutine(LoadNewStaff(currentStaffAmount, departmentEntryData));
     }
 
@@ -170,6 +172,7 @@ public class DepartmentPopulationLogic : MonoBehaviour
         }
         
         _animatedStaff.Clear();
+        _isStaffShown = false;
     }
 
     private bool HasStaffConfigured()
