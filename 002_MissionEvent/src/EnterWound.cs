@@ -648,7 +648,7 @@ public class EnterWound : WoundBase
         Vector3 stitchStartVector = closestPoint - _woundStartPos;
         float stitchDistanceFromStart = stitchStartVector.magnitude;
         Vector2 point2d = new Vector2(vectorBetween.x, vectorBetween.y);
-        Vector2 rotatedVector = _wound2dDirTransform * point2d;
+        Vector2 rotatedVector = Quaternion.Inverse(_wound2dDirTransform) * point2d;
         // Grid coordinates: x runs along the wound and y across it. Both are shifted by the margin
         // so the area around the line starts at zero. For example, 0.1 along and -0.05 across with
         // margin 0.15 gives (0.25, 0.10); with 0.175 x 0.15 cells that lands in cell (1, 0).
