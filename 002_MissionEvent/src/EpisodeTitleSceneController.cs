@@ -365,6 +365,7 @@ public class EpisodeTitleSceneController : SceneController
     {
         Spil.Instance.PlayVideo();
         // The finish handler is attached only once a video is started from this screen.
+        Spil.Instance.OnAdFinished -= AdFinished;
         Spil.Instance.OnAdFinished += AdFinished;
     }
 
