@@ -249,9 +249,9 @@ public class FacebookManager : Singleton<FacebookManager> {
 			new Uri(imgURL),
 			string.Empty,
 			(IShareResult shareResult) => {
-				// onSuccess runs before FeedCallback for every share result, including errors and
-				// cancellations.
-				if (onSuccess != null) {
+				// onSuccess runs before FeedCallback only for share results without an error or a
+				// cancellation.
+				if (onSuccess != null && shareResult.Error == null && !shareResult.Cancelled) {
 					onSuccess();
 				}
 				FeedCallback(shareResult);
