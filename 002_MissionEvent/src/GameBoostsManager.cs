@@ -218,9 +218,10 @@ public class GameBoostsManager : Singleton<GameBoostsManager>
         GameLog.Log($"Ending Game Boost: {gameBoost.boostId}:{gameBoost.boostData.Name} of type : {gameBoost.boostData.Desc}");
 
         OnGameBoostEnd(gameBoost);
+        // An entry still completed and unclaimed from an earlier run of this id is replaced.
+        completedGameBoostsList.RemoveAll(x => x.boostId == gameBoost.boostId);
         completedGameBoostsList.Add(gameBoost);
-        // Dictionary.Add throws if this id is still completed and unclaimed from an earlier run.
-        completedGameBoostsDict.Add(gameBoost.boostId, gameBoost);
+        completedGameBoostsDict[gameBoost.boostId] = gameBoost;
         activeGameBoostsDict.Remove(gameBoost.boostId);
         activeGameBoostsList.Remove(gameBoost);
     }
