@@ -66,6 +66,7 @@ public class GodVoiceControlerLogic : MonoBehaviour
     public void resetGodVoices()
     {
         _queuedGodVoices.Clear();
+        _freeGodVoices.AddRange(_activeGodVoices.Values);
         _activeGodVoices.Clear();
     }
 
@@ -96,10 +97,16 @@ public class GodVoiceControlerLogic : MonoBehaviour
             return;
         }
 
+        if (_activeGodVoices.ContainsKey(data.Entryid))
+        {
+            GameLog.Log("god voice already active: " + data.Entryid);
+            return;
+        }
+
         GodVoiceLogic curGodVoice = _freeGodVoices[0];
         _freeGodVoices.RemoveAt(0);
         curGodVoice.initGodVoice(this, _sceneController, data);
-        // Dictionary.Add throws ArgumentException if the same Entryid is already active, so one
+        // An entry whose Entryid is already active is skipped above, so one
         // entry can be shown only once at a time.
         _activeGodVoices.Add(data.Entryid, curGodVoice);
     }
