@@ -314,10 +314,12 @@ public class GrindMissionManager : Singleton<GrindMissionManager>
 					ProfileStaffData staff = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(activeMissionData.staffIds[j]);
 					ProfileDepartmentData departmentData = Singleton<ProfileManager>.Instance.GetDepartmentStaffIsAssignedTo(activeMissionData.staffIds[j]);
 
-					if(departmentData != null) {
+					if(departmentData != null && _hospitalController != null) {
 						_hospitalController.RemoveStaffFromDepartment(departmentData.WingId, departmentData.RoomNumber, activeMissionData.staffIds[j]);
 					}
-					_hospitalController.StaffEnergyRegenerator.onStaffAssignedToTask(staff);
+					if(_hospitalController != null) {
+						_hospitalController.StaffEnergyRegenerator.onStaffAssignedToTask(staff);
+					}
 				}
 				else {
 					GameLog.Log("[AN] Tryng to add a staff that is already in the list");
@@ -332,14 +334,19 @@ public class GrindMissionManager : Singleton<GrindMissionManager>
 
 	public void RemoveMissionFromList(GrindMissionsDataEntriesData mission) {
 		string missionId = mission.Entryid;
+		int roomNumber = -1;
 		if(RoomByMission.ContainsKey(missionId)) {
-			InListRoomByMissionData.Remove(RoomByMission[missionId]);
+			roomNumber = RoomByMission[missionId];
+			InListRoomByMissionData.Remove(roomNumber);
 			RoomByMission.Remove(missionId);
 		}
 		DeleteMaxTimeByMissionGrind(missionId);
 		for(int i = _inListAllMissions.Count - 1; i >= 0; i--) {
-			if(_inListAllMissions[i].id == missionId) {
+			if(_inListAllMissions[i].id == missionId && (roomNumber < 0 || _inListAllMissions[i].roomNumber == roomNumber)) {
 				_inListAllMissions.Remove(_inListAllMissions[i]);
+			} else if(_inListAllMissions[i].id == missionId) {
+				RoomByMission[missionId] = _inListAllMissions[i].roomNumber;
+				_grindMissionByMaxTime[missionId] = _inListAllMissions[i].grindMaxTimeWaiting;
 			}
 		}
 		Singleton<ProfileManager>.Instance.SaveProfile(true);
@@ -426,6 +433,7 @@ public class GrindMissionManager : Singleton<GrindMissionManager>
 				_hospitalController.StaffEnergyRegenerator.onStaffUnassignedFromTask(staff);
 			}
 		}
+		RoomByMission[missionConfig.Entryid] = missionData.roomNumber;
 		RemoveMissionFromList(missionConfig);
 		if(_hospitalController) {
 			_hospitalController.HudLogic.updateListMissionCount();
