@@ -100,9 +100,11 @@ public class HighlightManager : Singleton<HighlightManager>
 			ProfileManager.Instance.LocalProfileData.SaveLatestHighlightMissionSelected(String.Empty);
 			ProfileManager.Instance.LocalProfileData.SaveLatestHighlightIndex(_currentHighlightIndex);
 
-			// Invoked without a null check, so at least one subscriber must be registered before a
-			// sequence can finish.
-			_onHighlightStatusRefresh(_latestHighlightSequenceData, _currentHighlightIndex, false);
+			// Invoked only while at least one subscriber is registered.
+			if(_onHighlightStatusRefresh != null)
+			{
+				_onHighlightStatusRefresh(_latestHighlightSequenceData, _currentHighlightIndex, false);
+			}
 		}
 		else
 		{
