@@ -179,7 +179,7 @@ public class HospitalInfoLogic : MonoBehaviour
         HospitalInfoCanvas.enabled = false;
         HospitalInfoAnimator.gameObject.SetActive(false);
 
-        _sceneController.ToggleHospitalCamera(false, true);
+        _sceneController.ToggleHospitalCamera(true, true);
     }
 
     /// <summary>
