@@ -378,5 +378,13 @@ public class InputCamera : MonoBehaviour
     void OnDestroy()
     {
         GameLog.Log("Destroy input camera");
+        if (_isInitialized && Singleton<InputManager>.Instance != null)
+        {
+            Singleton<InputManager>.Instance.onPressEvent    -= OnPressDown;
+            Singleton<InputManager>.Instance.onPressingEvent -= OnPressingEvent;
+            Singleton<InputManager>.Instance.onReleaseEvent  -= OnReleaseEvent;
+            Singleton<InputManager>.Instance.onZoom          -= ZoomAction;
+            _isInitialized = false;
+        }
     }
 }
