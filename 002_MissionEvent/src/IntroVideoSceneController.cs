@@ -26,6 +26,8 @@ public class IntroVideoSceneController : SceneController
 
     private DateTime _tutorialStepStartTime = DateTime.MinValue;
 
+    private bool _videoFailed = false;
+
     public override IEnumerator InitSequence(SceneModel model)
     {
         // Guarded so a second init call does not reload or replay the video.
@@ -40,9 +42,16 @@ public class IntroVideoSceneController : SceneController
             // The text starts fully transparent because the fade tweens only change alpha.
             _introText.color = new Color(_introText.color.r, _introText.color.g, _introText.color.b, 0f);
 
+            _mediaPlayerController.OnVideoError += this.onError;
             _mediaPlayerController.Load(c_introVideoPath);
 
-            yield return new WaitUntil(() => (_mediaPlayerController.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.READY));
+            yield return new WaitUntil(() => (_videoFailed || _mediaPlayerController.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.READY));
+
+            if (_videoFailed)
+            {
+                _isInitialized = true;
+                yield break;
+            }
 
             // Screen sleep and connection checks stay off during playback and are restored after
             // it ends.
@@ -55,7 +64,6 @@ public class IntroVideoSceneController : SceneController
             GameLog.Log("[VideoSceneController] After load. Video Player Current state " + _mediaPlayerController.GetCurrentState());
 
             _mediaPlayerController.OnEnd = this.onVideoFinished;
-            _mediaPlayerController.OnVideoError += this.onError;
             _mediaPlayerController.Play();
 
             _isInitialized = true;
@@ -73,6 +81,7 @@ public class IntroVideoSceneController : SceneController
     void onError(MediaPlayerCtrl.MEDIAPLAYER_ERROR errorCode, MediaPlayerCtrl.MEDIAPLAYER_ERROR errorCodeExtra)
     {
         GameLog.LogError("On error in media play, errorCode: " + errorCode.ToString() + " errorCodeExtra: " + errorCodeExtra);
+        _videoFailed = true;
         StartCoroutine(onAfterVideoEnd());
     }
 
