@@ -36,6 +36,8 @@ public class MissionCompleteScreenLogic : MonoBehaviour
 	private float _sunburstSpinLoopTime = 3.0f;
 
 	private bool _sunburstIsAnimated = false;
+
+	private GameObject _spawnedRewardObj = null;
   
   	public void Init(MissionMainSceneController controller)
   	{
@@ -86,6 +88,11 @@ public class MissionCompleteScreenLogic : MonoBehaviour
         if (rewardIcon != null)
         { 
             _rewardIconImage.sprite = rewardIcon;
+            _rewardIconImage.enabled = true;
+            if (_spawnedRewardObj != null)
+            {
+                Destroy(_spawnedRewardObj);
+            }
         }
         
         SetStaticDescription(title, subtitle, description, amount, showAmount);
@@ -103,7 +110,13 @@ public class MissionCompleteScreenLogic : MonoBehaviour
             // object.
             _rewardIconImage.enabled = false;
 
+            if (_spawnedRewardObj != null)
+            {
+                Destroy(_spawnedRewardObj);
+            }
+
             GameObject rewardImageObj = (GameObject)GameObject.Instantiate(rewardObject);
+            _spawnedRewardObj = rewardImageObj;
             // Passing false keeps the prefab's local position and scale relative to the icon.
             rewardImageObj.transform.SetParent(_rewardIconImage.transform, false);
         }
