@@ -30,6 +30,8 @@ namespace MissionEvent
 
 		private bool _eventsReady;
 
+		private Coroutine _generateItemsRoutine;
+
 		private void Start(){
 			this.Init();
 		}
@@ -69,7 +71,9 @@ namespace MissionEvent
 			this._rewardsList = eventData.rewardsManager.EventRewards;
 
 
-			this.StartCoroutine(this.GenerateItems());
+			if (this._generateItemsRoutine != null)
+				this.StopCoroutine(this._generateItemsRoutine);
+			this._generateItemsRoutine = this.StartCoroutine(this.GenerateItems());
 		}
 
 		private IEnumerator GenerateItems(){
