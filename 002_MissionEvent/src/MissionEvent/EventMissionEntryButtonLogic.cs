@@ -241,7 +241,7 @@ namespace MissionEvent
 		{
 			bool flag = true;
 			EventMissionDataEntriesData missionData = _missionStatus.missionData;
-			bool flag2 = MissionManager.hasStaffAndEnergy(MissionData.staffIds, missionData.Staff, missionData.Staffenergyrequired, missionData.Staffskillrequired, missionData.Staffskilllevelrequired);
+			bool flag2 = MissionData != null && MissionManager.hasStaffAndEnergy(MissionData.staffIds, missionData.Staff, missionData.Staffenergyrequired, missionData.Staffskillrequired, missionData.Staffskilllevelrequired);
 			bool currentMissionFinished = GetCurrentMissionFinished();
 			if (updateDescription)
 			{
@@ -374,6 +374,7 @@ namespace MissionEvent
 					}
 					return;
 				});
+				yield break;
 			}
 			Singleton<AnalyticsManager>.Instance.UiElement("MISS_002");
 			if (Singleton<MissionEventMissionManager>.Instance.useEnergyForMission(missionData))
