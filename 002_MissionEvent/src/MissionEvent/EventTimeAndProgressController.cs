@@ -21,6 +21,25 @@ namespace MissionEvent
         [SerializeField] private Text _playerProgressValue;
 
         private bool _eventsReady;
+        private EventHandlers _handlers;
+
+        /// <summary>
+        /// Holds the subscribed handlers so that the same delegate targets are used to unsubscribe.
+        /// </summary>
+        private sealed class EventHandlers
+        {
+            public EventTimeAndProgressController Owner;
+
+            public void OnEventStart(RuntimeEventStatus eventStatus)
+            {
+                Owner.HandleOnEventStart(eventStatus);
+            }
+
+            public void OnEventScoreChange(RuntimeEventPlayerProgress playerProgressStatus)
+            {
+                Owner.HandleOnEventScoreChange(playerProgressStatus);
+            }
+        }
 
         public void Initialize()
         {
@@ -68,10 +87,11 @@ namespace MissionEvent
 
             if (!_eventsReady)
             {
-                Singleton<MissionEventManager>.Instance.OnEventStart += this.HandleOnEventStart;
-                Singleton<MissionEventManager>.Instance.OnEventScoreChange += this.HandleOnEventScoreChange;
-
+                // Set first, so the copy that the handlers run on does not subscribe again.
                 _eventsReady = true;
+                _handlers = new EventHandlers { Owner = this };
+                Singleton<MissionEventManager>.Instance.OnEventStart += _handlers.OnEventStart;
+                Singleton<MissionEventManager>.Instance.OnEventScoreChange += _handlers.OnEventScoreChange;
             }
         }
 
@@ -128,8 +148,9 @@ namespace MissionEvent
 		{
             if (_eventsReady)
             {
-                Singleton<MissionEventManager>.Instance.OnEventStart -= this.HandleOnEventStart;
-                Singleton<MissionEventManager>.Instance.OnEventScoreChange -= this.HandleOnEventScoreChange;
+                Singleton<MissionEventManager>.Instance.OnEventStart -= _handlers.OnEventStart;
+                Singleton<MissionEventManager>.Instance.OnEventScoreChange -= _handlers.OnEventScoreChange;
+                _handlers = null;
 
                 _eventsReady = false;
             }
