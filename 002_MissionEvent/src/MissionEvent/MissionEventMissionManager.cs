@@ -284,11 +284,14 @@ namespace MissionEvent
 
                     ProfileStaffData assignedStaf = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(activeMissionData.staffIds[k]);
                     ProfileDepartmentData assignedDepartment = Singleton<ProfileManager>.Instance.GetDepartmentStaffIsAssignedTo(activeMissionData.staffIds[k]);
-                    if (assignedDepartment != null)
+                    if (assignedDepartment != null && HospitalController != null)
                     {
                         HospitalController.RemoveStaffFromDepartment(assignedDepartment.WingId, assignedDepartment.RoomNumber, activeMissionData.staffIds[k]);
                     }
-                    HospitalController.StaffEnergyRegenerator.onStaffAssignedToTask(assignedStaf);
+                    if (HospitalController != null)
+                    {
+                        HospitalController.StaffEnergyRegenerator.onStaffAssignedToTask(assignedStaf);
+                    }
                 }
             }
         }
