@@ -189,7 +189,7 @@ public class MissionNarrrativeSceneController : SceneController
 
 			_uiLogic.LoadingScreenOff();
 
-			if (!Singleton<MissionManager>.Instance.CheckInListMissionsForCameraFocus())
+			if (_hospitalController != null && !Singleton<MissionManager>.Instance.CheckInListMissionsForCameraFocus())
 			{
 				// ForceCameraPosition to be as normal hospital view
 				_hospitalController.GridLogic.ZoomOutInstantly();
@@ -236,6 +236,7 @@ public class MissionNarrrativeSceneController : SceneController
 			if (data == null)
 			{
 				GameLog.LogError("NarrativeDataEntry has an error in the configuration. Please check the narratives for mission " + _narrativeModel.missionId);
+				continue;
 			}
 			// Load object
 			switch (data.NARRATIVEBACKGOUNDTYPE)
