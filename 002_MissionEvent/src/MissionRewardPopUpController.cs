@@ -41,7 +41,7 @@ public class MissionRewardPopUpController : PopUpController {
 	}
 
 	public void SetNextMissionReward(){
-		// Index counts rewards already shown. A missing training card returns before advancing.
+		// Index counts rewards already handled. A missing training card is skipped.
 		if(_missionRewardModel.missionList.Count > _missionIndex){
 			_currentData = _missionRewardModel.missionList[_missionIndex].missionData;
 
@@ -58,6 +58,8 @@ public class MissionRewardPopUpController : PopUpController {
 					rewardImage = _trainingRewardImageGroup[(int)cardTrainingEntry.TRAININGITEMTYPES];
 				} else {
 					GameLog.LogError("Mission Reward " + trainingCardKey + " doesn't exist!");
+					_missionIndex++;
+					OnClaimAction();
 					return;
 				}
 			} else {
