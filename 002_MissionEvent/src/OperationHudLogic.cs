@@ -69,7 +69,7 @@ public class OperationHudLogic : MonoBehaviour
 
 	BriefSceneController _sceneController;
 	/// <summary>
-	/// MAX means no tool has been selected yet, so there is no previous highlight to cancel.
+	/// MAX means no tool is currently selected, so there is no previous highlight to cancel.
 	/// </summary>
 	OperationToolEntries _lastToolSelected = OperationToolEntries.MAX;
 	float _lastMistakeTime = 0.0f;
@@ -401,6 +401,7 @@ public class OperationHudLogic : MonoBehaviour
         {
             button.CancelHighlightedState();
         }
+        _lastToolSelected = OperationToolEntries.MAX;
     }
 
     public void resetProgressSteps()
