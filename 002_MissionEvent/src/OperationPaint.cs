@@ -228,9 +228,8 @@ public class OperationPaint : OperationActionBase
                 continue;
             }
 
-            // TransformPoint is applied to the area's world position, which is treated here as a
-            // point local to the mesh.
-            Vector3 center = _meshRenderer.transform.TransformPoint(paintDefinitions[i].paintArea.transform.position);
+            // The area's world position is used directly as the helper centre.
+            Vector3 center = paintDefinitions[i].paintArea.transform.position;
 
             Vector2 _commonPos = _mainCamera.WorldToViewportPoint(center);
             _commonPos = new Vector2(_commonPos.x * hudLogic.sizeDelta.x, _commonPos.y * hudLogic.sizeDelta.y);
