@@ -210,6 +210,7 @@ public class PolypRemoval : WoundBase
                             if (checkCompletition(polyp, uvCoord))
                             {
                                 operationCompleted = true;
+                                SetVfxForCurrentState(polyp.ptState);
                                 // The coverage matrix is cleared before moving to Burn so the
                                 // antiseptic coverage starts from zero.
                                 polyp.resetMatrix();
@@ -287,6 +288,7 @@ public class PolypRemoval : WoundBase
                             if (checkCompletition(polyp, uvCoord))
                             {
                                 operationCompleted = true;
+                                SetVfxForCurrentState(polyp.ptState);
                                 polyp.resetMatrix();
                                 polyp.ptState = WoundBase.PaintTextureState.Heal;
 
