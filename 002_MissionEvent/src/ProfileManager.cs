@@ -128,7 +128,7 @@ public class ProfileManager : Singleton<ProfileManager> {
 			foreach (ProfileHospitalData hospital in _localProfileData.HospitalWingsOwned) {
 				int wing = hospital.WingId;
 				_localProfileData.GetDepartmentsbyWing(wing, out deptsList);
-				// Only wings that hold at least one department get a map entry here.
+				// Wings without departments get an empty map entry so list indices match wing ids.
 				if (deptsList.Count > 0)
                 {
 					Dictionary<int, ProfileDepartmentData> deptsInWing = new Dictionary<int, ProfileDepartmentData>();
@@ -155,6 +155,8 @@ public class ProfileManager : Singleton<ProfileManager> {
 					// initialization.
 					_departmentsByWingMap.Add(deptsInWing);
 				}
+				else
+					_departmentsByWingMap.Add(new Dictionary<int, ProfileDepartmentData>());
 			}
 
 			// Guarantees that index 0 exists, because the wing lookups below index the list
