@@ -103,9 +103,9 @@ public class RecruitmentRewardFlowHandler : MonoBehaviour
 					}
 				}
 
-				// Only one entry is granted per call: a StaffCard or CurrencyType entry returns at
-				// once, so later entries in the same reward are skipped. Consumable, training and
-				// research entries fall through to the next index.
+				// A StaffCard entry returns at once, so later entries in the same reward are
+				// skipped. Currency, consumable, training and research entries fall through to
+				// the next index.
 				switch (subjectType) 
 				{
 				case ItemTypeEnum.StaffCard:
@@ -129,7 +129,7 @@ public class RecruitmentRewardFlowHandler : MonoBehaviour
 					catch(System.Exception ex) {
 						GameLog.LogError(ex.ToString());
 					}
-					return false;
+					break;
 
 				case ItemTypeEnum.ConsumableItem:
 					try 
