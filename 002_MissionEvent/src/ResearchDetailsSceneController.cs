@@ -79,7 +79,9 @@ public class ResearchDetailsSceneController : SceneController {
             _uiLogic.UpdateResearchNodeRequirementStatus();
         }
 
-        _researchModel.sceneController.PlayerHudLogic.ToggleResourceItemsInfo(true);
+        if(_researchModel.sceneController != null) {
+            _researchModel.sceneController.PlayerHudLogic.ToggleResourceItemsInfo(true);
+        }
     }
 
     public override void OnBackTransition() {
