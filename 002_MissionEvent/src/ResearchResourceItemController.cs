@@ -62,16 +62,27 @@ public class ResearchResourceItemController : MonoBehaviour {
         }
 
         //Hook to update state
+        Singleton<SlotManager>.Instance.onPlayerDataChanged -= RefreshQuantity;
         Singleton<SlotManager>.Instance.onPlayerDataChanged += RefreshQuantity;
     }
 
     private void RefreshQuantity(string reason, SelriNex.Unity.Base.SDK.PlayerDataUpdatedData data) {
         _currentQuantity = Singleton<SlotManager>.Instance.getItemAmount(SlotManager.researchItemId(_resourceType));
-        // Refreshes recompute against owned stock only, so they can mark a running node's resource
-        // unavailable again.
+        // Refreshes recompute against owned stock, keeping a running node's resource available.
         _hasEnoughQuantity = _currentQuantity >= _quantityNeeded;
+        ResearchNodeStatus nodeStatus = Singleton<ResearchNodeManager>.Instance.ResearchNodeStatus.TryGetValueWithDefaultReturn(_canvasLogic.SceneModel.nodeId, null);
+        if(nodeStatus.IsResearchRunningOrWaiting) {
+            _hasEnoughQuantity = true;
+        }
         if(null != _resourceStateAnimator) {
             _resourceStateAnimator.SetBool(_animationUnavailableHash, !_hasEnoughQuantity);
+        }
+    }
+
+    private void OnDestroy() {
+        // SlotManager may already be gone when this is destroyed during shutdown.
+        if(Singleton<SlotManager>.Instance != null) {
+            Singleton<SlotManager>.Instance.onPlayerDataChanged -= RefreshQuantity;
         }
     }
 
