@@ -374,8 +374,8 @@ public class ResearchTopicManager : Singleton<ResearchTopicManager>
         ResearchTopicStatus status;
         if (_researchTopicStatus.TryGetValue(topicId, out status))
         {
-            // The recursive result is discarded, so this always returns -1.
-            FindMaxThroughAllNodes(status.researchTopicData.Rootnodeid);
+            // Longest path from the root node, counted in nodes.
+            return FindMaxThroughAllNodes(status.researchTopicData.Rootnodeid);
         }
 
         return -1;
