@@ -473,7 +473,7 @@ public class ResearchTreeItem : MonoBehaviour
     {
         get
         {
-            return Singleton<ResearchTopicManager>.Instance.TreeLevelUpEnabled == false && _researchTopic.HasBeenReset;
+            return Singleton<ResearchTopicManager>.Instance.TreeLevelUpEnabled == false && _researchTopic != null && _researchTopic.HasBeenReset;
         }
     }
 
