@@ -354,7 +354,7 @@ public class RoomBehaviourBase : MonoBehaviour
         {
             staffData = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(_roomProfileData.StaffData[i]);
 
-            if (!staffData.hasEnoughEnergyToBeAssigned(_roomLogic.getEnergyConsumption(), _requireMinimumEnergy))
+            if (staffData == null || !staffData.hasEnoughEnergyToBeAssigned(_roomLogic.getEnergyConsumption(), _requireMinimumEnergy))
                 staffWithoutEnoughEnergyCount++;
         }
 
@@ -375,7 +375,8 @@ public class RoomBehaviourBase : MonoBehaviour
         for (int i = 0; i < staffDataCount; i++)
         {
             ProfileStaffData profileStaffData = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(_roomProfileData.StaffData[i]);
-            updateEnergyNotificationState(profileStaffData, i);
+            if (profileStaffData != null)
+                updateEnergyNotificationState(profileStaffData, i);
         }
     }
 
@@ -487,6 +488,11 @@ public class RoomBehaviourBase : MonoBehaviour
         {
             Singleton<GameBoostsManager>.Instance.OnGameBoostStart -= OnGameBoostStartHandler;
             Singleton<GameBoostsManager>.Instance.OnGameBoostEnd -= OnGameBoostEndHandler;
+        }
+        if (Singleton<HospitalSimulationManager>.Instance != null)
+        {
+            Singleton<HospitalSimulationManager>.Instance.onSimulationUpdateEvent -= simulationUpdate;
+            Singleton<HospitalSimulationManager>.Instance.onFastSimulationEndEvent -= onFastSimulationEnd;
         }
     }
 
