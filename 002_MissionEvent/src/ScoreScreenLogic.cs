@@ -217,6 +217,13 @@ public class ScoreScreenLogic : MonoBehaviour
 		Singleton<CustomTweenerManager>.Instance.StopAllAnimations();
 		scoringFinalValue.text = Constants.GetCultureLocalizedAmount(_surgeryData.finalScore);
 		reputationValue.text = Constants.GetCultureLocalizedAmount(_surgeryData.reputationFinal);
+		timeFinalValue.text = Constants.GetCultureLocalizedAmount(_surgeryData.timeFinalScore);
+		hrmFinalValue.text = Constants.GetCultureLocalizedAmount(_surgeryData.lifePointsFinalScore);
+		if (!_surgeryData.failed)
+		{
+			mistakesFinalValue.text = Constants.GetCultureLocalizedAmount(-_surgeryData.mistakesFinalScore);
+			scoringValue.text = Constants.GetCultureLocalizedAmount(_surgeryData.initialScore);
+		}
 
 		_playerRankView.CancelAnimation();
 
