@@ -314,6 +314,7 @@ public class SeasonalDecorationsManager : Singleton<SeasonalDecorationsManager> 
             // Targets are looked up by id in the inspector-assigned configuration. The first entry
             // with an exactly matching id wins.
             meshToChange = getMeshToChange(seasonalConfig.Materialchangetargetids[i]);
+            if (meshToChange == null) continue;
 
             StartCoroutine(LoadSeasonalMaterial(
                 materialAssetName,
@@ -329,7 +330,8 @@ public class SeasonalDecorationsManager : Singleton<SeasonalDecorationsManager> 
     /// <returns></returns>
     private MeshRenderer getMeshToChange(string meshId)
     {
-        return _materialsChangeConfiguration.FirstOrDefault(x => x.MaterialChangeTargetIds == meshId).MeshToChange;
+        MaterialChangeConfig config = _materialsChangeConfiguration.FirstOrDefault(x => x.MaterialChangeTargetIds == meshId);
+        return config != null ? config.MeshToChange : null;
     }
 
     #endregion // Material Change
