@@ -378,6 +378,7 @@ public class StaffSlotController : MonoBehaviour
         if (DataManager.Instance.StaffConfigurationDataMap.TryGetValue(_currentStaffData.StaffTypeID, out StaffDataEntriesData staffConfig))
         {
             _occupiedInfo.SetStaffInfo(_currentStaffData.StaffID, staffConfig, true);
+            _currentStaffConfigData = staffConfig;
         }
 
         if (staffSelectedEvent != null)
@@ -389,6 +390,7 @@ public class StaffSlotController : MonoBehaviour
     public void removeStaffFromSlot()
     {
         _currentStaffData = null;
+        _currentStaffConfigData = null;
         setState(SlotState.Available);
 
         if (staffSelectedEvent != null)
