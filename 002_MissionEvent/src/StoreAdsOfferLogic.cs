@@ -85,6 +85,11 @@ public class StoreAdsOfferLogic : MonoBehaviour
 
     private bool _isVideoAvailable;
 
+    /// <summary>
+    /// true while a rewarded video started by this offer is playing
+    /// </summary>
+    private bool _isWaitingForVideo;
+
     public StoreOfferState OfferState { get { return _offerState; } }
 
     private void Awake()
@@ -227,6 +232,7 @@ public class StoreAdsOfferLogic : MonoBehaviour
 
     private void ShowRewardedVideo()
     {
+        _isWaitingForVideo = true;
 
         Spil.Instance.PlayVideo();
     }
@@ -241,7 +247,9 @@ public class StoreAdsOfferLogic : MonoBehaviour
     {
         AnalyticsManager.VideoAdIdentifier identifier = AnalyticsManager.VideoAdIdentifier.store;
         AnalyticsManager.VideoAdState state = AnalyticsManager.VideoAdState.didClose;
-        if (response.GetTypeAsEnum() == enumAdType.VIDEO_FULLSCREEN)
+        bool startedByOffer = _isWaitingForVideo;
+        _isWaitingForVideo = false;
+        if (startedByOffer && response.GetTypeAsEnum() == enumAdType.VIDEO_FULLSCREEN)
         {
             // Reward is granted only when the reason is "close" and a reward is present; a close
             // without reward is logged as didNotLoad, any other reason as didError.
