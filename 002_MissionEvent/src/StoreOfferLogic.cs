@@ -602,7 +602,7 @@ public class StoreOfferLogic : MonoBehaviour
 			}
 		}
 			
-		if (_isSale && _offerIsSaleObj != null)
+		if (_isSale && _offerIsSaleObj != null && _cost > 0)
 		{
 			_offerIsSaleObj.SetActive (true);
 			_offerIsSalePriceObj.SetActive (true);
