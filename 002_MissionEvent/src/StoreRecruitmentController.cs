@@ -334,7 +334,9 @@ public class StoreRecruitmentController : SceneController {
 
 		//Show back button if no cards were unboxed.
 		if(this._numStaffUnboxed == 0) {
-			this._storeRecruitmentModel.hospitalController.CheckMissionsFlag = true;
+			if(this._storeRecruitmentModel.hospitalController != null) {
+				this._storeRecruitmentModel.hospitalController.CheckMissionsFlag = true;
+			}
 			this.ToggleBackButton(true);
 		}
 	}
