@@ -158,6 +158,7 @@ public class SurgeryController : MonoBehaviour
 				GameLog.LogError("opblock Id not found: " + opBlockId);
 			}
         }
+        _totalOperationBlocks = operationBlocks.Count;
         _loaded = true;
     }
 
