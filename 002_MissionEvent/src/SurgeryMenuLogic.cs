@@ -21,7 +21,7 @@ public class SurgeryMenuLogic : MonoBehaviour
 		// The menu starts hidden, and its animator object is turned off along with the canvas.
 		surgeryMenuCanvas.enabled = false;
 		surgeryMenuAnimator.gameObject.SetActive(false);
-        SceneTransitionManager.Instance.ToggleLastSceneCamera(null, false);
+        SceneTransitionManager.Instance.ToggleLastSceneCamera(null, true);
 
 		foreach (buttonsActivationConfig config in buttonsConfiguration)
 		{
