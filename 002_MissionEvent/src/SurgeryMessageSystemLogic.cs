@@ -112,7 +112,10 @@ public class SurgeryMessageSystemLogic : MonoBehaviour
             // Lets the current message play its exit animation before the content changes.
             if (_messageIsDisplayed)
             {
-                yield return StartCoroutine(CloseMessageRoutine());
+                _messageAnimator.SetTrigger(c_hideMessageTrigger);
+                yield return new WaitForSeconds(_exitAnimation.length);
+                _messageCanvas.enabled = false;
+                _messageIsDisplayed = false;
             }
 
 			// The icon is only loaded for this bundle value. Otherwise the previous sprite stays.
@@ -182,6 +185,7 @@ public class SurgeryMessageSystemLogic : MonoBehaviour
         _currentMessageTimer += Time.deltaTime;
         if (_messageIsDisplayed && _currentMessageTime > 0 && _currentMessageTimer >= _currentMessageTime)
         {
+            _currentMessageTime = 0;
             CloseMessage();
         }
 
