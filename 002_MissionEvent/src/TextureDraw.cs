@@ -294,8 +294,8 @@ public class TextureDraw {
         double dx, dy, err, ed;
         double cur = xx * sy - yy * sx;
 
-        // Nothing is drawn when neither product is negative, for example when P1 equals P0.
-        if (xx * sx >= 0 && yy * sy >= 0) {
+        // Nothing is drawn when either product is positive: the gradient would change sign.
+        if (xx * sx > 0 || yy * sy > 0) {
             return;
         }
 
@@ -386,7 +386,7 @@ public class TextureDraw {
         double dx, dy, err, ed;
         double cur = xx * sy - yy * sx;
 
-        if (xx * sx >= 0 && yy * sy >= 0) {
+        if (xx * sx > 0 || yy * sy > 0) {
             return;
         }
 
