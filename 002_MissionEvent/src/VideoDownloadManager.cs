@@ -205,7 +205,8 @@ public class VideoDownloadManager : Singleton<VideoDownloadManager>
 			string url = www.url;
 
 			// The error text is matched by substring. A network error stops further polling, while
-			// a 404 or 403 switches the URL to English. Any other error retries the same URL.
+			// a 404 or 403 switches the URL to English, or drops the download when it already was
+			// English. Any other error retries the same URL.
 			if (www.error.Contains(c_networkNotAvailableCode) || www.error.Contains(c_networkDisabledCode))
 			{
 				GameLog.LogError("No network connection for video downloading.");
@@ -221,6 +222,14 @@ public class VideoDownloadManager : Singleton<VideoDownloadManager>
 			}
 
 			GameLog.LogError(www.error);
+
+			if (url == www.url && (www.error.Contains(c_fileAtURLNotFoundCode) || www.error.Contains(c_fileAtURLForbiddenCode)))
+			{
+				// No other URL to try, so this download is dropped.
+				m_DownloadingWWWs.Remove(key);
+				www.Dispose();
+				continue;
+			}
 
 			// Replace the WWW (received an error), with another that will try to download the english version of it
 			// This is done this way in order to not corrupt the m_DownloadingWWWS, when replacing the onError
