@@ -78,6 +78,11 @@ public class VideoSceneController : SceneController
 				yield return StartCoroutine(GetSnippetVideoPath());
 			}
 
+			if(!_fileFound)
+			{
+				yield break;
+			}
+
 			GameLog.Log("playing video: " + _fullPathToVideo);
 			_mediaPlayerController.Load(_fullPathToVideo);
 
