@@ -27,6 +27,8 @@ public class WebRequestManager : Singleton<WebRequestManager>
 
 	// Server time in UNIX milliseconds. Refreshed after ping.
 	private long _serverTime = -1;
+	// Sub-millisecond part of the locally advanced server time, carried between frames.
+	private double _serverTimeFraction = 0.0;
 	private const string c_invalidErrorGenericTitle = "General/Message_Warning";
 	private const string c_invalidDmVersionTitle = "General/Invalid_Dm_Version_Title";
 	private const string c_invalidDmVersionDesc = "General/Invalid_Dm_Version_Desc";
@@ -216,7 +218,10 @@ public class WebRequestManager : Singleton<WebRequestManager>
 		if (_serverTime > 0)
 		{
 			// approximate server time
-			_serverTime += (long)(Time.unscaledDeltaTime * 1000f);
+			_serverTimeFraction += Time.unscaledDeltaTime * 1000.0;
+			long wholeMs = (long)_serverTimeFraction;
+			_serverTime += wholeMs;
+			_serverTimeFraction -= wholeMs;
 		}
 	}
 	#endregion
