@@ -64,6 +64,23 @@ public class BootTests : IDisposable
         }
     }
 
+    // An intro video that fails to load goes on to the hospital, as its end does.
+    [Fact]
+    public void Boot_FirstRun_GoesOnToTheHospital_WhenTheIntroVideoFailsToLoad()
+    {
+        string game = Path.Combine(_temp, "root", "002_MissionEvent");
+        Directory.CreateDirectory(Path.Combine(game, "StreamingAssets"));
+        foreach (string folder in new[] { "AssetBundles", "Resources" })
+            Directory.CreateSymbolicLink(Path.Combine(game, folder), Path.Combine(RepoRoot(), "002_MissionEvent", folder));
+        using (var boot = new Boot(Path.Combine(_temp, "root"), Path.Combine(_temp, "save")))
+        {
+            Boot.Result result = boot.Run(Boot.DefaultMaxFrames);
+
+            Assert.True(result.HospitalViewOnScreen, result.Message);
+            Assert.Contains(boot.Log, line => line.Contains("On error in media play"));
+        }
+    }
+
     [Fact]
     public void Boot_SecondRun_LoadsTheSavedHospital_WithTheAmbulanceInItsRoom()
     {

@@ -205,6 +205,7 @@ public class EventJobTests : BootedGame
             Assert.Equal(MissionStates.CompletedWaitPrize, MissionEventMissionManager.Instance.MissionStatus["EventMission_001"].missionState);
 
             int hard = Hard;
+            int sent = SelriNex.Unity.Spil.Instance.Events.Count;
             panel.button.onClick.Invoke();
             Assert.Equal("First milestone", ContinueRewardsPopUp());
             Assert.True(StaffResearchScenes.TapGodBox(GodBoxID.EventFirstMissionComplete), "the first claim's god box");
@@ -217,6 +218,8 @@ public class EventJobTests : BootedGame
 
             RunUntil(() => EventScenes.Current<EventMissionSceneController>() == null, "the mission panel stays open");
             EngineLoop.Run(30);
+            // The claim that queued the first claim's god box does not go on to start the mission.
+            Assert.DoesNotContain(SelriNex.Unity.Spil.Instance.Events.Skip(sent), e => e.data.TryGetValue("element", out object element) && "MISS_002".Equals(element));
             Assert.Equal("Ended", EventScenes.DepartmentState());
             Assert.Equal("1/1", GameObject.Find("missionsCompleted").GetComponent<Text>().text);
             Assert.Equal(new[] { "Claimed", "Claimed", "NotEarned" }, EventScenes.MilestoneCells());

@@ -505,7 +505,11 @@ public class SurgeryJobTests : BootedGame
             PickTool(i % 2 == 0 ? OperationToolEntries.LASER : OperationToolEntries.SCALPEL);
         }
         Assert.Equal(0, Brief.HudLogic.GetRemainingLifePoints());
-        FinishOnScoreScreen(failed: true);
+        RunUntil(() => Brief.FailOperationScreenLogic.EndOperationScreenGO.activeSelf, 10, "the fail screen shows");
+        // The back key on the fail screen goes on to the score screen at once, as its continue does.
+        StoreScenes.PressBack();
+        RunUntil(() => Brief.ScoreScreenLogic.ScoreScreenObj.activeInHierarchy, 1, "the score screen shows");
+        Assert.False(((GameObject)Field(Brief.PauseScreenLogic, "pauseObj")).activeSelf);
 
         ProfileSurgeryData surgery = Profile.LastSurgeries.Last();
         Assert.True(surgery.failed);
