@@ -17,19 +17,19 @@ public class GachaWeightedListLogic
     private int GetIndexByWeightCalculation(int[] weigthList)
     {
         var result = -1;
-        var lastWeight = 0;
+        var weightSum = 0;
         for (int i = 0; i < weigthList.Length; i++)
         {
             int weight = weigthList[i];
             // Range excludes its upper bound. Entry i replaces the pick with chance weight/(total
             // so far). For weights {1,3}, index 1 wins 3 times in 4.
-            int rnd = Random.Range(0, lastWeight + weight);
-            if (rnd >= lastWeight)
+            int rnd = Random.Range(0, weightSum + weight);
+            if (rnd >= weightSum)
             {
                 result = i;
             }
 
-            lastWeight += weight;
+            weightSum += weight;
         }
         
         if (result == -1)

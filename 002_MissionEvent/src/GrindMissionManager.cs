@@ -152,8 +152,8 @@ public class GrindMissionManager : Singleton<GrindMissionManager>
 		}
 
 		//sfx update for alerts
-		if(Singleton<DataManager>.Instance.SfxForHospital.TryGetValue(AudioEventsType.DepartmentAlertTriggered, out AudioConfigurationEntriesData hospitalMainViewControllerAudioConfigurationEntriesData)) {
-			_timeToWaitToTriggerAlertSfx = hospitalMainViewControllerAudioConfigurationEntriesData.Secondstowaitbetweenplays;
+		if(Singleton<DataManager>.Instance.SfxForHospital.TryGetValue(AudioEventsType.DepartmentAlertTriggered, out AudioConfigurationEntriesData alertSfxConfig)) {
+			_timeToWaitToTriggerAlertSfx = alertSfxConfig.Secondstowaitbetweenplays;
 		}
 
 	}
@@ -457,12 +457,12 @@ public class GrindMissionManager : Singleton<GrindMissionManager>
 
 	public float getProgress(ProfileActiveGrindMissionData missionData) {
 		GrindMissionsDataEntriesData missionConfig = _grindMissionsDataMap[missionData.id];
-		int v = missionData.objectiveProgress;
-		int d = 1;
+		int progress = missionData.objectiveProgress;
+		int target = 1;
 		if(missionData.missionState == MissionStates.CompletedWaitPrize) {
 			return 1f;
 		}
-		return (float)v / (float)d;
+		return (float)progress / (float)target;
 	}
 	
 	public int missionsReadyToClaim() {

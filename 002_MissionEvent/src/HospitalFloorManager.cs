@@ -163,7 +163,7 @@ public class HospitalFloorManager : Singleton<HospitalFloorManager>
 
 	private HospitalFloor InstanceConstructionFloor(bool addDepartments, bool extendHospital)
 	{
-		GameObject go = Instantiate(_floorPrefab.gameObject) as GameObject;
+		GameObject go = Instantiate(_floorPrefab.gameObject);
 		HospitalFloor hospitalFloor = go.GetComponent<HospitalFloor>();
 		go.transform.SetParent(_floorGrid.transform, false);
 		go.transform.SetSiblingIndex(_constructionSiblingIndex);

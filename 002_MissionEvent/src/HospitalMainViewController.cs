@@ -425,7 +425,7 @@ public class HospitalMainViewController : SceneController
         {
             if (logo.ID == Singleton<ProfileManager>.Instance.LocalProfileData.HospitalLogo)
             {
-                _currentLogo = Instantiate(logo.HospitalLogoPrefab) as GameObject;
+                _currentLogo = Instantiate(logo.HospitalLogoPrefab);
                 // Setting parent keeps the world transform, so local rotation, position and scale
                 // are reset right after to sit exactly on _logoParent.
                 _currentLogo.transform.parent = _logoParent;

@@ -63,10 +63,9 @@ public class HospitalNamePopUpController : PopUpController
 		HospitalNameInput.text = (string.IsNullOrEmpty(Singleton<ProfileManager>.Instance.LocalProfileData.LatestHospitalName) ? ScriptLocalization.Get(_hospitalPopUpModel.DefaultHospitalName) : Singleton<ProfileManager>.Instance.LocalProfileData.LatestHospitalName);
 		_titleText.text = ScriptLocalization.Get(_hospitalPopUpModel.titleTextKey);
 		// Every button is hidden first, then only the ones for the current mode are shown.
-		GameObject[] buttonObjects = _buttonObjects;
-		foreach (GameObject gameObject in buttonObjects)
+		foreach (GameObject buttonObject in _buttonObjects)
 		{
-			gameObject.SetActive(value: false);
+			buttonObject.SetActive(value: false);
 		}
 		if (_hospitalPopUpModel.EnableNameChange)
 		{
@@ -154,17 +153,17 @@ public class HospitalNamePopUpController : PopUpController
 
 	private bool canAcceptLogoOrNameChange()
 	{
-		string text = HospitalNameInput.text;
+		string hospitalName = HospitalNameInput.text;
 		// The name must reach the minimum length and must not end in a space. For example, "City "
 		// is rejected.
-		bool flag = text.Length >= RequiredHospitalNameLength && !string.IsNullOrEmpty(text) && !text.EndsWith(" ");
-		if (!flag)
+		bool isNameValid = hospitalName.Length >= RequiredHospitalNameLength && !string.IsNullOrEmpty(hospitalName) && !hospitalName.EndsWith(" ");
+		if (!isNameValid)
 		{
 			return false;
 		}
 		// In rename mode, keeping both the same name and the same logo is rejected, so nothing is
 		// bought for no change.
-		if (_hospitalPopUpModel.EnableNameChange && Singleton<ProfileManager>.Instance.LocalProfileData.HospitalLogo == GetCurrentLogo() && string.Equals(Singleton<ProfileManager>.Instance.LocalProfileData.LatestHospitalName, text))
+		if (_hospitalPopUpModel.EnableNameChange && Singleton<ProfileManager>.Instance.LocalProfileData.HospitalLogo == GetCurrentLogo() && string.Equals(Singleton<ProfileManager>.Instance.LocalProfileData.LatestHospitalName, hospitalName))
 		{
 			return false;
 		}
@@ -187,11 +186,11 @@ public class HospitalNamePopUpController : PopUpController
 	public void OnPlayerNameChange(string modifiedName)
 	{
 		// Keeps only word characters and spaces, so "St. Mary's" becomes "St Marys".
-		string text = Regex.Replace(modifiedName, "[^\\w ]", string.Empty);
-		HospitalNameInput.text = text;
-		bool flag = canAcceptLogoOrNameChange();
-		_acceptButton.interactable = flag;
-		_changeCostButton.interactable = flag;
+		string filteredName = Regex.Replace(modifiedName, "[^\\w ]", string.Empty);
+		HospitalNameInput.text = filteredName;
+		bool canAccept = canAcceptLogoOrNameChange();
+		_acceptButton.interactable = canAccept;
+		_changeCostButton.interactable = canAccept;
 	}
 
 	/// <summary>

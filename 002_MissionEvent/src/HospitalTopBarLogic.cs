@@ -367,11 +367,11 @@ public class HospitalTopBarLogic : MonoBehaviour {
 			// otherwise the topic list.
 			if(currentResearch != null)
 			{
-				ResearchDetailSceneModel model2 = new ResearchDetailSceneModel();
-				model2.sceneController = _sceneController;
-				model2.sceneIndex = SceneIndexEnum.MedicalResearchTreeDetailScene;
-				model2.nodeId = currentResearch.id;
-				StartCoroutine(Singleton<SceneTransitionManager>.Instance.AddSceneAsync( model2, true, false, false));
+				ResearchDetailSceneModel researchDetailModel = new ResearchDetailSceneModel();
+				researchDetailModel.sceneController = _sceneController;
+				researchDetailModel.sceneIndex = SceneIndexEnum.MedicalResearchTreeDetailScene;
+				researchDetailModel.nodeId = currentResearch.id;
+				StartCoroutine(Singleton<SceneTransitionManager>.Instance.AddSceneAsync( researchDetailModel, true, false, false));
 			}
 			else
 			{

@@ -37,12 +37,12 @@ public class IndexedList<T> : IEnumerable<T>
             return false;
 
         // The item must be read before the key is removed so the matching list entry can be found.
-        var temp = _dictionary[key];
+        var removedItem = _dictionary[key];
 
         _dictionary.Remove(key);
         // List.Remove drops the first equal element, so if two keys hold equal items the list may
         // lose a different position than the one added with this key.
-        _list.Remove(temp);
+        _list.Remove(removedItem);
 
         return true;
     }
@@ -81,16 +81,16 @@ public class IndexedList<T> : IEnumerable<T>
 
 
     //Indexers
-    public T this[string index] 
+    public T this[string key] 
     {
-        get { return _dictionary[index]; }
+        get { return _dictionary[key]; }
         set
         {
             // A new key appends to the list; an existing key only replaces the dictionary value,
             // leaving the old item in the list.
-            if(!_dictionary.ContainsKey(index))
+            if(!_dictionary.ContainsKey(key))
                 _list.Add(value);
-            _dictionary[index] = value;
+            _dictionary[key] = value;
         }
     }
 

@@ -132,21 +132,21 @@ public class InitializationManager : Singleton<InitializationManager>
 
 
 
-        GameObject loaderObj = Instantiate(this._loadingCanvasPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject loaderObj = Instantiate(this._loadingCanvasPrefab, Vector3.zero, Quaternion.identity);
         loaderObj.transform.SetParent(this._loadingCanvasContainer.transform);
         loaderObj.transform.localPosition = Vector3.zero;
         loaderObj.transform.localScale = Vector3.one;
         _loadingScreenLogic = loaderObj.GetComponent<LoadingScreenLogic>();
         _loadingScreenLogic.InitializeDownloadingScreen();
 
-        GameObject serverWaitingObj = Instantiate(this._serverLoadingPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject serverWaitingObj = Instantiate(this._serverLoadingPrefab, Vector3.zero, Quaternion.identity);
         serverWaitingObj.transform.SetParent(this._serverLoadingContainer.transform);
         serverWaitingObj.transform.localPosition = Vector3.zero;
         serverWaitingObj.transform.localScale = Vector3.one;
         this._serverLoadingContainer.SetActive(false);
         this._loadingOverlayCounter = 0;
 
-        GameObject retryingConnectObj = Instantiate(this._retryingConnectionCanvasPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject retryingConnectObj = Instantiate(this._retryingConnectionCanvasPrefab, Vector3.zero, Quaternion.identity);
         retryingConnectObj.transform.SetParent(this._retryingConnectionCanvasContainer.transform);
         retryingConnectObj.transform.localPosition = Vector3.zero;
         retryingConnectObj.transform.localScale = Vector3.one;

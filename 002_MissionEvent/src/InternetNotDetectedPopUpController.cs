@@ -40,11 +40,11 @@ public class InternetNotDetectedPopUpController : PopUpController
 		model.onAcceptAction = OnReconnect;
 		_popUpModel = (model as InternetNotConnectedPopUpModel);
 		_popUpModel.reconnectLapse = _reconnectTime;
-		_popUpModel.titleTextKey = "General/Connection_Error";
-		_popUpModel.descriptionTextKey = "General/Offer_network_error_desc";
-		_popUpModel.buttonAcceptTextKey = "General/Message_Retry";
-		_popUpModel.buttonDeniedTextKey = "General/Message_Cancel";
-		_popUpModel.reconnectCountdownMessage = ScriptLocalization.Get("General/Retrying_message");
+		_popUpModel.titleTextKey = c_titleTextKey;
+		_popUpModel.descriptionTextKey = c_descriptionTextKey;
+		_popUpModel.buttonAcceptTextKey = c_buttonAcceptTextKey;
+		_popUpModel.buttonDeniedTextKey = c_buttonDeniedTextKey;
+		_popUpModel.reconnectCountdownMessage = ScriptLocalization.Get(c_reconnectCountdownMessageKey);
 		base.Init(_popUpModel);
 		_reconnectLabel.text = _popUpModel.reconnectCountdownMessage;
 		// When the countdown ends it calls OnReconnect, 10 s after opening with the default time.

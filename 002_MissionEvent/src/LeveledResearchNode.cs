@@ -59,7 +59,7 @@ public class LeveledResearchNode
             if (CurrentLevel > ResearchTreeLevelManager.Instance.MaxTreeLevel)
             {
                 // Every level above the maximum shares the scale row stored under key 9999.
-                return Singleton<DataManager>.Instance.TreeLevelScaleDataMap[9999];
+                return Singleton<DataManager>.Instance.TreeLevelScaleDataMap[ResearchTreeLevelManager.LevelRepeatToken];
             }
             else
             {

@@ -945,7 +945,7 @@ public class LocalProfileData
         // Pads the list to 10 entries so the (int)ConsumableType index used by
         // Get/SetConsumableDescriptor stays in range. Example: 3 saved entries get 7 blank
         // descriptors appended; 10 or more are left untouched.
-        for (int i = _consumablesList.Count; i < 10; i++)
+        for (int i = _consumablesList.Count; i < (int)ConsumableType.Max; i++)
         {
             _consumablesList.Add(new ConsumableDescriptor());
         }

@@ -115,7 +115,7 @@ public class MissionCompleteScreenLogic : MonoBehaviour
                 Destroy(_spawnedRewardObj);
             }
 
-            GameObject rewardImageObj = (GameObject)GameObject.Instantiate(rewardObject);
+            GameObject rewardImageObj = GameObject.Instantiate(rewardObject);
             _spawnedRewardObj = rewardImageObj;
             // Passing false keeps the prefab's local position and scale relative to the icon.
             rewardImageObj.transform.SetParent(_rewardIconImage.transform, false);

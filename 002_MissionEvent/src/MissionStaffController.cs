@@ -31,7 +31,7 @@ public class MissionStaffController : BaseStaffController
         // through both.
         _staffIds            = missionData.staffIds;
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < ProfileMissionDataBase.c_staffSlots; i++)
         {
             if (i < _activeSlots)
             {

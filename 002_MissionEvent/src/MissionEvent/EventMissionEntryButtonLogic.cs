@@ -119,7 +119,7 @@ namespace MissionEvent
 			setRewardsAndTimesWithBonuses();
 			// With no difficulty data, the method stops here, leaving the button text and donation
 			// box as the previous state left them.
-			if (!Singleton<DataManager>.Instance.DifficultyDataMap.TryGetValue(_missionStatus.missionData.Difficulty, out DifficultyDataData value))
+			if (!Singleton<DataManager>.Instance.DifficultyDataMap.TryGetValue(_missionStatus.missionData.Difficulty, out DifficultyDataData difficultyData))
 			{
 				GameLog.LogError("Couldn't load difficulty data for difficulty: " + _missionStatus.missionData.Difficulty);
 				return;
@@ -127,17 +127,15 @@ namespace MissionEvent
 			if (MissionManager.isOperationMission(_missionStatus.missionData.OBJECTIVEFAMILY))
 			{
 				_missionDescriptionLogic.difficultyGroup.SetActive(true);
-				_missionDescriptionLogic.difficultyText.text = ScriptLocalization.Get(value.Difficultynamekey);
-				BriefSceneController.DifficultyImage[] operationDifficultyBackgrounds = _missionDescriptionLogic.operationDifficultyBackgrounds;
+				_missionDescriptionLogic.difficultyText.text = ScriptLocalization.Get(difficultyData.Difficultynamekey);
 				// Only backgrounds whose target list contains this difficulty level are shown; all
 				// others are hidden first.
-				foreach (BriefSceneController.DifficultyImage difficultyImage in operationDifficultyBackgrounds)
+				foreach (BriefSceneController.DifficultyImage difficultyImage in _missionDescriptionLogic.operationDifficultyBackgrounds)
 				{
 					difficultyImage.target.gameObject.SetActive(false);
-					int[] targetDifficulties = difficultyImage.targetDifficulties;
-					foreach (int num in targetDifficulties)
+					foreach (int targetDifficulty in difficultyImage.targetDifficulties)
 					{
-						if (num == value.Difficultylevel)
+						if (targetDifficulty == difficultyData.Difficultylevel)
 						{
 							difficultyImage.target.gameObject.SetActive(true);
 						}
@@ -147,10 +145,9 @@ namespace MissionEvent
 			else
 			{
 				_missionDescriptionLogic.difficultyGroup.SetActive(false);
-				BriefSceneController.DifficultyImage[] operationDifficultyBackgrounds = _missionDescriptionLogic.operationDifficultyBackgrounds;
-				foreach (BriefSceneController.DifficultyImage difficultyImage2 in operationDifficultyBackgrounds)
+				foreach (BriefSceneController.DifficultyImage difficultyImage in _missionDescriptionLogic.operationDifficultyBackgrounds)
 				{
-					difficultyImage2.target.gameObject.SetActive(false);
+					difficultyImage.target.gameObject.SetActive(false);
 				}
 			}
 			if (_missionStatus.missionState == MissionStates.CompletedWaitPrize)
@@ -208,9 +205,9 @@ namespace MissionEvent
 				}
 				else
 				{
-					DonationTypes type2 = Constants.ParseEnum<DonationTypes>(_missionStatus.missionData.Objectiveid);
+					DonationTypes donationType = Constants.ParseEnum<DonationTypes>(_missionStatus.missionData.Objectiveid);
 					_missionDescriptionLogic.donationContainer.gameObject.SetActive(true);
-					_missionDescriptionLogic.donationContainer.init(_missionDescriptionLogic, _bgColorsConfig, type2, _missionStatus.missionData.Objectiveamount);
+					_missionDescriptionLogic.donationContainer.init(_missionDescriptionLogic, _bgColorsConfig, donationType, _missionStatus.missionData.Objectiveamount);
 				}
 			}
 		}
@@ -239,33 +236,33 @@ namespace MissionEvent
 		/// </summary>
 		public void UpdateMissionRequirementStatus(bool updateDescription = true)
 		{
-			bool flag = true;
+			bool isButtonEnabled = true;
 			EventMissionDataEntriesData missionData = _missionStatus.missionData;
-			bool flag2 = MissionData != null && MissionManager.hasStaffAndEnergy(MissionData.staffIds, missionData.Staff, missionData.Staffenergyrequired, missionData.Staffskillrequired, missionData.Staffskilllevelrequired);
+			bool hasRequirements = MissionData != null && MissionManager.hasStaffAndEnergy(MissionData.staffIds, missionData.Staff, missionData.Staffenergyrequired, missionData.Staffskillrequired, missionData.Staffskilllevelrequired);
 			bool currentMissionFinished = GetCurrentMissionFinished();
 			if (updateDescription)
 			{
 				if (!currentMissionFinished)
 				{
-					if (!flag2)
+					if (!hasRequirements)
 					{
-						flag = false;
+						isButtonEnabled = false;
 					}
 				}
 				else
 				{
 					// A finished mission always counts as having its staff, so the requirement row
 					// never shows as unmet.
-					flag2 = true;
+					hasRequirements = true;
 					_missionDescriptionLogic.roomName.color = _bgColorsConfig.textNormalColor;
 					_slider.gameObject.SetActive(currentMissionFinished);
 				}
-				_missionDescriptionLogic.button.interactable = flag;
-				_missionDescriptionLogic.SetMissionRequirementStatus((!flag2) ? false : true, departmentFulfilled: true, missionInProgress: false, currentMissionFinished, missionData.Staffenergyrequired, missionData.Staffskillrequired, missionData.Staffskilllevelrequired);
+				_missionDescriptionLogic.button.interactable = isButtonEnabled;
+				_missionDescriptionLogic.SetMissionRequirementStatus(hasRequirements, departmentFulfilled: true, missionInProgress: false, currentMissionFinished, missionData.Staffenergyrequired, missionData.Staffskillrequired, missionData.Staffskilllevelrequired);
 				_missionDescriptionLogic.HandleResearchStartedStatus(missionData);
 			}
-			bool flag3 = !currentMissionFinished && _staffCategoryNeeded.Count > 0;
-			_slider.gameObject.SetActive(!flag3 && !MissionManager.isOperationMission(_missionStatus.missionData.OBJECTIVEFAMILY));
+			bool hasStaffRequirements = !currentMissionFinished && _staffCategoryNeeded.Count > 0;
+			_slider.gameObject.SetActive(!hasStaffRequirements && !MissionManager.isOperationMission(_missionStatus.missionData.OBJECTIVEFAMILY));
 		}
 
 		public bool GetCurrentMissionFinished()
@@ -287,14 +284,14 @@ namespace MissionEvent
 					_missionDescriptionLogic.missionRewards[i].gameObject.SetActive(true);
 					MissionRewardType missionRewardType = Constants.ParseEnum<MissionRewardType>(missionRewardsType[i]);
 					string missionReward = missionRewardsAmount[i];
-					int num = MissionManager.ParseRewardAmount(missionRewardType, missionReward);
+					int rewardAmount = MissionManager.ParseRewardAmount(missionRewardType, missionReward);
 					bool canReceiveMoreReputation = false;
 					bool showInfinity = false;
 					if (missionRewardType == MissionRewardType.Staff)
 					{
 						// Staff rewards add the skill bonus share, e.g. 100 with factor 0.25
 						// becomes 125.
-						num += Constants.RoundToClosestInt((float)num * missionData.totalStaffSkillBonusFactor);
+						rewardAmount += Constants.RoundToClosestInt((float)rewardAmount * missionData.totalStaffSkillBonusFactor);
 						_missionDescriptionLogic._staffBoostRewardHandler[0].set(missionData.totalStaffSkillBonusFactor);
 					}
 					else
@@ -309,7 +306,7 @@ namespace MissionEvent
 						}
 					}
 					Sprite spriteForRewardType = _rewardsSpriteConfig.GetSpriteForRewardType(missionRewardType, missionReward);
-					_missionDescriptionLogic.missionRewards[i].showReward(spriteForRewardType, num, showInfinity, canReceiveMoreReputation);
+					_missionDescriptionLogic.missionRewards[i].showReward(spriteForRewardType, rewardAmount, showInfinity, canReceiveMoreReputation);
 				}
 				else
 				{
@@ -367,10 +364,10 @@ namespace MissionEvent
 				}
 				Singleton<GodBoxManager>.Instance.RequestGodBoxDisplay(GodBoxID.EventFirstMissionComplete, string.Empty, delegate
 				{
-					GameObject gameObject = GameObject.FindWithTag("EventRankMainContainer");
-					if (gameObject != null)
+					GameObject rankMainContainer = GameObject.FindWithTag("EventRankMainContainer");
+					if (rankMainContainer != null)
 					{
-						gameObject.GetComponent<SingleTouchButton>().onClick.Invoke();
+						rankMainContainer.GetComponent<SingleTouchButton>().onClick.Invoke();
 					}
 					return;
 				});
@@ -384,9 +381,9 @@ namespace MissionEvent
 				// player away.
 				yield return new WaitForSeconds(0.5f);
 			}
-			if (Singleton<MissionEventMissionManager>.Instance.MissionStatus.TryGetValue(entryId, out MissionStatus value))
+			if (Singleton<MissionEventMissionManager>.Instance.MissionStatus.TryGetValue(entryId, out MissionStatus entryMissionStatus))
 			{
-				Singleton<MissionEventMissionManager>.Instance.TriggerCallToActionMethod(type, missionData, fromNarrative: false, value.missionData.Objectiveid);
+				Singleton<MissionEventMissionManager>.Instance.TriggerCallToActionMethod(type, missionData, fromNarrative: false, entryMissionStatus.missionData.Objectiveid);
 			}
 			_ignoreButtonClick = false;
 		}
@@ -462,19 +459,18 @@ namespace MissionEvent
 		/// </summary>
 		private string addDescritionInfo(string baseText)
 		{
-			string text = string.Empty;
+			string targetName = string.Empty;
 			if (_missionStatus.missionData.OBJECTIVEFAMILY == ObjectiveFamily.StaffInBreakRoom)
 			{
 				StaffCategory type = Constants.ParseEnum<StaffCategory>(_missionStatus.missionData.Objectiveid);
-				text = ScriptLocalization.Get(ProfileStaffData.GetLocalizationKeyForStaffCategory(type));
+				targetName = ScriptLocalization.Get(ProfileStaffData.GetLocalizationKeyForStaffCategory(type));
 			}
 			else if (_missionStatus.missionData.OBJECTIVEFAMILY == ObjectiveFamily.CyclesPerDepartment)
 			{
-				DepartmentType type2 = Constants.ParseEnum<DepartmentType>(_missionStatus.missionData.Objectiveid);
-				text = Constants.GetDepartmentLocalizedNameByCategory(type2);
+				DepartmentType departmentType = Constants.ParseEnum<DepartmentType>(_missionStatus.missionData.Objectiveid);
+				targetName = Constants.GetDepartmentLocalizedNameByCategory(departmentType);
 			}
-			string result = string.Format(baseText, _missionStatus.missionData.Objectiveamount, text);
-			return result;
+			return string.Format(baseText, _missionStatus.missionData.Objectiveamount, targetName);
 		}
 
 		private void OnDestroy()

@@ -100,7 +100,7 @@ namespace MissionEvent
         /// </summary>
         public void DistributeSeparatorsUsingRewardsData(List<long> scoresData, long maxScore)
         {
-            var container = _separatorsContainer as Transform;
+            Transform container = _separatorsContainer;
             container.DestroyAllChildren();
 
             var totalWidth = _separatorsContainer.rect.width;
