@@ -510,9 +510,9 @@ public class RoomBehaviourBase : MonoBehaviour
                 // The fraction of the base lapse saved by empathy and the multiplier, ignoring
                 // efficiency. For example, factor 0.2 and multiplier 0.5 give 0.8 × 0.5 = 0.4, so
                 // 0.6 is returned.
-                float ocsw0 = BaseRoomLapseInSecs - (BaseRoomLapseInSecs * _roomLogic.CurrentStaffEmpathyBonusFactor);
-                float ncsw1 = ocsw0 * CycleInSecsMultiplier;
-                return (1f - (ncsw1 / BaseRoomLapseInSecs));
+                float lapseAfterEmpathy = BaseRoomLapseInSecs - (BaseRoomLapseInSecs * _roomLogic.CurrentStaffEmpathyBonusFactor);
+                float finalLapse = lapseAfterEmpathy * CycleInSecsMultiplier;
+                return (1f - (finalLapse / BaseRoomLapseInSecs));
             }
             else
             {

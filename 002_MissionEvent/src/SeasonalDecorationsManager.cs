@@ -361,13 +361,13 @@ public class SeasonalDecorationsManager : Singleton<SeasonalDecorationsManager> 
         // decorations continue independently.
         if (loader.LoadedObject != null)
         {
-            GameObject obj = Instantiate(loader.LoadedObject) as GameObject;
+            GameObject decoration = Instantiate(loader.LoadedObject) as GameObject;
             // Passing false keeps the prefab's local position, rotation and scale, so placement is
             // authored relative to the anchor.
-            obj.transform.SetParent(parentObj, false);
+            decoration.transform.SetParent(parentObj, false);
             // Every spawned decoration is recorded here, so the instances can be found again
             // later.
-            _decorationsInScene.Add(obj);
+            _decorationsInScene.Add(decoration);
         }
     }
 

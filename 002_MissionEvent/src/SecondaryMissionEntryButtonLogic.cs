@@ -95,9 +95,9 @@ public class SecondaryMissionEntryButtonLogic : MissionEntryButtonBase
 		_buttonBorder.color = _borderColor;
 		_magnifierButton.color = _borderColor;
 		_selectedGroup.SetActive(false);
-		bool flag = _missionData.missionState == MissionStates.CompletedWaitPrize;
-		_activeButtonSymbol.SetActive(!flag);
-		_claimButtonSymbol.SetActive(flag);
+		bool isWaitingForPrize = _missionData.missionState == MissionStates.CompletedWaitPrize;
+		_activeButtonSymbol.SetActive(!isWaitingForPrize);
+		_claimButtonSymbol.SetActive(isWaitingForPrize);
 		_inProgress.SetActive(false);
 		updateLockedState(false, 0);
 		UpdateMissionRequirementStatus();
@@ -123,11 +123,11 @@ public class SecondaryMissionEntryButtonLogic : MissionEntryButtonBase
 			updateLockedState(false, 0);
 			setStaticDescriptionState(false);
 			setRewardsAndTimesWithBonuses();
-			DifficultyDataData value = null;
+			DifficultyDataData difficultyData = null;
 			// If the difficulty is missing from DifficultyDataMap, the method returns early. The
 			// difficulty art and the button and description text are then left as the previously
 			// selected entry set them.
-			if (!Singleton<DataManager>.Instance.DifficultyDataMap.TryGetValue(_missionConfig.Difficulty, out value))
+			if (!Singleton<DataManager>.Instance.DifficultyDataMap.TryGetValue(_missionConfig.Difficulty, out difficultyData))
 			{
 				GameLog.LogError("Couldn't load difficulty data for difficulty: " + _missionConfig.Difficulty);
 				return;
@@ -135,17 +135,15 @@ public class SecondaryMissionEntryButtonLogic : MissionEntryButtonBase
 			if (MissionManager.isOperationMission(_missionConfig.OBJECTIVEFAMILY))
 			{
 				_missionDescriptionLogic.difficultyGroup.SetActive(true);
-				_missionDescriptionLogic.difficultyText.text = ScriptLocalization.Get(value.Difficultynamekey);
-				BriefSceneController.DifficultyImage[] operationDifficultyBackgrounds = _missionDescriptionLogic.operationDifficultyBackgrounds;
+				_missionDescriptionLogic.difficultyText.text = ScriptLocalization.Get(difficultyData.Difficultynamekey);
 				// Every background is hidden first. Then each one whose targetDifficulties
 				// contains this difficulty level is shown again, so more than one can be visible.
-				foreach (BriefSceneController.DifficultyImage difficultyImage in operationDifficultyBackgrounds)
+				foreach (BriefSceneController.DifficultyImage difficultyImage in _missionDescriptionLogic.operationDifficultyBackgrounds)
 				{
 					difficultyImage.target.gameObject.SetActive(false);
-					int[] targetDifficulties = difficultyImage.targetDifficulties;
-					foreach (int num in targetDifficulties)
+					foreach (int targetDifficulty in difficultyImage.targetDifficulties)
 					{
-						if (num == value.Difficultylevel)
+						if (targetDifficulty == difficultyData.Difficultylevel)
 						{
 							difficultyImage.target.gameObject.SetActive(true);
 						}
@@ -155,10 +153,9 @@ public class SecondaryMissionEntryButtonLogic : MissionEntryButtonBase
 			else
 			{
 				_missionDescriptionLogic.difficultyGroup.SetActive(false);
-				BriefSceneController.DifficultyImage[] operationDifficultyBackgrounds = _missionDescriptionLogic.operationDifficultyBackgrounds;
-				foreach (BriefSceneController.DifficultyImage difficultyImage2 in operationDifficultyBackgrounds)
+				foreach (BriefSceneController.DifficultyImage difficultyImage in _missionDescriptionLogic.operationDifficultyBackgrounds)
 				{
-					difficultyImage2.target.gameObject.SetActive(false);
+					difficultyImage.target.gameObject.SetActive(false);
 				}
 			}
 			if (_missionData.missionState == MissionStates.CompletedWaitPrize)
@@ -206,22 +203,21 @@ public class SecondaryMissionEntryButtonLogic : MissionEntryButtonBase
 
 	private string addDescritionInfo(string baseText)
 	{
-		string empty = string.Empty;
+		string targetName = string.Empty;
 		StaffCategory category;
 		if (_missionConfig.OBJECTIVEFAMILY == ObjectiveFamily.StaffInBreakRoom)
 		{
 			category = Constants.ParseEnum<StaffCategory>(_missionConfig.Objectiveid);
-			empty = ScriptLocalization.Get(ProfileStaffData.GetLocalizationKeyForStaffCategory(category));
+			targetName = ScriptLocalization.Get(ProfileStaffData.GetLocalizationKeyForStaffCategory(category));
 		}
 		else if (_missionConfig.OBJECTIVEFAMILY == ObjectiveFamily.CyclesPerDepartment)
 		{
-			DepartmentType category2 = Constants.ParseEnum<DepartmentType>(_missionConfig.Objectiveid);
-			empty = Constants.GetDepartmentLocalizedNameByCategory(category2);
+			DepartmentType departmentType = Constants.ParseEnum<DepartmentType>(_missionConfig.Objectiveid);
+			targetName = Constants.GetDepartmentLocalizedNameByCategory(departmentType);
 		}
 		// Placeholder {0} is the objective amount and {1} is the staff category or department
 		// name. For any other family {1} becomes an empty string.
-		string result = string.Format(baseText, _missionConfig.Objectiveamount, empty);
-		return result;
+		return string.Format(baseText, _missionConfig.Objectiveamount, targetName);
 	}
 
 	public override void onDescriptionClick()
@@ -299,38 +295,38 @@ public class SecondaryMissionEntryButtonLogic : MissionEntryButtonBase
 
 	public void UpdateMissionRequirementStatus(bool updateDescription = true)
 	{
-		// flag decides whether the panel button can be clicked. It turns false only when the
+		// isButtonEnabled decides whether the panel button can be clicked. It turns false only when the
 		// mission is unfinished and the staff or energy requirements fail.
-		bool flag = true;
+		bool isButtonEnabled = true;
 		SecondaryMissionDataEntriesData missionConfig = _missionConfig;
-		bool flag2 = MissionManager.hasStaffAndEnergy(_missionData.staffIds, missionConfig.Staff, missionConfig.Staffenergyrequired, missionConfig.Staffskillrequired, missionConfig.Staffskilllevelrequired);
+		bool hasRequirements = MissionManager.hasStaffAndEnergy(_missionData.staffIds, missionConfig.Staff, missionConfig.Staffenergyrequired, missionConfig.Staffskillrequired, missionConfig.Staffskilllevelrequired);
 		bool currentMissionFinished = GetCurrentMissionFinished();
 		if (updateDescription)
 		{
 			if (!currentMissionFinished)
 			{
-				if (!flag2)
+				if (!hasRequirements)
 				{
-					flag = false;
+					isButtonEnabled = false;
 				}
 			}
 			else
 			{
 				// A finished mission counts as meeting its requirements, so the indicator never
 				// shows a failure after completion.
-				flag2 = true;
+				hasRequirements = true;
 				_missionDescriptionLogic.roomName.color = _uiController.MissionBgColorsConfig.textNormalColor;
 				_slider.gameObject.SetActive(currentMissionFinished);
 			}
-			_missionDescriptionLogic.button.interactable = flag;
-			_requirementsGroup.Initialize(flag2, true, false);
-			_missionDescriptionLogic.SetMissionRequirementStatus(flag2 || currentMissionFinished, true, false, currentMissionFinished, missionConfig.Staffenergyrequired, missionConfig.Staffskillrequired, missionConfig.Staffskilllevelrequired);
+			_missionDescriptionLogic.button.interactable = isButtonEnabled;
+			_requirementsGroup.Initialize(hasRequirements, true, false);
+			_missionDescriptionLogic.SetMissionRequirementStatus(hasRequirements || currentMissionFinished, true, false, currentMissionFinished, missionConfig.Staffenergyrequired, missionConfig.Staffskillrequired, missionConfig.Staffskilllevelrequired);
 		}
 		// The staff-requirements row and the progress slider are never shown together. The slider
 		// is also always hidden for operation missions.
-		bool flag3 = !currentMissionFinished && _staffCategoryNeeded.Count > 0;
-		_requirementsGroup.gameObject.SetActive(flag3);
-		_slider.gameObject.SetActive(!flag3 && !MissionManager.isOperationMission(_missionConfig.OBJECTIVEFAMILY));
+		bool hasStaffRequirements = !currentMissionFinished && _staffCategoryNeeded.Count > 0;
+		_requirementsGroup.gameObject.SetActive(hasStaffRequirements);
+		_slider.gameObject.SetActive(!hasStaffRequirements && !MissionManager.isOperationMission(_missionConfig.OBJECTIVEFAMILY));
 		_missionDescriptionLogic.HandleResearchStartedStatus(missionConfig);
 	}
 

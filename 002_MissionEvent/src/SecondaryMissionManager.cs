@@ -52,18 +52,18 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 		_inListMissions = Singleton<ProfileManager>.Instance.LocalProfileData.ListSecondaryMissions;
 		_currentOperationMissions = 0;
 		_currentManagementMissions = 0;
-        GeneralDataData value;
-        if (Singleton<DataManager>.Instance.GeneralDataMap.TryGetValue(GeneralDataEntriesId.MissionNeededToShowSecondaryMissions, out value))
+        GeneralDataData minMissionEntry;
+        if (Singleton<DataManager>.Instance.GeneralDataMap.TryGetValue(GeneralDataEntriesId.MissionNeededToShowSecondaryMissions, out minMissionEntry))
 		{
-			_minMissionId = value.Stringvalue;
+			_minMissionId = minMissionEntry.Stringvalue;
 		}
-		bool flag = false;
+		bool removedMissions = false;
 		// Walks backwards so RemoveAt does not shift entries not yet visited. Saved missions whose
 		// id no longer exists in the data are dropped, and the profile is saved only if something
 		// was removed.
-		for (int num = _inListMissions.Count - 1; num >= 0; num--)
+		for (int missionIndex = _inListMissions.Count - 1; missionIndex >= 0; missionIndex--)
 		{
-			string id = _inListMissions[num].id;
+			string id = _inListMissions[missionIndex].id;
 			if (_secondaryMissionsData.ContainsKey(id))
 			{
 				SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = _secondaryMissionsData[id];
@@ -78,19 +78,19 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 			}
 			else
 			{
-				_inListMissions.RemoveAt(num);
-				flag = true;
+				_inListMissions.RemoveAt(missionIndex);
+				removedMissions = true;
 			}
 		}
-		if (flag)
+		if (removedMissions)
 		{
 			Singleton<ProfileManager>.Instance.SaveProfile(true);
 		}
 		// Missions already completed but unclaimed keep their staff busy across sessions, so those
 		// staff are re-registered as used.
-		for (int num2 = _inListMissions.Count - 1; num2 >= 0; num2--)
+		for (int missionIndex = _inListMissions.Count - 1; missionIndex >= 0; missionIndex--)
 		{
-			ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = _inListMissions[num2];
+			ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = _inListMissions[missionIndex];
 			if (profileActiveSecondaryMissionData.missionState == MissionStates.CompletedWaitPrize)
 			{
 				for (int i = 0; i < profileActiveSecondaryMissionData.staffIds.Length; i++)
@@ -102,10 +102,10 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 				}
 			}
 		}
-        GeneralDataData value2;
-        if (Singleton<DataManager>.Instance.GeneralDataMap.TryGetValue(GeneralDataEntriesId.MinToNextOperationSecondaryMission, out value2))
+        GeneralDataData timeBetweenOperationsEntry;
+        if (Singleton<DataManager>.Instance.GeneralDataMap.TryGetValue(GeneralDataEntriesId.MinToNextOperationSecondaryMission, out timeBetweenOperationsEntry))
 		{
-			_timeBetweenOperations = value2.Floatvalue;
+			_timeBetweenOperations = timeBetweenOperationsEntry.Floatvalue;
 		}
 		else
 		{
@@ -175,9 +175,9 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 		}
 		// The bitwise OR makes sure management missions are checked even when operation missions
 		// were added.
-		bool flag = checkNewOperationMissionsActivation();
-		flag |= checkNewManagementMissionsActivation();
-		if (flag)
+		bool missionsAdded = checkNewOperationMissionsActivation();
+		missionsAdded |= checkNewManagementMissionsActivation();
+		if (missionsAdded)
 		{
 			Singleton<ProfileManager>.Instance.SaveProfile(true);
 		}
@@ -229,16 +229,16 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 	/// </summary>
 	private void getGreenlightOperationMissions(List<SecondaryMissionDataEntriesData> greenlightMissions)
 	{
-		Dictionary<string, bool> dictionary = new Dictionary<string, bool>();
+		Dictionary<string, bool> blockedObjectiveIds = new Dictionary<string, bool>();
 		for (int i = 0; i < Singleton<MissionManager>.Instance.InListMissions.Count; i++)
 		{
 			MissionStatus missionStatus = Singleton<MissionManager>.Instance.MissionStatus[Singleton<MissionManager>.Instance.InListMissions[i].id];
 			if (MissionManager.isOperationMission(missionStatus.missionData.OBJECTIVEFAMILY))
 			{
-				dictionary[missionStatus.missionData.Objectiveid] = true;
+				blockedObjectiveIds[missionStatus.missionData.Objectiveid] = true;
 			}
 		}
-		dictionary[Singleton<ProfileManager>.Instance.LocalProfileData.LastOperationTypeSecondaryMission] = true;
+		blockedObjectiveIds[Singleton<ProfileManager>.Instance.LocalProfileData.LastOperationTypeSecondaryMission] = true;
 		int level = Singleton<ProfileManager>.Instance.LocalProfileData.PlayerRankAndLevel.Level;
 		for (int j = 0; j < _operationsMissionsData.Count; j++)
 		{
@@ -246,7 +246,7 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 			if (secondaryMissionDataEntriesData.Unlocklevel <= level && secondaryMissionDataEntriesData.Dropofflevel > level)
 			{
 				string objectiveid = secondaryMissionDataEntriesData.Objectiveid;
-				if (!dictionary.ContainsKey(objectiveid))
+				if (!blockedObjectiveIds.ContainsKey(objectiveid))
 				{
 					greenlightMissions.Add(_operationsMissionsData[j]);
 				}
@@ -256,14 +256,14 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 
 	private bool addOneOperationMissionToList()
 	{
-		List<SecondaryMissionDataEntriesData> list = new List<SecondaryMissionDataEntriesData>();
-		getGreenlightOperationMissions(list);
-		if (list.Count == 0)
+		List<SecondaryMissionDataEntriesData> greenlightMissions = new List<SecondaryMissionDataEntriesData>();
+		getGreenlightOperationMissions(greenlightMissions);
+		if (greenlightMissions.Count == 0)
 		{
 			GameLog.LogError("Empty operation list for secondary missions, ignore mission creation");
 			return false;
 		}
-		SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = list[UnityEngine.Random.Range(0, list.Count)];
+		SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = greenlightMissions[UnityEngine.Random.Range(0, greenlightMissions.Count)];
 		ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = new ProfileActiveSecondaryMissionData();
 		profileActiveSecondaryMissionData.id = secondaryMissionDataEntriesData.Entryid;
 		if (secondaryMissionDataEntriesData.OBJECTIVEAMOUNTTYPE == ObjectiveAmountType.Local)
@@ -296,29 +296,29 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 	/// </summary>
 	private void getGreenlightManagementMissions(List<SecondaryMissionDataEntriesData> greenlightMissions)
 	{
-		Dictionary<ObjectiveFamily, bool> dictionary = new Dictionary<ObjectiveFamily, bool>();
+		Dictionary<ObjectiveFamily, bool> blockedFamilies = new Dictionary<ObjectiveFamily, bool>();
 		for (int i = 0; i < _inListMissions.Count; i++)
 		{
 			SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = _secondaryMissionsData[_inListMissions[i].id];
 			if (!MissionManager.isOperationMission(secondaryMissionDataEntriesData.OBJECTIVEFAMILY))
 			{
-				dictionary[secondaryMissionDataEntriesData.OBJECTIVEFAMILY] = true;
+				blockedFamilies[secondaryMissionDataEntriesData.OBJECTIVEFAMILY] = true;
 			}
 		}
 		List<ObjectiveFamily> lastManagementSecondaryMission = Singleton<ProfileManager>.Instance.LocalProfileData.LastManagementSecondaryMission;
 		for (int j = 0; j < lastManagementSecondaryMission.Count; j++)
 		{
-			dictionary[lastManagementSecondaryMission[j]] = true;
+			blockedFamilies[lastManagementSecondaryMission[j]] = true;
 		}
 		int level = Singleton<ProfileManager>.Instance.LocalProfileData.PlayerRankAndLevel.Level;
 		for (int k = 0; k < _managementMissionsData.Count; k++)
 		{
-			SecondaryMissionDataEntriesData secondaryMissionDataEntriesData2 = _managementMissionsData[k];
-			if (secondaryMissionDataEntriesData2.Unlocklevel > level || secondaryMissionDataEntriesData2.Dropofflevel <= level)
+			SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = _managementMissionsData[k];
+			if (secondaryMissionDataEntriesData.Unlocklevel > level || secondaryMissionDataEntriesData.Dropofflevel <= level)
 			{
 				continue;
 			}
-			if (!dictionary.ContainsKey(secondaryMissionDataEntriesData2.OBJECTIVEFAMILY))
+			if (!blockedFamilies.ContainsKey(secondaryMissionDataEntriesData.OBJECTIVEFAMILY))
 			{
 				greenlightMissions.Add(_managementMissionsData[k]);
 			}
@@ -327,14 +327,14 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 
 	private bool addOneManagementMissionToList()
 	{
-		List<SecondaryMissionDataEntriesData> list = new List<SecondaryMissionDataEntriesData>();
-		getGreenlightManagementMissions(list);
-		if (list.Count == 0)
+		List<SecondaryMissionDataEntriesData> greenlightMissions = new List<SecondaryMissionDataEntriesData>();
+		getGreenlightManagementMissions(greenlightMissions);
+		if (greenlightMissions.Count == 0)
 		{
 			GameLog.LogError("Empty management list for secondary missions, ignore mission creation");
 			return false;
 		}
-		SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = list[UnityEngine.Random.Range(0, list.Count)];
+		SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = greenlightMissions[UnityEngine.Random.Range(0, greenlightMissions.Count)];
 		ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = new ProfileActiveSecondaryMissionData();
 		profileActiveSecondaryMissionData.id = secondaryMissionDataEntriesData.Entryid;
 		if (secondaryMissionDataEntriesData.OBJECTIVEAMOUNTTYPE == ObjectiveAmountType.Local)
@@ -360,9 +360,9 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 		bool result = false;
 		// Goes backwards over the live list. Missions already waiting for their prize are skipped
 		// so they are not completed twice.
-		for (int num = _inListMissions.Count - 1; num >= 0; num--)
+		for (int missionIndex = _inListMissions.Count - 1; missionIndex >= 0; missionIndex--)
 		{
-			ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = _inListMissions[num];
+			ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = _inListMissions[missionIndex];
 			SecondaryMissionDataEntriesData missionConfig = _secondaryMissionsData[profileActiveSecondaryMissionData.id];
 			if (profileActiveSecondaryMissionData.missionState == MissionStates.CompletedWaitPrize)
 			{
@@ -374,7 +374,7 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 				completeListMission(profileActiveSecondaryMissionData);
 			}
 		}
-		if ((bool)_hospitalController)
+		if (_hospitalController)
 		{
 			_hospitalController.HudLogic.updateReadyToClaimIcons();
 		}
@@ -425,15 +425,15 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 		for (int i = 0; i < missionConfig.Missionrewardtype.Length; i++)
 		{
 			MissionRewardType missionRewardType = Constants.ParseEnum<MissionRewardType>(missionConfig.Missionrewardtype[i]);
-			int num = MissionManager.ParseRewardAmount(missionRewardType, missionConfig.Missionrewardamount[i]);
+			int rewardAmount = MissionManager.ParseRewardAmount(missionRewardType, missionConfig.Missionrewardamount[i]);
 			string rewardId = MissionManager.ParseRewardId(missionRewardType, missionConfig.Missionrewardamount[i]);
 			if (missionRewardType == MissionRewardType.Reputation)
 			{
 				// Only reputation gets the staff skill bonus, rounded. Example: 40 with factor
 				// 0.25 gives 40 + 10 = 50.
-				num += Constants.RoundToClosestInt((float)num * rewardAmountBonusFactor);
+				rewardAmount += Constants.RoundToClosestInt((float)rewardAmount * rewardAmountBonusFactor);
 			}
-			Singleton<MissionManager>.Instance.giveReward(ref num, missionRewardType, rewardId, missionConfig.Entryid, null, Constants.REASON_REWARD_MISSION);
+			Singleton<MissionManager>.Instance.giveReward(ref rewardAmount, missionRewardType, rewardId, missionConfig.Entryid, null, Constants.REASON_REWARD_MISSION);
 		}
 	}
 
@@ -457,16 +457,16 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 		}
 		for (int i = 0; i < missionData.staffIds.Length; i++)
 		{
-			int num = missionData.staffIds[i];
-			if (num >= 0)
+			int staffId = missionData.staffIds[i];
+			if (staffId >= 0)
 			{
-				UsedStaffManager.Instance.Remove(num, StaffAssignationType.SecondaryMission);
-				ProfileStaffData staffProfileDataByID = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(num);
+				UsedStaffManager.Instance.Remove(staffId, StaffAssignationType.SecondaryMission);
+				ProfileStaffData staffProfileDataByID = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(staffId);
 				_hospitalController.StaffEnergyRegenerator.onStaffUnassignedFromTask(staffProfileDataByID);
 			}
 		}
 		_inListMissions.Remove(missionData);
-		if ((bool)_hospitalController)
+		if (_hospitalController)
 		{
 			_hospitalController.HudLogic.updateListMissionCount();
 		}
@@ -485,8 +485,7 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 	{
 		for (int i = 0; i < data.Missionrewardtype.Length; i++)
 		{
-			string text = data.Missionrewardtype[i];
-			MissionRewardType missionRewardType = Constants.ParseEnum<MissionRewardType>(text);
+			MissionRewardType missionRewardType = Constants.ParseEnum<MissionRewardType>(data.Missionrewardtype[i]);
 			if (missionRewardType == MissionRewardType.Reputation)
 			{
 				return MissionManager.ParseRewardAmount(missionRewardType, data.Missionrewardamount[i]);
@@ -522,16 +521,16 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 
 	public int missionsReadyToClaim()
 	{
-		int num = 0;
-		for (int num2 = _inListMissions.Count - 1; num2 >= 0; num2--)
+		int readyCount = 0;
+		for (int i = _inListMissions.Count - 1; i >= 0; i--)
 		{
-			ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = _inListMissions[num2];
+			ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = _inListMissions[i];
 			if (profileActiveSecondaryMissionData.missionState == MissionStates.CompletedWaitPrize)
 			{
-				num++;
+				readyCount++;
 			}
 		}
-		return num;
+		return readyCount;
 	}
 
 	public void TriggerCallToActionMethod(CallToActionType type, ProfileActiveSecondaryMissionData missionData, bool fromNarrative, string Objectiveid)
@@ -546,36 +545,36 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 			operationMainViewModel.reputation = GetMissionReputation(secondaryMissionDataEntriesData);
 			// Up to three required operations. A third one is considered only if the second is not
 			// "None".
-			int num = 1;
+			int operationCount = 1;
 			if (secondaryMissionDataEntriesData.Operationid2nd[missionData.operation2Number] != "None")
 			{
-				num = 2;
+				operationCount = 2;
 				if (secondaryMissionDataEntriesData.Operationid3rd[missionData.operation3Number] != "None")
 				{
-					num = 3;
+					operationCount = 3;
 				}
 			}
-			string[] array = new string[num];
-			array[0] = secondaryMissionDataEntriesData.Operationid1st[missionData.operation1Number];
-			if (1 < num)
+			string[] requiredOperationIds = new string[operationCount];
+			requiredOperationIds[0] = secondaryMissionDataEntriesData.Operationid1st[missionData.operation1Number];
+			if (1 < operationCount)
 			{
-				array[1] = secondaryMissionDataEntriesData.Operationid2nd[missionData.operation2Number];
-				if (2 < num)
+				requiredOperationIds[1] = secondaryMissionDataEntriesData.Operationid2nd[missionData.operation2Number];
+				if (2 < operationCount)
 				{
-					array[2] = secondaryMissionDataEntriesData.Operationid3rd[missionData.operation3Number];
+					requiredOperationIds[2] = secondaryMissionDataEntriesData.Operationid3rd[missionData.operation3Number];
 				}
 			}
 			operationMainViewModel.operationEntryId = missionData.id;
-			operationMainViewModel.requiredOperationsID = array;
+			operationMainViewModel.requiredOperationsID = requiredOperationIds;
 			operationMainViewModel.requiredOperationsDescriptions = secondaryMissionDataEntriesData.Briefdescription;
 			operationMainViewModel.missionTypeIdentifier = AnalyticsManager.MissionTypeIdentifier.Secondary;
 			operationMainViewModel.needsStaffEnergy = needsStaffEnergy(secondaryMissionDataEntriesData);
-			string[] array2 = new string[1];
-			array2[0] = "None";
-			operationMainViewModel.unlockedRewardsImgPath = array2;
-			operationMainViewModel.unlockedRewardsImgBundles = array2;
-			operationMainViewModel.unlockedRewardsDescLocKey = array2;
-			operationMainViewModel.unlockedContentType = array2;
+			string[] noUnlockedRewards = new string[1];
+			noUnlockedRewards[0] = "None";
+			operationMainViewModel.unlockedRewardsImgPath = noUnlockedRewards;
+			operationMainViewModel.unlockedRewardsImgBundles = noUnlockedRewards;
+			operationMainViewModel.unlockedRewardsDescLocKey = noUnlockedRewards;
+			operationMainViewModel.unlockedContentType = noUnlockedRewards;
 			Singleton<SceneTransitionManager>.Instance.menuBeforeOperation = (fromNarrative ? MenuBeforeOperationEnum.Narrative : MenuBeforeOperationEnum.Missions);
 			StartCoroutine(Singleton<SceneTransitionManager>.Instance.LoadSceneAsync(SceneIndexEnum.OperationScene, operationMainViewModel));
 		}
@@ -658,9 +657,9 @@ public class SecondaryMissionManager : Singleton<SecondaryMissionManager>
 	/// </summary>
 	public void forceCompleteListMission(string missionId)
 	{
-		for (int num = _inListMissions.Count - 1; num >= 0; num--)
+		for (int missionIndex = _inListMissions.Count - 1; missionIndex >= 0; missionIndex--)
 		{
-			ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = _inListMissions[num];
+			ProfileActiveSecondaryMissionData profileActiveSecondaryMissionData = _inListMissions[missionIndex];
 			SecondaryMissionDataEntriesData secondaryMissionDataEntriesData = _secondaryMissionsData[profileActiveSecondaryMissionData.id];
 			if (secondaryMissionDataEntriesData.Entryid == missionId)
 			{

@@ -116,10 +116,10 @@ public class StaffInfoCard : MonoBehaviour
 	/// Empathy and Dedication must stay the enum values 0 to 2, with Max as the sentinel after
 	/// them.
 	/// </summary>
-	private List<int> _currentLevelForTrainingStats = new List<int>(new int[3]);
-	private List<float> _currentLevelPointsForTrainingStats = new List<float>(new float[3]);
-	private List<float> _pointsForNextLevelForTrainingStats = new List<float>(new float[3]);
-	private List<float> _pointsForMaxLevelForTrainingStats = new List<float>(new float[3]);
+	private List<int> _currentLevelForTrainingStats = new List<int>(new int[(int)TrainingItemTypes.Max]);
+	private List<float> _currentLevelPointsForTrainingStats = new List<float>(new float[(int)TrainingItemTypes.Max]);
+	private List<float> _pointsForNextLevelForTrainingStats = new List<float>(new float[(int)TrainingItemTypes.Max]);
+	private List<float> _pointsForMaxLevelForTrainingStats = new List<float>(new float[(int)TrainingItemTypes.Max]);
 	
 	private float _energyCurrentOnLastStep = 0f;
 	private float _energyMaxOnLastStep = 0f;

@@ -112,15 +112,13 @@ public class StaffSlotController : MonoBehaviour
         }
         else 
         {
-            // True when current energy is below the requirement, so despite the name it marks a
-            // shortfall.
-            bool hasEnoughEnergy = (_currentStaffData.EnergyCurrentFloat < energyrequired);
-            // True when the staff's level in the required stat is below the required level, so it
-            // also marks a shortfall.
-            bool hasEnoughStat = (_currentStaffData.getCurrentLevelForTrainingStat(statRequired) < statLevelRequired);
+            // True when current energy is below the requirement.
+            bool lacksEnergy = (_currentStaffData.EnergyCurrentFloat < energyrequired);
+            // True when the staff's level in the required stat is below the required level.
+            bool lacksStatLevel = (_currentStaffData.getCurrentLevelForTrainingStat(statRequired) < statLevelRequired);
 
             // The slot is only OK when neither energy nor the stat falls short.
-            if (!hasEnoughEnergy && !hasEnoughStat)
+            if (!lacksEnergy && !lacksStatLevel)
             {
                 _requirements.gameObject.SetActive(false);
                 _okMarker.gameObject.SetActive(true);
@@ -133,8 +131,8 @@ public class StaffSlotController : MonoBehaviour
                 // A requirement that is already met is passed as 0, so only shortfalls are shown.
                 // For example, with 40 energy needed and 55 held, energy shows 0 while a missing
                 // stat level still shows.
-                var energyToShow = (!hasEnoughEnergy) ? 0 : energyrequired;
-                var statLevelToShow = (!hasEnoughStat) ? 0 : statLevelRequired;
+                var energyToShow = (!lacksEnergy) ? 0 : energyrequired;
+                var statLevelToShow = (!lacksStatLevel) ? 0 : statLevelRequired;
                 // The category is passed as NONE because the slot is already filled with staff.
                 _requirements.Initialize(energyToShow, StaffCategory.NONE, statRequired, statLevelToShow);
             }

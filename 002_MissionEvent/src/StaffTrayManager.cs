@@ -123,16 +123,16 @@ public class StaffTrayManager : MonoBehaviour {
             staffSlotController.showBusyStatus();
             return;
         } else {
-            GameObject obj = Instantiate(_staffSlotPrefab) as GameObject;
-            obj.transform.SetParent(_contentAnchor);
-            obj.transform.localPosition = new Vector3(obj.transform.position.x, obj.transform.position.y, obj.transform.position.z);
+            GameObject staffSlotObj = Instantiate(_staffSlotPrefab) as GameObject;
+            staffSlotObj.transform.SetParent(_contentAnchor);
+            staffSlotObj.transform.localPosition = new Vector3(staffSlotObj.transform.position.x, staffSlotObj.transform.position.y, staffSlotObj.transform.position.z);
             // The scale is reset to one after parenting so the slot keeps its prefab size under
             // the content anchor.
-            obj.transform.localScale = Vector3.one;
+            staffSlotObj.transform.localScale = Vector3.one;
             // The slot takes this tray's layer so it is drawn by the same camera as the rest of
             // the tray.
-            Constants.changeLayersRecursively(obj.transform, gameObject.layer);
-            staffSlotController = obj.GetComponentInChildren<StaffSlotController>();
+            Constants.changeLayersRecursively(staffSlotObj.transform, gameObject.layer);
+            staffSlotController = staffSlotObj.GetComponentInChildren<StaffSlotController>();
             staffSlotController.initForSelection(staffId, staffData.STAFFCATEGORY, TrainingItemTypes.Max, true, staffProfileData, _sceneController, null, false, null, StaffSlotController.OccupiedSlotClickType.SelectOnTray, false, true, true);
 
             // Just update the stat icon we are going to use

@@ -939,25 +939,25 @@ public class StoreOfferLogic : MonoBehaviour
 
 		ResetOfferInformation ();
 
-		string analyticCou = string.Empty;
+		string analyticsElementName = string.Empty;
 
 		switch (_storeTabsType)
 		{
 			case StoreTabsType.Departments:
-				analyticCou = "STDP_001";
+				analyticsElementName = "STDP_001";
 				break;
 			case StoreTabsType.Consumables:
-				analyticCou = "STCN_001";
+				analyticsElementName = "STCN_001";
 				break;
 			case StoreTabsType.Recruitment:
-				analyticCou = "STRC_001";
+				analyticsElementName = "STRC_001";
 				break;
 			case StoreTabsType.Currencies:
-				analyticCou = "STCR_001";
+				analyticsElementName = "STCR_001";
 				break;
 		}
 
-		Singleton<AnalyticsManager>.Instance.UiElement (analyticCou);
+		Singleton<AnalyticsManager>.Instance.UiElement (analyticsElementName);
 	}
 
 	public void ResetOfferInformation ()
@@ -1007,25 +1007,25 @@ public class StoreOfferLogic : MonoBehaviour
 
 			if (_isInfoDisplayed)
 			{
-				string analyticCou = string.Empty;
+				string analyticsElementName = string.Empty;
 
 				switch (_storeTabsType)
 				{
 					case StoreTabsType.Departments:
-						analyticCou = "STDP_006";
+						analyticsElementName = "STDP_006";
 						break;
 					case StoreTabsType.Consumables:
-						analyticCou = "STCN_003";
+						analyticsElementName = "STCN_003";
 						break;
 					case StoreTabsType.Recruitment:
-						analyticCou = "STRC_003";
+						analyticsElementName = "STRC_003";
 						break;
 					case StoreTabsType.Currencies:
-						analyticCou = "STCR_003";
+						analyticsElementName = "STCR_003";
 						break;
 				}
 
-				Singleton<AnalyticsManager>.Instance.UiElement (analyticCou);
+				Singleton<AnalyticsManager>.Instance.UiElement (analyticsElementName);
 			}
 		}
 	}

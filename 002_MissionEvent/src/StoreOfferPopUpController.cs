@@ -58,16 +58,16 @@ public class StoreOfferPopUpController : PopUpController
     {
         // More ids than offerItems entries throws an index error in the loop below.
         _productsOffered = _storeOfferPopUpModel.OfferId.Count;
-        StoreOfferPopUpItem storeOfferLogicToUse = null;
+        StoreOfferPopUpItem offerItem = null;
 
         for (int i = 0; i < _productsOffered; i++)
         {
-            storeOfferLogicToUse = offerItems[i];
+            offerItem = offerItems[i];
 
-            storeOfferLogicToUse.init(_storeOfferPopUpModel.OfferId[i], this);
+            offerItem.init(_storeOfferPopUpModel.OfferId[i], this);
             // Only items active after init listen for player data changes. Inactive ones are never
             // unsubscribed because they were never added.
-            if (storeOfferLogicToUse.isActiveOnScene())
+            if (offerItem.isActiveOnScene())
             {
                 Singleton<SlotManager>.Instance.onPlayerDataChanged += offerItems[i].onInventoryChange;
             }

@@ -80,7 +80,7 @@ public class StoreRecruitmentController : SceneController {
 			// With no model, a gacha is picked uniformly at random, then one of its rewards by
 			// weight.
 			if(model == null) {
-				var battleModel = new StoreRecruitmentSceneModel();
+				var recruitmentModel = new StoreRecruitmentSceneModel();
 
 				// Randomly retrieve one of the possible gacha rewards.
 				GachaWeightedListLogic gachaList = new GachaWeightedListLogic();
@@ -90,10 +90,10 @@ public class StoreRecruitmentController : SceneController {
 
 				var rewardIndex = gachaList.GetGachaIndexByWeight(Singleton<DataManager>.Instance.GachaInstancesData[multipleGacha[randomGacha]]);
 				string rewardId = Singleton<DataManager>.Instance.GachaInstancesData[multipleGacha[randomGacha]].Rewardidlist[rewardIndex];
-				battleModel.rewardInstanceData = Singleton<DataManager>.Instance.RewardInstancesData[rewardId];
+				recruitmentModel.rewardInstanceData = Singleton<DataManager>.Instance.RewardInstancesData[rewardId];
 
-				battleModel.isGachaPurchase = false;
-				model = battleModel;
+				recruitmentModel.isGachaPurchase = false;
+				model = recruitmentModel;
 			}
 			this._sceneModel = model;
 			this._storeRecruitmentModel = this._sceneModel as StoreRecruitmentSceneModel;

@@ -313,11 +313,9 @@ public class TextureDraw {
         if (cur != 0) {      /* no straight line */
 
             xx += sx; sx = x0 < x2 ? 1 : -1;
-            long nX = xx * sx;
-            xx = nX;
+            xx *= sx;
             yy += sy; sy = y0 < y2 ? 1 : -1;
-            long nY = yy * sy;
-            yy = nY;
+            yy *= sy;
             xy = 2 * xx * yy;
             xx *= xx;
             yy *= yy; /* differences 2nd degree */
@@ -400,11 +398,9 @@ public class TextureDraw {
         if (cur != 0) {      /* no straight line */
 
             xx += sx; sx = x0 < x2 ? 1 : -1;
-            long nX = xx * sx;
-            xx = nX;
+            xx *= sx;
             yy += sy; sy = y0 < y2 ? 1 : -1;
-            long nY = yy * sy;
-            yy = nY;
+            yy *= sy;
             xy = 2 * xx * yy;
             xx *= xx;
             yy *= yy; /* differences 2nd degree */

@@ -364,11 +364,11 @@ public class TrainingCanvasLogic : MonoBehaviour
     {
         // True while the staff member is below full energy. The owned-consumable buttons can be
         // clicked only then.
-        bool hasFullEnergy = !_staffCard.ProfileData.isAtFullEnergy();
+        bool isBelowFullEnergy = !_staffCard.ProfileData.isAtFullEnergy();
 
-        _energyNormalOwnedButton.interactable = hasFullEnergy;
-        _energySilverOwnedButton.interactable = hasFullEnergy;
-        _energyGoldOwnedButton.interactable = hasFullEnergy;
+        _energyNormalOwnedButton.interactable = isBelowFullEnergy;
+        _energySilverOwnedButton.interactable = isBelowFullEnergy;
+        _energyGoldOwnedButton.interactable = isBelowFullEnergy;
     }
 
     /// <summary>

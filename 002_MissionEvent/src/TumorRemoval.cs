@@ -765,7 +765,7 @@ public class TumorRemoval : WoundBase
 				// This is a cosine falloff: ratio 0 gives sin(0.5π)=1, full deformation; 0.5 gives
 				// sin(π)=0, half; 1 gives sin(1.5π)=-1, none. Vertices outside dragRadious (local
 				// units) go back to their clone position.
-				float deformation = 0.5f * (1.0f + Mathf.Sin((0.5f + ratio) * 3.1415927f));
+				float deformation = 0.5f * (1.0f + Mathf.Sin((0.5f + ratio) * Mathf.PI));
 				Vector3 deformationDir = deformation * dragLen * dragDir;
 				_tumorMeshVertices [i] = _cloneTumorMeshVertices [i] + deformationDir;
 			}

@@ -43,8 +43,7 @@ public class UIReferenceSizeComponent : MonoBehaviour
 
         if (_updateWidth == true)
         {
-            var referenceScale = _referenceContainer.sizeDelta;
-            sizeValue.x = referenceScale.x;
+            sizeValue.x = _referenceContainer.sizeDelta.x;
             sizeValue.x += _sizeOffset.x;
         }
         

@@ -184,7 +184,7 @@ public class VFXPoolManager : Singleton<VFXPoolManager>
 		{
 			// A clone is parented under _root and tracked as active, so store and StoreAll can
 			// return it to the inactive list later.
-			GameObject clone = Object.Instantiate(toInstantiate) as GameObject;
+			GameObject clone = Object.Instantiate(toInstantiate);
 			clone.transform.parent = _root.transform;
 			activePool.Add(clone);
 			return clone;

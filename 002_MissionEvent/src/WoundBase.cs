@@ -248,22 +248,22 @@ public class WoundBase : InteractiveMeshBase {
 	}
 
 	private void updateDepressionValues(float dt){
-		float delta;
-		float d;
+		float currentDepression;
+		float targetDepression;
 		for(int i =0;i< _verticesDepression.Length;i++){
-			d = getWantedDepression(i);
-			delta = _verticesDepression[i];
+			targetDepression = getWantedDepression(i);
+			currentDepression = _verticesDepression[i];
 			// Each vertex moves toward its target at a fixed speed, clamped to the target so it
 			// never overshoots.
-			if(d != delta){
-				if(d > delta){
-					delta += downDepressionVelocity * dt;
-					delta = Mathf.Min(d,delta);
+			if(targetDepression != currentDepression){
+				if(targetDepression > currentDepression){
+					currentDepression += downDepressionVelocity * dt;
+					currentDepression = Mathf.Min(targetDepression,currentDepression);
 				} else{
-					delta -= upDepressionVelocity * dt;
-					delta = Mathf.Max(d,delta);
+					currentDepression -= upDepressionVelocity * dt;
+					currentDepression = Mathf.Max(targetDepression,currentDepression);
 				}
-				_verticesDepression[i] =delta;
+				_verticesDepression[i] =currentDepression;
 			}
 		}
 	}

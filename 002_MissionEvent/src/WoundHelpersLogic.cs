@@ -320,9 +320,9 @@ public class WoundHelpersLogic : MonoBehaviour
         }
     }
 
-    public void setTumorPosition(Vector2 positions)
+    public void setTumorPosition(Vector2 position)
     {
-        tumor.anchoredPosition = positions;
+        tumor.anchoredPosition = position;
     }
 
     public void setAndShowScrewEffects(List<Vector2> positions)
