@@ -392,17 +392,17 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 	
 	public void HospitalNameOrLogoUpdate(string hospitalname, string logoID)
 	{
-		Dictionary< string, object > map1 = new Dictionary< string, object >();
+		Dictionary< string, object > changedProperties = new Dictionary< string, object >();
 		// The colon is part of each key name, so queries must match it exactly.
-		map1.Add("hospitalName:", hospitalname);
-		map1.Add("hospitalLogo:", logoID);
+		changedProperties.Add("hospitalName:", hospitalname);
+		changedProperties.Add("hospitalLogo:", logoID);
 		
 		Dictionary< string, object > map = new Dictionary< string, object >();
 		map.Add("changedObject","hospital");
 		map.Add("status","updated" );
 		map.Add("reason","name change" );
 		// A nested dictionary is sent as the value here.
-		map.Add("changedProperties",map1);
+		map.Add("changedProperties",changedProperties);
 		map.Add("involvedParties",string.Empty);
 		this.TrackEvent("objectStateChanged", map, hospitalname);
 	}

@@ -302,8 +302,8 @@ public class AudioManager : Singleton<AudioManager> {
 			if(sfxEventToQueue != AudioEventsType.None) {
 				// This is an absolute DSP clock time: at dspTime 10.0 with a 1.5 s clip, the
 				// queued sound starts at 11.5.
-				double clipDurationInSeconds = AudioSettings.dspTime + sfxToPlay.length;
-				PlayQueuedSFX(sfxEventToQueue, mustLoopQueuedEvent, clipDurationInSeconds);
+				double queuedStartDspTime = AudioSettings.dspTime + sfxToPlay.length;
+				PlayQueuedSFX(sfxEventToQueue, mustLoopQueuedEvent, queuedStartDspTime);
 			}
 		}else{
 			GameLog.LogWarning("AudioManager PlaySFX: event " + sfxEventToPlay.ToString() + " has not been made available for current scene.");

@@ -220,16 +220,16 @@ public class BoneFracture : WoundBase {
 		if(_draggingPiece != null){
 			// These are screen pixels. A piece dropped off screen is shifted back to the nearest
 			// edge at its drag depth.
-			Vector3 viewportPos = _mainCamera.WorldToScreenPoint(_draggingPiece.currentPos);
-			if(viewportPos.x > Screen.width || viewportPos.x < 0f || viewportPos.y > Screen.height || viewportPos.y < 0f){
-				Vector3 distance1 = _mainCamera.ScreenToWorldPoint(new Vector3(viewportPos.x, viewportPos.y, _dragCheckDistance));
-				viewportPos.x = Mathf.Clamp(viewportPos.x,0f,Screen.width);
-				viewportPos.y = Mathf.Clamp(viewportPos.y,0f,Screen.height);
-				Vector3 distance2 = _mainCamera.ScreenToWorldPoint(new Vector3(viewportPos.x, viewportPos.y, _dragCheckDistance));
-				Vector3 distance = distance2 - distance1;
-				_draggingPiece.currentPos = _draggingPiece.currentPos + distance;
+			Vector3 screenPos = _mainCamera.WorldToScreenPoint(_draggingPiece.currentPos);
+			if(screenPos.x > Screen.width || screenPos.x < 0f || screenPos.y > Screen.height || screenPos.y < 0f){
+				Vector3 offScreenWorldPos = _mainCamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y, _dragCheckDistance));
+				screenPos.x = Mathf.Clamp(screenPos.x,0f,Screen.width);
+				screenPos.y = Mathf.Clamp(screenPos.y,0f,Screen.height);
+				Vector3 clampedWorldPos = _mainCamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y, _dragCheckDistance));
+				Vector3 clampOffset = clampedWorldPos - offScreenWorldPos;
+				_draggingPiece.currentPos = _draggingPiece.currentPos + clampOffset;
 				_draggingPiece.partTransform.position = _draggingPiece.currentPos;
-				_lastDragPos = distance2;
+				_lastDragPos = clampedWorldPos;
 			}
 			switch(_currentState){
 			case FactureState.RemoveBones:

@@ -466,7 +466,7 @@ public class BriefSceneController : SceneController
 				SurgeryController controller = operation.AddComponent<SurgeryController>();
 
                 //Create the line renderer to print the lines when performing the operation
-                GameObject line = (GameObject) GameObject.Instantiate(this.lineHelper);
+                GameObject line = GameObject.Instantiate(this.lineHelper);
                 line.transform.parent = operation.transform;
                 controller.stitchLine = line.GetComponent<LineRenderer>();
                 line.SetActive(false);
@@ -542,17 +542,17 @@ public class BriefSceneController : SceneController
         Constants.formatTimeAndSetText(operationTotalTime, TimeSpan.FromSeconds(operationTime), false);
         operationDifficulty.text = ScriptLocalization.Get(_difficultyData.Difficultynamekey);
 
-        foreach (DifficultyImage backgrounds in operationDifficultyBackgrounds)
+        foreach (DifficultyImage background in operationDifficultyBackgrounds)
         {
             // Each background is hidden first, then shown if its list contains the current
             // difficulty level. Several can be active at once.
-            backgrounds.target.gameObject.SetActive(false);
+            background.target.gameObject.SetActive(false);
             
-            foreach (int difficulty in backgrounds.targetDifficulties)
+            foreach (int difficulty in background.targetDifficulties)
             {
                 if(difficulty == _difficultyData.Difficultylevel)
                 {
-                    backgrounds.target.gameObject.SetActive(true);
+                    background.target.gameObject.SetActive(true);
                 }
             }
         }
@@ -991,16 +991,16 @@ public class BriefSceneController : SceneController
             return 0f;
 
 
-        float effectivePairs = 0;
+        float totalToolsEfficiency = 0;
 
         for (int i = 0; i < _surgeryControlers.Count; i++)
         {
             SurgeryController surgeryController = _surgeryControlers[i];
-            effectivePairs += surgeryController.getToolsEfficiency();
+            totalToolsEfficiency += surgeryController.getToolsEfficiency();
         }
         
         // Averages the tool efficiency of all parts. For example, 0.8 and 0.6 give 0.7.
-        return Mathf.Clamp01(effectivePairs / _surgeryControlers.Count);
+        return Mathf.Clamp01(totalToolsEfficiency / _surgeryControlers.Count);
 
     }
 

@@ -282,8 +282,7 @@ public class CashGeneratorRoomBase : RoomBehaviourBase
     public int GetCashGenerated()
     {
         var currentStaffFactor = _roomLogic.CurrentStaffSkillBonusFactor;
-        var cashBonus = _cashGeneratedPerCycle + Constants.RoundToClosestInt(_cashGeneratedPerCycle * currentStaffFactor);
-        return cashBonus;
+        return _cashGeneratedPerCycle + Constants.RoundToClosestInt(_cashGeneratedPerCycle * currentStaffFactor);
     }
 
     protected override void onFastSimulationEnd()

@@ -19,7 +19,7 @@ public class ConsumableDescriptor
 								{
 		                        	set
 									{
-										this.effectAmountFloat = (float)value;
+										this.effectAmountFloat = value;
 									}
 	                            }
 

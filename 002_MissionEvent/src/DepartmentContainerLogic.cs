@@ -167,8 +167,8 @@ public class DepartmentContainerLogic : MonoBehaviour {
                     // ConstructionStartTime holds a UTC Windows file time of the start. The room
                     // stays under construction until start plus build time has passed, including
                     // the exact finish instant.
-                    DateTime constructionFinishDateTime = DateTime.FromFileTimeUtc(_roomProfileData.ConstructionStartTime);
-					if(constructionFinishDateTime.AddSeconds(buildTime) >= Singleton<TimeManager>.Instance.CurrentTime) {
+                    DateTime constructionStartDateTime = DateTime.FromFileTimeUtc(_roomProfileData.ConstructionStartTime);
+					if(constructionStartDateTime.AddSeconds(buildTime) >= Singleton<TimeManager>.Instance.CurrentTime) {
 						GameLog.Log("Room " + _gridIndex + " -> Construction Finish time: " + DateTime.FromFileTimeUtc(_roomProfileData.ConstructionStartTime).AddSeconds(buildTime) + ", now time: " + Singleton<TimeManager>.Instance.CurrentTime);
 						isOnConstruction = true;
 					}

@@ -39,7 +39,7 @@ public class DepartmentEditStaffLogic : MonoBehaviour
 		// Always creates three slots, so _slotContainer needs at least three entries.
 		for(int i=0; i<3; i++)
         {
-			GameObject instance = Instantiate(_staffSlotPrefab) as GameObject;
+			GameObject instance = Instantiate(_staffSlotPrefab);
 			instance.transform.SetParent(_slotContainer[i], false);
 			instance.transform.localPosition = Vector3.zero;
 			instance.transform.localScale = Vector3.one;

@@ -221,45 +221,45 @@ public class DepartmentGridLogic : MonoBehaviour {
 
                 // Holds grid indices, not room numbers. Any index not in it is initialised as
                 // COVERED below.
-                List<int> usedRoomNumbers = new List<int>();
+                List<int> usedGridIndices = new List<int>();
 
                 //we follow this order of priority:
                 //CashLimiter -> PatientGenerator -> CashGenerator -> AreaDepartments -> NoDepartments -> ExpansionFloor -> Empty
                 foreach (KeyValuePair<int, ProfileDepartmentData> roomEntry in orderedCashLimiterMap) {
                     StartCoroutine(_departmentContainerList[roomEntry.Key].Init(this, roomEntry.Key, roomEntry.Value.Type));
-                    usedRoomNumbers.Add(roomEntry.Key);
+                    usedGridIndices.Add(roomEntry.Key);
                 }
 
                 foreach (KeyValuePair<int, ProfileDepartmentData> roomEntry in orderedPatientGeneratorMap) {
                     StartCoroutine(_departmentContainerList[roomEntry.Key].Init(this, roomEntry.Key, roomEntry.Value.Type));
-                    usedRoomNumbers.Add(roomEntry.Key);
+                    usedGridIndices.Add(roomEntry.Key);
                 }
 
                 foreach (KeyValuePair<int, ProfileDepartmentData> roomEntry in orderedCashGeneratorMap) {
                     StartCoroutine(_departmentContainerList[roomEntry.Key].Init(this, roomEntry.Key, roomEntry.Value.Type));
-                    usedRoomNumbers.Add(roomEntry.Key);
+                    usedGridIndices.Add(roomEntry.Key);
                 }
 
                 foreach (KeyValuePair<int, ProfileDepartmentData> roomEntry in orderedAreaDepartmentsMap) {
                     StartCoroutine(_departmentContainerList[roomEntry.Key].Init(this, roomEntry.Key, roomEntry.Value.Type));
-                    usedRoomNumbers.Add(roomEntry.Key);
+                    usedGridIndices.Add(roomEntry.Key);
                 }
 
                 foreach (KeyValuePair<int, ProfileDepartmentData> roomEntry in orderedNotDepartmentsMap) {
                     StartCoroutine(_departmentContainerList[roomEntry.Key].Init(this, roomEntry.Key, roomEntry.Value.Type));
-                    usedRoomNumbers.Add(roomEntry.Key);
+                    usedGridIndices.Add(roomEntry.Key);
                 }
 
                 foreach (KeyValuePair<int, ProfileDepartmentData> roomEntry in orderedExpansionFloorMap) {
                     StartCoroutine(_departmentContainerList[roomEntry.Key].Init(this, roomEntry.Key, roomEntry.Value.Type));
-                    usedRoomNumbers.Add(roomEntry.Key);
+                    usedGridIndices.Add(roomEntry.Key);
                 }
 
                 int counter = 0;
 
                 //for all the free space we create empty slots
                 foreach (DepartmentContainerLogic departmentContainer in _departmentContainerList) {
-                    if (!usedRoomNumbers.Contains(counter)) {
+                    if (!usedGridIndices.Contains(counter)) {
                         StartCoroutine(departmentContainer.Init(this, counter, DepartmentType.COVERED));
                     }
                     counter++;
@@ -934,9 +934,9 @@ public class DepartmentGridLogic : MonoBehaviour {
             GameLog.LogError("Current selected index is invalid in OnCancelUpgradeConfirmed");
             return;
         }
-        bool conFirmed = _departmentContainerList[_currentSelectedIndex].CancelUpgrading();
+        bool confirmed = _departmentContainerList[_currentSelectedIndex].CancelUpgrading();
 
-        if (conFirmed) {
+        if (confirmed) {
             int costToReturn;
             CurrencyTypes costReturnType;
             // The refund is based on the cost GetCostToUpgrade reports after CancelUpgrading has

@@ -210,12 +210,12 @@ public class DepartmentInfoPopUpController : PopUpController
 
     protected virtual string setOnUpgradeDescription()
     {
-        string constructionDescription = ScriptLocalization.Get(c_upgradeStatusKey);
+        string upgradeDescription = ScriptLocalization.Get(c_upgradeStatusKey);
         DateTime upgradeStartTime = DateTime.FromFileTimeUtc(_popUpModel.CurrentDepartmentData.UpgradeStartTime);
         float upgradeDelay = DepartmentObjectLogic.getUpgradeDelay(_popUpModel.CurrentDepartmentConfigData, _popUpModel.CurrentDepartmentData.Level);
         DateTime upgradeEndTime = upgradeStartTime.AddSeconds(upgradeDelay);
         _onPendingProcessTimerValue.Init(upgradeStartTime, upgradeEndTime, null, OnPendingProcessFinished);
-        return constructionDescription;
+        return upgradeDescription;
 	}
 
 	protected virtual void setWorkCycleDescription(DepartmentLogicType departmentLogicType, string departmentCurrentStatus, string colorCode)

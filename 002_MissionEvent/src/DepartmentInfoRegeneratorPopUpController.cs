@@ -69,20 +69,18 @@ public class DepartmentInfoRegeneratorPopUpController : DepartmentInfoPopUpContr
 			StaffDataEntriesData staffDataEntriesData = null;
 			for (int j = 0; j < _totalStaffAssigned; j++)
 			{
-				KeyValuePair<ProfileStaffData, StaffDataEntriesData> keyValuePair = _staffAssignedToDept[j];
-				profileStaffData = keyValuePair.Key;
-				KeyValuePair<ProfileStaffData, StaffDataEntriesData> keyValuePair2 = _staffAssignedToDept[j];
-				staffDataEntriesData = keyValuePair2.Value;
+				profileStaffData = _staffAssignedToDept[j].Key;
+				staffDataEntriesData = _staffAssignedToDept[j].Value;
 				_staffName[j].text = I2.Loc.ScriptLocalization.Get(staffDataEntriesData.Namelocalizedkey);
 				_staffSlotController[j].initForSelection(j, staffDataEntriesData.STAFFCATEGORY, TrainingItemTypes.Max, hasCollision: false, profileStaffData, _popUpModel.HospitalController, null, filterStaffOnTask: true, null, StaffSlotController.OccupiedSlotClickType.ContextualMenu, useEditModeEnergyHUD: false, descendingStaffSortOnTray: true, forTray: false);
 				// Values are rounded up, so 7.2 of 10 energy shows as "8/10". The card's own
 				// energy text is hidden so the energy shows only in this row.
-				_staffEnergy[j].text = Mathf.Ceil(profileStaffData.EnergyCurrentFloat) + "/" + Mathf.Ceil(profileStaffData.EnergyMaximumFloat);
+				_staffEnergy[j].text = Mathf.Ceil(profileStaffData.EnergyCurrentFloat) + c_energySeparator + Mathf.Ceil(profileStaffData.EnergyMaximumFloat);
 				_staffSlotController[j].GetComponentInChildren<StaffInfoCard>().EnergyTextValue.gameObject.SetActive(false);
 				// Staff already at full energy show the ready label and get no countdown.
 				if (profileStaffData.isAtFullEnergy())
 				{
-					_staffTimeRemaining[j].text = I2.Loc.ScriptLocalization.Get("DepartmentInfo/Info_Menu_Label_Restore_Ready");
+					_staffTimeRemaining[j].text = I2.Loc.ScriptLocalization.Get(c_regenerationReadyLabel);
 					continue;
 				}
 				EnergyRegeneratorRoom energyRegeneratorRoom = _popUpModel.CurrentDepartmentObjectLogic.RoomBehaviour as EnergyRegeneratorRoom;
@@ -97,7 +95,7 @@ public class DepartmentInfoRegeneratorPopUpController : DepartmentInfoPopUpContr
 				}
 				else
 				{
-					finalSessionTime = currentTime.AddSeconds((double)secondsRemaining);
+					finalSessionTime = currentTime.AddSeconds(secondsRemaining);
 				}
 				_staffTimeRemainingLogic[j].Init(currentTime, finalSessionTime, null, null, false);
 			}
@@ -121,19 +119,19 @@ public class DepartmentInfoRegeneratorPopUpController : DepartmentInfoPopUpContr
 			}
 			else
 			{
-				_staffName[k].text = I2.Loc.ScriptLocalization.Get("StaffInfo/PopUp_Staffing_UpgradeWarning");
+				_staffName[k].text = I2.Loc.ScriptLocalization.Get(c_upgradeStaffWarning);
 				_staffSlotController[k].initLocked();
 			}
 			_staffEnergy[k].gameObject.SetActive(false);
-			_staffTimeRemaining[k].text = "-";
+			_staffTimeRemaining[k].text = c_emptyTimeRemaining;
 		}
 		// Every boost label gets the same room bonus, rounded to two decimals. The highlight shows
 		// only when the bonus is above zero.
 		for (int l = 0; l < _cycleTimeBoostReward.Length; l++)
 		{
-			float num = (float)Math.Round(_popUpModel.CurrentDepartmentObjectLogic.RoomBehaviour.GetTotalBonusPercent, 2);
-			_cycleTimeBoostReward[l].set(num);
-			_cycleTimeBoostReward[l].ShowExtraBoostHighlightContainer(num > 0f);
+			float totalBonusPercent = (float)Math.Round(_popUpModel.CurrentDepartmentObjectLogic.RoomBehaviour.GetTotalBonusPercent, 2);
+			_cycleTimeBoostReward[l].set(totalBonusPercent);
+			_cycleTimeBoostReward[l].ShowExtraBoostHighlightContainer(totalBonusPercent > 0f);
 		}
 	}
 
@@ -169,12 +167,12 @@ public class DepartmentInfoRegeneratorPopUpController : DepartmentInfoPopUpContr
 			profileStaffData = _staffAssignedToDept[i].Key;
 			if (_staffSlotController[i].GetStaffInfoCard().SetEnergyInfo(fromRecruitmentScreen: false))
 			{
-				_staffEnergy[i].text = Mathf.Ceil(profileStaffData.EnergyCurrentFloat) + "/" + Mathf.Ceil(profileStaffData.EnergyMaximumFloat);
+				_staffEnergy[i].text = Mathf.Ceil(profileStaffData.EnergyCurrentFloat) + c_energySeparator + Mathf.Ceil(profileStaffData.EnergyMaximumFloat);
 				// Once the staff member reaches full energy, the time column switches to the ready
 				// label.
 				if (profileStaffData.isAtFullEnergy())
 				{
-					_staffTimeRemaining[i].text = I2.Loc.ScriptLocalization.Get("DepartmentInfo/Info_Menu_Label_Restore_Ready");
+					_staffTimeRemaining[i].text = I2.Loc.ScriptLocalization.Get(c_regenerationReadyLabel);
 				}
 			}
 		}

@@ -271,7 +271,7 @@ public class DepartmentObjectLogic : MonoBehaviour
 
 		if( _roomUiPrefab != null )
 		{
-			GameObject roomUiObject = GameObject.Instantiate( _roomUiPrefab ) as GameObject;
+			GameObject roomUiObject = GameObject.Instantiate( _roomUiPrefab );
 			roomUiObject.transform.SetParent( _roomUiCanvasGroup.transform, false );
 			roomUiObject.transform.localPosition = Vector3.zero;
 			roomUiObject.transform.localScale 	 = Vector3.one;
@@ -345,14 +345,14 @@ public class DepartmentObjectLogic : MonoBehaviour
 		{
 			if( _profileDepartmentData.UpgradeStartTime > 0 )
 			{
-				float timeConstruction    = getUpgradeDelay( _departmentData, _currentLevel );
+				float upgradeDelay    = getUpgradeDelay( _departmentData, _currentLevel );
 				System.DateTime upgradeStartDate  	=  System.DateTime.FromFileTimeUtc( _profileDepartmentData.UpgradeStartTime );
 
 				// An end time still in the future means the upgrade resumes with its timer.
 				// Otherwise it completed while the game was closed and is finished now.
-				if( upgradeStartDate.AddSeconds( timeConstruction ) >= Singleton<TimeManager>.Instance.CurrentTime )
+				if( upgradeStartDate.AddSeconds( upgradeDelay ) >= Singleton<TimeManager>.Instance.CurrentTime )
 				{
-					GameLog.Log("Room " + _container.GridIndex + " -> Upgrade Finish time: " + upgradeStartDate.AddSeconds( timeConstruction ) + ", now time: " + Singleton<TimeManager>.Instance.CurrentTime );
+					GameLog.Log("Room " + _container.GridIndex + " -> Upgrade Finish time: " + upgradeStartDate.AddSeconds( upgradeDelay ) + ", now time: " + Singleton<TimeManager>.Instance.CurrentTime );
 					_container.GridLogic.SceneController.SetTargetRoomIndexUpgrading( _container.GridIndex );
 					SetUpgradingState( false );
 				}
@@ -1074,11 +1074,11 @@ public class DepartmentObjectLogic : MonoBehaviour
 	{
 		_uiConfig.roomUiBuildingGroup.SetActive(true);
 		_state = DepartmentState.Upgrading;
-		float       	timeConstruction    = getUpgradeDelay( _departmentData, _currentLevel );
+		float       	upgradeDelay    = getUpgradeDelay( _departmentData, _currentLevel );
 		// Upgrade start times are stored as UTC file times, which is the format FromFileTimeUtc
 		// reads.
 		System.DateTime startUpgradeDate    = System.DateTime.FromFileTimeUtc( _profileDepartmentData.UpgradeStartTime );
-		System.DateTime upgradeEndDate      = startUpgradeDate.AddSeconds( timeConstruction );
+		System.DateTime upgradeEndDate      = startUpgradeDate.AddSeconds( upgradeDelay );
 
 		_uiConfig.buildingLabelTimeLogic.Init( startUpgradeDate, upgradeEndDate, null, SetRoomUpgradingAsFinished );
 		_uiConfig.efficiencyLogic.HideGroup();

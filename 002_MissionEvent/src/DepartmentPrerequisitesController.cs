@@ -198,7 +198,7 @@ public class DepartmentPrerequisitesController : SceneController
     /// <returns>the instantiated prefab</returns>
     private GameObject InstantiatePrerequisite(GameObject prefabToUse)
     {
-        GameObject createdPrerequisiteData = GameObject.Instantiate(prefabToUse) as GameObject;
+        GameObject createdPrerequisiteData = GameObject.Instantiate(prefabToUse);
         createdPrerequisiteData.transform.SetParent(_prerequisitesAnchor);
         // SetParent keeps world position, so this copies the prefab's world coordinates into local
         // space.

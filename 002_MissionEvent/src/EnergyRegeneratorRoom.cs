@@ -69,14 +69,14 @@ public class EnergyRegeneratorRoom : RoomBehaviourBase {
 
 		BaseRoomLapseInSecs = -1f;
 		_bestStaffSlotForCycle = -1;
-		float fastest_cycle = -1f;
+		float longest_remaining_time = -1f;
 		for (int i = 0; i < c; i++) {
 			float staff_remaining_time = _assignedStaff[i].getSecondsUntilFullEnergyRegeneration(getFinalLapseInSecsForEnergyRegeneration(), _energyRegeneratedPerCycle);
 			// The comparison is strict, so this picks the staff member with the most seconds left,
 			// and the lower slot wins a tie. Starting at -1 means a staff member with 0 seconds
 			// left is still picked.
-			if (staff_remaining_time > fastest_cycle) {
-				fastest_cycle = staff_remaining_time;
+			if (staff_remaining_time > longest_remaining_time) {
+				longest_remaining_time = staff_remaining_time;
 				BaseRoomLapseInSecs = _assignedStaff[i].getSecondsForFullEnergyRegeneration(getFinalLapseInSecsForEnergyRegeneration(), _energyRegeneratedPerCycle);
 				// The cycle start is set back by the time already regenerated. For example, 600 s
 				// for a full refill with 450 s remaining puts the start 150 s before now.
@@ -144,7 +144,7 @@ public class EnergyRegeneratorRoom : RoomBehaviourBase {
 		}
 		// The room is saved in state 1 and then re-entered as working, so the cycle display
 		// follows the new lapse.
-		Singleton<ProfileManager>.Instance.LocalProfileData.SaveSpecialState(_roomProfileData, 1, _onFastSimulation);
+		Singleton<ProfileManager>.Instance.LocalProfileData.SaveSpecialState(_roomProfileData, (int)RoomBaseState.Working, _onFastSimulation);
 		_saveDataChanged = true;
 		OnWorkingState();
 	}
@@ -178,13 +178,13 @@ public class EnergyRegeneratorRoom : RoomBehaviourBase {
 		if (c == 0) {
 			return;
 		}
-		int stuff_with_full_energy = 0;
+		int staff_with_full_energy = 0;
 		for (int i = 0; i < c; i++) {
 			ProfileStaffData profile_staff_data = _assignedStaff[i];
 			if (profile_staff_data.isAtFullEnergy()) {
-				stuff_with_full_energy++;
+				staff_with_full_energy++;
 				// The cycle display is hidden only once every assigned staff member is full.
-				if (stuff_with_full_energy == c) {
+				if (staff_with_full_energy == c) {
 					UpdateWorkCycleHUDState(false);
 				}
 				_staffWasFull[i] = true;

@@ -148,13 +148,13 @@ public class EnterWound : WoundBase
     // open-wound texture. The clone is painted instead of the shared asset.
     if ((woundStatesDef[0].state == EnterWoundState.Stitch || woundStatesDef[0].state == EnterWoundState.RemoveGlass) && cutWoundOpenTexture != null)
     {
-      _cloneMeshTexture = Instantiate(cutWoundOpenTexture) as Texture2D;
+      _cloneMeshTexture = Instantiate(cutWoundOpenTexture);
       _meshRenderer.materials[materialNumber].mainTexture = _cloneMeshTexture;
     }
     else
     {
       
-      _cloneMeshTexture = Instantiate(_meshTexture) as Texture2D;
+      _cloneMeshTexture = Instantiate(_meshTexture);
       _meshRenderer.materials[materialNumber].mainTexture = _cloneMeshTexture;
     }
 
@@ -432,7 +432,7 @@ public class EnterWound : WoundBase
           // it only then.
           if (_nextWoundStateDef != null && _nextWoundStateDef.state == EnterWoundState.Antiseptic)
           {
-            _cloneHealTexture = Instantiate(cutHealedTexture) as Texture2D;
+            _cloneHealTexture = Instantiate(cutHealedTexture);
             _cloneHealPixels = _cloneHealTexture.GetPixels(0);
           }
 

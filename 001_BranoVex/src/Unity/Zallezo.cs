@@ -336,7 +336,7 @@ namespace BranoVex.Unity
 
                         for (int i = 1; i < instances.Length; i++)
                         {
-                            DestroyImmediate((instances[i] as Zallezo).gameObject);
+                            DestroyImmediate(instances[i].gameObject);
 
                         }
                     }
@@ -347,7 +347,7 @@ namespace BranoVex.Unity
                 {
                     // if it is not there, add the prefab.
                     GameObject goPrefab = Resources.Load("Zallezo") as GameObject;
-                    GameObject go = UnityEngine.Object.Instantiate(goPrefab) as GameObject;
+                    GameObject go = UnityEngine.Object.Instantiate(goPrefab);
                     go.name = goPrefab.name;
 
                     // DontDestroyOnLoad is only valid at runtime, so it is skipped in edit mode.
