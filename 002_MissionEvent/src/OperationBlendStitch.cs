@@ -284,10 +284,10 @@ public class OperationBlendStitch : OperationBlendBase
             {
                 Vector2 drawLine = _stitch2dLineEnd - _stitch2dLineStart;
                 drawLine.Normalize();
-                Vector2 lineNormal = nextObjectCenter - objectCenter;
-                lineNormal.Normalize();
+                Vector2 helperLineDir = nextObjectCenter - objectCenter;
+                helperLineDir.Normalize();
 
-                float dotValue = Vector2.Dot(lineNormal, drawLine);
+                float dotValue = Vector2.Dot(helperLineDir, drawLine);
 
                 // A stroke within about 18 degrees of the helper line, in either direction, runs
                 // along the wound instead of across it and is penalised.
@@ -412,7 +412,7 @@ public class OperationBlendStitch : OperationBlendBase
 
         // The ratio passed on is the progress toward the finish threshold, for example 0.4 / 0.8 =
         // 0.5.
-        changeWoundReadyRatio(_currentCompletition / (float)woundCompletionToFinish);
+        changeWoundReadyRatio(_currentCompletition / woundCompletionToFinish);
     }
 
     private void OnDrawGizmosSelected()
@@ -436,9 +436,9 @@ public class OperationBlendStitch : OperationBlendBase
             return;
         }
 
-        RectTransform hudLogic = _operationstage.getHudLogic().GetComponent<RectTransform>();
+        RectTransform hudRect = _operationstage.getHudLogic().GetComponent<RectTransform>();
 
-        List<Vector2> _commonPositions = new List<Vector2>();
+        List<Vector2> helperPositions = new List<Vector2>();
 
         for (int i = 0; i < helperObjects.Length; i++)
         {
@@ -446,14 +446,14 @@ public class OperationBlendStitch : OperationBlendBase
 
             // Viewport coordinates run 0..1; scaling by the HUD size and subtracting half of it
             // gives a position measured from the HUD centre.
-            Vector2 _commonPos = _mainCamera.WorldToViewportPoint(center);
-            _commonPos = new Vector2(_commonPos.x * hudLogic.sizeDelta.x, _commonPos.y * hudLogic.sizeDelta.y);
-            _commonPos -= hudLogic.sizeDelta * 0.5f; // normalize for center
+            Vector2 helperPos = _mainCamera.WorldToViewportPoint(center);
+            helperPos = new Vector2(helperPos.x * hudRect.sizeDelta.x, helperPos.y * hudRect.sizeDelta.y);
+            helperPos -= hudRect.sizeDelta * 0.5f; // normalize for center
 
-            _commonPositions.Add(_commonPos);
+            helperPositions.Add(helperPos);
         }
 
-        _woundHelperLogic.setStitchPositions(_commonPositions, visualHelpersCount);
+        _woundHelperLogic.setStitchPositions(helperPositions, visualHelpersCount);
 
         _woundHelperLogic.activeHelper(WoundHelpersLogic.HelperType.Stitch);
     }

@@ -217,9 +217,9 @@ public class OperationPaint : OperationActionBase
 
     public void updateHelpers()
     {
-        RectTransform hudLogic = _operationstage.getHudLogic().GetComponent<RectTransform>();
+        RectTransform hudRect = _operationstage.getHudLogic().GetComponent<RectTransform>();
 
-        List<Vector2> _commonPositions = new List<Vector2>();
+        List<Vector2> helperPositions = new List<Vector2>();
 
         for (int i = 0; i < paintDefinitions.Length; i++)
         {
@@ -231,15 +231,15 @@ public class OperationPaint : OperationActionBase
             // The area's world position is used directly as the helper centre.
             Vector3 center = paintDefinitions[i].paintArea.transform.position;
 
-            Vector2 _commonPos = _mainCamera.WorldToViewportPoint(center);
-            _commonPos = new Vector2(_commonPos.x * hudLogic.sizeDelta.x, _commonPos.y * hudLogic.sizeDelta.y);
+            Vector2 helperPos = _mainCamera.WorldToViewportPoint(center);
+            helperPos = new Vector2(helperPos.x * hudRect.sizeDelta.x, helperPos.y * hudRect.sizeDelta.y);
             // Viewport 0..1 is scaled to the HUD size and offset by half of it, giving positions
             // measured from the HUD centre.
-            _commonPos -= hudLogic.sizeDelta * 0.5f; // normalize for center
+            helperPos -= hudRect.sizeDelta * 0.5f; // normalize for center
 
-            _commonPositions.Add(_commonPos);
+            helperPositions.Add(helperPos);
         }        
 
-        _woundHelperLogic.setPolypsPositions(_commonPositions);
+        _woundHelperLogic.setPolypsPositions(helperPositions);
     }
 }

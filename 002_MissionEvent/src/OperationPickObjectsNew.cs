@@ -175,11 +175,11 @@ public class OperationPickObjectsNew : OperationActionBase {
             Vector3 relativePoint = pickObject.meshFilter.transform.InverseTransformPoint(pickObject.lastDragPoint);
             for (int meshIdx = 0; meshIdx < pickObject.baseMeshVertices.Length; meshIdx++) {
                 Vector3 originalVertex = pickObject.baseMeshVertices[meshIdx] - relativePoint;
-                float sqrTubeMagnitude = originalVertex.magnitude;
-                if (sqrTubeMagnitude > dragRadious) {
+                float vertexDistance = originalVertex.magnitude;
+                if (vertexDistance > dragRadious) {
                     pickObject.meshVertices[meshIdx] = pickObject.baseMeshVertices[meshIdx] + pickObject.springDisplacement; //base point + spring
                 } else {
-                    float distanceToRelative = sqrTubeMagnitude / dragRadious;
+                    float distanceToRelative = vertexDistance / dragRadious;
                     float amount = Mathf.Sin(0.5f * distanceToRelative * Mathf.PI);
                     Vector3 force = amount * (pickObject.springDisplacement);
                     pickObject.meshVertices[meshIdx] = pickObject.baseMeshVertices[meshIdx] + force; // base point + scaled spring
@@ -351,15 +351,15 @@ public class OperationPickObjectsNew : OperationActionBase {
             Vector2 deltaScreen = _trayController.deltaScreenPos();
             if (deltaScreen != Vector2.zero) {
                 for (int i = 0; i < _pickObjects.Count; i++) {
-                    PickObject obj = _pickObjects[i];
-                    Vector2 scren = _mainCamera.WorldToScreenPoint(obj.lastDragPoint);
-                    Vector2 targetScreenPos = scren + deltaScreen;
+                    PickObject pickObject = _pickObjects[i];
+                    Vector2 screenPos = _mainCamera.WorldToScreenPoint(pickObject.lastDragPoint);
+                    Vector2 targetScreenPos = screenPos + deltaScreen;
                     // Each piece stays at its own drag depth, so only the screen position changes.
-                    Vector3 newDragPos = _mainCamera.ScreenToWorldPoint(new Vector3(targetScreenPos.x, targetScreenPos.y, obj.currentDragDistance));
-                    Vector3 newOffset = newDragPos - obj.lastDragPoint;
-                    obj.lastDragPoint = newDragPos;
-                    obj.dragCurrentPos = obj.dragCurrentPos + newOffset;
-                    obj.meshFilter.transform.position = obj.dragCurrentPos;
+                    Vector3 newDragPos = _mainCamera.ScreenToWorldPoint(new Vector3(targetScreenPos.x, targetScreenPos.y, pickObject.currentDragDistance));
+                    Vector3 newOffset = newDragPos - pickObject.lastDragPoint;
+                    pickObject.lastDragPoint = newDragPos;
+                    pickObject.dragCurrentPos = pickObject.dragCurrentPos + newOffset;
+                    pickObject.meshFilter.transform.position = pickObject.dragCurrentPos;
                 }
             }
             yield return null;

@@ -201,11 +201,11 @@ public class OperationPickObjectsOldTumor : OperationActionBase {
         direction.Normalize();
         for (int meshIdx = 0; meshIdx < pickObject.baseMeshVertices.Length; meshIdx++) {
             Vector3 originalVertex = pickObject.baseMeshVertices[meshIdx] - relativePoint;
-            float sqrTubeMagnitude = originalVertex.magnitude;
-            if (sqrTubeMagnitude > dragRadious) {
+            float vertexDistance = originalVertex.magnitude;
+            if (vertexDistance > dragRadious) {
                 pickObject.meshVertices[meshIdx] = pickObject.baseMeshVertices[meshIdx];
             } else {
-                float distanceToRelative = sqrTubeMagnitude / dragRadious;
+                float distanceToRelative = vertexDistance / dragRadious;
                 // The weight is 0.5+0.5*sin((0.5+d/r)*pi): 1 at the grab point, 0.5 at half the
                 // radius, 0 at the edge. Vertices outside stay at rest.
                 float amount = 0.5f + 0.5f * Mathf.Sin((0.5f + distanceToRelative) * Mathf.PI);

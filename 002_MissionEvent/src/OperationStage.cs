@@ -93,7 +93,7 @@ public class OperationStage : MonoBehaviour {
 		}
 		// Progress is reset only once a wound prefab is present.
 		_currentStepProgress = 0;
-		GameObject go = GameObject.Instantiate(woundPrefab) as GameObject;
+		GameObject go = GameObject.Instantiate(woundPrefab);
 		go.transform.parent = gameObject.transform;
 		go.transform.position = Vector3.zero;
 		go.transform.rotation = new Quaternion();
@@ -317,10 +317,10 @@ public class OperationStage : MonoBehaviour {
 			if(Physics.Raycast(ray, out hit))
 			{
 				// Only hits on objects that have a MeshFilter reach the wound.
-				MeshFilter mesh = hit.collider.GetComponent<MeshFilter>();
-				if(mesh != null)
+				MeshFilter meshFilter = hit.collider.GetComponent<MeshFilter>();
+				if(meshFilter != null)
 				{
-					_activeWound.checkHit(fingerPos, mesh, hit);
+					_activeWound.checkHit(fingerPos, meshFilter, hit);
 				}
 			}
 		}

@@ -190,25 +190,25 @@ public class OperationSuction : OperationActionBase
         for (int i = 0; i < _verticesDepression.Length; i++)
         {
             float wantedDepression = getWantedDepression(i);
-            float oldDepression = _verticesDepression[i];
-            if (wantedDepression == oldDepression)
+            float depression = _verticesDepression[i];
+            if (wantedDepression == depression)
             {
                 continue;
             }
 
-            if (wantedDepression > oldDepression)
+            if (wantedDepression > depression)
             {
-                oldDepression += downDepressionVelocity * dt;
+                depression += downDepressionVelocity * dt;
                 // Clamping stops the step from overshooting the target, so the equality check
                 // above can later skip settled vertices.
-                oldDepression = Mathf.Min(wantedDepression, oldDepression);
+                depression = Mathf.Min(wantedDepression, depression);
             }
             else
             {
-                oldDepression -= upDepressionVelocity * dt;
-                oldDepression = Mathf.Max(wantedDepression, oldDepression);
+                depression -= upDepressionVelocity * dt;
+                depression = Mathf.Max(wantedDepression, depression);
             }
-            _verticesDepression[i] = oldDepression;
+            _verticesDepression[i] = depression;
         }
     }
 
@@ -226,11 +226,11 @@ public class OperationSuction : OperationActionBase
             }
             else
             {
-                float geboledDis = distance / depressionRadious;
+                float normalizedDistance = distance / depressionRadious;
                 // Peak dip is twice depressionDepth. At the centre sin(0.5π)=1 gives 2×depth, at
                 // half radius sin(π)=0 gives 1×depth, and at the edge sin(1.5π)=-1 gives 0, so the
                 // dent meets the flat surface smoothly.
-                float finalDepression = (1f + Mathf.Sin((0.5f + geboledDis) * Mathf.PI)) * depressionDepth;
+                float finalDepression = (1f + Mathf.Sin((0.5f + normalizedDistance) * Mathf.PI)) * depressionDepth;
                 return finalDepression;
             }
         }

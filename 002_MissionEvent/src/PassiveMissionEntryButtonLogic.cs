@@ -414,7 +414,7 @@ public class PassiveMissionEntryButtonLogic : MissionEntryButtonBase
         _missionDescriptionLogic.missionStaffController.gameObject.SetActive(_staffCategoryNeeded.Count > 0);
         // The last argument tells the staff controller whether the mission can still be edited,
         // meaning it is still InList. setRewardsAndTimesWithBonuses is handed over as a callback.
-        _missionDescriptionLogic.missionStaffController.init(this, (ProfileMissionDataBase)_missionData, _passiveMissionStatus, _uiController.getHospitalController(), setRewardsAndTimesWithBonuses, (_passiveMissionStatus.passiveMissionState == PassiveMissionStates.InList));
+        _missionDescriptionLogic.missionStaffController.init(this, _missionData, _passiveMissionStatus, _uiController.getHospitalController(), setRewardsAndTimesWithBonuses, (_passiveMissionStatus.passiveMissionState == PassiveMissionStates.InList));
 
         _missionDescriptionLogic.roomName.color = _uiController.MissionBgColorsConfig.textNormalColor;
         UpdateMissionRequirementStatus();
@@ -461,7 +461,7 @@ public class PassiveMissionEntryButtonLogic : MissionEntryButtonBase
     public override void setRewardsAndTimesWithBonuses()
     {       
         _missionDescriptionLogic._staffBoostTimeHandler.set( _missionData.totalEmpathySkillBonusFactor );
-        updateMissionRewards( _passiveMissionStatus.passiveMissionData.Rewardstype, _passiveMissionStatus.passiveMissionData.Rewardsamount, (ProfileMissionDataBase)_missionData );
+        updateMissionRewards( _passiveMissionStatus.passiveMissionData.Rewardstype, _passiveMissionStatus.passiveMissionData.Rewardsamount, _missionData );
         updateMissionTimes();
 
         UpdateMissionRequirementStatus();

@@ -40,9 +40,9 @@ public class PlayerNamePopUpController : PopUpController
 	{
 		// Keeps only word characters and spaces. Accept is enabled only at the minimum length and
 		// with no trailing space.
-		string text = Regex.Replace(modifiedName, "[^\\w ]", string.Empty);
-		PlayerNameInput.text = text;
-		_acceptButton.interactable = (text.Length >= RequiredPlayerNameLength && !string.IsNullOrEmpty(text) && !text.EndsWith(" "));
+		string sanitizedName = Regex.Replace(modifiedName, "[^\\w ]", string.Empty);
+		PlayerNameInput.text = sanitizedName;
+		_acceptButton.interactable = (sanitizedName.Length >= RequiredPlayerNameLength && !string.IsNullOrEmpty(sanitizedName) && !sanitizedName.EndsWith(" "));
 	}
 
 	public override void OnAcceptButton()

@@ -431,16 +431,16 @@ public class PlayerRankView : MonoBehaviour
             PlayerLevelEntriesData _playerLevelData;
             if (DataManager.Instance.PlayerLevelDataMap.TryGetValue(_currentPlayerRankAndLevel.Level + 1, out _playerLevelData))
             {
-                float _currentReputation = (float)((float)ProfileManager.Instance.GetReputation()) / ((float)_playerLevelData.Levelreputationrequirement);
+                float levelProgress = ((float)ProfileManager.Instance.GetReputation()) / ((float)_playerLevelData.Levelreputationrequirement);
                 // The secondary bar takes the value once it has been shown. The main bar keeps the
                 // pre-gain fraction.
                 if (_secondaryLevelSlider == null || !_secondaryLevelSlider.gameObject.activeSelf)
                 {
-                    _levelSlider.value = _currentReputation;
+                    _levelSlider.value = levelProgress;
                 }
                 else
                 {
-                    _secondaryLevelSlider.value = _currentReputation;
+                    _secondaryLevelSlider.value = levelProgress;
                 }
                 UpdateProgressText(_playerLevelData);
             }
@@ -483,14 +483,14 @@ public class PlayerRankView : MonoBehaviour
     private void UpdateCurrentLevelProgress(float currentReputation, PlayerLevelEntriesData _playerLevelData)
     {
         // Converts reputation to a bar fraction, e.g. 300 / 600 = 0.5.
-        float _currentReputation = currentReputation / _playerLevelData.Levelreputationrequirement;
+        float levelProgress = currentReputation / _playerLevelData.Levelreputationrequirement;
         if (_secondaryLevelSlider == null || !_secondaryLevelSlider.gameObject.activeInHierarchy)
         {
-            _levelSlider.value = _currentReputation;
+            _levelSlider.value = levelProgress;
         }
         else if (_secondaryLevelSlider != null && _secondaryLevelSlider.gameObject.activeInHierarchy)
         {
-            _secondaryLevelSlider.value = _currentReputation;
+            _secondaryLevelSlider.value = levelProgress;
         }
         UpdateProgressText(_playerLevelData);
     }

@@ -143,8 +143,7 @@ public class PopupOfferController : SceneController
         //if the seconds are differents, means we can update the text
         if (_lastTimeRemaining.Seconds != remainingTime.Seconds)
         {
-            string timeText = Constants.formatTimeCustom(remainingTime, _timeLevelOfDetail);
-            _timeText.text = timeText;
+            _timeText.text = Constants.formatTimeCustom(remainingTime, _timeLevelOfDetail);
         }
 
         // Stored every frame so the next frame compares against this one.

@@ -129,14 +129,14 @@ public class PopupOfferItem : MonoBehaviour
     /// Configure the ribbon for a given bundle
     /// </summary>
     /// <param name="text">ribbon text</param>
-    protected void configureRibbon(string text)
+    protected void configureRibbon(string ribbonKey)
     {
         //if the text is not empty
-        if (string.IsNullOrEmpty(text) == false)
+        if (string.IsNullOrEmpty(ribbonKey) == false)
         {
             _ribbonContainer.SetActive(true);
             // The ribbon text is a localization key, not display text.
-            _ribbonText.text = ScriptLocalization.Get(text);
+            _ribbonText.text = ScriptLocalization.Get(ribbonKey);
         }
         else
         {

@@ -207,32 +207,32 @@ public class ProfileManager : Singleton<ProfileManager> {
     {
         _localProfileData.Load();
 
-        string localProfileData = PlayerPrefs.GetString("localSave", string.Empty);
-        string onlineProfileData = Singleton<SlotManager>.Instance.loadOnlineProfile();
+        string localProfileJson = PlayerPrefs.GetString("localSave", string.Empty);
+        string onlineProfileJson = Singleton<SlotManager>.Instance.loadOnlineProfile();
 
-        bool localEmpty = string.IsNullOrEmpty(localProfileData);
-        bool onlineEmpty = string.IsNullOrEmpty(onlineProfileData);
+        bool localEmpty = string.IsNullOrEmpty(localProfileJson);
+        bool onlineEmpty = string.IsNullOrEmpty(onlineProfileJson);
 
         if (!localEmpty || !onlineEmpty)
         {
             if (localEmpty)
             {
                 GameLog.Log("Local profile empty, use the online profile");
-                _localProfileData = JsonConvert.DeserializeObject<LocalProfileData>(onlineProfileData, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None });
+                _localProfileData = JsonConvert.DeserializeObject<LocalProfileData>(onlineProfileJson, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None });
 
             }
             else if (onlineEmpty)
             {
                 GameLog.Log("Online profile empty, use the local profile");
-                _localProfileData = JsonConvert.DeserializeObject<LocalProfileData>(localProfileData, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None });
+                _localProfileData = JsonConvert.DeserializeObject<LocalProfileData>(localProfileJson, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None });
 
             }
             else {
                 LocalProfileData localProfile = new LocalProfileData();
                 LocalProfileData cloudProfile = new LocalProfileData();
 
-                localProfile = JsonConvert.DeserializeObject<LocalProfileData>(localProfileData, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None });
-                cloudProfile = JsonConvert.DeserializeObject<LocalProfileData>(onlineProfileData, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None });
+                localProfile = JsonConvert.DeserializeObject<LocalProfileData>(localProfileJson, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None });
+                cloudProfile = JsonConvert.DeserializeObject<LocalProfileData>(onlineProfileJson, new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None });
 
                 // The cloud copy wins ties and also wins whenever its own OverrideWithRemote()
                 // says so, even if the local save is newer. The local copy is used only when its
@@ -522,7 +522,7 @@ public class ProfileManager : Singleton<ProfileManager> {
     public int GetHighestLevelForDepartmentsOfType(DepartmentType deptType)
     {
         // Returns 0 when no department of this type exists.
-        int counter = 0;
+        int highestLevel = 0;
         int wings = _departmentsByWingMap.Count;
 
         for (int i = 0; i < wings; i++)
@@ -530,20 +530,20 @@ public class ProfileManager : Singleton<ProfileManager> {
             Dictionary<int, ProfileDepartmentData> deptsInWingOfType = _departmentsByWingMap[i].Where(dept => dept.Value.Type == deptType).ToDictionary(dept => dept.Key, dept => dept.Value);
             foreach (ProfileDepartmentData deptData in deptsInWingOfType.Values)
             {
-                if (counter < deptData.Level)
-                    counter = deptData.Level;
+                if (highestLevel < deptData.Level)
+                    highestLevel = deptData.Level;
             }
         }
         
-        return counter;
+        return highestLevel;
     }
 
     public int GetTotalStaffOfCategory(StaffCategory staffCategory)
     {
-        int wings = _localProfileData.StaffOwned.Count;
+        int staffCount = _localProfileData.StaffOwned.Count;
         int counter = 0;
 
-        for (int i = 0; i < wings; i++ )
+        for (int i = 0; i < staffCount; i++ )
         {
             StaffDataEntriesData staff = null;
             string staffConfigurationId = _localProfileData.StaffOwned[i].StaffTypeID;

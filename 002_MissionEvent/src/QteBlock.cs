@@ -148,7 +148,7 @@ public class QteBlock : MonoBehaviour
 			// startAnimationNames must be at least as long as startAnimators.
 			startAnimators[j].Play(startAnimationNames[j], 0, 0f);
 		}
-		if (startSfx != 0)
+		if (startSfx != AudioEventsType.None)
 		{
 			Singleton<AudioManager>.Instance.PlaySFX(startSfx);
 		}
@@ -262,7 +262,7 @@ public class QteBlock : MonoBehaviour
 					GodBoxDataData godBox;
 					// A god box is shown only if set, present in the data map and allowed to run;
 					// showing it pauses the block until resume().
-					if (qteParts[_currentQteStep].startGodBox != 0 && Singleton<DataManager>.Instance.GodboxDataMap.TryGetValue(qteParts[_currentQteStep].startGodBox, out godBox) && Singleton<GodBoxManager>.Instance.CanExecuteGodBox(qteParts[_currentQteStep].startGodBox, string.Empty, godBox))
+					if (qteParts[_currentQteStep].startGodBox != GodBoxID.None && Singleton<DataManager>.Instance.GodboxDataMap.TryGetValue(qteParts[_currentQteStep].startGodBox, out godBox) && Singleton<GodBoxManager>.Instance.CanExecuteGodBox(qteParts[_currentQteStep].startGodBox, string.Empty, godBox))
 					{
 						Singleton<GodBoxManager>.Instance.DisplayGodBox(godBox);
 						pause();
@@ -313,7 +313,7 @@ public class QteBlock : MonoBehaviour
 		{
 			qteParts[qteNumber].endQteAnimator[i].Play(qteParts[qteNumber].endQteAnimationName[i], 0, 0f);
 		}
-		if (qteParts[qteNumber].endQteSfx != 0)
+		if (qteParts[qteNumber].endQteSfx != AudioEventsType.None)
 		{
 			Singleton<AudioManager>.Instance.PlaySFX(qteParts[qteNumber].endQteSfx);
 		}
@@ -326,7 +326,7 @@ public class QteBlock : MonoBehaviour
 			{
 				endAnimators[j].Play(endAnimationNames[j], 0, 0f);
 			}
-			if (endSfx != 0)
+			if (endSfx != AudioEventsType.None)
 			{
 				Singleton<AudioManager>.Instance.PlaySFX(endSfx);
 			}

@@ -134,15 +134,15 @@ public class QteButton : QteElementBase
 		case QteButtonStates.ClickTime:
 		{
 			_timer += dt;
-			float fillPercentage2 = _timer / _clickTime;
-			if (fillPercentage2 >= 1f)
+			float clickTimePercentage = _timer / _clickTime;
+			if (clickTimePercentage >= 1f)
 			{
 				// Letting the window run out counts as a miss.
 				failedClick();
 			}
 			else
 			{
-				glow.localScale = Vector3.one * (1f - fillPercentage2);
+				glow.localScale = Vector3.one * (1f - clickTimePercentage);
 			}
 			break;
 		}
@@ -169,7 +169,7 @@ public class QteButton : QteElementBase
 		_qteBlock.InflictLifeDamange();
 		_qteBlock.onEndQte(_qteNumber, false);
 		Singleton<AudioManager>.Instance.PlaySFX(AudioEventsType.QteFailed);
-		if (sfx != 0)
+		if (sfx != AudioEventsType.None)
 		{
 			Singleton<AudioManager>.Instance.PlaySFX(sfx);
 		}
@@ -193,7 +193,7 @@ public class QteButton : QteElementBase
 		_qteBlock.ShowGoodFeedback();
 		_qteBlock.onEndQte(_qteNumber, true);
 		Singleton<AudioManager>.Instance.PlaySFX(AudioEventsType.QteSuccess);
-		if (sfx != 0)
+		if (sfx != AudioEventsType.None)
 		{
 			Singleton<AudioManager>.Instance.PlaySFX(sfx);
 		}

@@ -27,7 +27,7 @@ public class RateUsManager : MonoBehaviour {
 	private string	_locKeyLaterButton;
 
 	private int _requirementPlayerLevel;
-	private string _requirementmissionIdx = string.Empty;
+	private string _requiredMissionId = string.Empty;
 	
 	/// <summary>
 	/// Reads the level and mission requirements from the rate-us config. A key missing from the map
@@ -41,7 +41,7 @@ public class RateUsManager : MonoBehaviour {
 		}
 		
 		if (Singleton<DataManager>.Instance.RateUsConfigDataMap.TryGetValue(RateUsConfigurationId.MissionCompletedRequired, out entry)) {
-			_requirementmissionIdx = entry.Configvalue;
+			_requiredMissionId = entry.Configvalue;
 		}
 	}
 	
@@ -66,7 +66,7 @@ public class RateUsManager : MonoBehaviour {
 		MissionStatus status = null;
 		// If the required mission has no status entry, this check passes. A Killed mission counts
 		// the same as a Completed one.
-		if (Singleton<MissionManager>.Instance.MissionStatus.TryGetValue(_requirementmissionIdx, out status)) {
+		if (Singleton<MissionManager>.Instance.MissionStatus.TryGetValue(_requiredMissionId, out status)) {
 			if (status.missionState != MissionStates.Completed && status.missionState != MissionStates.Killed) {
 				return false;
 			} 

@@ -210,7 +210,7 @@ public class RecruitmentRewardFlowHandler : MonoBehaviour
 				int itemIdx = Singleton<ProfileManager>.Instance.LocalProfileData.AddNewStaff (staffData.Stafftypeid, staffData.Skill, staffData.Empathy, staffData.Dedication, updateReason, updateLocation, true, updateStat);
 
 				// Analytics
-				AnalyticsManager.StaffMovementReason analyticsReason = (AnalyticsManager.StaffMovementReason)((isGachaPurchase ? 0 : 1));
+				AnalyticsManager.StaffMovementReason analyticsReason = isGachaPurchase ? AnalyticsManager.StaffMovementReason.NewStaff_Gacha : AnalyticsManager.StaffMovementReason.NewStaff_missionReward;
 				string targetScreenStat = isGachaPurchase ? Constants.SLOT_STORE : Constants.SLOT_MISSIONSCREEN;
 				Singleton<AnalyticsManager>.Instance.StaffMoved(staffData.Stafftypeid, staffData.STAFFRANK, staffData.Energybase, analyticsReason, updateLocation);
 

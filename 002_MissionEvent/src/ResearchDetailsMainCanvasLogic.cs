@@ -342,13 +342,13 @@ public class ResearchDetailsMainCanvasLogic : MonoBehaviour {
 
         bool researchInProgress = IsCurrentResearchInProgress();
         bool researchFinished = IsCurrentResearchCompleted();
-        bool researchState = _researchNodeStatus.researchNodeState == ResearchNodeStates.InList;
+        bool researchInList = _researchNodeStatus.researchNodeState == ResearchNodeStates.InList;
         bool researchLocked = _researchNodeStatus.researchNodeState == ResearchNodeStates.Dormant;
         bool researchDone = _researchNodeStatus.researchNodeState == ResearchNodeStates.Completed;
 
         // Only a node in the list can start, and only when staff, resources and currency are all
         // present.
-        if (researchState) {
+        if (researchInList) {
             if (!staffFulfilled || !resourcesFulfilled || !currencyFulfilled) {
                 canStartResearchNode = false;
             }

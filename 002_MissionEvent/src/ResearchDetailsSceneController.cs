@@ -29,8 +29,7 @@ public class ResearchDetailsSceneController : SceneController {
         // Init runs once; later calls fall through to the yield without touching state.
         if (!_isInitialized) {
             if (null == model) {
-                ResearchDetailSceneModel defaultModel = new ResearchDetailSceneModel();
-                model = defaultModel;
+                model = new ResearchDetailSceneModel();
             }
 
             // A null model is replaced by a default one, so the cast below only yields null when a

@@ -276,7 +276,7 @@ public class ResearchNodeManager : Singleton<ResearchNodeManager>
 	/// <summary>
 	/// Method to update nodes when a boost ended.
 	/// </summary>
-	void UpdateNodeStateOnBoostExpiration(GameBoostStatus obj)
+	void UpdateNodeStateOnBoostExpiration(GameBoostStatus boostStatus)
 	{
 		// Only the first processing or waiting node is completed. The expired boost passed in is
 		// never compared with that node's boost id.
@@ -284,7 +284,7 @@ public class ResearchNodeManager : Singleton<ResearchNodeManager>
 		
 		if(firstRunningResearch != null)
 		{
-			if(obj.HasExpired)
+			if(boostStatus.HasExpired)
 			{
 				ResearchNodeStatus nodeStatus = _researchNodeStatus.TryGetValueWithDefaultReturn(firstRunningResearch.id, null);
 				nodeStatus.UpdateNodeState(ResearchNodeStates.CompletedWaitPrize);

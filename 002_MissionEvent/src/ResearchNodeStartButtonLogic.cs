@@ -57,9 +57,9 @@ public class ResearchNodeStartButtonLogic : MonoBehaviour {
     private int _hashForInProgress = 0;
     private bool _boostIsActive = false;
     private bool _boostCompleted = false;
-    private int _boostInProgress;
-    private int _boostStart;
-    private int _boostDone;
+    private int _inProgressTriggerHash;
+    private int _startTriggerHash;
+    private int _doneTriggerHash;
 
     /// <summary>
     /// Latches true once the boost is seen completed, so later checks treat it as completed even if
@@ -78,9 +78,9 @@ public class ResearchNodeStartButtonLogic : MonoBehaviour {
 
     #endregion
 
-    public void Init(ResearchDetailsMainCanvasLogic controller, ProfileResearchNodeData nodeData, ResearchNodeStatus nodeStatus, ResearchDetailsSceneController mainSceneController) {
+    public void Init(ResearchDetailsMainCanvasLogic controller, ProfileResearchNodeData nodeProfileData, ResearchNodeStatus nodeStatus, ResearchDetailsSceneController mainSceneController) {
         _nodeStatus = nodeStatus;
-        _nodeProfileData = nodeData;
+        _nodeProfileData = nodeProfileData;
         _nodeData = nodeStatus.researchNodeData;
         _controller = controller;
         _mainSceneController = mainSceneController;
@@ -88,9 +88,9 @@ public class ResearchNodeStartButtonLogic : MonoBehaviour {
 
         // Trigger hashes are computed before the null check so they exist even if Init exits
         // early.
-        _boostInProgress = Animator.StringToHash("InProgress");
-        _boostDone = Animator.StringToHash("Done");
-        _boostStart = Animator.StringToHash("Start");
+        _inProgressTriggerHash = Animator.StringToHash("InProgress");
+        _doneTriggerHash = Animator.StringToHash("Done");
+        _startTriggerHash = Animator.StringToHash("Start");
 
         if(_nodeStatus == null) {
             GameLog.LogError("Given ResearchNodeStatus nodeStatus is null or invalid, cannot continue.");
@@ -122,7 +122,7 @@ public class ResearchNodeStartButtonLogic : MonoBehaviour {
             bool closedBoostWaitingReward = _boostCompleted && _nodeStatus.researchNodeState == ResearchNodeStates.CompletedWaitPrize;
             bool isInProgressBoost = _boostIsActive && _nodeStatus.researchNodeState == ResearchNodeStates.Processing;
             if(isInProgressBoost || closedBoostWaitingReward) {
-                _boostDescriptionAnimator.SetTrigger(_boostInProgress);
+                _boostDescriptionAnimator.SetTrigger(_inProgressTriggerHash);
             }
         }
         // Reset after the first state pass, so CheckBoostState recomputes completion from the
@@ -209,7 +209,7 @@ public class ResearchNodeStartButtonLogic : MonoBehaviour {
             _button.interactable = false;
             Singleton<AudioManager>.Instance.PlaySFX(AudioEventsType.ButtonClaim);
             if(null != _requirementsDescriptionAnimator) {
-                _requirementsDescriptionAnimator.SetTrigger(_boostDone);
+                _requirementsDescriptionAnimator.SetTrigger(_doneTriggerHash);
             }
             Singleton<ResearchNodeManager>.Instance.UpdateTreeByTopicId(_nodeStatus.researchNodeData.Topicid, true);
 
@@ -281,7 +281,7 @@ public class ResearchNodeStartButtonLogic : MonoBehaviour {
         }
 
         if(null != _boostDescriptionAnimator) {
-            _boostDescriptionAnimator.SetTrigger(_boostStart);
+            _boostDescriptionAnimator.SetTrigger(_startTriggerHash);
         }
 
         Singleton<ResearchNodeManager>.Instance.UpdateTreeByTopicId(_nodeStatus.researchNodeData.Topicid, true);

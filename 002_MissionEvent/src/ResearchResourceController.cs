@@ -23,8 +23,8 @@ public class ResearchResourceController : MonoBehaviour {
             if(resourceAmount[i] <= 0) {
                 continue;
             }
-            GameObject resourceItemPrefab = Instantiate(_resourceItemPrefab, _resourceGrid.transform);
-            _itemControllers[i] = resourceItemPrefab.GetComponent<ResearchResourceItemController>();
+            GameObject resourceItem = Instantiate(_resourceItemPrefab, _resourceGrid.transform);
+            _itemControllers[i] = resourceItem.GetComponent<ResearchResourceItemController>();
             if(null != _itemControllers[i]) {
                 _itemControllers[i].Init(canvasLogic, (ResearchResourceType) i, resourceAmount[i]);
             }

@@ -7,9 +7,9 @@ public class ResearchStaffController : BaseStaffController {
     /// Fills up to three staff cards, one per required category; cards past the required count are
     /// hidden.
     /// </summary>
-    public void Init(ResearchDetailsMainCanvasLogic staffController, ResearchNodeStatus status, HospitalMainViewController hospitalController, System.Action onStaffUpdateButtonLogic, ProfileResearchNodeData researchData, bool canChangeStaff) {
-        _staffCategoryNeeded = staffController.StaffCategoryNeeded;
-        _staffStatNeeded = staffController.StaffStatNeeded;
+    public void Init(ResearchDetailsMainCanvasLogic canvasLogic, ResearchNodeStatus status, HospitalMainViewController hospitalController, System.Action onStaffUpdateButtonLogic, ProfileResearchNodeData researchData, bool canChangeStaff) {
+        _staffCategoryNeeded = canvasLogic.StaffCategoryNeeded;
+        _staffStatNeeded = canvasLogic.StaffStatNeeded;
 
         _activeSlots = _staffCategoryNeeded.Count;
         _staffIds = researchData.staffIds;
@@ -17,16 +17,16 @@ public class ResearchStaffController : BaseStaffController {
         for(int i = 0; i < 3; i++) {
             if(i < _activeSlots) {
                 bool staffItemAvailable = true;
-                ProfileStaffData debugProfileData = null;
+                ProfileStaffData slotStaffData = null;
                 if(canChangeStaff) {
                     // When staff may change, a saved staff member now in a mission or department
                     // is cleared from this node, and the slot opens empty.
                     if(researchData.staffIds[i] >= 0) {
                         int staffId = researchData.staffIds[i];
-                        ProfileDepartmentData staffIsInDepartment = Singleton<ProfileManager>.Instance.GetDepartmentStaffIsAssignedTo(staffId);
+                        ProfileDepartmentData staffDepartment = Singleton<ProfileManager>.Instance.GetDepartmentStaffIsAssignedTo(staffId);
                         //we have to check if the staffIds is still available.
-                        if(!MissionManager.isStaffAssigned(staffId) && staffIsInDepartment == null) {
-                            debugProfileData = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(staffId);
+                        if(!MissionManager.isStaffAssigned(staffId) && staffDepartment == null) {
+                            slotStaffData = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(staffId);
                         } else {   //the staff is assigned we just reset it and set to empty.
                             researchData.staffIds[i] = -1;
                         }
@@ -34,8 +34,8 @@ public class ResearchStaffController : BaseStaffController {
                 } else {
                     // When staff is locked, the saved member is shown and the card cannot be
                     // changed.
-                    debugProfileData = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(researchData.staffIds[i]);
-                    if(debugProfileData == null && status != null) {
+                    slotStaffData = Singleton<ProfileManager>.Instance.LocalProfileData.GetStaffProfileDataByID(researchData.staffIds[i]);
+                    if(slotStaffData == null && status != null) {
                         // A node with no staff that is still Dormant has its state repaired to
                         // InList, the slot cleared, and the profile saved right away.
                         if(status.researchNodeState == ResearchNodeStates.Dormant) {
@@ -51,7 +51,7 @@ public class ResearchStaffController : BaseStaffController {
                 }
 
                 _staffCardsCreated[i].gameObject.SetActive(true);
-                _staffCardsCreated[i].initForSelection(i, _staffCategoryNeeded[i], _staffStatNeeded[i], staffItemAvailable, debugProfileData, hospitalController, filterSpecificStaff, false, onStaffSelected);
+                _staffCardsCreated[i].initForSelection(i, _staffCategoryNeeded[i], _staffStatNeeded[i], staffItemAvailable, slotStaffData, hospitalController, filterSpecificStaff, false, onStaffSelected);
             } else {
                 _staffCardsCreated[i].gameObject.SetActive(false);
             }

@@ -59,11 +59,11 @@ public class ResearchTopicListItem : MonoBehaviour
             // check below still read it without a null check.
             _researchLiveData = Singleton<ResearchTopicManager>.Instance.ResearchTopicStatus.TryGetValueWithDefaultReturn(_researchTopic.Entryid, null);
 
-            int level = _researchLiveData != null ? _researchLiveData.treeLevel : 1;
+            int treeLevel = _researchLiveData != null ? _researchLiveData.treeLevel : 1;
 
             title.text = LocalizationManager.GetTermTranslation(researchTopicData.Title);
             string topicLevelText = LocalizationManager.GetTermTranslation(RESEARCH_TOPIC_LEVEL_LOC_KEY);
-            this.level.text = string.Format(topicLevelText, level);
+            this.level.text = string.Format(topicLevelText, treeLevel);
 
             Vector2 completion = Singleton<ResearchTopicManager>.Instance.GetTreeAbsoluteCompletion(_researchTopic.Entryid);
             completedPercent.text = string.Format("{0}/{1}", completion.x, completion.y);

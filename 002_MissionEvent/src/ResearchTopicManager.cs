@@ -295,10 +295,10 @@ public class ResearchTopicManager : Singleton<ResearchTopicManager>
     [ContextMenu("Update Status For All Research Tree Nodes")]
     public void UpdateStatusForAllResearchTreeNodes()
     {
-        foreach(ResearchTopicStatus researchTopics in _researchTopicStatus.Values)
+        foreach(ResearchTopicStatus topicStatus in _researchTopicStatus.Values)
         {
-            UpdateTopicStateByUnlockStatus(researchTopics);
-            ResearchNodeManager.Instance.UpdateTreeByTopicId(researchTopics.id, false);
+            UpdateTopicStateByUnlockStatus(topicStatus);
+            ResearchNodeManager.Instance.UpdateTreeByTopicId(topicStatus.id, false);
         }
         
         // Saves once after every topic and tree is updated, instead of once per topic.
@@ -307,9 +307,9 @@ public class ResearchTopicManager : Singleton<ResearchTopicManager>
 
     public void UpdateAllTopicStatesByUnlockStatus()
     {
-        foreach (ResearchTopicStatus researchTopics in _researchTopicStatus.Values)
+        foreach (ResearchTopicStatus topicStatus in _researchTopicStatus.Values)
         {
-            UpdateTopicStateByUnlockStatus(researchTopics);
+            UpdateTopicStateByUnlockStatus(topicStatus);
         }
     }
 

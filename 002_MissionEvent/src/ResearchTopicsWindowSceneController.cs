@@ -191,7 +191,7 @@ public class ResearchTopicsWindowSceneController : SceneController, ITableViewDa
 
         if (cell == null)
         {
-            cell = (ResearchTopicListCellItem)Instantiate(_cellPrefab);
+            cell = Instantiate(_cellPrefab);
             cell.name = "ResearchTopicListItem_" + (++m_numInstancesCreated);
         }
 

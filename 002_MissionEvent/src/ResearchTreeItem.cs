@@ -150,9 +150,9 @@ public class ResearchTreeItem : MonoBehaviour
 
         public void SetActiveConnections(NodeBranchConfiguration connections)
         {
-            var systemArray = connections.GetFlags<NodeBranchConfiguration>();
+            var flags = connections.GetFlags<NodeBranchConfiguration>();
 
-            foreach (var connection in systemArray)
+            foreach (var connection in flags)
             {
                 var connectionConfig = GetConnectionByType(connection);
                 if (connectionConfig.container != null)
@@ -628,8 +628,8 @@ public class ResearchTreeItem : MonoBehaviour
             return;
         }
 
-        var parentResearchNode = _researchNode.researchNodeData.Nodedependencyid[0];
-        ProfileResearchNodeData researchData = Singleton<ResearchNodeManager>.Instance.ProcessingResearch.TryGetValueWithDefaultReturn(parentResearchNode);
+        var parentNodeId = _researchNode.researchNodeData.Nodedependencyid[0];
+        ProfileResearchNodeData researchData = Singleton<ResearchNodeManager>.Instance.ProcessingResearch.TryGetValueWithDefaultReturn(parentNodeId);
 
         // This flag is set before the reset and level-up checks below, which may rely on it.
         researchData.lastNodeRewardClaimed = true;
@@ -660,7 +660,7 @@ public class ResearchTreeItem : MonoBehaviour
 		// animation is played afterwards.
 		Singleton<MissionManager>.Instance.GiveResearchTreeLevelUpReward(_treeRewardData.Type, _treeRewardData.Amount, NodeStatus.researchNodeData.Topicid, NodeStatus.id);
 
-        var leafNode = _controller.ResearchTreeItems.TryGetValueWithDefaultReturn(parentResearchNode);
+        var leafNode = _controller.ResearchTreeItems.TryGetValueWithDefaultReturn(parentNodeId);
         leafNode.LeafNodeRewardDisconnection();
 
         _alreadyClaimed = true;

@@ -174,24 +174,24 @@ public class ResearchTreeWindowSceneController : SceneController
     /// Recursive depth-first build. The first call, with no parent item, reuses the serialized
     /// first node; deeper calls clone the current item for each child.
     /// </summary>
-    private void DrawResearchTree(ResearchNodeStatus parentNodeData, ResearchTreeItem parentNodePrefab = null)
+    private void DrawResearchTree(ResearchNodeStatus parentNodeData, ResearchTreeItem existingParentItem = null)
     {
-        ResearchTreeItem researchTreeItemPrefab = null;
+        ResearchTreeItem parentItem = null;
 
-        if (parentNodePrefab == null)
+        if (existingParentItem == null)
         {
             // First node, configure and save for further use
-            researchTreeItemPrefab = _firstNode;
-            researchTreeItemPrefab.Initialize(this, parentNodeData, _MySceneModel.hospitalMainView, false, GoBackToResearchTopicsListScene);
-            researchTreeItemPrefab.gameObject.name = parentNodeData.id;
-            _researchTreeItems[parentNodeData.id] = researchTreeItemPrefab;
+            parentItem = _firstNode;
+            parentItem.Initialize(this, parentNodeData, _MySceneModel.hospitalMainView, false, GoBackToResearchTopicsListScene);
+            parentItem.gameObject.name = parentNodeData.id;
+            _researchTreeItems[parentNodeData.id] = parentItem;
         }
         else
         {
             // An auto generated node (that is on first place on the childrens list), we use it to duplicate other items
-            researchTreeItemPrefab = parentNodePrefab;
+            parentItem = existingParentItem;
         }
-        researchTreeItemPrefab.ResetConnections();
+        parentItem.ResetConnections();
 
         var itr = parentNodeData.nextNodeId.GetEnumerator();
         while (itr.MoveNext())
@@ -209,14 +209,14 @@ public class ResearchTreeWindowSceneController : SceneController
 
             // The clone is taken from the current item, so it starts with that item's look, parent
             // and position before Initialize and ConnectNode change it.
-            var childrenNode = Object.Instantiate(researchTreeItemPrefab, researchTreeItemPrefab.transform.parent);
+            var childrenNode = Object.Instantiate(parentItem, parentItem.transform.parent);
             // A child id with no status entry yields null, and the next lines then throw.
             researchNodeChildState = Singleton<ResearchNodeManager>.Instance.ResearchNodeStatus.TryGetValueWithDefaultReturn(nodeId, null);
             childrenNode.Initialize(this, researchNodeChildState, _MySceneModel.hospitalMainView, false, GoBackToResearchTopicsListScene);
             childrenNode.gameObject.name = researchNodeChildState.id;
             _researchTreeItems[researchNodeChildState.id] = childrenNode;
 
-            SetInitialPositionForNodes(researchTreeItemPrefab, childrenNode);
+            SetInitialPositionForNodes(parentItem, childrenNode);
 
             IncreaseContainerSize(childrenNode.transform.localPosition, childrenNode.GetSize());
 
@@ -253,7 +253,7 @@ public class ResearchTreeWindowSceneController : SceneController
             // Last Node of all time!
             if (parentNodeData.nextNodeId == null || parentNodeData.nextNodeId.Count == 0)
             {
-                AddEndBranchNode(researchTreeItemPrefab);
+                AddEndBranchNode(parentItem);
             }
         }
     }
