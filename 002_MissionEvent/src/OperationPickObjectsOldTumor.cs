@@ -240,15 +240,15 @@ public class OperationPickObjectsOldTumor : OperationActionBase {
             Vector2 deltaScreen = _trayController.deltaScreenPos();
             if (deltaScreen != Vector2.zero) {
                 for (int i = 0; i < _pickObjects.Count; i++) {
-                    PickObject obj = _pickObjects[i];
-                    Vector2 scren = _mainCamera.WorldToScreenPoint(obj.lastDragPoint);
-                    Vector2 targetScreenPos = scren + deltaScreen;
-                    Vector3 newDragPos = _mainCamera.ScreenToWorldPoint(new Vector3(targetScreenPos.x, targetScreenPos.y, obj.currentDragDistance));
-                    Vector3 newOffset = newDragPos - obj.lastDragPoint;
-                    obj.lastDragPoint = newDragPos;
-                    obj.dragCurrentPos = obj.dragCurrentPos + newOffset;
-                    obj.dragDesiredPos = obj.dragDesiredPos + newOffset;
-                    obj.meshFilter.transform.position = obj.dragCurrentPos;
+                    PickObject pickObject = _pickObjects[i];
+                    Vector2 screenPos = _mainCamera.WorldToScreenPoint(pickObject.lastDragPoint);
+                    Vector2 targetScreenPos = screenPos + deltaScreen;
+                    Vector3 newDragPos = _mainCamera.ScreenToWorldPoint(new Vector3(targetScreenPos.x, targetScreenPos.y, pickObject.currentDragDistance));
+                    Vector3 newOffset = newDragPos - pickObject.lastDragPoint;
+                    pickObject.lastDragPoint = newDragPos;
+                    pickObject.dragCurrentPos = pickObject.dragCurrentPos + newOffset;
+                    pickObject.dragDesiredPos = pickObject.dragDesiredPos + newOffset;
+                    pickObject.meshFilter.transform.position = pickObject.dragCurrentPos;
                 }
             }
             yield return null;
