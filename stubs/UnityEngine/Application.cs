@@ -34,7 +34,7 @@ namespace UnityEngine
         internal static string dataPathValue, persistentDataPathValue;
         // The game's version string; start/ and tests may set it.
         public static string version { get; set; } = "1.0.0";
-        public static string dataPath => dataPathValue ??= Path.Combine(EngineLoop.RepoRoot, "002_MissionEvent");
+        public static string dataPath => dataPathValue ??= Path.Combine(EngineLoop.RepoRoot, "MissionEvent");
         // Default when no folder is set: one of this process's own, emptied by EngineLoop.Reset.
         internal static readonly string DefaultPersistentDataPath = Path.Combine(Path.GetTempPath(), "MissionEvent", "persistent-" + Environment.ProcessId);
         public static string persistentDataPath => Existing(persistentDataPathValue ??= DefaultPersistentDataPath);

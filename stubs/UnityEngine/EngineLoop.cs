@@ -262,13 +262,13 @@ namespace UnityEngine
         }
 
         static string repoRoot;
-        // The checkout holding 002_MissionEvent: found above the program, above the working folder, or from where this file was compiled.
+        // The checkout holding MissionEvent: found above the program, above the working folder, or from where this file was compiled.
         internal static string RepoRoot => repoRoot ??= FindRepoRoot();
         static string FindRepoRoot([System.Runtime.CompilerServices.CallerFilePath] string sourceFile = "")
         {
             foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), Path.GetDirectoryName(sourceFile) })
                 for (var d = string.IsNullOrEmpty(start) ? null : new DirectoryInfo(start); d != null; d = d.Parent)
-                    if (Directory.Exists(Path.Combine(d.FullName, "002_MissionEvent"))) return d.FullName;
+                    if (Directory.Exists(Path.Combine(d.FullName, "MissionEvent", "Resources"))) return d.FullName;
             return Directory.GetCurrentDirectory();
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Resources and TextAsset: text assets and PNG images (as textures) read from a folder (default 002_MissionEvent/Resources); prefabs are not written and load as null unless start/ or a test registers the object it built.
+// Stand-in for the engine's Resources and TextAsset: text assets and PNG images (as textures) read from a folder (default MissionEvent/Resources); prefabs are not written and load as null unless start/ or a test registers the object it built.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,7 +42,7 @@ namespace UnityEngine
         // The folder Load reads from (EngineLoop.SetFolders sets it).
         public static string Folder
         {
-            get => folder ??= Path.Combine(EngineLoop.RepoRoot, "002_MissionEvent", "Resources");
+            get => folder ??= Path.Combine(EngineLoop.RepoRoot, "MissionEvent", "Resources");
             set { folder = value; loaded.Clear(); }
         }
 

@@ -21,7 +21,7 @@ public class BootTests : IDisposable
         EngineLoop.Reset();
         Game.Tests.SdkTests.ResetSdk();
         Directory.CreateDirectory(_temp);
-        EngineLoop.SetFolders(Path.Combine(RepoRoot(), "002_MissionEvent"), _temp, Path.Combine(RepoRoot(), "002_MissionEvent", "Resources"));
+        EngineLoop.SetFolders(Path.Combine(RepoRoot(), "MissionEvent"), _temp, Path.Combine(RepoRoot(), "MissionEvent", "Resources"));
     }
 
     public void Dispose()
@@ -68,10 +68,10 @@ public class BootTests : IDisposable
     [Fact]
     public void Boot_FirstRun_GoesOnToTheHospital_WhenTheIntroVideoFailsToLoad()
     {
-        string game = Path.Combine(_temp, "root", "002_MissionEvent");
+        string game = Path.Combine(_temp, "root", "MissionEvent");
         Directory.CreateDirectory(Path.Combine(game, "StreamingAssets"));
         foreach (string folder in new[] { "AssetBundles", "Resources" })
-            Directory.CreateSymbolicLink(Path.Combine(game, folder), Path.Combine(RepoRoot(), "002_MissionEvent", folder));
+            Directory.CreateSymbolicLink(Path.Combine(game, folder), Path.Combine(RepoRoot(), "MissionEvent", folder));
         using (var boot = new Boot(Path.Combine(_temp, "root"), Path.Combine(_temp, "save")))
         {
             Boot.Result result = boot.Run(Boot.DefaultMaxFrames);
@@ -246,7 +246,7 @@ public class BootTests : IDisposable
     [Fact]
     public void ShippedData_NamesOnlyTermsTheLanguageSourceHolds()
     {
-        var keys = Directory.GetFiles(Path.Combine(RepoRoot(), "002_MissionEvent", "AssetBundles", "basicconfiguration"), "*.json")
+        var keys = Directory.GetFiles(Path.Combine(RepoRoot(), "MissionEvent", "AssetBundles", "basicconfiguration"), "*.json")
             .SelectMany(file => Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)).Descendants().OfType<Newtonsoft.Json.Linq.JProperty>())
             .Where(field => field.Value.Type == Newtonsoft.Json.Linq.JTokenType.String && Regex.IsMatch((string)field.Value, @"^[A-Z][A-Za-z]+(/\w+)+$")
                 && !Regex.IsMatch(field.Name, "path|icon|image|asset|banner|background"))
@@ -261,7 +261,7 @@ public class BootTests : IDisposable
     [Fact]
     public void Code_NamesOnlyTermsTheLanguageSourceHolds()
     {
-        var source = Path.Combine(RepoRoot(), "002_MissionEvent");
+        var source = Path.Combine(RepoRoot(), "MissionEvent");
         var categories = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(source, "Resources", "I2Languages.json")))["terms"]
             .Children<Newtonsoft.Json.Linq.JProperty>().Select(term => term.Name.Split('/')[0]).ToHashSet();
         var notTerms = new[] { "MissionNarrrativeSceneController.cs", "EventDepartmentLogic.cs", "FacebookManager.cs", "VideoDownloadManager.cs" };

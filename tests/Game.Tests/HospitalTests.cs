@@ -23,7 +23,7 @@ public class HospitalTests : IDisposable
     {
         EngineLoop.Reset();
         Directory.CreateDirectory(_temp);
-        EngineLoop.SetFolders(null, _temp, Path.Combine(RepoRoot(), "002_MissionEvent", "Resources"));
+        EngineLoop.SetFolders(null, _temp, Path.Combine(RepoRoot(), "MissionEvent", "Resources"));
         EngineLoop.FrameTime = 1f;
         var managers = new GameObject("Managers");
         _data = managers.AddComponent<DataManager>();

@@ -136,7 +136,7 @@ public class MissionListJobTests : BootedGame
     public void UnlockedEpisodePlaysFromTheEpisodeCollection()
     {
         using (Boot boot = BootToHospital())
-        using (var videoHost = new AssetServerStandIn.AssetServer(Path.Combine(RepoRoot(), "002_MissionEvent", "StreamingAssets")))
+        using (var videoHost = new AssetServerStandIn.AssetServer(Path.Combine(RepoRoot(), "MissionEvent", "StreamingAssets")))
         {
             WWW.HostOverrides[MissionScenes.VideoHost] = videoHost.HostAndPort;
             try

@@ -40,8 +40,8 @@ namespace Game.Tests
             EngineLoop.Reset();
             ResetSdk();
             // back to the stand-in's own folders for the tests that follow
-            EngineLoop.SetFolders(Path.Combine(RepoRoot(), "002_MissionEvent"), Path.Combine(Path.GetTempPath(), "MissionEvent", "persistent"),
-                Path.Combine(RepoRoot(), "002_MissionEvent", "Resources"));
+            EngineLoop.SetFolders(Path.Combine(RepoRoot(), "MissionEvent"), Path.Combine(Path.GetTempPath(), "MissionEvent", "persistent"),
+                Path.Combine(RepoRoot(), "MissionEvent", "Resources"));
             try { Directory.Delete(temp, true); } catch (IOException) { }
         }
 
@@ -56,7 +56,7 @@ namespace Game.Tests
             EngineLoop.Reset();
             ResetSdk();
             EngineLoop.SetFolders(Path.Combine(temp, "Assets"), Path.Combine(temp, persistent),
-                resources ?? Path.Combine(RepoRoot(), "002_MissionEvent", "Resources"));
+                resources ?? Path.Combine(RepoRoot(), "MissionEvent", "Resources"));
             Application.logMessageReceived += OnLog;
         }
 
@@ -436,7 +436,7 @@ namespace Game.Tests
             Assert.False(Zallezo.StoreMissingEntry("en", "New/Key", "New"));
             string assets = Path.Combine(temp, "Assets");
             Directory.CreateDirectory(assets);
-            File.Copy(Path.Combine(RepoRoot(), "002_MissionEvent", "Resources", "hospital.zallezo.bytes"), Path.Combine(assets, "hospital.zallezo.bytes"));
+            File.Copy(Path.Combine(RepoRoot(), "MissionEvent", "Resources", "hospital.zallezo.bytes"), Path.Combine(assets, "hospital.zallezo.bytes"));
             string memDbData = Path.Combine(assets, "Zallezo", "Internal", "Resources", "Data");
             Zallezo.ZallezoMemDBSetup();
             Assert.False(Directory.Exists(memDbData));

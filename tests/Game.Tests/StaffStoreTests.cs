@@ -22,7 +22,7 @@ public class StaffStoreTests : IDisposable
     {
         EngineLoop.Reset();
         Directory.CreateDirectory(_temp);
-        EngineLoop.SetFolders(null, _temp, Path.Combine(RepoRoot(), "002_MissionEvent", "Resources"));
+        EngineLoop.SetFolders(null, _temp, Path.Combine(RepoRoot(), "MissionEvent", "Resources"));
         UsedStaffManager._usedStaffManager = null;
         var managers = new GameObject("Managers");
         _data = managers.AddComponent<DataManager>();
