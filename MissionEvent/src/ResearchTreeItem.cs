@@ -390,7 +390,7 @@ public class ResearchTreeItem : MonoBehaviour
 
             if (!string.IsNullOrEmpty(researchNode.researchNodeData.Boostid))
             {
-                var gameBoost = Singleton<GameBoostsManager>.Instance.GetGameBoostById(researchNode.researchNodeData.Boostid, _researchTopic.treeLevel);
+                var gameBoost = Singleton<GameBoostsManager>.Instance.GetGameBoostById(researchNode.researchNodeData.Boostid, _researchTopic != null ? _researchTopic.treeLevel : 1);
                 _boostDuration.text = Constants.formatTime(System.TimeSpan.FromMinutes(gameBoost.localTimeSpan), true);
                 _boostIncreasePercent.text = string.Format("{0:0%}", gameBoost.localEffectMultiplier);
                 // The boost type's integer value indexes _boostIcons, so the array order must
