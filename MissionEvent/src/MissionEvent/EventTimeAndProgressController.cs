@@ -21,25 +21,9 @@ namespace MissionEvent
         [SerializeField] private Text _playerProgressValue;
 
         private bool _eventsReady;
-        private EventHandlers _handlers;
-
-        /// <summary>
-        /// Holds the subscribed handlers so that the same delegate targets are used to unsubscribe.
-        /// </summary>
-        private sealed class EventHandlers
-        {
-            public EventTimeAndProgressController Owner;
-
-            public void OnEventStart(RuntimeEventStatus eventStatus)
-            {
-                Owner.HandleOnEventStart(eventStatus);
-            }
-
-            public void OnEventScoreChange(RuntimeEventPlayerProgress playerProgressStatus)
-            {
-                Owner.HandleOnEventScoreChange(playerProgressStatus);
-            }
-        }
+        // The subscribed delegates, kept so that the same boxed copy is unsubscribed.
+        private Action<RuntimeEventStatus> _onEventStart;
+        private Action<RuntimeEventPlayerProgress> _onEventScoreChange;
 
         public void Initialize()
         {
@@ -89,9 +73,10 @@ namespace MissionEvent
             {
                 // Set first, so the copy that the handlers run on does not subscribe again.
                 _eventsReady = true;
-                _handlers = new EventHandlers { Owner = this };
-                Singleton<MissionEventManager>.Instance.OnEventStart += _handlers.OnEventStart;
-                Singleton<MissionEventManager>.Instance.OnEventScoreChange += _handlers.OnEventScoreChange;
+                _onEventStart = this.HandleOnEventStart;
+                _onEventScoreChange = this.HandleOnEventScoreChange;
+                Singleton<MissionEventManager>.Instance.OnEventStart += _onEventStart;
+                Singleton<MissionEventManager>.Instance.OnEventScoreChange += _onEventScoreChange;
             }
         }
 
@@ -148,9 +133,8 @@ namespace MissionEvent
 		{
             if (_eventsReady)
             {
-                Singleton<MissionEventManager>.Instance.OnEventStart -= _handlers.OnEventStart;
-                Singleton<MissionEventManager>.Instance.OnEventScoreChange -= _handlers.OnEventScoreChange;
-                _handlers = null;
+                Singleton<MissionEventManager>.Instance.OnEventStart -= _onEventStart;
+                Singleton<MissionEventManager>.Instance.OnEventScoreChange -= _onEventScoreChange;
 
                 _eventsReady = false;
             }
