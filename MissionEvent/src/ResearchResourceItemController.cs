@@ -45,21 +45,9 @@ public class ResearchResourceItemController : MonoBehaviour {
         _quantityNeeded = quantityNeeded;
         _canvasLogic = canvasLogic;
 
-        _currentQuantity = Singleton<SlotManager>.Instance.getItemAmount(SlotManager.researchItemId(_resourceType));
         // The label shows the amount needed, not the amount owned.
         _itemQuantity.text = Constants.GetCultureLocalizedAmount(_quantityNeeded);
-        _hasEnoughQuantity = _currentQuantity >= _quantityNeeded;
-
-        ResearchNodeStatus nodeStatus = Singleton<ResearchNodeManager>.Instance.ResearchNodeStatus.TryGetValueWithDefaultReturn(_canvasLogic.SceneModel.nodeId, null);
-        // Once research is running or awaiting its prize, resources were already spent, so the
-        // item never shows as unavailable; throws if the node status is missing.
-        if(nodeStatus.IsResearchRunningOrWaiting) {
-            _hasEnoughQuantity = true;
-        }
-
-        if(null != _resourceStateAnimator) {
-            _resourceStateAnimator.SetBool(_animationUnavailableHash, !_hasEnoughQuantity);
-        }
+        RefreshQuantity(null, null);
 
         //Hook to update state
         Singleton<SlotManager>.Instance.onPlayerDataChanged -= RefreshQuantity;
@@ -68,9 +56,10 @@ public class ResearchResourceItemController : MonoBehaviour {
 
     private void RefreshQuantity(string reason, SelriNex.Unity.Base.SDK.PlayerDataUpdatedData data) {
         _currentQuantity = Singleton<SlotManager>.Instance.getItemAmount(SlotManager.researchItemId(_resourceType));
-        // Refreshes recompute against owned stock, keeping a running node's resource available.
         _hasEnoughQuantity = _currentQuantity >= _quantityNeeded;
         ResearchNodeStatus nodeStatus = Singleton<ResearchNodeManager>.Instance.ResearchNodeStatus.TryGetValueWithDefaultReturn(_canvasLogic.SceneModel.nodeId, null);
+        // Once research is running or awaiting its prize, resources were already spent, so the
+        // item never shows as unavailable; throws if the node status is missing.
         if(nodeStatus.IsResearchRunningOrWaiting) {
             _hasEnoughQuantity = true;
         }
