@@ -306,8 +306,8 @@ public class GodBoxManager : Singleton<GodBoxManager>
 				if(hospitalController != null){
 					DepartmentContainerLogic reception = hospitalController.GridLogic.GetFirstDepartmentOfType(DepartmentType.RECEPTION);
 					// Reads slot 0 of the first reception. This assumes a reception exists and has
-					// at least one staff slot.
-					if(reception.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].State != StaffSlotController.SlotState.Available  || reception.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].CurrentStaffData.StaffTypeID != "Nurse_Barry"){
+					// at least one staff slot. The step is behind once Nurse_Barry no longer sits in it.
+					if(reception.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].State == StaffSlotController.SlotState.Available  || reception.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].CurrentStaffData.StaffTypeID != "Nurse_Barry"){
 						return true;
 					}
 				}else 
@@ -322,9 +322,9 @@ public class GodBoxManager : Singleton<GodBoxManager>
 				HospitalMainViewController hospitalController = Singleton<SceneTransitionManager>.Instance.CurrentSceneController as HospitalMainViewController;
 				if(hospitalController != null){
 					DepartmentContainerLogic breakRoom = hospitalController.GridLogic.GetFirstDepartmentOfType(DepartmentType.BREAK_ROOM);
-					// An empty first break-room slot counts as already handled, so this pop-up is
-					// then suppressed.
-					if(breakRoom != null && breakRoom.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].State == StaffSlotController.SlotState.Available){
+					// A first break-room slot that is no longer free counts as already handled, so
+					// this pop-up is then suppressed.
+					if(breakRoom != null && breakRoom.CurrentDepartment.UiConfig.editStaffLogic.StaffSlots[0].State != StaffSlotController.SlotState.Available){
 						return true;
 					}
 				}else 

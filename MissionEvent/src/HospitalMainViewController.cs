@@ -212,9 +212,12 @@ public class HospitalMainViewController : SceneController
     }
     #endregion
 
-    public static void GoToHospital()
+    public static void GoToHospital(HospitalMainViewModel model = null)
     {
-        HospitalMainViewModel model = new HospitalMainViewModel();
+        if(model == null)
+        {
+            model = new HospitalMainViewModel();
+        }
         // Event world players are sent to the mission event scene instead of the hospital scene.
         model.sceneIndex = !Singleton<MissionEvent.MissionEventManager>.Instance.IsInEventWorld ? SceneIndexEnum.HospitalScene: SceneIndexEnum.MissionEventScene;
         Singleton<SceneTransitionManager>.Instance.StartCoroutine(Singleton<SceneTransitionManager>.Instance.LoadSceneAsync(model.sceneIndex, model));

@@ -183,6 +183,8 @@ public class HospitalTopBarLogic : MonoBehaviour {
 				} else {
 					_storeSpecialOfferButton.SetActive(true);
 				}
+				// The first offer that can still be offered decides; later ones must not hide it.
+				break;
 			}
 		}
 	}

@@ -86,10 +86,11 @@ public class IndexedList<T> : IEnumerable<T>
         get { return _dictionary[key]; }
         set
         {
-            // A new key appends to the list; an existing key only replaces the dictionary value,
-            // leaving the old item in the list.
+            // A new key appends to the list; an existing key replaces its item in place in both.
             if(!_dictionary.ContainsKey(key))
                 _list.Add(value);
+            else
+                _list[_list.IndexOf(_dictionary[key])] = value;
             _dictionary[key] = value;
         }
     }

@@ -55,9 +55,8 @@ public class ResearchTopicListItem : MonoBehaviour
         if (researchTopicData != null)
         {
             _researchTopic = researchTopicData;
-            // The status may be missing, so the level falls back to 1; Show and the replayable
-            // check below still read it without a null check.
-            _researchLiveData = Singleton<ResearchTopicManager>.Instance.ResearchTopicStatus.TryGetValueWithDefaultReturn(_researchTopic.Entryid, null);
+            // A topic with no status reads as a new one: dormant, at tree level 1.
+            _researchLiveData = Singleton<ResearchTopicManager>.Instance.ResearchTopicStatus.TryGetValueWithDefaultReturn(_researchTopic.Entryid, new ResearchTopicStatus { id = _researchTopic.Entryid });
 
             int treeLevel = _researchLiveData != null ? _researchLiveData.treeLevel : 1;
 

@@ -387,7 +387,7 @@ public class VideoSceneController : SceneController
 			viewModel.ShowEpisodeCollectionOnLoad = true;
 		}
 		
-		HospitalMainViewController.GoToHospital();		
+		HospitalMainViewController.GoToHospital(viewModel);
 	}
 
 	public override void Update()

@@ -104,13 +104,13 @@ public class WoundHelpersLogic : MonoBehaviour
         
         if(hide && !_cosmeticHidden)
         {
-            _cosmeticHidden = false;
-            showHelper(_currentHelperType, true, true);
+            _cosmeticHidden = true;
+            showHelper(_currentHelperType, false, false);
         }
         else if(!hide && _cosmeticHidden)
         {
-            _cosmeticHidden = true;
-            showHelper(_currentHelperType, false, false);
+            _cosmeticHidden = false;
+            showHelper(_currentHelperType, true, true);
         }
     }
 

@@ -131,7 +131,8 @@ public class MissionListJobTests : BootedGame
     }
 
     // Job: the episode the piece unlocked is picked in the episode collection (the top bar's
-    // EPISODECOLLECTION) and its video plays to its end from the video host, back to the hospital.
+    // EPISODECOLLECTION) and its video plays to its end from the video host, back to the hospital;
+    // picked again and skipped, it leads back to the hospital with the collection open.
     [Fact]
     public void UnlockedEpisodePlaysFromTheEpisodeCollection()
     {
@@ -157,6 +158,16 @@ public class MissionListJobTests : BootedGame
                 Assert.Equal(new object[] { "VideoScene", Boot.HospitalSceneName }, UnityEngine.SceneManagement.SceneManager.LoadRequests.Skip(loads).ToArray());
                 Assert.Contains(boot.Log, line => line.Contains("Video is finished"));
                 Assert.True(ProfileManager.Instance.LocalProfileData.HasWatchedMovieEpisode("Episode_01"));
+
+                // Skipped, the episode leads back to the hospital with the collection open again.
+                Assert.True(EngineLoop.RunUntil(() => boot.HospitalViewOnScreen, 30 * 10), "no hospital");
+                Assert.Null(MissionScenes.Current<EpisodeCollectionSceneController>());
+                boot.HospitalView.HudLogic.OnButtonClick(HospitalTopBarButtons.EPISODECOLLECTION);
+                Assert.True(EngineLoop.RunUntil(() => MissionScenes.Current<EpisodeCollectionSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "no episode collection");
+                MissionScenes.Current<EpisodeCollectionSceneController>().GetComponentsInChildren<EpisodeInfoCard>().First().OnEpisodeSelected();
+                Assert.True(EngineLoop.RunUntil(() => MissionScenes.Current<VideoSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "no video");
+                MissionScenes.Current<VideoSceneController>().OnSkipButton();
+                Assert.True(EngineLoop.RunUntil(() => boot.HospitalViewOnScreen && MissionScenes.Current<EpisodeCollectionSceneController>() != null, 30 * 10), "the collection did not open again");
                 Assert.Empty(EngineLoop.Errors);
             }
             finally

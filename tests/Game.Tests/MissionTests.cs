@@ -527,4 +527,17 @@ public class MissionTests : IDisposable
         Assert.Equal(string.Empty, MissionManager.ParseRewardId(MissionRewardType.SoftCurrency, "150"));
         Assert.Equal(0, MissionManager.ParseRewardAmount(MissionRewardType.TrainingCardEntry, "TC9999"));
     }
+
+    // Rule: the indexed list the event missions are kept in: an item set again under its key
+    // replaces the old one in place, in the order as in the lookup.
+    [Fact]
+    public void IndexedListReplacesAnItemSetAgainUnderItsKey()
+    {
+        var list = new IndexedList<string>();
+        list.Add("a", "first");
+        list.Add("b", "second");
+        list["a"] = "again";
+        Assert.Equal(new[] { "again", "second" }, list);
+        Assert.Equal("again", list["a"]);
+    }
 }

@@ -491,8 +491,9 @@ public class SurgeryJobTests : BootedGame
         Assert.True(Errors == "", Errors);
     }
 
-    // Job: life running out. Every wrong tool costs a life; at none left the fail screen shows and
-    // the operation ends failed: no points for life or time, no reputation, a failure counted.
+    // Job: life running out. Every wrong tool costs a life and hides the guide; at none left the
+    // fail screen shows and the operation ends failed: no points for life or time, no reputation, a
+    // failure counted.
     [Fact]
     public void LifeRunningOut_FailsTheOperation()
     {
@@ -500,7 +501,12 @@ public class SurgeryJobTests : BootedGame
         int reputation = ProfileManager.Instance.GetReputation();
         Click(Brief.operationScreens[1].operationButton);
         RunUntil(() => CurrentAction != null && !Brief.briefScreen.activeSelf, 10, "the block opens");
-        for (int i = 0; i < 100; i++)
+        // The first wrong tool hides the guide to the piece to pick.
+        GameObject guide = Brief.HudLogic.woundHelperLogic.drag[0].gameObject;
+        Assert.True(guide.activeInHierarchy);
+        PickTool(OperationToolEntries.LASER);
+        Assert.False(guide.activeInHierarchy);
+        for (int i = 1; i < 100; i++)
         {
             PickTool(i % 2 == 0 ? OperationToolEntries.LASER : OperationToolEntries.SCALPEL);
         }
