@@ -58,7 +58,7 @@ public class ResearchTopicListItem : MonoBehaviour
             // A topic with no status reads as a new one: dormant, at tree level 1.
             _researchLiveData = Singleton<ResearchTopicManager>.Instance.ResearchTopicStatus.TryGetValueWithDefaultReturn(_researchTopic.Entryid, new ResearchTopicStatus { id = _researchTopic.Entryid });
 
-            int treeLevel = _researchLiveData != null ? _researchLiveData.treeLevel : 1;
+            int treeLevel = _researchLiveData.treeLevel;
 
             title.text = LocalizationManager.GetTermTranslation(researchTopicData.Title);
             string topicLevelText = LocalizationManager.GetTermTranslation(RESEARCH_TOPIC_LEVEL_LOC_KEY);

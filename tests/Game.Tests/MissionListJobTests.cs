@@ -147,9 +147,15 @@ public class MissionListJobTests : BootedGame
                 PopUpManager.Instance.CurrentPopUpController.OnDeclineButton();
                 MissionScenes.Close(list);
 
-                boot.HospitalView.HudLogic.OnButtonClick(HospitalTopBarButtons.EPISODECOLLECTION);
-                Assert.True(EngineLoop.RunUntil(() => MissionScenes.Current<EpisodeCollectionSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "no episode collection");
-                EpisodeInfoCard card = MissionScenes.Current<EpisodeCollectionSceneController>().GetComponentsInChildren<EpisodeInfoCard>().First();
+                // The top bar's EPISODECOLLECTION opens the collection; its first card is the episode.
+                EpisodeInfoCard OpenCollection()
+                {
+                    boot.HospitalView.HudLogic.OnButtonClick(HospitalTopBarButtons.EPISODECOLLECTION);
+                    Assert.True(EngineLoop.RunUntil(() => MissionScenes.Current<EpisodeCollectionSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "no episode collection");
+                    return MissionScenes.Current<EpisodeCollectionSceneController>().GetComponentsInChildren<EpisodeInfoCard>().First();
+                }
+
+                EpisodeInfoCard card = OpenCollection();
                 Assert.True(StoreScenes.Get<GameObject>(card, "_episodeSelectedButton").activeSelf);
                 int loads = UnityEngine.SceneManagement.SceneManager.LoadRequests.Count;
                 card.OnEpisodeSelected();
@@ -162,9 +168,7 @@ public class MissionListJobTests : BootedGame
                 // Skipped, the episode leads back to the hospital with the collection open again.
                 Assert.True(EngineLoop.RunUntil(() => boot.HospitalViewOnScreen, 30 * 10), "no hospital");
                 Assert.Null(MissionScenes.Current<EpisodeCollectionSceneController>());
-                boot.HospitalView.HudLogic.OnButtonClick(HospitalTopBarButtons.EPISODECOLLECTION);
-                Assert.True(EngineLoop.RunUntil(() => MissionScenes.Current<EpisodeCollectionSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "no episode collection");
-                MissionScenes.Current<EpisodeCollectionSceneController>().GetComponentsInChildren<EpisodeInfoCard>().First().OnEpisodeSelected();
+                OpenCollection().OnEpisodeSelected();
                 Assert.True(EngineLoop.RunUntil(() => MissionScenes.Current<VideoSceneController>() != null && SceneTransitionManager.Instance.IsAvailableForTransition(), 30 * 5), "no video");
                 MissionScenes.Current<VideoSceneController>().OnSkipButton();
                 Assert.True(EngineLoop.RunUntil(() => boot.HospitalViewOnScreen && MissionScenes.Current<EpisodeCollectionSceneController>() != null, 30 * 10), "the collection did not open again");
